@@ -1,0 +1,58 @@
+using UnityEngine;
+using DG.Tweening;
+using Mp.Obdalix.Utils;
+
+public class NewUpdateController : MonoBehaviour {
+
+    public GameObject NewUpdatePopup;
+    public GameObject background;
+    public AnimationCurve animCurve;
+    public static NewUpdateController instance;
+
+    public float scaleTime = 0.75f;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    void Start () {
+        showNewUpdatePopup();
+    }
+	
+	void Update () {
+		
+	}
+
+
+    public void showNewUpdatePopup()
+    {        
+        string s_newVersion_android = Application.platform == RuntimePlatform.Android ? PlayerPrefUtils.getAndroidVersionNumber() : PlayerPrefUtils.getIosVersionNumber();
+        if (!string.IsNullOrEmpty(s_newVersion_android))
+        {
+            if (!s_newVersion_android.Equals(Application.version))
+            {
+                background.SetActive(true);
+                NewUpdatePopup.SetActive(true);
+                NewUpdatePopup.transform.localScale = Vector3.zero;
+                NewUpdatePopup.transform.DOScale(1, scaleTime).SetEase(animCurve);
+            }
+        }
+    }
+
+    public void closeNewUpdatePopup()
+    {
+        NewUpdatePopup.transform.DOScale(0, scaleTime).SetEase(Ease.InBack).OnComplete(() =>
+        {
+            background.SetActive(false);
+            NewUpdatePopup.SetActive(false);
+        });
+
+    }
+
+    public void doUpdateNewVersion()
+    {
+        Application.OpenURL(PlayerPrefUtils.getAndroidAppUrl());
+    }
+
+}
