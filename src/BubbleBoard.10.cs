@@ -5,18 +5,15 @@ using System.Numerics;
 using Firebase.Database;
 using System.Linq;
 using Firebase.Auth;
-using Firebase.Firestore;
 using DG.Tweening;
 
 public partial class BubbleBoard : MonoBehaviour
 {
     
 	
-	public static BubbleBoard m_instatance = null;
 
-	public enum BOARDSTATE {ONPLAY, CHECKING, GEARING };
 
-	private enum EFFECTITEM {LAVA, RAINBOW, FIRE, FAIRY,MORPHING, NOTHING };
+	private enum EFFECTITEM {LAVA, RAINBOW, FIRE, FAIRY,MORPHING, NOTHING, BONUSES_POPCORN };
 
 	private enum SUPPORTITEM {MORWAND };
 

@@ -700,7 +700,7 @@ public partial class BubbleBoard : MonoBehaviour
                         return;
                     } else {
                         if (isBoardCleared()) {
-                            if (m_ghosh != null && m_ghosh.state != BOARDSTATE.ONPLAY)
+                            if (m_ghosh != null && m_ghosh.state != Ghosh.GHOSHSTATE.FLY)
                             {
                                 m_ghosh.setOnFly();
                             }

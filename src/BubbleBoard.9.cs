@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Sounds;
 using UnityEngine;
-using RoboRyanTron.SearchableEnum;
 
 public partial class BubbleBoard : MonoBehaviour
 {

@@ -466,6 +466,8 @@ public class Const
                 "   \"lose\": \"-1\"" +
             " }";
 
+    public const string SHOW_FULLSCREEN = RM_LEVEL_SHOW_FULLSCREEN_DEFAULT;
+
     public const string RM_DAILY_GIFT_DEFAULT =
             "{"+
             "\"interval\":84600," +

@@ -19,7 +19,7 @@ public class GameModeList : MonoBehaviour
 		{
 			// Pads the level number to three digits. For example, 7 becomes 007.json, 42 becomes
 			// 042.json, and 100 and above get no padding.
-			StringBuilder stringBuilder = new StringBuilder("Assets\\LoadScreen\\Resources\\levels\\");
+			StringBuilder stringBuilder = new StringBuilder("Assets/LoadScreen/Resources/levels/");
 			if (i < 10)
 			{
 				stringBuilder.Append("00");

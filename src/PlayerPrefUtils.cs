@@ -131,7 +131,7 @@ public class PlayerPrefUtils : MonoBehaviour
 		return show;
 	}
 
-	public static int getIntValue(string key, int defaultValue){
+	public static int getIntValue(string key, int defaultValue = 0){
 		
 		return PlayerPrefs.GetInt (key, defaultValue);
 	}

@@ -1,6 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
-using PelneVia;
+using static PelneVia;
 
 public class QuitLevelPopupController : MonoBehaviour
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using MiniJSON;
 using UnityEngine;
-using PelneVia;
+using static PelneVia;
 
 public class RatingGameController : MonoBehaviour
 {

@@ -34,7 +34,7 @@ public class ReadMap : MonoBehaviour
 
 	private void LoadData(int level)
 	{
-		StringBuilder stringBuilder = new StringBuilder("Assets\\LoadScreen\\Resources\\levels\\");
+		StringBuilder stringBuilder = new StringBuilder("Assets/LoadScreen/Resources/levels/");
 		if (level < 10)
 		{
 			stringBuilder.Append("00");

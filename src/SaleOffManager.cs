@@ -10,7 +10,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using MiniJSON;
-using UnityEngine.SocialPlatforms;
 
 [System.Serializable]
 public class SaleOffData {

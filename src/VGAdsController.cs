@@ -36,6 +36,11 @@ public class VGAdsController : MonoBehaviour {
         }
 	}
 
+	public void Play()
+	{
+		SceneManager.LoadScene(VGSceneManager.LEVEL_SELECT_SCENE);
+	}
+
 	public void ClickImageFull()
 	{
 		PelneVia.pelneVia.SendEvent("Click_Full_Screen", "Advertisment", "Download");

@@ -8,7 +8,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.Events;
-using Security;
 
 public class VGSceneManager : MonoBehaviour {
 

@@ -1,0 +1,59 @@
+// The scenes of the game, built in code (the scene files are not part of the scripts). Each builder
+// makes the scene's objects with the game's components and wires by hand only what the code needs
+// to be specific; the engine stand-in gives every other serialized reference a blank placeholder.
+using System;
+using UnityEngine;
+
+public static class Scenes
+{
+    public static void Register()
+    {
+        StubEngine.RegisterScene(VGSceneManager.LOADING_SCENE, LoadingScene);
+        StubEngine.RegisterScene(VGSceneManager.HOME_SCENE, HomeScene);
+        StubEngine.RegisterScene(VGSceneManager.LEVEL_SELECT_SCENE, LevelSelect);
+        StubEngine.RegisterScene(VGSceneManager.MAIN_GAME_SCENE, GameScene);
+        StubEngine.RegisterScene(VGSceneManager.TRANSITION_SCENE, TransitionScene);
+    }
+
+    static GameObject Make(string name, Transform parent, params Type[] components)
+    {
+        var go = new GameObject(name, components);
+        if (parent != null)
+            go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    // The boot scene: the loading screen, and the managers the game keeps across scenes
+    // (each keeps itself with DontDestroyOnLoad in its Awake).
+    static void LoadingScene()
+    {
+        Make("LoadingController", null, typeof(LoadingController));
+        Make("VGSceneManager", null, typeof(VGSceneManager));
+    }
+
+    static void HomeScene()
+    {
+        GameObject home = Make("HomeController", null, typeof(VGAdsController));
+        var controller = home.GetComponent<VGAdsController>();
+        controller.MoreApp = Make("MoreApp", home.transform, typeof(MoreApp));
+        controller.FullScreen = Make("FullScreen", home.transform);
+        Make("Image", controller.FullScreen.transform, typeof(UnityEngine.UI.Image));
+        controller.FullScreen.SetActive(false);
+        controller.MoreApp.SetActive(false);
+    }
+
+    static void LevelSelect()
+    {
+        Make("LevelSelectController", null, typeof(LevelSelectController));
+    }
+
+    static void GameScene()
+    {
+        Make("GameManager", null, typeof(GameManager));
+    }
+
+    static void TransitionScene()
+    {
+        Make("LoadingSceneController", null, typeof(LoadingSceneController));
+    }
+}

@@ -1,0 +1,72 @@
+// Stand-in for Audience Network AdView: only the members the game calls; the banner loads a frame after LoadAd, Show/Dispose hold its visibility, and it tests true until disposed.
+using UnityEngine;
+
+namespace AudienceNetwork
+{
+    public class AdView
+    {
+        private readonly string placementId;
+        private bool disposed;
+
+        public FBAdViewBridgeCallback AdViewDidLoad;
+        public FBAdViewBridgeCallback AdViewWillLogImpression;
+        public FBAdViewBridgeErrorCallback AdViewDidFailWithError;
+        public FBAdViewBridgeCallback AdViewDidClick;
+
+        public AdView(string placementId, AdSize size)
+        {
+            this.placementId = placementId;
+        }
+
+        // The object Register tied the view to.
+        public GameObject RegisteredObject { get; private set; }
+
+        // True while shown; Dispose takes the banner away.
+        public bool Visible { get; private set; }
+
+        public static implicit operator bool(AdView adView)
+        {
+            return adView != null && !adView.disposed;
+        }
+
+        public void Register(GameObject gameObject)
+        {
+            RegisteredObject = gameObject;
+        }
+
+        public void LoadAd()
+        {
+            FanFrames.Later(() =>
+            {
+                if (disposed)
+                {
+                    return;
+                }
+                if (AdViewDidLoad != null)
+                {
+                    AdViewDidLoad();
+                }
+            });
+        }
+
+        public void Show(double y)
+        {
+            if (disposed)
+            {
+                return;
+            }
+            Visible = true;
+            Debug.Log("[ads] facebook banner shown at y=" + y + ": " + placementId);
+            if (AdViewWillLogImpression != null)
+            {
+                AdViewWillLogImpression();
+            }
+        }
+
+        public void Dispose()
+        {
+            disposed = true;
+            Visible = false;
+        }
+    }
+}

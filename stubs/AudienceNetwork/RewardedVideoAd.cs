@@ -1,0 +1,35 @@
+// Stand-in for Audience Network RewardedVideoAd: only the members the game calls; a video loads a frame after LoadAd (the game never shows one).
+using UnityEngine;
+
+namespace AudienceNetwork
+{
+    public class RewardedVideoAd
+    {
+        public FBRewardedVideoAdBridgeCallback RewardedVideoAdDidLoad;
+        public FBRewardedVideoAdBridgeCallback RewardedVideoAdWillLogImpression;
+        public FBRewardedVideoAdBridgeCallback RewardedVideoAdDidClick;
+
+        public RewardedVideoAd(string placementId)
+        {
+        }
+
+        // The object Register tied the ad to.
+        public GameObject RegisteredObject { get; private set; }
+
+        public void Register(GameObject gameObject)
+        {
+            RegisteredObject = gameObject;
+        }
+
+        public void LoadAd()
+        {
+            FanFrames.Later(() =>
+            {
+                if (RewardedVideoAdDidLoad != null)
+                {
+                    RewardedVideoAdDidLoad();
+                }
+            });
+        }
+    }
+}

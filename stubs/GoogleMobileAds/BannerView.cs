@@ -1,0 +1,51 @@
+// Stand-in for Google Mobile Ads BannerView: only the members the game calls; the banner loads a frame after LoadAd, Show/Hide hold its visibility.
+using System;
+using UnityEngine;
+
+namespace GoogleMobileAds.Api
+{
+    public class BannerView
+    {
+        private readonly string adUnitId;
+
+        public BannerView(string adUnitId, AdSize adSize, AdPosition position)
+        {
+            this.adUnitId = adUnitId;
+        }
+
+        public event EventHandler<EventArgs> OnAdLoaded;
+
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+
+        public event EventHandler<EventArgs> OnAdOpening;
+
+        public event EventHandler<EventArgs> OnAdClosed;
+
+        public event EventHandler<EventArgs> OnAdLeavingApplication;
+
+        // What Show and Hide last set.
+        public bool Visible { get; private set; }
+
+        public void LoadAd(AdRequest request)
+        {
+            AdFrames.Later(() =>
+            {
+                if (OnAdLoaded != null)
+                {
+                    OnAdLoaded(this, EventArgs.Empty);
+                }
+            });
+        }
+
+        public void Show()
+        {
+            Visible = true;
+            Debug.Log("[ads] admob banner shown: " + adUnitId);
+        }
+
+        public void Hide()
+        {
+            Visible = false;
+        }
+    }
+}

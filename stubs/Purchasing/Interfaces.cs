@@ -1,0 +1,49 @@
+// Stand-in for Unity IAP's interfaces (listener, controller, extensions, store configuration): only the members the game calls.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Purchasing
+{
+    public interface IStoreListener
+    {
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+
+        void OnInitializeFailed(InitializationFailureReason error);
+
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+
+        void OnPurchaseFailed(Product i, PurchaseFailureReason p);
+    }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+
+        void InitiatePurchase(Product product);
+
+        void FetchAdditionalProducts(HashSet<ProductDefinition> additionalProducts, Action successCallback, Action<InitializationFailureReason> failCallback);
+    }
+
+    public interface IStoreExtension
+    {
+    }
+
+    public interface IExtensionProvider
+    {
+        T GetExtension<T>() where T : IStoreExtension;
+    }
+
+    public interface IAppleExtensions : IStoreExtension
+    {
+        void RestoreTransactions(Action<bool> callback);
+    }
+
+    public interface IStoreConfiguration
+    {
+    }
+
+    public interface IGooglePlayConfiguration : IStoreConfiguration
+    {
+        void SetPublicKey(string key);
+    }
+}

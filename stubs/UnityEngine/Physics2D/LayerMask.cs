@@ -1,0 +1,50 @@
+// Stand-in for UnityEngine.LayerMask: layer names and masks, with its own layer-name table (the project settings).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public struct LayerMask
+    {
+        // Built-in layers; any other name gets the next free index from 8 on, on first use.
+        static readonly Dictionary<string, int> byName = new Dictionary<string, int>
+        {
+            { "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 },
+        };
+        static int nextFree = 8;
+
+        int mask;
+
+        public int value { get { return mask; } set { mask = value; } }
+
+        public static implicit operator int(LayerMask m) { return m.mask; }
+        public static implicit operator LayerMask(int v) { return new LayerMask { mask = v }; }
+
+        public static int NameToLayer(string layerName)
+        {
+            if (string.IsNullOrEmpty(layerName)) return -1;
+            int layer;
+            if (byName.TryGetValue(layerName, out layer)) return layer;
+            if (nextFree > 31) return -1;
+            byName[layerName] = nextFree;
+            return nextFree++;
+        }
+
+        public static string LayerToName(int layer)
+        {
+            foreach (var kv in byName)
+                if (kv.Value == layer) return kv.Key;
+            return "";
+        }
+
+        public static int GetMask(params string[] layerNames)
+        {
+            int m = 0;
+            foreach (string n in layerNames)
+            {
+                int layer = NameToLayer(n);
+                if (layer >= 0) m |= 1 << layer;
+            }
+            return m;
+        }
+    }
+}

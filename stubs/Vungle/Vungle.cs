@@ -1,0 +1,105 @@
+// Stand-in for the Vungle plugin (global class Vungle): only the members the game calls; an ad is cached a frame after init, a played ad starts, is watched to the end a frame later, and the next one is cached the frame after that.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class Vungle
+{
+    private static bool initialized;
+    private static bool available;
+    private static bool hooked;
+    private static readonly List<Action> waiting = new List<Action>();
+
+    public static event Action onAdStartedEvent;
+
+    public static event Action<AdFinishedEventArgs> onAdFinishedEvent;
+
+    public static event Action onCachedAdAvailableEvent;
+
+    public static void init(string androidAppId, string iosAppId, string windowsAppId)
+    {
+        if (!hooked)
+        {
+            hooked = true;
+            StubEngine.Resetting += Forget;
+        }
+        if (initialized)
+        {
+            return;
+        }
+        initialized = true;
+        Later(Cache);
+    }
+
+    public static bool isAdvertAvailable()
+    {
+        return available;
+    }
+
+    public static void playAd(bool incentivized, string user, int orientation)
+    {
+        if (!available)
+        {
+            return;
+        }
+        available = false;
+        Debug.Log("[ads] vungle video shown");
+        if (onAdStartedEvent != null)
+        {
+            onAdStartedEvent();
+        }
+        Later(() =>
+        {
+            Debug.Log("[ads] vungle video watched to the end");
+            if (onAdFinishedEvent != null)
+            {
+                onAdFinishedEvent(new AdFinishedEventArgs { IsCompletedView = true });
+            }
+            // The SDK caches the next ad by itself once one has played.
+            Later(Cache);
+        });
+    }
+
+    private static void Cache()
+    {
+        available = true;
+        if (onCachedAdAvailableEvent != null)
+        {
+            onCachedAdAvailableEvent();
+        }
+    }
+
+    // Runs an action once, on the first UpdateStep of a frame after the one it was asked in.
+    private static void Later(Action action)
+    {
+        int askedAt = Time.frameCount;
+        Action step = null;
+        step = () =>
+        {
+            if (Time.frameCount <= askedAt)
+            {
+                return;
+            }
+            StubEngine.UpdateStep -= step;
+            waiting.Remove(step);
+            action();
+        };
+        waiting.Add(step);
+        StubEngine.UpdateStep += step;
+    }
+
+    // StubEngine.Reset: a fresh start of the game meets an SDK that is not set up yet.
+    private static void Forget()
+    {
+        foreach (Action step in waiting)
+        {
+            StubEngine.UpdateStep -= step;
+        }
+        waiting.Clear();
+        initialized = false;
+        available = false;
+        onAdStartedEvent = null;
+        onAdFinishedEvent = null;
+        onCachedAdAvailableEvent = null;
+    }
+}

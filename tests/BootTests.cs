@@ -1,0 +1,33 @@
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class BootTests
+{
+    [Fact]
+    public void LoadingSceneShowsFourSecondsThenHome()
+    {
+        var run = GameRun.Start("wait 3.9");
+        Assert.Equal(VGSceneManager.LOADING_SCENE, SceneManager.GetActiveScene().name);
+        Assert.Contains("LoadingController", run.Run("show"));
+
+        string home = run.Run("wait 0.2", "show");
+        Assert.Equal(VGSceneManager.HOME_SCENE, SceneManager.GetActiveScene().name);
+        Assert.Contains("HomeController", home);
+        Assert.DoesNotContain("LoadingController", home);
+        Assert.Contains("VGSceneManager", home);
+        Assert.True(VGSceneManager.instance.TriggerHomeScene);
+    }
+
+    [Fact]
+    public void PlayOnHomeOpensTheLevelMap()
+    {
+        var run = GameRun.Start("wait 5");
+        Assert.False(VGSceneManager.instance.TriggerPopupSession);
+
+        string map = run.Run("call VGAdsController.Play", "wait 1", "show");
+        Assert.Equal(VGSceneManager.LEVEL_SELECT_SCENE, SceneManager.GetActiveScene().name);
+        Assert.Contains("LevelSelectController", map);
+        Assert.DoesNotContain("HomeController", map);
+        Assert.True(VGSceneManager.instance.TriggerPopupSession);
+    }
+}

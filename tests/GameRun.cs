@@ -1,0 +1,39 @@
+// Test helper: a fresh run of the player, as a user would start it, with its own PlayerPrefs folder.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class GameRun
+{
+    public readonly StringWriter Output = new StringWriter();
+    public readonly Player Player;
+
+    public GameRun()
+    {
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory("game-test").FullName);
+        StubEngine.Reset();
+        Player = new Player(Output);
+    }
+
+    // Starts the player from LoadingScene and runs the given commands.
+    public static GameRun Start(params string[] commands)
+    {
+        var run = new GameRun();
+        run.Player.Start();
+        run.Run(commands);
+        return run;
+    }
+
+    // Runs the commands and returns what they printed.
+    public string Run(params string[] commands)
+    {
+        var text = Output.GetStringBuilder();
+        int from = text.Length;
+        foreach (string command in commands)
+            Player.Execute(command);
+        return text.ToString(from, text.Length - from);
+    }
+}
