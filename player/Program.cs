@@ -50,8 +50,8 @@ public class Player
                 case "touch": Touch(Number(words[1]), Number(words[2])); break;
                 case "drag": Drag(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4])); break;
                 case "key": Key(words[1]); break;
-                case "call": Call(words[1], words.Skip(2).ToArray()); break;
-                case "push": Push(words.Skip(1)); break;
+                case "call": StubEngine.RunOnMain(() => Call(words[1], words.Skip(2).ToArray())); break;
+                case "push": StubEngine.RunOnMain(() => Push(words.Skip(1))); break;
                 case "show": Show(); break;
                 case "prefs": Prefs(); break;
                 default: Console.Error.WriteLine("unknown command: " + words[0]); break;

@@ -4,7 +4,7 @@
 using System;
 using UnityEngine;
 
-public static class Scenes
+public static partial class Scenes
 {
     public static void Register()
     {
@@ -29,6 +29,32 @@ public static class Scenes
     {
         Make("LoadingController", null, typeof(LoadingController));
         Make("VGSceneManager", null, typeof(VGSceneManager));
+        Make("PelneVia", null, typeof(PelneVia), typeof(NotificationController));
+        Make("AudioClipManager", null, typeof(AudioClipManager)).GetComponent<AudioClipManager>().musics = Clips(8);
+        Make("LivesManager", null, typeof(LivesManager));
+        Make("VideoController", null, typeof(VideoController), typeof(VungleController));
+        Make("VgAds", null, typeof(VgAds), typeof(FBNativeAd));
+        Make("VgAdmob", null, typeof(VgAdmob));
+        Make("VgFAN", null, typeof(VgFAN));
+        Make("IAPController", null, typeof(IAPController));
+        Make("PopupSessionManager", null, typeof(PopupSessionManager));
+        Make("GiftManager", null, typeof(GiftManager));
+        Make("DownloadImageUtils", null, typeof(DownloadImageUtils));
+        Make("CoinControl", null, typeof(CoinControl));
+        Make("CurrencyManager", null, typeof(CurrencyManager));
+        Make("DailyGiftManager", null, typeof(DailyGiftManager));
+        Make("LuckyWheelManager", null, typeof(LuckyWheelManager));
+        Make("QuestManager", null, typeof(QuestManager));
+        Make("SaleOffManager", null, typeof(SaleOffManager));
+        Make("OutOffMoveSaleOffManager", null, typeof(OutOffMoveSaleOffManager));
+    }
+
+    static AudioClip[] Clips(int count)
+    {
+        var clips = new AudioClip[count];
+        for (int i = 0; i < count; i++)
+            clips[i] = new AudioClip();
+        return clips;
     }
 
     static void HomeScene()
@@ -40,16 +66,6 @@ public static class Scenes
         Make("Image", controller.FullScreen.transform, typeof(UnityEngine.UI.Image));
         controller.FullScreen.SetActive(false);
         controller.MoreApp.SetActive(false);
-    }
-
-    static void LevelSelect()
-    {
-        Make("LevelSelectController", null, typeof(LevelSelectController));
-    }
-
-    static void GameScene()
-    {
-        Make("GameManager", null, typeof(GameManager));
     }
 
     static void TransitionScene()

@@ -42,10 +42,10 @@ namespace DG.Tweening
         internal void Advance(float dt)
         {
             elapsed += dt;
-            if (elapsed < delay) return;
+            if (elapsed < delay - 1e-5f) return;
             if (!started) { started = true; startup?.Invoke(); }
             float pos = elapsed - delay;
-            if (loops >= 0 && pos >= duration * loops) { Complete(); return; }
+            if (loops >= 0 && pos >= duration * loops - 1e-5f) { Complete(); return; }
             int loop = duration > 0 ? (int)(pos / duration) : 0;
             float t = duration > 0 ? (pos - loop * duration) / duration : 1f;
             if (loopType == LoopType.Yoyo && loop % 2 == 1) t = 1f - t;

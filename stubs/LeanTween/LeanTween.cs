@@ -27,7 +27,7 @@ public class LTDescr
     {
         passed += dt;
         if (!started) { started = true; startup?.Invoke(); }
-        float ratio = time > 0f ? Math.Min(passed / time, 1f) : 1f;
+        float ratio = time > 0f && passed < time - 1e-5f ? passed / time : 1f;
         apply?.Invoke(Ease(ratio));
         if (ratio < 1f) return;
         active = false;

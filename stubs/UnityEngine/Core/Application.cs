@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Application, Screen, SystemInfo, Debug and their enums (RuntimePlatform,
-// NetworkReachability, SystemLanguage). The player stands in for an Android phone with no network; the log goes to
+// NetworkReachability, SystemLanguage). The player stands in for an Android phone on a network that reaches no outside host; the log goes to
 // standard error, one line a message.
 using System;
 using System.IO;
@@ -12,6 +12,8 @@ namespace UnityEngine
 
     public static class Application
     {
+        static string madePath;
+
         /// <summary>The env var UNITY_PERSISTENT_DATA_PATH, else a folder in the temp dir.</summary>
         public static string persistentDataPath
         {
@@ -19,7 +21,7 @@ namespace UnityEngine
             {
                 string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
                 if (string.IsNullOrEmpty(path)) path = Path.Combine(Path.GetTempPath(), "unity-stand-in-data");
-                Directory.CreateDirectory(path);
+                if (path != madePath) { Directory.CreateDirectory(path); madePath = path; }
                 return path;
             }
         }
@@ -28,7 +30,12 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.NotReachable; } }
+        // The phone is on a network (outside hosts still fail: there is none here); the setting
+        // UNITY_OFFLINE=1 takes it off, as airplane mode would.
+        public static NetworkReachability internetReachability
+        {
+            get { return Environment.GetEnvironmentVariable("UNITY_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
+        }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static int targetFrameRate { get; set; } = -1;
 

@@ -15,7 +15,7 @@ namespace UnityEngine
         {
             get
             {
-                foreach (GameObject go in StubEngine.LiveSnapshot())
+                foreach (GameObject go in StubEngine.LiveObjects())
                 {
                     if (go.destroyed || !go.CompareTag("MainCamera") || !go.activeInHierarchy) continue;
                     Camera c = go.GetComponent<Camera>();

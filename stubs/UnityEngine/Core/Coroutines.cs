@@ -116,13 +116,20 @@ namespace UnityEngine
                 if (!more)
                 {
                     c.stack.Pop();
-                    if (c.stack.Count == 0) { c.done = true; return; }
+                    if (c.stack.Count == 0) { Finish(c); return; }
                     continue;
                 }
                 object y = top.Current;
                 c.frame = Time.frameCount;
                 c.on = y;
-                if (y is CustomYieldInstruction) c.wait = Wait.Custom;
+                if (y is CustomYieldInstruction custom)
+                {
+                    bool waiting;
+                    try { waiting = custom.keepWaiting; }
+                    catch (Exception e) { Debug.LogException(e); c.done = true; return; }
+                    if (!waiting) continue;
+                    c.wait = Wait.Custom;
+                }
                 else if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
                 else if (y is WaitForSeconds w) { c.wait = Wait.Seconds; c.until = Time.timeRaw + w.seconds; }
                 else if (y is WaitForEndOfFrame) { c.wait = Wait.EndOfFrame; if (!StubEngine.InFrame || StubEngine.InEndOfFrame) c.frame++; }
@@ -132,6 +139,14 @@ namespace UnityEngine
                 else c.wait = Wait.Frame;
                 return;
             }
+        }
+
+        // A coroutine that yielded this one goes on at once.
+        static void Finish(Coroutine c)
+        {
+            c.done = true;
+            foreach (Coroutine w in running.ToArray())
+                if (!w.done && w.wait == Wait.Routine && w.on == c) Step(w);
         }
 
         static bool Ready(Coroutine c)

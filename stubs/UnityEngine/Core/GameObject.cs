@@ -203,7 +203,7 @@ namespace UnityEngine
         public static GameObject Find(string name)
         {
             string[] parts = name.TrimStart('/').Split('/');
-            foreach (GameObject go in StubEngine.LiveSnapshot())
+            foreach (GameObject go in StubEngine.LiveObjects())
             {
                 if (go.destroyed || !go.activeInHierarchy || go._name != parts[0]) continue;
                 if (name.StartsWith("/") && go.transform._parent != null) continue;
@@ -228,7 +228,7 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var list = new List<GameObject>();
-            foreach (GameObject go in StubEngine.LiveSnapshot())
+            foreach (GameObject go in StubEngine.LiveObjects())
                 if (!go.destroyed && go._tag == tag && go.activeInHierarchy) list.Add(go);
             return list.ToArray();
         }

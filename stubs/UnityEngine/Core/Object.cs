@@ -84,15 +84,17 @@ namespace UnityEngine
         }
         public static Object[] FindObjectsOfType(Type type) { return new List<Object>(Found(type)).ToArray(); }
 
-        // Live, active objects (not assets), in creation order.
+        // Live, active objects (not assets), in creation order. No game code runs while this is enumerated.
         static IEnumerable<Object> Found(Type type)
         {
-            foreach (GameObject go in StubEngine.LiveSnapshot())
+            List<GameObject> live = StubEngine.LiveObjects();
+            for (int i = 0; i < live.Count; i++)
             {
+                GameObject go = live[i];
                 if (go.destroyed || !go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) yield return go;
-                foreach (Component c in go.components.ToArray())
-                    if (type.IsInstanceOfType(c) && !c.destroyed) yield return c;
+                for (int j = 0; j < go.components.Count; j++)
+                    if (type.IsInstanceOfType(go.components[j]) && !go.components[j].destroyed) yield return go.components[j];
             }
         }
 

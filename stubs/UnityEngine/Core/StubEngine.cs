@@ -30,7 +30,7 @@ namespace UnityEngine
 
         internal static bool InFrame, InEndOfFrame;
         internal static bool BuildingAsset { get { return assetDepth > 0; } }
-        internal static List<GameObject> LiveSnapshot() { return live; }
+        internal static List<GameObject> LiveObjects() { return live; }
 
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
@@ -43,7 +43,7 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) RunFrame();
         }
 
-        public static void RunFrame() { RunOnMain(Frame); }
+        public static void RunFrame() { OnMain(Frame); }
 
         static void Frame()
         {
@@ -109,11 +109,31 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Runs game code from outside the frame loop (the player's `call`, tests) as engine work on the
+        /// main thread: task continuations it starts come back to the main-thread queue, and a scene load it asks
+        /// for happens when it returns, as at the end of a frame.</summary>
+        public static void RunOnMain(Action action)
+        {
+            OnMain(() =>
+            {
+                deferLoads++;
+                try { action(); }
+                finally { deferLoads--; }
+                if (deferLoads == 0 && !InFrame && pendingLoad.HasValue)
+                {
+                    var p = pendingLoad.Value;
+                    pendingLoad = null;
+                    LoadNow(p.Key, p.Value);
+                }
+            });
+        }
+        static int deferLoads;
+
         // Runs engine work inside a task on the main-thread scheduler, with a synchronization context that posts to
         // it, so that ContinueWith/await in game code come back to the main thread on a later frame.
         static int mainDepth;
         static Thread mainThread;
-        static void RunOnMain(Action body)
+        static void OnMain(Action body)
         {
             if (mainDepth > 0) { body(); return; }
             SynchronizationContext previous = SynchronizationContext.Current;
@@ -245,7 +265,7 @@ namespace UnityEngine
                 build?.Invoke(root);
                 var objects = new List<GameObject>();
                 foreach (Transform t in Subtree(root.transform)) objects.Add(t.go);
-                FillPlaceholders(objects);
+                FillPlaceholders(objects, null);
                 return root;
             }
             finally { assetDepth--; }
@@ -267,6 +287,7 @@ namespace UnityEngine
             Coroutines.Clear();
             scheduler.Clear();
             pendingLoad = null;
+            deferredWakes = null;
             asyncLoads.Clear();
             activeScene = default(UnityEngine.SceneManagement.Scene);
             ActiveHandle = 0;
@@ -302,6 +323,13 @@ namespace UnityEngine
         // Awake (once), then OnEnable if enabled; Start waits for the next Start pass.
         internal static void Wake(MonoBehaviour mb)
         {
+            // While a scene is built, its scripts wait until the builder has wired them and placeholders are
+            // filled, as Unity sets serialized fields before Awake.
+            if (deferredWakes != null && !mb.awoken)
+            {
+                if (!deferredWakes.Contains(mb)) deferredWakes.Add(mb);
+                return;
+            }
             Messages m = MessagesOf(mb.GetType());
             if (!mb.awoken)
             {

@@ -53,8 +53,8 @@ namespace UnityEngine
                 Debug.LogError("Scene with build index " + index + " couldn't be loaded because it has not been added to the build settings");
                 return;
             }
-            if (InFrame) pendingLoad = new KeyValuePair<int, LoadSceneMode>(index, mode);
-            else RunOnMain(() => LoadNow(index, mode));
+            if (InFrame || loading || deferLoads > 0) pendingLoad = new KeyValuePair<int, LoadSceneMode>(index, mode);
+            else OnMain(() => LoadNow(index, mode));
         }
 
         internal static AsyncOperation LoadSceneAsync(int index, LoadSceneMode mode)
@@ -87,7 +87,17 @@ namespace UnityEngine
             }
         }
 
+        static bool loading;
+        static List<MonoBehaviour> deferredWakes;
+
         static void LoadNow(int index, LoadSceneMode mode)
+        {
+            loading = true;
+            try { Load(index, mode); }
+            finally { loading = false; }
+        }
+
+        static void Load(int index, LoadSceneMode mode)
         {
             if (mode == LoadSceneMode.Single)
             {
@@ -98,12 +108,19 @@ namespace UnityEngine
             var scene = new Scene(scenes[index].Key, index, ++lastHandle);
             activeScene = scene;
             ActiveHandle = scene.handle;
+            int first = live.Count;
+            deferredWakes = new List<MonoBehaviour>();
             scenes[index].Value?.Invoke();
             EnsureMainCamera(scene.handle);
-            var objects = new List<GameObject>();
-            foreach (GameObject go in live)
-                if (!go.destroyed && go.sceneHandle == scene.handle) objects.Add(go);
-            FillPlaceholders(objects);
+            // The objects the load made (also those its scripts kept with DontDestroyOnLoad) get placeholders; the
+            // objects kept from earlier scenes can be found for them too.
+            List<GameObject> made = live.GetRange(first, live.Count - first).FindAll(g => !g.destroyed);
+            List<GameObject> kept = live.GetRange(0, first).FindAll(g => !g.destroyed);
+            FillPlaceholders(made, kept);
+            List<MonoBehaviour> waking = deferredWakes;
+            deferredWakes = null;
+            foreach (MonoBehaviour mb in waking)
+                if (!mb.destroyed && mb.go.activeInHierarchy) Wake(mb);
             SceneManager.RaiseLoaded(scene, mode);
         }
 
@@ -122,12 +139,14 @@ namespace UnityEngine
         // ---- placeholders ----
 
         // For every component of these objects, each serialized field still null gets a blank stand-in: a component
-        // of that type already among these objects, else a new child object (named after the field) carrying it; a
-        // new child object for GameObject/Transform; a blank asset for other Object types; "" for strings; an empty
-        // array or list; a new instance for a [Serializable] class. Interfaces, abstract types and delegates stay null.
-        static void FillPlaceholders(List<GameObject> objects)
+        // of that type already among these objects (or else the `others`), else a new child object (named after the
+        // field) carrying it; a new child object for GameObject/Transform (every object has a Transform: another
+        // object's would be a wrong one); a blank asset for other Object types; "" for strings; an empty array or
+        // list; a new instance for a [Serializable] class. Interfaces, abstract types and delegates stay null.
+        static void FillPlaceholders(List<GameObject> objects, List<GameObject> others)
         {
             var pool = new List<GameObject>(objects);
+            if (others != null) pool.AddRange(others);
             foreach (GameObject go in objects)
                 foreach (Component c in go.components.ToArray())
                     if (!c.destroyed && !(c is Transform)) FillObject(c, c, pool, new HashSet<Type>());
@@ -140,8 +159,15 @@ namespace UnityEngine
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!IsSerialized(f) || f.GetValue(target) != null) continue;
-                    object v = Placeholder(f.FieldType, f.Name, owner, pool, filling);
+                    if (!IsSerialized(f)) continue;
+                    object v = f.GetValue(target);
+                    if (v != null)
+                    {
+                        // A [Serializable] object the builder set: its own unset fields are filled too.
+                        if (!(v is Object) && IsPlainSerializable(v.GetType())) FillObject(v, owner, pool, filling);
+                        continue;
+                    }
+                    v = Placeholder(f.FieldType, f.Name, owner, pool, filling);
                     if (v != null) f.SetValue(target, v);
                 }
             filling.Remove(type);
@@ -163,9 +189,19 @@ namespace UnityEngine
                     Component found = go.destroyed ? null : go.GetComponent(t);
                     if (found != null) return found;
                 }
-                Component c = Child(name, owner, pool, false).AddComponent(t);
-                FillObject(c, c, pool, filling);
-                return c;
+                // A script gets its own placeholders before its Awake/OnEnable, as a scene script would.
+                GameObject child = Child(name, owner, pool, false);
+                if (!typeof(MonoBehaviour).IsAssignableFrom(t))
+                {
+                    Component added = child.AddComponent(t);
+                    FillObject(added, added, pool, filling);
+                    return added;
+                }
+                var mb = (MonoBehaviour)Create(t);
+                child.AttachRaw(mb);
+                FillObject(mb, mb, pool, filling);
+                if (child.activeInHierarchy) Wake(mb);
+                return mb;
             }
             if (typeof(Object).IsAssignableFrom(t))
             {
@@ -186,7 +222,7 @@ namespace UnityEngine
         {
             var go = new GameObject(name, rect, true);
             go.transform.SetParent(owner.go.transform, false);
-            pool.Add(go);
+            pool.Insert(0, go);
             return go;
         }
     }

@@ -108,19 +108,25 @@ namespace UnityEngine
             float dt = Time.deltaTime;
             if (dt <= 0f) return;
 
+            var sw = System.Diagnostics.Stopwatch.StartNew();
             foreach (Rigidbody2D b in Object.FindObjectsOfType<Rigidbody2D>())
                 if (b) b.StubIntegrate(dt);
+            T0 += sw.Elapsed.TotalMilliseconds; sw.Restart();
 
             List<Shape> shapes = LiveShapes();
-            foreach (Shape s in shapes) s.body = s.collider.attachedRigidbody;
+            foreach (Shape s in shapes)
+            {
+                Rigidbody2D body = s.collider.attachedRigidbody;
+                s.body = body ? body : null;   // from here on compared as plain references
+            }
+            T1 += sw.Elapsed.TotalMilliseconds; sw.Restart();
 
             // Solid contacts: a dynamic body is pushed out of what it overlaps and loses the velocity going into it.
-            for (int i = 0; i < shapes.Count; i++)
-                for (int j = i + 1; j < shapes.Count; j++)
+            foreach (var pair in Candidates(shapes))
                 {
-                    Shape a = shapes[i], b = shapes[j];
+                    Shape a = pair.Key, b = pair.Value;
                     if (a.trigger || b.trigger || SameBody(a, b)) continue;
-                    bool da = a.body != null && a.body.StubDynamic, db = b.body != null && b.body.StubDynamic;
+                    bool da = a.body is object && a.body.StubDynamic, db = b.body is object && b.body.StubDynamic;
                     if (!da && !db) continue;
                     float nx, ny, pen;
                     if (!Contact(a, b, out nx, out ny, out pen)) continue;
@@ -140,17 +146,18 @@ namespace UnityEngine
                     else { Push(b.body, -nx * pen, -ny * pen, shapes); b.body.StubStopInto(-nx, -ny, 0f); }
                 }
 
+            T2 += sw.Elapsed.TotalMilliseconds; sw.Restart();
             // Triggers: pairs that overlap, where one is a trigger and one has a body.
             var now = new HashSet<Pair>();
-            for (int i = 0; i < shapes.Count; i++)
-                for (int j = i + 1; j < shapes.Count; j++)
+            foreach (var pair in Candidates(shapes))
                 {
-                    Shape a = shapes[i], b = shapes[j];
-                    if (!(a.trigger || b.trigger) || (a.body == null && b.body == null) || SameBody(a, b)) continue;
+                    Shape a = pair.Key, b = pair.Value;
+                    if (!(a.trigger || b.trigger) || (a.body is null && b.body is null) || SameBody(a, b)) continue;
                     float nx, ny, pen;
                     if (Contact(a, b, out nx, out ny, out pen)) now.Add(new Pair(a.collider, b.collider));
                 }
 
+            T3 += sw.Elapsed.TotalMilliseconds; sw.Restart();
             foreach (Pair p in touching.Where(p => !now.Contains(p)).ToList())
             {
                 Notify(p.a, p.b, "OnTriggerExit2D");
@@ -169,6 +176,7 @@ namespace UnityEngine
             }
         }
 
+        public static double T0, T1, T2, T3;
         static bool Live(Collider2D c) { return c && c.enabled && c.gameObject.activeInHierarchy; }
 
         // Sends to the collider's object, and to its body's object when that is another one.
@@ -181,7 +189,21 @@ namespace UnityEngine
             if (body != null && body.gameObject != go) StubEngine.Send(body.gameObject, message, other);
         }
 
-        static bool SameBody(Shape a, Shape b) { return a.body != null && ReferenceEquals(a.body, b.body); }
+        // Pairs whose bounding boxes overlap (sweep along x).
+        static List<KeyValuePair<Shape, Shape>> Candidates(List<Shape> shapes)
+        {
+            shapes.Sort((a, b) => (a.x - a.Ex).CompareTo(b.x - b.Ex));
+            var pairs = new List<KeyValuePair<Shape, Shape>>();
+            for (int i = 0; i < shapes.Count; i++)
+            {
+                Shape a = shapes[i];
+                for (int j = i + 1; j < shapes.Count && shapes[j].x - shapes[j].Ex < a.x + a.Ex; j++)
+                    if (Math.Abs(a.y - shapes[j].y) < a.Ey + shapes[j].Ey) pairs.Add(new KeyValuePair<Shape, Shape>(a, shapes[j]));
+            }
+            return pairs;
+        }
+
+        static bool SameBody(Shape a, Shape b) { return a.body is object && ReferenceEquals(a.body, b.body); }
 
         static void Push(Rigidbody2D body, float dx, float dy, List<Shape> shapes)
         {
@@ -194,6 +216,7 @@ namespace UnityEngine
         static bool Contact(Shape a, Shape b, out float nx, out float ny, out float pen)
         {
             nx = 0f; ny = 1f; pen = 0f;
+            if (Math.Abs(a.x - b.x) >= a.Ex + b.Ex || Math.Abs(a.y - b.y) >= a.Ey + b.Ey) return false;
             if (!a.circle && b.circle)
             {
                 bool hit = Contact(b, a, out nx, out ny, out pen);
@@ -233,6 +256,8 @@ namespace UnityEngine
             public bool circle, trigger;
             public int layer;
             public float x, y, r, hx, hy;
+            public float Ex { get { return circle ? r : hx; } }
+            public float Ey { get { return circle ? r : hy; } }
 
             // Signed distance from a point to the shape (negative inside).
             public float Distance(float px, float py)
