@@ -149,7 +149,9 @@ namespace UnityEngine
             T2 += sw.Elapsed.TotalMilliseconds; sw.Restart();
             // Triggers: pairs that overlap, where one is a trigger and one has a body.
             var now = new HashSet<Pair>();
-            foreach (var pair in Candidates(shapes))
+            var cands = Candidates(shapes); N1 += cands.Count; N0 += shapes.Count;
+            T4 += sw.Elapsed.TotalMilliseconds;
+            foreach (var pair in cands)
                 {
                     Shape a = pair.Key, b = pair.Value;
                     if (!(a.trigger || b.trigger) || (a.body is null && b.body is null) || SameBody(a, b)) continue;
@@ -176,7 +178,7 @@ namespace UnityEngine
             }
         }
 
-        public static double T0, T1, T2, T3;
+        public static double T0, T1, T2, T3, T4, N0, N1;
         static bool Live(Collider2D c) { return c && c.enabled && c.gameObject.activeInHierarchy; }
 
         // Sends to the collider's object, and to its body's object when that is another one.
