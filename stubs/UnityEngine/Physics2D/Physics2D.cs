@@ -108,10 +108,8 @@ namespace UnityEngine
             float dt = Time.deltaTime;
             if (dt <= 0f) return;
 
-            var sw = System.Diagnostics.Stopwatch.StartNew();
             foreach (Rigidbody2D b in Object.FindObjectsOfType<Rigidbody2D>())
                 if (b) b.StubIntegrate(dt);
-            T0 += sw.Elapsed.TotalMilliseconds; sw.Restart();
 
             List<Shape> shapes = LiveShapes();
             foreach (Shape s in shapes)
@@ -119,47 +117,42 @@ namespace UnityEngine
                 Rigidbody2D body = s.collider.attachedRigidbody;
                 s.body = body ? body : null;   // from here on compared as plain references
             }
-            T1 += sw.Elapsed.TotalMilliseconds; sw.Restart();
 
             // Solid contacts: a dynamic body is pushed out of what it overlaps and loses the velocity going into it.
             foreach (var pair in Candidates(shapes))
+            {
+                Shape a = pair.Key, b = pair.Value;
+                if (a.trigger || b.trigger || SameBody(a, b)) continue;
+                bool da = a.body is object && a.body.StubDynamic, db = b.body is object && b.body.StubDynamic;
+                if (!da && !db) continue;
+                float nx, ny, pen;
+                if (!Contact(a, b, out nx, out ny, out pen)) continue;
+                if (da && db)
                 {
-                    Shape a = pair.Key, b = pair.Value;
-                    if (a.trigger || b.trigger || SameBody(a, b)) continue;
-                    bool da = a.body is object && a.body.StubDynamic, db = b.body is object && b.body.StubDynamic;
-                    if (!da && !db) continue;
-                    float nx, ny, pen;
-                    if (!Contact(a, b, out nx, out ny, out pen)) continue;
-                    if (da && db)
+                    Push(a.body, nx * pen / 2f, ny * pen / 2f, shapes);
+                    Push(b.body, -nx * pen / 2f, -ny * pen / 2f, shapes);
+                    float vn = (a.body.StubVx - b.body.StubVx) * nx + (a.body.StubVy - b.body.StubVy) * ny;
+                    if (vn < 0f)
                     {
-                        Push(a.body, nx * pen / 2f, ny * pen / 2f, shapes);
-                        Push(b.body, -nx * pen / 2f, -ny * pen / 2f, shapes);
-                        float vn = (a.body.StubVx - b.body.StubVx) * nx + (a.body.StubVy - b.body.StubVy) * ny;
-                        if (vn < 0f)
-                        {
-                            float jn = -vn / (1f / a.body.mass + 1f / b.body.mass);
-                            a.body.StubVx += nx * jn / a.body.mass; a.body.StubVy += ny * jn / a.body.mass;
-                            b.body.StubVx -= nx * jn / b.body.mass; b.body.StubVy -= ny * jn / b.body.mass;
-                        }
+                        float jn = -vn / (1f / a.body.mass + 1f / b.body.mass);
+                        a.body.StubVx += nx * jn / a.body.mass; a.body.StubVy += ny * jn / a.body.mass;
+                        b.body.StubVx -= nx * jn / b.body.mass; b.body.StubVy -= ny * jn / b.body.mass;
                     }
-                    else if (da) { Push(a.body, nx * pen, ny * pen, shapes); a.body.StubStopInto(nx, ny, 0f); }
-                    else { Push(b.body, -nx * pen, -ny * pen, shapes); b.body.StubStopInto(-nx, -ny, 0f); }
                 }
+                else if (da) { Push(a.body, nx * pen, ny * pen, shapes); a.body.StubStopInto(nx, ny, 0f); }
+                else { Push(b.body, -nx * pen, -ny * pen, shapes); b.body.StubStopInto(-nx, -ny, 0f); }
+            }
 
-            T2 += sw.Elapsed.TotalMilliseconds; sw.Restart();
             // Triggers: pairs that overlap, where one is a trigger and one has a body.
             var now = new HashSet<Pair>();
-            var cands = Candidates(shapes); N1 += cands.Count; N0 += shapes.Count;
-            T4 += sw.Elapsed.TotalMilliseconds;
-            foreach (var pair in cands)
-                {
-                    Shape a = pair.Key, b = pair.Value;
-                    if (!(a.trigger || b.trigger) || (a.body is null && b.body is null) || SameBody(a, b)) continue;
-                    float nx, ny, pen;
-                    if (Contact(a, b, out nx, out ny, out pen)) now.Add(new Pair(a.collider, b.collider));
-                }
+            foreach (var pair in Candidates(shapes))
+            {
+                Shape a = pair.Key, b = pair.Value;
+                if (!(a.trigger || b.trigger) || (a.body is null && b.body is null) || SameBody(a, b)) continue;
+                float nx, ny, pen;
+                if (Contact(a, b, out nx, out ny, out pen)) now.Add(new Pair(a.collider, b.collider));
+            }
 
-            T3 += sw.Elapsed.TotalMilliseconds; sw.Restart();
             foreach (Pair p in touching.Where(p => !now.Contains(p)).ToList())
             {
                 Notify(p.a, p.b, "OnTriggerExit2D");
@@ -178,7 +171,6 @@ namespace UnityEngine
             }
         }
 
-        public static double T0, T1, T2, T3, T4, N0, N1;
         static bool Live(Collider2D c) { return c && c.enabled && c.gameObject.activeInHierarchy; }
 
         // Sends to the collider's object, and to its body's object when that is another one.
