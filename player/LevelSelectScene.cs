@@ -1,11 +1,273 @@
-// The level map scene (LevelSelect).
+// The level map scene (LevelSelect): LevelSelectController on the main camera (CartController finds it there), the
+// map page (BranchPairSetup with its level button prefab, reward box, final gate and one layout of twenty
+// positions), GameModeList, the chapter list, the confirm-play dialog with its booster buttons, the buy-booster
+// popup, the booster unlock notice, the map tutorial, the new-version prompt and the popups the map opens. Popups
+// start closed, as the map's checks of their activeSelf expect; their own insides are left to placeholders.
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
     static void LevelSelect()
     {
-        Make("LevelSelectController", null, typeof(LevelSelectController));
+        // Unwired Text/Image/Button fields all get the first such component of the scene: this one, so that none
+        // of the texts and buttons wired below is shared.
+        Make("Unwired", null, typeof(RectTransform), typeof(Text), typeof(Image), typeof(Button)).SetActive(false);
+
+        // Its Start must run before LevelSelectController's, which lays out the page from the modes.
+        var modes = Make("GameModeList", null, typeof(GameModeList)).GetComponent<GameModeList>();
+
+        // The shop's Start (CartController.cartcontroller) must run before LevelSelectController's too, which may
+        // start a level reward through it.
+        Transform canvas = Make("Canvas", null, typeof(RectTransform), typeof(CanvasScaler), typeof(GraphicRaycaster)).transform;
+        GameObject shopObject = Make("Shop", canvas, typeof(RectTransform), typeof(CartController));
+        GameObject cam = Make("Main Camera", null, typeof(Camera), typeof(LevelSelectController));
+        cam.tag = "MainCamera";
+        cam.transform.position = new Vector3(0f, 0f, -10f);
+        cam.GetComponent<Camera>().orthographicSize = 6.4f;
+        var map = cam.GetComponent<LevelSelectController>();
+        map.mapCanvasScaler = canvas.GetComponent<CanvasScaler>();
+        map.mapCanvasScaler.referenceResolution = new Vector2(720f, 1280f);
+        map.mapPopupRaycast = canvas.GetComponent<GraphicRaycaster>();
+
+        // The map page.
+        var loader = Make("Map", canvas, typeof(RectTransform), typeof(ScrollRect), typeof(BranchPairSetup)).GetComponent<BranchPairSetup>();
+        map.mapLoader = loader;
+        loader.gameModeList = modes;
+        loader.scrollRect = map.mapScrollRect = loader.GetComponent<ScrollRect>();
+        RectTransform content = Make("Content", loader.transform, typeof(RectTransform)).GetComponent<RectTransform>();
+        loader.scrollRect.content = map.rt = content;
+        loader.background1 = Make("Background1", content, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+        loader.background2 = Make("Background2", content, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+        loader.mapList = new[] { loader.background1.GetComponent<RectTransform>(), loader.background2.GetComponent<RectTransform>() };
+        loader.levelMapInfo = new[] { MapParts.Layout() };
+        loader.Icons = MapParts.Sprites("Icon", 2);
+        loader.finalGate = Make("FinalGate", content, typeof(RectTransform));
+        loader.buttonPrefab = StubEngine.Prefab("LevelButton", MapParts.LevelButton);
+        loader.levelRewardBox = StubEngine.Prefab("GiftBox", box => box.AddComponent<RectTransform>());
+        map.SquirrelIcon = Make("SquirrelIcon", content, typeof(RectTransform));
+        map.Shine = Make("Shine", content, typeof(RectTransform));
+
+        // The map's buttons and labels.
+        map.BackButton = Make("BackButton", canvas, typeof(RectTransform), typeof(Button));
+        map.btFreeCoin = Make("FreeCoinButton", canvas, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
+        map.btnShop = Make("ShopButton", canvas, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
+        map.btnLevelAds = Make("LevelAdsButton", canvas, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
+        map.FreeCoinRemainCoinText = MapParts.Label("Coins", canvas);
+        map.livesCount = Make("Lives", canvas, typeof(RectTransform));
+        map.currentLivesTxt = MapParts.Label("Count", map.livesCount.transform);
+        map.livesTimmerTxt = MapParts.Label("Timer", map.livesCount.transform);
+        map.openBuyLiveBtn = Make("BuyLives", map.livesCount.transform, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
+        map.questNotifyObj = Make("QuestBadge", canvas, typeof(RectTransform));
+        map.questNotifyNumber = MapParts.Label("Number", map.questNotifyObj.transform);
+        map.potionNotifyObj = Make("PotionBadge", canvas, typeof(RectTransform));
+        map.potionNotifyNumber = MapParts.Label("Number", map.potionNotifyObj.transform);
+        GameObject wheelButton = Make("LuckyWheelButton", canvas, typeof(RectTransform));
+        map.luckyWheelTime = MapParts.Label("Time", wheelButton.transform);
+        map.spinNowText = Make("SpinNow", wheelButton.transform, typeof(RectTransform));
+        map.mapSaleOffBtn = Make("SaleOffButton", canvas, typeof(RectTransform));
+        map.mapSaleOffIcon = Make("Icon", map.mapSaleOffBtn.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+        map.mapSaleOffIcon.gameObject.SetActive(false);
+        map.mapSaleOffText = MapParts.Label("Time", map.mapSaleOffBtn.transform);
+        map.FadeInScene = Make("FadeInScene", canvas, typeof(RectTransform), typeof(Animation));
+        map.loadingBg = Make("LoadingBg", canvas, typeof(RectTransform));
+        map.loadingBg.SetActive(false);
+
+        // The confirm-play dialog: level, goal, stars, boosters and Play.
+        GameObject dialog = Make("ConfirmPlay", canvas, typeof(RectTransform), typeof(ConfirmPlayPopupController));
+        var confirm = dialog.GetComponent<ConfirmPlayPopupController>();
+        map.ConfirmPlayMenu = dialog;
+        map.ConfirmPlayPopup = Make("Popup", dialog.transform, typeof(RectTransform));
+        map.LevelText = MapParts.Label("Level", dialog.transform);
+        map.goalText = MapParts.Label("Goal", dialog.transform);
+        map.PlayDialogRemailCoinText = MapParts.Label("Coins", dialog.transform);
+        map.imageMode = new Image[4];
+        string[] goals = { "ClassicGoal", "HitGoal", "SaveGoal", "WheelGoal" };
+        for (int i = 0; i < goals.Length; i++)
+            map.imageMode[i] = Make(goals[i], dialog.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+        map.HighestStars = confirm.stars = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+            map.HighestStars[i] = Make("Star" + (i + 1), dialog.transform, typeof(RectTransform));
+        CoinManager.BoosterType[] kinds = { CoinManager.BoosterType.LAVA, CoinManager.BoosterType.RAINBOW, CoinManager.BoosterType.FAIRY,
+                                            CoinManager.BoosterType.FIREBUBBLE, CoinManager.BoosterType._10EXTRAL };
+        map.boosters = new BoosterItem[kinds.Length];
+        confirm.boosters = new GameObject[kinds.Length];
+        for (int i = 0; i < kinds.Length; i++)
+        {
+            map.boosters[i] = MapParts.Booster(kinds[i], dialog.transform);
+            confirm.boosters[i] = map.boosters[i].gameObject;
+        }
+        map.PlayButton = Make("Play", dialog.transform, typeof(RectTransform), typeof(Button), typeof(Animator)).GetComponent<Button>();
+        confirm.playBtn = map.PlayButton.gameObject;
+        confirm.levelRewardTxt = MapParts.Label("Reward", dialog.transform);
+        confirm.animCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+        dialog.SetActive(false);
+
+        // The chapter list: fifteen entries made from the prefab on its first opening.
+        GameObject chapters = Make("Chapters", canvas, typeof(RectTransform), typeof(ChapterSelectionController));
+        var chapterList = chapters.GetComponent<ChapterSelectionController>();
+        map.chapterController = chapterList;
+        chapterList.chapterContaiter = Make("Container", chapters.transform, typeof(RectTransform)).GetComponent<RectTransform>();
+        chapterList.listItems = Make("List", chapterList.chapterContaiter, typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
+        chapterList.gridLayout = chapterList.listItems.content = Make("Grid", chapterList.listItems.transform, typeof(RectTransform)).GetComponent<RectTransform>();
+        chapterList.background = Make("Background", chapters.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+        chapterList.chapterIcons = MapParts.Sprites("Chapter", 2);
+        chapterList.chapterPrefab = StubEngine.Prefab("Chapter", item =>
+        {
+            item.AddComponent<RectTransform>();
+            item.AddComponent<Image>();
+            item.AddComponent<Button>();
+            var ui = item.AddComponent<ChapterItemUI>();
+            ui.chapterIcon = Make("Icon", item.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+            ui.chapterLevel = MapParts.Label("Levels", item.transform);
+        });
+        chapters.SetActive(false);
+
+        // The popups the map opens, closed.
+        var shop = map.shop = shopObject.GetComponent<CartController>();
+        shop.bg = MapParts.Closed("ShopBackground", shopObject.transform);
+        shop.giftBg = MapParts.Closed("GiftBackground", shopObject.transform);
+        shop.tapToOpenImg = MapParts.Closed("TapToOpen", shopObject.transform);
+        shop.waitDialog = MapParts.Closed("Wait", shopObject.transform);
+        shop.connectFailed = MapParts.Closed("ConnectFailed", shopObject.transform);
+        shop.AimBoosterPopup = MapParts.Closed("AimBooster", shopObject.transform);
+        shop.BuyBoosterPopup = MapParts.BuyBoosterPopup(shopObject.transform);
+        shop._icon = Make("Icon", shop.BuyBoosterPopup.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+        shop._desc = MapParts.Label("Description", shop.BuyBoosterPopup.transform);
+        shop.buyCoinController = MapParts.Closed<BuyCoinController>("BuyCoin", shopObject.transform);
+        shop.BuyCoin = shop.buyCoinController.gameObject;
+        shop.claimCoinPopup = MapParts.Closed<ClaimCoinPopupController>("ClaimCoin", shopObject.transform);
+        shop.doubleCoinPopup = MapParts.Closed<DoubleCoinPopupController>("DoubleCoin", shopObject.transform);
+        shop.outOffMoveController = MapParts.Closed<OutOffMoveController>("OutOfMoves", shopObject.transform);
+        shop.extraBubbleStartGameController = MapParts.Closed<ExtraBubbleStartGameController>("ExtraBubbles", shopObject.transform);
+        map.moreHeartPopup = shop.MoreHeartPopup = MapParts.Closed<MoreHeartPopupController>("MoreHearts", canvas);
+        map.moreHeartPopup.animCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+        map.moreHeartPopup.backgroundBG = MapParts.Closed("Background", map.moreHeartPopup.transform);
+        map.buyHeartPopup = MapParts.Closed<BuyHeartPopupController>("BuyHearts", canvas);
+        map.questPopupController = shop.quest = MapParts.Closed<QuestController>("Quests", canvas);
+        map.potionController = shop.potions = MapParts.Closed<PotionController>("Potions", canvas);
+        map.dailyGiftController = MapParts.Closed<DailyGiftPopupController>("DailyGift", canvas);
+        map.saleOffPopup = MapParts.Closed<SaleOffPopupController>("SaleOff", canvas);
+        map.ratingGameController = MapParts.Closed<RatingGameController>("Rating", canvas);
+        map.levelAdsController = Make("LevelAds", canvas, typeof(LevelAdsController)).GetComponent<LevelAdsController>();
+        map.levelAdsController.levelAds = MapParts.Closed("Popup", map.levelAdsController.transform);
+        map.luckyWheelPage = MapParts.Closed("LuckyWheel", canvas);
+        map.luckyWheelContent = Make("Content", map.luckyWheelPage.transform, typeof(RectTransform));
+        map.luckyWheelUIManager = Make("Wheel", map.luckyWheelContent.transform, typeof(FortuneWheelManager)).GetComponent<FortuneWheelManager>();
+        map.luckyWheelUIManager.wheelCircleBorderSpr = MapParts.Sprites("WheelBorder", 2);
+        map.luckyWheelUIManager.turnBtnSpr = MapParts.Sprites("TurnButton", 2);
+        map.luckyWheelUIManager.turnButton = Make("Turn", map.luckyWheelUIManager.transform, typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
+
+        // The booster unlock notice.
+        var notice = map.noticeUnlockBoosterController = MapParts.Closed<NotifceUnLockBoosterController>("UnlockBoosterNotice", canvas);
+        notice.unlocklBooster = Make("Booster", notice.transform, typeof(RectTransform));
+        notice.title = MapParts.Label("Title", notice.unlocklBooster.transform);
+        notice.background = MapParts.Closed("Background", canvas);
+
+        // The map tutorial (potion): the hand goes to its second position once the steps are done.
+        var tutorial = Make("MapTutorial", canvas, typeof(RectTransform), typeof(MapTutorialController)).GetComponent<MapTutorialController>();
+        tutorial.handObj = Make("Hand", tutorial.transform, typeof(RectTransform)).GetComponent<RectTransform>();
+        tutorial.handObj.gameObject.SetActive(false);
+        tutorial.handPotionTutPositions = new[] { new Vector2(-200f, -500f), new Vector2(0f, 0f) };
+        tutorial.tutorialBackground = MapParts.Closed("Background", tutorial.transform);
+        tutorial.tutorialLockedPopup = MapParts.Closed("LockedPopup", tutorial.transform);
+        tutorial.tutorialUnlockedPopup = MapParts.Closed("UnlockedPopup", tutorial.transform);
+        tutorial.animCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+
+        // The new-version prompt: it opens itself on Start when the store's version differs.
+        var update = Make("NewUpdate", canvas, typeof(RectTransform), typeof(NewUpdateController)).GetComponent<NewUpdateController>();
+        update.NewUpdatePopup = MapParts.Closed("Popup", update.transform);
+        update.background = MapParts.Closed("Background", update.transform);
+        update.animCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+    }
+
+    // The parts of the map scene.
+    static class MapParts
+    {
+        // One page layout: twenty positions from the bottom of the map up, the gate above the last one.
+        internal static LevelMapInfo Layout()
+        {
+            var info = new LevelMapInfo { positionButtons = new Vector3[20], finalGatePos = new Vector3(0f, 950f, 0f) };
+            for (int i = 0; i < 20; i++)
+                info.positionButtons[i] = new Vector3((i % 4 - 1.5f) * 120f, -850f + 90f * i, 0f);
+            return info;
+        }
+
+        // The map button: number, three stars and a lock; its tap is SelectLevel.OnLevelClick.
+        internal static void LevelButton(GameObject button)
+        {
+            button.AddComponent<RectTransform>();
+            button.AddComponent<Image>();
+            button.AddComponent<Button>();
+            var level = button.AddComponent<SelectLevel>();
+            level.levelText = Label("Number", button.transform);
+            level.stars = new GameObject[3];
+            for (int i = 0; i < 3; i++)
+                level.stars[i] = Make("Star" + (i + 1), button.transform, typeof(RectTransform));
+            level.lockIcon = Make("Lock", button.transform, typeof(RectTransform));
+            level.giftBox = Closed("NoGift", button.transform);
+        }
+
+        internal static BoosterItem Booster(CoinManager.BoosterType kind, Transform parent)
+        {
+            var item = Make(kind.ToString().TrimStart('_'), parent, typeof(RectTransform), typeof(Button), typeof(BoosterItem)).GetComponent<BoosterItem>();
+            item.type = kind;
+            item.activeObject = Make("Active", item.transform, typeof(RectTransform));
+            item.lockObject = Make("Locked", item.transform, typeof(RectTransform), typeof(Button));
+            item.count = Label("Count", item.activeObject.transform);
+            item.num = Make("Number", item.activeObject.transform, typeof(RectTransform));
+            item.plus = Make("Plus", item.activeObject.transform, typeof(RectTransform));
+            item.tick = Make("Tick", item.activeObject.transform, typeof(RectTransform));
+            item.tick.SetActive(false);
+            item.price = Label("Price", item.transform);
+            item.desc = Label("Description", item.transform);
+            item.activeSprite = new Sprite { name = kind.ToString() };
+            return item;
+        }
+
+        // The combo offer for one booster: three counts and prices (3, 9, 18).
+        internal static GameObject BuyBoosterPopup(Transform parent)
+        {
+            var popup = Closed<BuyBoosterController>("BuyBooster", parent);
+            popup.itemImages = new Image[3];
+            popup.itemTotal = new Text[3];
+            popup.itemPrices = new Text[3];
+            for (int i = 0; i < 3; i++)
+            {
+                Transform combo = Make("Combo" + (i + 1), popup.transform, typeof(RectTransform)).transform;
+                popup.itemImages[i] = Make("Icon", combo, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+                popup.itemTotal[i] = Label("Count", combo);
+                popup.itemPrices[i] = Label("Price", combo);
+            }
+            return popup.gameObject;
+        }
+
+        internal static Text Label(string name, Transform parent)
+        {
+            return Make(name, parent, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
+        }
+
+        internal static GameObject Closed(string name, Transform parent)
+        {
+            GameObject go = Make(name, parent, typeof(RectTransform));
+            go.SetActive(false);
+            return go;
+        }
+
+        internal static T Closed<T>(string name, Transform parent) where T : Component
+        {
+            GameObject go = Make(name, parent, typeof(RectTransform), typeof(T));
+            go.SetActive(false);
+            return go.GetComponent<T>();
+        }
+
+        internal static Sprite[] Sprites(string name, int count)
+        {
+            var sprites = new Sprite[count];
+            for (int i = 0; i < count; i++)
+                sprites[i] = new Sprite { name = name + i };
+            return sprites;
+        }
     }
 }

@@ -50,6 +50,7 @@ public class Player
                 case "touch": Touch(Number(words[1]), Number(words[2])); break;
                 case "drag": Drag(Number(words[1]), Number(words[2]), Number(words[3]), Number(words[4])); break;
                 case "key": Key(words[1]); break;
+                case "focus": StubEngine.SendApplicationFocus(Number(words[1]) != 0); break;
                 case "call": StubEngine.RunOnMain(() => Call(words[1], words.Skip(2).ToArray())); break;
                 case "push": StubEngine.RunOnMain(() => Push(words.Skip(1))); break;
                 case "show": Show(); break;
@@ -101,14 +102,23 @@ public class Player
         StubEngine.RunFrame();
     }
 
-    // What a tapped button does: the public handler of the loaded component of that type (or a static one).
+    // What a tapped button does: the public handler of the loaded component of that type (or a static one);
+    // Type[n].Method taps the n-th active one (1 = the first), e.g. the fifth level button of a page.
     void Call(string target, string[] args)
     {
         int dot = target.LastIndexOf('.');
-        Type type = typeof(GameManager).Assembly.GetType(target.Substring(0, dot));
+        string typeName = target.Substring(0, dot);
+        int nth = 1;
+        int bracket = typeName.IndexOf('[');
+        if (bracket > 0 && typeName.EndsWith("]"))
+        {
+            nth = int.Parse(typeName.Substring(bracket + 1, typeName.Length - bracket - 2), CultureInfo.InvariantCulture);
+            typeName = typeName.Substring(0, bracket);
+        }
+        Type type = typeof(GameManager).Assembly.GetType(typeName);
         if (type == null)
         {
-            Console.Error.WriteLine("unknown type: " + target.Substring(0, dot));
+            Console.Error.WriteLine("unknown type: " + typeName);
             return;
         }
         MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
@@ -122,10 +132,11 @@ public class Player
         object instance = null;
         if (!method.IsStatic)
         {
-            instance = UnityEngine.Object.FindObjectOfType(type);
+            UnityEngine.Object[] found = UnityEngine.Object.FindObjectsOfType(type);
+            instance = nth >= 1 && nth <= found.Length ? found[nth - 1] : null;
             if (instance == null)
             {
-                Console.Error.WriteLine("no active " + type.Name);
+                Console.Error.WriteLine("no active " + type.Name + (nth > 1 ? " #" + nth : ""));
                 return;
             }
         }
@@ -133,7 +144,15 @@ public class Player
         object[] values = new object[parameters.Length];
         for (int i = 0; i < parameters.Length; i++)
             values[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
-        method.Invoke(instance, values);
+        try
+        {
+            method.Invoke(instance, values);
+        }
+        catch (TargetInvocationException e)
+        {
+            // As in Unity, an exception in a button's handler is logged and the game goes on.
+            Debug.LogException(e.InnerException);
+        }
     }
 
     static object Convert(string word, Type type)
@@ -173,7 +192,9 @@ public class Player
         var mesh = t.GetComponent<TextMesh>();
         if (mesh != null)
             text = mesh.text;
-        output.WriteLine(text == null ? path : path + " \"" + text + "\"");
+        var button = t.GetComponent<UnityEngine.UI.Selectable>();
+        string off = button != null && !button.interactable ? " (disabled)" : "";
+        output.WriteLine((text == null ? path : path + " \"" + text + "\"") + off);
         for (int i = 0; i < t.childCount; i++)
             Show(t.GetChild(i), path + "/");
     }

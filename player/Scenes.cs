@@ -36,7 +36,10 @@ public static partial class Scenes
         Make("VgAds", null, typeof(VgAds), typeof(FBNativeAd));
         Make("VgAdmob", null, typeof(VgAdmob));
         Make("VgFAN", null, typeof(VgFAN));
-        Make("IAPController", null, typeof(IAPController));
+        Make("IAPController", null, typeof(IAPController)).GetComponent<IAPController>().listProducts = Products(
+            IAPController.GETREMOVEADS, IAPController.GETCOIN100, IAPController.GETCOIN320, IAPController.GETCOIN680,
+            IAPController.GETCOIN1200, IAPController.GETCOIN2500, IAPController.GETCOIN6500, IAPController.EXPANDLIVES,
+            IAPController.UNLIMITEDLIVES1H, IAPController.UNLIMITEDLIVES3H, IAPController.UNLIMITEDLIVESALLTIME);
         Make("PopupSessionManager", null, typeof(PopupSessionManager));
         Make("GiftManager", null, typeof(GiftManager));
         Make("DownloadImageUtils", null, typeof(DownloadImageUtils));
@@ -47,6 +50,15 @@ public static partial class Scenes
         Make("QuestManager", null, typeof(QuestManager));
         Make("SaleOffManager", null, typeof(SaleOffManager));
         Make("OutOffMoveSaleOffManager", null, typeof(OutOffMoveSaleOffManager));
+    }
+
+    // The store's product list (the Inspector's listProducts): each product under the same id in both stores.
+    static System.Collections.Generic.List<IAPItem> Products(params string[] ids)
+    {
+        var list = new System.Collections.Generic.List<IAPItem>();
+        foreach (string id in ids)
+            list.Add(new IAPItem { productID = id, androidProductID = id, iosProductID = id });
+        return list;
     }
 
     static AudioClip[] Clips(int count)
@@ -62,10 +74,36 @@ public static partial class Scenes
         GameObject home = Make("HomeController", null, typeof(VGAdsController));
         var controller = home.GetComponent<VGAdsController>();
         controller.MoreApp = Make("MoreApp", home.transform, typeof(MoreApp));
+        var moreApp = controller.MoreApp.GetComponent<MoreApp>();
+        moreApp.ListParent = Make("List", controller.MoreApp.transform).transform;
+        moreApp.ItemPrefab = StubEngine.Prefab("MoreAppItem", MoreAppItem);
         controller.FullScreen = Make("FullScreen", home.transform);
         Make("Image", controller.FullScreen.transform, typeof(UnityEngine.UI.Image));
+        controller.SmartMoreApp = Make("SmartMoreApp", home.transform, typeof(SmartMoreAppsController));
         controller.FullScreen.SetActive(false);
         controller.MoreApp.SetActive(false);
+        controller.SmartMoreApp.SetActive(false);
+
+        // The native ad panel: NativeController fills it from the loaded native ad, or hides it.
+        var native = Make("NativeAd", home.transform, typeof(NativeController)).GetComponent<NativeController>();
+        native.title = Make("Title", native.transform, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+        native.CallToActionText = Make("CallToAction", native.transform, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+
+        // The language buttons.
+        Make("Vietnamese", home.transform, typeof(I2.Loc.SetLanguage)).GetComponent<I2.Loc.SetLanguage>()._Language = "Vietnamese";
+        Make("English", home.transform, typeof(I2.Loc.SetLanguage)).GetComponent<I2.Loc.SetLanguage>()._Language = "English";
+    }
+
+    // One app of the more-apps list: its picture, the loading mark over it (child 1, removed once the picture is in),
+    // title, description and the star the rating is drawn with.
+    static void MoreAppItem(GameObject item)
+    {
+        var entry = item.AddComponent<Item>();
+        entry.image = Make("Image", item.transform, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+        Make("Loading", item.transform);
+        entry.Title = Make("Title", item.transform, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+        entry.Description = Make("Description", item.transform, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+        entry.Star = Make("Star", item.transform, typeof(RectTransform));
     }
 
     static void TransitionScene()

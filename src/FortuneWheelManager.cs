@@ -125,7 +125,7 @@ public class FortuneWheelManager : MonoBehaviour
     private long getRemainingTime()
     {
         long currentTime = DateTime.Now.Ticks;
-        return LuckyWheelManager.Instance.intervalTime * 10000000 - (currentTime - LuckyWheelManager.Instance.GetSpinWaitingTime());
+        return LuckyWheelManager.Instance.intervalTime * 10000000L - (currentTime - LuckyWheelManager.Instance.GetSpinWaitingTime());
     }
 
     /// <summary>
@@ -323,7 +323,7 @@ public class FortuneWheelManager : MonoBehaviour
         {
             long currentTime = DateTime.Now.Ticks;
             long usedTime = currentTime - startTime;
-            long timeRemaining = LuckyWheelManager.Instance.intervalTime * 10000000 - usedTime;
+            long timeRemaining = LuckyWheelManager.Instance.intervalTime * 10000000L - usedTime;
             {
                 if (timeRemaining <= 0)
                 {

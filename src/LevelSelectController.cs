@@ -570,7 +570,7 @@ public class LevelSelectController : VGMonoBehaviour
             return;
         }
 
-        if (noticeUnlockBoosterController.checkUnlockBooster())
+        if (!noticeUnlockBoosterController.isOpening && noticeUnlockBoosterController.checkUnlockBooster())
         {
             noticeUnlockBoosterController.OpenNotice();
         }
@@ -585,6 +585,13 @@ public class LevelSelectController : VGMonoBehaviour
         {
             VGSceneManager.instance.TriggerPopupSession = false;
             MapTutorialController.instance.OpenTutorialUnLockedPopup(MapTutorialType.Potion);
+        }
+
+        //TUTORIAL QUEST IF NECESSARY: the first time a quest can be claimed
+        if (MapTutorialController.instance != null && !MapTutorialController.instance.onTutorialProcess && PopupSessionManager.Instance.CheckQuestPopup() && MapTutorialController.instance.CheckShowQuestTutorial())
+        {
+            VGSceneManager.instance.TriggerPopupSession = false;
+            MapTutorialController.instance.OpenTutorialUnLockedPopup(MapTutorialType.Quest);
         }
 
         //Check tutorial here

@@ -139,9 +139,9 @@ public class PopupSessionManager : MonoBehaviour
 			}
 
 			// Nothing is offered until DailyGiftManager has finished its own initialisation. After
-			// that, either readiness or an autoOpenPopup of QUEST returns true.
+			// that, either readiness or an autoOpenPopup of DAILY_TASK (the daily_task push) returns true.
 			if (DailyGiftManager.Instance != null && DailyGiftManager.Instance.isInitedData) {
-				if (DailyGiftManager.Instance.readyForDailyGift || GlobalData.autoOpenPopup == GlobalData.Auto_Open_Popup.QUEST) {
+				if (DailyGiftManager.Instance.readyForDailyGift || GlobalData.autoOpenPopup == GlobalData.Auto_Open_Popup.DAILY_TASK) {
 					return true;
 				}
 			}

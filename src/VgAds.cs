@@ -54,6 +54,15 @@ public class VgAds : MonoBehaviour
     }
 
     /// <summary>
+    /// The first interstitial is asked for at start; after that each network asks for its next one
+    /// when its ad closes.
+    /// </summary>
+    private void Start()
+    {
+        this.RequestInterstitial();
+    }
+
+    /// <summary>
     /// Needs an internet connection and canShowBanner. Returns if the preferred network already has
     /// a banner loaded. Otherwise it starts a load coroutine, run on this object, for each network
     /// that lacks one; each coroutine returns early if its network is already loading.

@@ -11,6 +11,19 @@ public sealed class GameRun
     public readonly StringWriter Output = new StringWriter();
     public readonly Player Player;
 
+    // The game reads its files relative to the project folder, as the player does when run from there.
+    static GameRun()
+    {
+        string root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(SourcePath()), ".."));
+        Environment.SetEnvironmentVariable("UNITY_PROJECT_PATH", root);
+        Directory.SetCurrentDirectory(root);
+    }
+
+    static string SourcePath([System.Runtime.CompilerServices.CallerFilePath] string path = null)
+    {
+        return path;
+    }
+
     public GameRun()
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory("game-test").FullName);

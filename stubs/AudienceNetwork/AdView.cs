@@ -1,4 +1,5 @@
-// Stand-in for Audience Network AdView: only the members the game calls; the banner loads a frame after LoadAd, Show/Dispose hold its visibility, and it tests true until disposed.
+// Stand-in for Audience Network AdView: only the members the game calls; the banner loads a frame after LoadAd (with no network
+// it fails to load instead), Show/Dispose hold its visibility, and it tests true until disposed.
 using UnityEngine;
 
 namespace AudienceNetwork
@@ -40,6 +41,14 @@ namespace AudienceNetwork
             {
                 if (disposed)
                 {
+                    return;
+                }
+                if (Application.internetReachability == NetworkReachability.NotReachable)
+                {
+                    if (AdViewDidFailWithError != null)
+                    {
+                        AdViewDidFailWithError("Network Error");
+                    }
                     return;
                 }
                 if (AdViewDidLoad != null)

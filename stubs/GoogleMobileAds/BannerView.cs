@@ -1,4 +1,5 @@
-// Stand-in for Google Mobile Ads BannerView: only the members the game calls; the banner loads a frame after LoadAd, Show/Hide hold its visibility.
+// Stand-in for Google Mobile Ads BannerView: only the members the game calls; the banner loads a frame after LoadAd (with no
+// network it fails to load instead), Show/Hide hold its visibility.
 using System;
 using UnityEngine;
 
@@ -30,6 +31,14 @@ namespace GoogleMobileAds.Api
         {
             AdFrames.Later(() =>
             {
+                if (Application.internetReachability == NetworkReachability.NotReachable)
+                {
+                    if (OnAdFailedToLoad != null)
+                    {
+                        OnAdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = "Network Error" });
+                    }
+                    return;
+                }
                 if (OnAdLoaded != null)
                 {
                     OnAdLoaded(this, EventArgs.Empty);

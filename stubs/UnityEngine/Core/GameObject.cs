@@ -163,17 +163,19 @@ namespace UnityEngine
         internal List<Component> Collect(Type type, bool children, bool includeInactive)
         {
             var list = new List<Component>();
-            CollectInto(this, type, children, includeInactive, list);
+            CollectInto(this, type, children, includeInactive, true, list);
             return list;
         }
-        static void CollectInto(GameObject go, Type type, bool children, bool includeInactive, List<Component> list)
+        // The object asked is always searched (as Unity does, even when inactive); below it, an object switched off
+        // (and all under it) is left out unless includeInactive.
+        static void CollectInto(GameObject go, Type type, bool children, bool includeInactive, bool asked, List<Component> list)
         {
-            if (!includeInactive && children && !go.activeInHierarchy) return;
+            if (!includeInactive && children && !asked && !go.activeSelfRaw) return;
             foreach (Component c in go.components)
                 if (type.IsInstanceOfType(c)) list.Add(c);
             if (!children) return;
             foreach (Transform t in go.transform.children.ToArray())
-                CollectInto(t.go, type, true, includeInactive, list);
+                CollectInto(t.go, type, true, includeInactive, false, list);
         }
 
         // ---- messages ----

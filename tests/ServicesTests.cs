@@ -1,0 +1,388 @@
+// The platform services joined to the running game (J27–J34): ads, rewarded video, remote config and analytics,
+// reminders and pushes, cross-promotion, language, level tools and purchases; each seen in the scenes, the prefs
+// and the game's log.
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using Firebase.Database;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class ServicesTests : IDisposable
+{
+    readonly string workingFolder = Directory.GetCurrentDirectory();
+
+    // The player runs from the project folder: some game code reads the level files relative to it.
+    public ServicesTests()
+    {
+        Directory.SetCurrentDirectory(ProjectFolder());
+    }
+
+    public void Dispose()
+    {
+        Directory.SetCurrentDirectory(workingFolder);
+    }
+
+    static string ProjectFolder([CallerFilePath] string file = "")
+    {
+        return Path.GetDirectoryName(Path.GetDirectoryName(file));
+    }
+
+    // The game's log (standard error) while the commands run.
+    static string Logged(GameRun run, params string[] commands)
+    {
+        return Logged(() => run.Run(commands));
+    }
+
+    static string Logged(Action body)
+    {
+        TextWriter old = Console.Error;
+        var log = new StringWriter();
+        Console.SetError(log);
+        try { body(); }
+        finally { Console.SetError(old); }
+        return log.ToString();
+    }
+
+    // A fresh player with these prefs stored before it starts (as a phone keeps them from an earlier session).
+    static GameRun StartWith(Action prefs, params string[] commands)
+    {
+        var run = new GameRun();
+        prefs();
+        run.Player.Start();
+        run.Run(commands);
+        return run;
+    }
+
+    static void Offline(bool on)
+    {
+        Environment.SetEnvironmentVariable("UNITY_OFFLINE", on ? "1" : null);
+    }
+
+    // J27
+    [Fact]
+    public void AdsLoadAtStartAndAnInterstitialShowsWhenFocusReturnsOnTheMap()
+    {
+        var run = new GameRun();
+        run.Player.Start();
+        string boot = Logged(run, "wait 5");
+        Assert.Contains("HandleAdLoaded event received", boot);          // AdMob banner
+        Assert.Contains("Ad view loaded.", boot);                         // Audience Network banner
+        Assert.Contains("HandleInterstitialLoaded event received", boot);
+        Assert.Contains("Interstitial ad loaded.", boot);
+        Assert.Contains("HomeController/NativeAd/Title \"[ad] YOUR_FACEBOOK_NATIVE_PLACEMENT_ID\"", run.Run("show"));
+
+        run.Run("call VGAdsController.Play", "wait 1");
+        VgAdmob.openInterstitalAtScreen = string.Empty;
+        string log = Logged(run, "focus 0", "focus 1", "wait 0.5");
+        Assert.Contains("[ads] admob interstitial shown", log);
+        Assert.Equal("level_focus", VgAdmob.openInterstitalAtScreen);
+
+        // An event level_show_fullscreen names ("-1": every level): Play on the map.
+        log = Logged(run, "call LevelSelectController.PlayGame", "wait 0.1");
+        Assert.Contains("[ads] admob interstitial shown", log);
+        Assert.Equal("play_button", VgAdmob.openInterstitalAtScreen);
+    }
+
+    [Fact]
+    public void TheLevelAdShowsThePromotedAppWhenThePublisherSentOne()
+    {
+        var run = GameRun.Start("wait 5", "call VGAdsController.Play", "wait 1");
+        var levelAds = UnityEngine.Object.FindObjectOfType<LevelAdsController>();
+        run.Run("call LevelAdsController.OpenLevelAds");   // no answer from the publisher's host: nothing to show
+        Assert.False(levelAds.levelAds.activeSelf);
+
+        string picture = Path.Combine(Directory.CreateTempSubdirectory("promo").FullName, "level.png");
+        File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
+        PelneVia.pelneVia.dataInfo = new Parse().GetFullScreen("{\"thumbnailUrl\":\"\",\"appUrl\":\"\",\"levelAds\":{\"url\":\"https://example.com/promo\",\"image\":\"file://" + picture + "\"}}");
+        run.Run("call LevelAdsController.OpenLevelAds", "wait 0.5");
+        Assert.True(levelAds.levelAds.activeSelf);
+        Assert.NotNull(levelAds.levelAdsImage.sprite);
+        run.Run("call LevelAdsController.ClickLevelAds");
+        Assert.Equal("https://example.com/promo", Application.StubLastOpenedUrl);
+        Assert.False(levelAds.levelAds.activeSelf);
+    }
+
+    [Fact]
+    public void FocusShowsNoInterstitialRightAfterAnAdNorOnALevelNotListed()
+    {
+        var run = GameRun.Start("wait 5", "call VGAdsController.Play", "wait 1");
+        Assert.Contains("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
+        // The focus that comes back when the ad closes shows none; the one after does.
+        Assert.DoesNotContain("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
+        Assert.Contains("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
+        run.Run("focus 0", "focus 1", "wait 0.5");   // back from that ad
+
+        // game_focus names levels: only on those, by the last level played.
+        PlayerPrefs.SetString("level_show_fullscreen", "{\"play_button\":\"-1\",\"game_focus\":\"5,7\",\"win\":\"-1\",\"lose\":\"-1\"}");
+        GlobalData.SetCurrentLevel(6);
+        Assert.DoesNotContain("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
+        GlobalData.SetCurrentLevel(7);
+        Assert.Contains("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
+    }
+
+    [Fact]
+    public void InterstitialComesFromThePreferredNetworkElseTheOther()
+    {
+        var run = GameRun.Start("wait 5");
+        PlayerPrefs.SetString("ad_priority", "{\"banner\":\"1\",\"fullscreen\":\"2\",\"video\":\"unity\"}");
+        // Facebook first; while its ad is open it has none loaded, so the next show falls back to AdMob.
+        string log = Logged(run, "call VgAds.ShowInterstitial game_win", "call VgAds.ShowInterstitial game_lose");
+        Assert.Contains("[ads] facebook interstitial shown", log);
+        Assert.Contains("[ads] admob interstitial shown", log);
+        Assert.True(log.IndexOf("facebook interstitial") < log.IndexOf("admob interstitial"));
+        Assert.Equal("game_win", VgFAN.openInterstitalAtScreen);
+        Assert.Equal("game_lose", VgAdmob.openInterstitalAtScreen);
+
+        // Both ads reload once closed; with AdMob preferred it is AdMob's.
+        run.Run("wait 0.5");
+        PlayerPrefs.SetString("ad_priority", "{\"banner\":\"1\",\"fullscreen\":\"1\",\"video\":\"unity\"}");
+        log = Logged(run, "call VgAds.ShowInterstitial game_win");
+        Assert.Contains("[ads] admob interstitial shown", log);
+        Assert.DoesNotContain("facebook", log);
+    }
+
+    [Fact]
+    public void NoAdOnceRemoveAdsIsBought()
+    {
+        // As the purchase code sets it: Purchased=1 and the banner hidden.
+        var run = GameRun.Start("wait 5", "call VGAdsController.Play", "wait 1");
+        PlayerPrefs.SetInt("Purchased", 1);
+        run.Run("call VgAds.HideBanner");
+        Assert.DoesNotContain("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5", "call VgAds.ShowInterstitial game_win"));
+
+        // The next start loads no banner, interstitial or native ad.
+        run = StartWith(() => PlayerPrefs.SetInt("Purchased", 1));
+        string boot = Logged(run, "wait 5");
+        Assert.DoesNotContain("HandleAdLoaded", boot);
+        Assert.DoesNotContain("Ad view loaded", boot);
+        Assert.DoesNotContain("Interstitial", boot);
+        Assert.DoesNotContain("NativeAd", run.Run("show"));
+    }
+
+    // J28 (the reward of each type: VideoRewardTests)
+    [Fact]
+    public void AVideoForAHeartPlaysThroughTheFirstNetworkAndGivesALife()
+    {
+        var run = GameRun.Start("wait 5", "call LivesManager.LooseOneLife");
+        Assert.Equal(4, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
+        string log = Logged(run, "call VideoController.WatchVideo HEART", "wait 1");
+        Assert.Contains("[ads] unity video shown", log);
+        Assert.Contains("[analytics] watch_rewarded_video video_network=Unity", log);
+        Assert.Equal(5, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
+        Assert.NotEqual("", PlayerPrefs.GetString("LastTimeWatchVideoForHeart"));
+
+        Offline(true);
+        try
+        {
+            run = GameRun.Start("wait 5", "call LivesManager.LooseOneLife");
+            Assert.False(VideoController.instance.isVideoAvailable());
+            log = Logged(run, "call VideoController.WatchVideo HEART", "wait 1");
+            Assert.DoesNotContain("video shown", log);
+            Assert.Equal(4, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
+        }
+        finally { Offline(false); }
+    }
+
+    [Fact]
+    public void VideoNetworksAreTriedInTheOrderOfAdPriority()
+    {
+        // The order stored by the last session's remote config is read when the video networks start.
+        var run = StartWith(() => PlayerPrefs.SetString("ad_priority", "{\"banner\":\"1\",\"fullscreen\":\"1\",\"video\":\"admob,unity\"}"),
+            "wait 5", "call LivesManager.LooseOneLife");
+        string log = Logged(run, "call VideoController.WatchVideo HEART", "wait 1");
+        Assert.Contains("[analytics] watch_rewarded_video video_network=Admob", log);
+        Assert.DoesNotContain("unity video shown", log);
+        Assert.Equal(5, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
+    }
+
+    // J29
+    [Fact]
+    public void StartCopiesRemoteConfigSignsInAndLogsEvents()
+    {
+        var run = new GameRun();
+        run.Player.Start();
+        string log = Logged(run, "wait 5");
+        string prefs = run.Run("prefs");
+        Assert.Contains("ad_priority={   \"banner\": \"1\",   \"fullscreen\": \"1\",   \"video\": \"unity,admob,vungle\" }", prefs);
+        Assert.Contains("basic_life=5", prefs);
+        Assert.Contains("show_banner_ad=1", prefs);
+        Assert.Contains("[analytics] Day_Back day=0 day_from_last_opened=0", log);
+        Assert.Contains("[analytics] user_property Total_Open=1", log);
+
+        string userId = PlayerPrefs.GetString(PelneVia.USER_ID);
+        Assert.NotEqual("", userId);
+        Assert.Contains("\"userid\":\"" + userId + "\"", FirebaseDatabase.StubDump("users/" + userId));
+    }
+
+    [Fact]
+    public void RemoteValuesReplaceStoredOnesOnlineAndStoredOnesServeOffline()
+    {
+        Action stored = () =>
+        {
+            PlayerPrefs.SetInt("basic_life", 3);
+            PlayerPrefs.SetInt("refill_life_price", 99);   // no remote default: an empty remote value keeps it
+        };
+        StartWith(stored, "wait 5");
+        Assert.Equal(5, PlayerPrefs.GetInt("basic_life"));
+        Assert.Equal(5, LMConfig.BASIC_LIFE_SLOTS);
+        Assert.Equal(99, PlayerPrefs.GetInt("refill_life_price"));
+
+        Offline(true);
+        try
+        {
+            StartWith(stored, "wait 5");
+            Assert.Equal(3, PlayerPrefs.GetInt("basic_life"));
+            Assert.Equal(3, LMConfig.BASIC_LIFE_SLOTS);
+            Assert.Equal("", PlayerPrefs.GetString(PelneVia.USER_ID));
+        }
+        finally { Offline(false); }
+    }
+
+    // J30
+    [Fact]
+    public void RemindersAreRecordedAndRemovedAndAPushNamesThePopup()
+    {
+        var run = GameRun.Start("wait 5");
+        string userId = PlayerPrefs.GetString(PelneVia.USER_ID);
+        run.Run("call DailyGiftManager.SetTimeForNextDailyGift", "wait 0.1");
+        string reminder = FirebaseDatabase.StubDump("push-daily-gift-notification/" + userId);
+        Assert.Contains("\"time-waiting\":\"84600\"", reminder);
+        Assert.Contains("\"tokenid\":\"local-", reminder);
+
+        run.Run("call PelneVia.DeleteDailyGiftNotification", "wait 0.1");
+        Assert.Equal("null", FirebaseDatabase.StubDump("push-daily-gift-notification/" + userId));
+
+        string log = Logged(run, "push screen=lucky_wheel");
+        Assert.Equal(GlobalData.Auto_Open_Popup.LUCKY_WHEEL, GlobalData.autoOpenPopup);
+        Assert.Contains("[analytics] notification_opened level=01 screen=lucky_wheel focus_game=no", log);
+        run.Run("push screen=shop");
+        Assert.Equal(GlobalData.Auto_Open_Popup.NONE, GlobalData.autoOpenPopup);
+    }
+
+    // J31
+    [Fact]
+    public void MoreAppsListsTheAppsThePublisherSent()
+    {
+        // The publisher's host is unreachable here: the list opens empty.
+        var run = GameRun.Start("wait 5");
+        Assert.Contains("HomeController/MoreApp/List", run.Run("call VGAdsController.MoreAppShow", "wait 1", "show"));
+        Assert.DoesNotContain("HomeController/MoreApp/List/", run.Run("show"));
+        run.Run("call MoreApp.CloseMoreApp");
+
+        // With an answer from it (read as the game reads the server's text), one entry per app.
+        string picture = Path.Combine(Directory.CreateTempSubdirectory("promo").FullName, "icon.png");
+        File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
+        PelneVia.pelneVia.MoreApp = new Parse().GetMoreApp("{\"apps\":[{\"title\":\"Bubble Adventure Deluxe\",\"description\":\"Pop\",\"star\":\"3\","
+            + "\"thumbnailUrl\":\"file://" + picture + "\",\"appUrl\":\"https://example.com/app\"}]}");
+        string shown = run.Run("call VGAdsController.MoreAppShow", "wait 1", "show");
+        Assert.Contains("HomeController/MoreApp/List/MoreAppItem(Clone)/Title \"Bubble Adventur...\"", shown);
+        Assert.DoesNotContain("MoreAppItem(Clone)/Loading", shown);   // the picture came in
+        run.Run("call Item.ItemClick");
+        Assert.Equal("https://example.com/app", Application.StubLastOpenedUrl);
+    }
+
+    [Fact]
+    public void ARemoteImageIsDownloadedOnceThenReadFromTheCache()
+    {
+        var run = GameRun.Start("wait 5");
+        string picture = Path.Combine(Directory.CreateTempSubdirectory("promo").FullName, "popup.png");
+        File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
+        string url = "file://" + picture;
+        WWW first = null, second = null;
+        DownloadImageUtils.Instance.StartCoroutine(DownloadImageUtils.Instance.LoadImageFromURL(url, www => first = www, "01"));
+        run.Run("wait 0.5");
+        Assert.Null(first.error);
+        Assert.Equal(url, first.url);
+
+        File.Delete(picture);
+        DownloadImageUtils.Instance.StartCoroutine(DownloadImageUtils.Instance.LoadImageFromURL(url, www => second = www, "01"));
+        run.Run("wait 0.5");
+        Assert.Null(second.error);
+        Assert.StartsWith("file:///" + Application.persistentDataPath, second.url);
+        Assert.Equal(4, second.bytes.Length);
+    }
+
+    // J32
+    [Fact]
+    public void ALanguageButtonSwitchesTheTextsWhenTheLanguageExists()
+    {
+        var run = GameRun.Start("wait 5");
+        Assert.Equal("English", I2.Loc.LocalizationManager.CurrentLanguage);
+        Assert.Equal("Tap where you want the bubble to go. Three or more of one colour pop.", I2.Loc.ScriptLocalization.Get("help_lv_1"));
+
+        run.Run("call I2.Loc.SetLanguage.ApplyLanguage");
+        Assert.Equal("Vietnamese", I2.Loc.LocalizationManager.CurrentLanguage);
+        Assert.Equal("Chạm vào nơi bạn muốn bắn bóng. Ba bóng cùng màu trở lên sẽ vỡ.", I2.Loc.ScriptLocalization.Get("help_lv_1"));
+        Assert.Contains("I2 Language=Vietnamese", run.Run("prefs"));
+
+        var button = GameObject.Find("English").GetComponent<I2.Loc.SetLanguage>();
+        button._Language = "Klingon";
+        button.ApplyLanguage();
+        Assert.Equal("Vietnamese", I2.Loc.LocalizationManager.CurrentLanguage);
+    }
+
+    // J33
+    [Fact]
+    public void LevelToolsReadTheShippedLevelFiles()
+    {
+        var run = GameRun.Start("wait 5");
+        var tools = new GameObject("LevelTools", typeof(GameModeList), typeof(MapDataList), typeof(ReadMap));
+        string log = Logged(run, "wait 0.1");
+        // Levels 1–40 are shipped: each tool stops at the first missing file.
+        Assert.Equal(40, tools.GetComponent<GameModeList>().modeList.Count);
+        Assert.Equal(GlobalData.GameMode.CLASSIC, tools.GetComponent<GameModeList>().modeList[0]);
+        Assert.Equal(40, tools.GetComponent<MapDataList>().dataList.Count);
+        Assert.Equal(tools.GetComponent<GameModeList>().modeList[25], tools.GetComponent<MapDataList>().dataList[25].mode);
+        Assert.Empty(tools.GetComponent<ReadMap>().types);   // it reads 401–600
+        Assert.Contains("041.json", log);
+        Assert.Contains("401.json", log);
+    }
+
+    // J34
+    [Fact]
+    public void TheStoreStartsWithTheProductsAndAPurchaseIsAnsweredUnpaid()
+    {
+        StubStore.Paid = false;
+        StubStore.Prices.Clear();
+        StubStore.Prices[IAPController.GETCOIN320] = 3.49m;
+        try
+        {
+            var run = new GameRun();
+            string log = Logged(() => run.Player.Start());
+            Assert.Contains("[iap] store starting with 11 products", log);
+            run.Run("wait 5");
+            Assert.True(IAPController.Instance.IsStoreInited());
+            Assert.Equal("$3.49", IAPController.Instance.GetLocalPrice(IAPController.GETCOIN320));   // the store's
+            Assert.Equal("$0.99", IAPController.Instance.GetLocalPrice(IAPController.GETCOIN100));   // iap_packages
+            Assert.Equal("", IAPController.Instance.GetLocalPrice("no.such.product"));
+
+            log = Logged(run, "call IAPController.PurchaseItem " + IAPController.GETCOIN100, "wait 0.1");
+            Assert.Contains("[analytics] IAP_Prepare package=" + IAPController.GETCOIN100, log);
+            Assert.Contains("Purchase failed: " + IAPController.GETCOIN100, log);
+            Assert.Equal(0, PlayerPrefs.GetInt("Coin"));
+        }
+        finally { StubStore.Prices.Clear(); }
+    }
+
+    [Fact]
+    public void APaidPurchaseGrantsNothingWhileTheReceiptCheckRefusesIt()
+    {
+        var run = GameRun.Start("wait 5");
+        StubStore.Paid = true;
+        try
+        {
+            int coins = PlayerPrefs.GetInt("Coin");
+            string log = Logged(run, "call IAPController.PurchaseItem " + IAPController.GETREMOVEADS, "wait 0.5",
+                "call IAPController.PurchaseItem " + IAPController.UNLIMITEDLIVESALLTIME, "wait 0.5");
+            Assert.Contains("Purchase OK: " + IAPController.GETREMOVEADS, log);
+            Assert.Contains("Invalid receipt, not unlocking content", log);
+            Assert.DoesNotContain("IAP_Successful", log);
+            Assert.Equal(0, PlayerPrefs.GetInt("Purchased"));
+            Assert.Equal(coins, PlayerPrefs.GetInt("Coin"));
+            Assert.False(PlayerPrefs.HasKey(LivesManager.UNLIMITED_LIVES_END_TIMESTAMP));
+        }
+        finally { StubStore.Paid = false; }
+    }
+}
