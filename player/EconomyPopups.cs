@@ -47,7 +47,14 @@ public static partial class Scenes
         Economy.GiftBox();
         var shop = UnityEngine.Object.FindObjectOfType<CartController>();
         if (shop != null)
+        {
             Economy.Shop(shop);
+            shop.MoreHeartPopup ??= Economy.Closed<MoreHeartPopupController>("MoreHearts", shop.transform);
+            Economy.MoreHearts(shop.MoreHeartPopup);
+        }
+        var aim = UnityEngine.Object.FindObjectOfType<GiftController>();
+        if (aim != null)
+            Economy.AimBooster(aim);
     }
 
     // The parts of the economy's popups.
@@ -168,6 +175,25 @@ public static partial class Scenes
             twice.coinEffect ??= Closed("CoinEffect", t);
             twice.coinEffectTarget ??= Make("CoinEffectTarget", t, typeof(RectTransform)).transform;
             twice.backgroundBG ??= Closed("DoubleBackground", t.parent);
+        }
+
+        // The aim booster offer in game: for coins or by video, and its close button.
+        internal static void AimBooster(GiftController offer)
+        {
+            offer.giftPopup ??= Closed("AimBoosterGift", offer.transform);
+            Transform t = offer.giftPopup.transform;
+            offer.bg ??= Closed("Background", offer.transform);
+            offer.btnEnableGiftClick ??= Make("GiftButton", offer.transform, typeof(RectTransform), typeof(Button));
+            offer.btnDisableGiftClick ??= Make("GiftButtonOff", offer.transform, typeof(RectTransform), typeof(Button));
+            offer.animCurve ??= Curve();
+            offer.imgBooster ??= Picture("Booster", t).gameObject;
+            offer.closeBtn ??= Make("Close", t, typeof(RectTransform), typeof(Button));
+            if (offer.btnCoin == null)
+            {
+                offer.btnCoin = Make("BuyWithCoins", t, typeof(RectTransform), typeof(Image), typeof(Button));
+                Make("Price", offer.btnCoin.transform, typeof(RectTransform), typeof(Text), typeof(PriceItem)).GetComponent<PriceItem>().type = PriceItem.PRICEITEMTYPE.BUYAIMBOOSTER;
+            }
+            offer.btnVideo ??= Make("WatchVideo", t, typeof(RectTransform), typeof(Image), typeof(Button));
         }
 
         // More hearts: the time to the next life, refill with coins, a life by video.

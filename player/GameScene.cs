@@ -16,12 +16,9 @@ public static partial class Scenes
 {
     static void GameScene()
     {
-        // Unwired Text/Image/Button… fields get the first such component of the scene: these, on an object that
-        // stays off, so no wired text is shared. Their other components stand for references the scene leaves
-        // empty (the map's controllers, the effect ball set at run time, the unused level list).
-        Make("Unwired", null, typeof(RectTransform), typeof(Text), typeof(Image), typeof(Button), typeof(Toggle),
-            typeof(LevelSelectController), typeof(PotionController), typeof(QuestController), typeof(Ball),
-            typeof(MapDataList)).SetActive(false);
+        // Unwired Text/Image/Button/Toggle fields get the first such component of the scene: these, on an object
+        // that stays off, so no wired text is shared.
+        Make("Unwired", null, typeof(RectTransform), typeof(Text), typeof(Image), typeof(Button), typeof(Toggle)).SetActive(false);
 
         GameObject gm = Make("GameManager", null, typeof(GameManager), typeof(InGameQuestCounter));
         var game = gm.GetComponent<GameManager>();
@@ -35,6 +32,11 @@ public static partial class Scenes
         game.bubble = StubEngine.Prefab("Bubble", Board.BubblePrefab);
         game.ball = StubEngine.Prefab("Ball", Board.BallPrefab);
         board.GM = gm;
+        // Set at run time, empty in the scene: the balls in the launcher, the ball a booster is readied on; the
+        // level list nothing reads.
+        board.firedBall = board.waitBall = board.postBall = Board.None();
+        board.effball = new Ball();
+        board.mapDataList = new MapDataList();
 
         // The ceiling, the walls and the buckets.
         GameObject topline = Make("Topline", null, typeof(Topline), typeof(SpriteRenderer), typeof(BoxCollider2D));
@@ -174,6 +176,10 @@ public static partial class Scenes
         // The shop side: the backdrop the popups share, the buy-booster popup, the out-of-moves offer, the
         // extra-bubbles offer at start, the aim-booster gift.
         var cart = Make("CartController", ui, typeof(RectTransform), typeof(CartController)).GetComponent<CartController>();
+        // The map's controllers: empty here.
+        cart.levelSelectController = new LevelSelectController();
+        cart.potions = new PotionController();
+        cart.quest = new QuestController();
         cart.bg = Board.Closed("Backdrop", popups);
         cart.giftBg = Board.Closed("GiftBackdrop", popups);
         cart.waitDialog = Board.Closed("Wait", popups);
@@ -211,6 +217,14 @@ public static partial class Scenes
             GameObject go = Make(name, parent, components);
             go.SetActive(false);
             return go;
+        }
+
+        // A reference the scene leaves empty (None): an object that is gone, so the code's null checks see none.
+        internal static GameObject None()
+        {
+            var none = new GameObject("None");
+            UnityEngine.Object.DestroyImmediate(none);
+            return none;
         }
 
         internal static Text Label(string name, Transform parent)
@@ -292,6 +306,7 @@ public static partial class Scenes
             b._collider.radius = Radius / 2f;
             b._rigidbody = bubble.AddComponent<Rigidbody2D>();
             b._rigidbody.isKinematic = true;
+            b.gearAnchor = new Bubble();   // set when a gear chain turns it
         }
 
         // The ball in the launcher: one sprite a colour (ball1 … ball6), a small trigger circle, a kinematic body.
@@ -331,11 +346,7 @@ public static partial class Scenes
             prefabs.animPrefabs = new GameObject[AnimationNames.Length];
             for (int i = 0; i < AnimationNames.Length; i++)
                 prefabs.animPrefabs[i] = StubEngine.Prefab(AnimationNames[i], AnimationPrefab(i));
-            prefabs.topstarPrefab = StubEngine.Prefab("TopStar", star =>
-            {
-                star.AddComponent<TopStar>();
-                Make("Avatar", star.transform, typeof(SpriteRenderer));
-            });
+            prefabs.topstarPrefab = StubEngine.Prefab("TopStar", star => Star(star));
             prefabs.activeBoosterItem = StubEngine.Prefab("ActiveBooster", go => go.AddComponent<ParticleSystem>());
             prefabs.activeBoosterBg = StubEngine.Prefab("BoosterFlash", go => go.AddComponent<SpriteRenderer>());
             prefabs.fairyPrefab = StubEngine.Prefab("Fairy", null);
@@ -347,6 +358,15 @@ public static partial class Scenes
             prefabs.effFireWorkPrefab = StubEngine.Prefab("Fireworks", null);
             prefabs.effCongratPrefab = StubEngine.Prefab("Congratulations", null);
             prefabs.effStarPrefab = StubEngine.Prefab("StarBurst", null);
+        }
+
+        // A star over the top row: its avatar; the bubble it hides under is set when the level is laid out.
+        static void Star(GameObject star)
+        {
+            var topStar = star.AddComponent<TopStar>();
+            topStar.avatar = Make("Avatar", star.transform, typeof(SpriteRenderer));
+            topStar.hook = new Bubble();
+            topStar.anim = new MAnimation();
         }
 
         // A bubble's look: its sprite (with an Animator for the spiral's states) and one child effect.
@@ -383,10 +403,7 @@ public static partial class Scenes
                         label.Number[i] = new Sprite { name = i.ToString() };
                 }
                 if (id == Const.ANIMATION_START_EFFECT)
-                {
-                    anim.AddComponent<TopStar>();
-                    Make("Avatar", anim.transform, typeof(SpriteRenderer));
-                }
+                    Star(anim);
                 if (id == Const.ANIMATION_MORPHINGWAND_GLOW || id == Const.ANIMATION_MORPHINGWAND_FLASH
                     || id == Const.ANIMATION_SPIRAL_EXPLOSION || id >= Const.ANIMATION_MONSTER_APPEAR && id <= Const.ANIMATION_GEARRABBIT)
                     anim.AddComponent<SkeletonAnimation>().AnimationName = "animation";

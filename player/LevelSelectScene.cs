@@ -2,7 +2,8 @@
 // map page (BranchPairSetup with its level button prefab, reward box, final gate and one layout of twenty
 // positions), GameModeList, the chapter list, the confirm-play dialog with its booster buttons, the buy-booster
 // popup, the booster unlock notice, the map tutorial, the new-version prompt and the popups the map opens. Popups
-// start closed, as the map's checks of their activeSelf expect; their own insides are left to placeholders.
+// start closed, as the map's checks of their activeSelf expect; their insides are wired by MapEconomy
+// (EconomyPopups.cs), which runs after this builder.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -22,7 +23,8 @@ public static partial class Scenes
         // start a level reward through it.
         Transform canvas = Make("Canvas", null, typeof(RectTransform), typeof(CanvasScaler), typeof(GraphicRaycaster)).transform;
         GameObject shopObject = Make("Shop", canvas, typeof(RectTransform), typeof(CartController));
-        GameObject cam = Make("Main Camera", null, typeof(Camera), typeof(LevelSelectController));
+        // The map's camera carries its controller: CartController finds it through Camera.main.
+        GameObject cam = Make("LevelSelectController", null, typeof(Camera), typeof(LevelSelectController));
         cam.tag = "MainCamera";
         cam.transform.position = new Vector3(0f, 0f, -10f);
         cam.GetComponent<Camera>().orthographicSize = 6.4f;
@@ -155,9 +157,6 @@ public static partial class Scenes
         map.luckyWheelPage = MapParts.Closed("LuckyWheel", canvas);
         map.luckyWheelContent = Make("Content", map.luckyWheelPage.transform, typeof(RectTransform));
         map.luckyWheelUIManager = Make("Wheel", map.luckyWheelContent.transform, typeof(FortuneWheelManager)).GetComponent<FortuneWheelManager>();
-        map.luckyWheelUIManager.wheelCircleBorderSpr = MapParts.Sprites("WheelBorder", 2);
-        map.luckyWheelUIManager.turnBtnSpr = MapParts.Sprites("TurnButton", 2);
-        map.luckyWheelUIManager.turnButton = Make("Turn", map.luckyWheelUIManager.transform, typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
 
         // The booster unlock notice.
         var notice = map.noticeUnlockBoosterController = MapParts.Closed<NotifceUnLockBoosterController>("UnlockBoosterNotice", canvas);
@@ -165,11 +164,10 @@ public static partial class Scenes
         notice.title = MapParts.Label("Title", notice.unlocklBooster.transform);
         notice.background = MapParts.Closed("Background", canvas);
 
-        // The map tutorial (potion): the hand goes to its second position once the steps are done.
+        // The map tutorial (its steps are wired by MapEconomy).
         var tutorial = Make("MapTutorial", canvas, typeof(RectTransform), typeof(MapTutorialController)).GetComponent<MapTutorialController>();
         tutorial.handObj = Make("Hand", tutorial.transform, typeof(RectTransform)).GetComponent<RectTransform>();
         tutorial.handObj.gameObject.SetActive(false);
-        tutorial.handPotionTutPositions = new[] { new Vector2(-200f, -500f), new Vector2(0f, 0f) };
         tutorial.tutorialBackground = MapParts.Closed("Background", tutorial.transform);
         tutorial.tutorialLockedPopup = MapParts.Closed("LockedPopup", tutorial.transform);
         tutorial.tutorialUnlockedPopup = MapParts.Closed("UnlockedPopup", tutorial.transform);
@@ -206,6 +204,7 @@ public static partial class Scenes
             for (int i = 0; i < 3; i++)
                 level.stars[i] = Make("Star" + (i + 1), button.transform, typeof(RectTransform));
             level.lockIcon = Make("Lock", button.transform, typeof(RectTransform));
+            // SetLevel clears it and AddBoxGiftToLevels gives it the reward box; closed, so that no box shows before.
             level.giftBox = Closed("NoGift", button.transform);
         }
 

@@ -133,6 +133,9 @@ public class Player
         if (!method.IsStatic)
         {
             UnityEngine.Object[] found = UnityEngine.Object.FindObjectsOfType(type);
+            // A button may also point at a closed popup's handler (e.g. the pause menu's quit opens its popup).
+            if (found.Length == 0)
+                found = StubEngine.RootObjects().SelectMany(root => root.GetComponentsInChildren(type, true)).ToArray();
             instance = nth >= 1 && nth <= found.Length ? found[nth - 1] : null;
             if (instance == null)
             {
@@ -159,6 +162,12 @@ public class Player
     {
         if (type.IsEnum)
             return Enum.Parse(type, word, true);
+        // An object the button hands over: the component of that type on the active object of that name.
+        if (typeof(Component).IsAssignableFrom(type))
+        {
+            GameObject named = GameObject.Find(word);
+            return named != null ? named.GetComponent(type) : null;
+        }
         return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
     }
 

@@ -24,10 +24,12 @@ public class BootTests
         var run = GameRun.Start("wait 5");
         Assert.False(VGSceneManager.instance.TriggerPopupSession);
 
-        string map = run.Run("call VGAdsController.Play", "wait 1", "show");
+        run.Run("call VGAdsController.Play");
         Assert.Equal(VGSceneManager.LEVEL_SELECT_SCENE, SceneManager.GetActiveScene().name);
+        Assert.True(VGSceneManager.instance.TriggerPopupSession); // before the map's popups take it
+
+        string map = run.Run("wait 1", "show");
         Assert.Contains("LevelSelectController", map);
         Assert.DoesNotContain("HomeController", map);
-        Assert.True(VGSceneManager.instance.TriggerPopupSession);
     }
 }

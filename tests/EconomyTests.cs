@@ -1,0 +1,518 @@
+// Coins, lives and the map's features (J16-J24) through the player's scenes: the coin shop and the store, booster
+// combos, hearts, the daily gift, the lucky wheel, quests, potions, the sale-off offer, gift boxes and level rewards,
+// and the rating prompt; then the rules they rest on. Times move as the game stores them: the stamps in PlayerPrefs
+// are set back, as if the time had passed with the game closed, and the game is started again.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class EconomyTests
+{
+    static LevelSelectController Map { get { return LevelSelectController._instance; } }
+
+    static int Coins { get { return PlayerPrefs.GetInt("Coin", 0); } }
+
+    // Coins in the wallet of a player past the first start (which empties it).
+    static void Wallet(int coins)
+    {
+        PlayerPrefs.SetInt("FirstBonusCoin", 1);
+        PlayerPrefs.SetInt("Coin", coins);
+    }
+
+    // The statics a new start of the game begins with.
+    static void NewStart()
+    {
+        LevelSelectController.NewUnlockedLevel = LevelSelectController.LastVisit = -1;
+        LevelSelectController.CurrentID = LevelSelectController.newButtonID = -1;
+        LevelSelectController.needShowPlayDialog = LevelSelectController.needUpdateMoveSquirrelIcon = false;
+        LevelSelectController.NewButton = LevelSelectController.LastButton = LevelSelectController.HighestButton = null;
+        PopupSessionManager.currOpenPopupType = PopupSessionType.None;
+        PopupSessionManager.listPopupAlreadyOpened.Clear();
+        GlobalData.autoOpenPopup = GlobalData.Auto_Open_Popup.NONE;
+        GlobalData.numberTurnWheelByVideo = 0;
+        CartController.isWatchVideoforDoubleReward = CartController.isDoubleRewardReady = false;
+        PotionInProgress.finishCountDown = false;
+    }
+
+    static GameRun Boot()
+    {
+        NewStart();
+        return GameRun.Start("wait 5");
+    }
+
+    // The game started again on the same device (the same PlayerPrefs), after `change` edits what is stored.
+    static GameRun Relaunch(Action change)
+    {
+        string folder = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+        var run = new GameRun();
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
+        StubEngine.Reset();
+        change();
+        NewStart();
+        run.Player.Start();
+        run.Run("wait 5");
+        return run;
+    }
+
+    // Sets a stored tick stamp back by that many seconds, as if they had passed.
+    static void Pass(string key, long seconds)
+    {
+        PlayerPrefs.SetString(key, (long.Parse(PlayerPrefs.GetString(key)) - seconds * TimeSpan.TicksPerSecond).ToString());
+    }
+
+    // Play on Home: the map (visited before, so its first-visit scroll does not run) with the popup it opened by
+    // itself, if any.
+    static string Visit(GameRun run)
+    {
+        PlayerPrefs.SetInt("Chapter_0", 1);
+        return run.Run("call VGAdsController.Play", "wait 2", "show");
+    }
+
+    // The map with the lucky wheel it opens by itself (its free spin is due) closed.
+    static string OnMap(GameRun run)
+    {
+        Visit(run);
+        Assert.Equal(PopupSessionType.LuckyWheel, PopupSessionManager.currOpenPopupType);
+        return run.Run("call LevelSelectController.CloseLuckyWheelPage", "wait 1", "show");
+    }
+
+    // The gift box from its start: it comes in, a tap opens it, each tap shows the next reward, the last one closes it.
+    static string OpenBox(GameRun run, int rewards)
+    {
+        run.Run("wait 1.5", "touch 360 640", "wait 1.5");
+        string shown = run.Run("show");
+        for (int i = 1; i < rewards; i++)
+            shown += run.Run("touch 360 640", "wait 0.5", "show");
+        run.Run("touch 360 640", "wait 3.5");
+        return shown;
+    }
+
+    // What the game logged while the commands ran.
+    static string Logged(GameRun run, params string[] commands)
+    {
+        TextWriter error = Console.Error;
+        var log = new StringWriter();
+        Console.SetError(log);
+        try
+        {
+            run.Run(commands);
+        }
+        finally
+        {
+            Console.SetError(error);
+        }
+        return log.ToString();
+    }
+
+    // ---- J16 coins ----
+
+    [Fact]
+    public void TheBalanceShowsAndTheShopSellsThroughTheStoreWhichGrantsNothingUnpaid()
+    {
+        var run = Boot();
+        Wallet(250);
+        Assert.Contains("Shop/Coins \"250\"", OnMap(run));
+
+        string shop = run.Run("call CartController.OpenBuyCoinPopup", "wait 1", "show");
+        Assert.Contains("BuyCoin/Frame/RemoveAds/Price \"$1.99\"", shop);
+        Assert.Contains("BuyCoin/Frame/Packs/320Coins/Price \"$2.99\"", shop);
+        Assert.Contains("BuyCoin/Frame/WatchVideo/Coins \"1\"", shop);
+
+        string log = Logged(run, "call ItemButtonController[1].Purchase", "call ItemButtonController[2].Purchase", "wait 2");
+        Assert.Contains("purchase answered unpaid: " + IAPController.GETREMOVEADS, log);
+        Assert.Contains("purchase answered unpaid: " + IAPController.GETCOIN320, log);
+        Assert.Equal(250, Coins);
+        Assert.Equal(0, PlayerPrefs.GetInt("Purchased", 0));
+        Assert.True(Map.shop.buyCoinController.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ABoosterComboCostsItsPriceForItsCountAndTooFewCoinsOpenTheShop()
+    {
+        var run = Boot();
+        PlayerPrefs.SetInt("Max_Level_Complete", 11);
+        PlayerPrefs.SetString("unlock_booster_notice", "{\"lava\":1,\"fairy\":1,\"rainbow\":1,\"extra_bubble_10\":1,\"fire\":1}");
+        Wallet(700);
+        OnMap(run);
+        string popup = run.Run("call SelectLevel[1].OnLevelClick", "wait 1", "call BoosterItem[1].OnClickBTN", "wait 1", "show");
+        Assert.Equal(CoinManager.BoosterType.LAVA, Map.boosters[0].type);
+        Assert.Contains("BuyBooster/Combo1/Count \"x 3\"", popup);
+        Assert.Contains("BuyBooster/Combo3/Price \"750\"", popup);
+
+        run.Run("call BuyBoosterController.BuyComboX9", "wait 1");
+        Assert.Equal(210, Coins);
+        Assert.Equal(9, PlayerPrefs.GetInt("Lava"));
+        run.Run("call BoosterItem[2].OnClickBTN", "call BuyBoosterController.BuyComboX3", "wait 1");
+        Assert.Equal(0, Coins);
+        Assert.Equal(3, PlayerPrefs.GetInt("rainbow"));
+
+        run.Run("call BoosterItem[3].OnClickBTN", "call BuyBoosterController.BuyComboX3", "wait 1");
+        Assert.Equal(0, PlayerPrefs.GetInt("Fairy"));
+        Assert.True(Map.shop.buyCoinController.gameObject.activeSelf);
+    }
+
+    // ---- J17 lives ----
+
+    [Fact]
+    public void LostLivesShowOnTheMapComeBackInTimeAndWithNoneLeftPlayIsRefusedTillRefilled()
+    {
+        var run = Boot();
+        PlayerPrefs.SetInt("heart_function", 1);
+        Wallet(100);
+        for (int i = 0; i < 5; i++)
+            run.Run("call LivesManager.LooseOneLife");
+        Pass(LivesManager.LAST_REFILL_TIMESTAMP, 1800 + 600);
+        Assert.Contains("Lives/Count \"1\"", OnMap(run));
+        Assert.InRange(TimeSpan.ParseExact(Map.livesTimmerTxt.text, @"mm\:ss", null).TotalSeconds, 1190, 1200);
+
+        run.Run("call LivesManager.LooseOneLife");
+        string refused = run.Run("wait 1", "call SelectLevel[1].OnLevelClick", "wait 1", "show");
+        Assert.Contains("Lives/Count \"0\"", refused);
+        Assert.Contains("MoreHearts/Refill/Price \"120\"", refused);
+        Assert.False(Map.ConfirmPlayMenu.activeSelf);
+
+        run.Run("call MoreHeartPopupController.FillFullLives", "wait 1");
+        Assert.True(Map.shop.buyCoinController.gameObject.activeSelf);
+        Assert.Equal("0", LivesManager.instance.GetCurrentLivesMsg());
+
+        PlayerPrefs.SetInt("Coin", 130);
+        string refilled = run.Run("call CartController.CloseBuyCoinPopup", "call MoreHeartPopupController.FillFullLives", "wait 1.5", "show");
+        Assert.Equal(10, Coins);
+        Assert.Contains("Lives/Count \"5\"", refilled);
+        Assert.DoesNotContain("MoreHearts", refilled);
+    }
+
+    // ---- J18 daily gift ----
+
+    [Fact]
+    public void TheDailyGiftCountsDownThenGivesOneGiftADayAndTheNextTheDayAfter()
+    {
+        var run = Boot();
+        OnMap(run);
+        string first = run.Run("call LevelSelectController.OpenDailyGiftPopup", "wait 1", "show");
+        Assert.Contains("DailyGift/Countdown/Time \"23:29:", first);
+        Assert.DoesNotContain("Day(Clone)/Claim", first);
+
+        run = Relaunch(() => Pass(DailyGiftManager.LAST_DAILYGIFT_TIMESTAMP, 84600 + 60));
+        Assert.Contains("Day(Clone)/Claim/Hand", Visit(run));
+        string gift = run.Run("call DailyGiftItemUI[1].ClaimGift") + OpenBox(run, 1);
+        Assert.Contains("Gift(Clone)/Amount \"+10\"", gift);
+        string claimed = run.Run("show");
+        Assert.Equal(10, Coins);
+        Assert.Contains("DailyGift/Countdown/Time \"23:29:", claimed);
+        Assert.Contains("Day(Clone)/Received", claimed);
+        Assert.DoesNotContain("Day(Clone)/Claim", claimed);
+
+        run = Relaunch(() => { });
+        Assert.DoesNotContain("Canvas/DailyGift", Visit(run));
+
+        run = Relaunch(() => Pass(DailyGiftManager.LAST_DAILYGIFT_TIMESTAMP, 84600 + 60));
+        Visit(run);
+        Assert.Equal(2, DailyGiftManager.Instance.currentGiftDay);
+        Assert.True(Map.dailyGiftController.dailyGiftItemsUI[1].giftStatus[0].activeSelf);
+        run.Run("call DailyGiftItemUI[2].ClaimGift");
+        OpenBox(run, 1);
+        Assert.Equal(20, Coins);
+    }
+
+    // ---- J19 lucky wheel ----
+
+    [Fact]
+    public void AFreeSpinGrantsTheSlotItLandsOnThenTheNextWaitsWhileVideoSpinsLastTheirCount()
+    {
+        var run = Boot();
+        Visit(run);
+        FortuneWheelManager wheel = Map.luckyWheelUIManager;
+        Assert.True(wheel.turnButton.interactable);
+
+        run.Run("call FortuneWheelManager.TurnWheel", "wait 4.5", "call DoubleCoinPopupController.ClosePopup", "wait 1");
+        OpenBox(run, 1);
+        float rest = (360f - wheel.circle.transform.eulerAngles.z) % 360f;
+        WheelGiftItemUI landed = wheel.wheelGifts.Single(slot => Mathf.Abs(slot.sectorsAngle - rest) < 0.5f);
+        Assert.Equal(landed.giftItem.number, Coins);
+        Assert.False(wheel.turnButton.interactable);
+        Assert.StartsWith("Next FREE\n00:59:", wheel.nextSpinTimeTxt.text);
+
+        for (int spin = 1; spin <= 2; spin++)
+        {
+            Assert.True(wheel.turnButtonVideo.gameObject.activeSelf);
+            run.Run("call FortuneWheelManager.WatchVideo2TurnWheel", "wait 5", "call DoubleCoinPopupController.ClosePopup", "wait 1");
+            OpenBox(run, 1);
+        }
+        Assert.Equal(2, GlobalData.numberTurnWheelByVideo);
+        Assert.False(wheel.turnButtonVideo.gameObject.activeSelf);
+        Assert.True(wheel.nextSpinTimeTxt.gameObject.activeInHierarchy);
+
+        Pass(LuckyWheelManager.CURRENT_SPIN_WAITING_TIME, 3600);
+        run.Run("call LevelSelectController.CloseLuckyWheelPage", "wait 1", "call LevelSelectController.OpenLuckyWheelPage", "wait 1");
+        Assert.True(wheel.turnButton.interactable);
+    }
+
+    [Fact]
+    public void TheWheelLandsOnlyOnSlotsWithARate()
+    {
+        var run = Boot();
+        foreach (LuckyWheelGift gift in LuckyWheelManager.Instance.luckyWheelGifts)
+            gift.rate = gift.number == 8 ? 100 : 0;
+        Visit(run);
+        for (int spin = 0; spin < 2; spin++)
+        {
+            int before = Coins;
+            run.Run(spin == 0 ? "call FortuneWheelManager.TurnWheel" : "call FortuneWheelManager.WatchVideo2TurnWheel", "wait 5",
+                    "call DoubleCoinPopupController.ClosePopup", "wait 1");
+            OpenBox(run, 1);
+            Assert.Equal(before + 8, Coins);
+        }
+    }
+
+    // ---- J20 quests ----
+
+    [Fact]
+    public void AFinishedQuestIsClaimedThroughItsTutorialTheFirstTimeAndDoubledByVideoAfter()
+    {
+        var run = Boot();
+        OnMap(run);
+        run = Relaunch(() => PlayerPrefs.SetInt("in-progress-quest-1", 80));
+        string tutorial = Visit(run);
+        Assert.Contains("MapTutorial/QuestStep1(Clone)", tutorial);
+        Assert.Contains("QuestBadge/Number \"1\"", tutorial);
+
+        string quests = run.Run("call LevelSelectController.OpenQuestPopup", "wait 6", "show");
+        Assert.Contains("MapTutorial/QuestStep2(Clone)", quests);
+        Assert.Contains("Quest1/Target/Count \"80/80\"", quests);
+        Assert.Contains("Quest1/Button/Text \"Claim\"", quests);
+        run.Run("call QuestItem[1].OnConfirmBtnClick");
+        OpenBox(run, 1);
+        Assert.Equal(15, Coins);
+        Assert.False(MapTutorialController.instance.onTutorialProcess);
+        Assert.False(PlayerPrefs.HasKey("in-progress-quest-1"));
+        Assert.True(PlayerPrefs.HasKey("in-progress-quest-starttime4"));
+
+        run = Relaunch(() => PlayerPrefs.SetInt("in-progress-quest-2", 80));
+        string again = Visit(run);
+        Assert.DoesNotContain("QuestStep", again);
+        Assert.Contains("Canvas/Quests", again);
+        run.Run("wait 6", "call QuestItem[1].OnConfirmBtnClick", "wait 1", "call DoubleCoinPopupController.WatchVideoForDoubleCoin", "wait 3");
+        OpenBox(run, 1);
+        Assert.Equal(15 + 40, Coins);
+    }
+
+    [Fact]
+    public void QuestProgressStopsAtItsTargetAndDoesNotCountWhileTheQuestWaits()
+    {
+        var run = Boot();
+        OnMap(run);
+        QuestManager quests = QuestManager.instance;
+        StubEngine.RunOnMain(() => { quests.UpdateQuestProgress("1", 50); quests.UpdateQuestProgress("1", 50); });
+        Assert.Equal(80, PlayerPrefs.GetInt("in-progress-quest-1"));
+
+        StubEngine.RunOnMain(() =>
+        {
+            quests.DeleteQuestProgress("2");
+            quests.AddQuestProgress("2", true);
+            quests.UpdateQuestProgress("2", 10);
+        });
+        Assert.Equal(0, PlayerPrefs.GetInt("in-progress-quest-2"));
+    }
+
+    // ---- J21 potions ----
+
+    [Fact]
+    public void APotionBrewsFromCollectedBubblesIsFinishedByVideoAndGivesItsReward()
+    {
+        var run = Boot();
+        PlayerPrefs.SetInt("show_potion_tutorial", 1);
+        PlayerPrefs.SetInt("Red", 85);
+        OnMap(run);
+        PlayerPrefs.SetString("potion_data", PlayerPrefUtils.getPotionData().Replace("\"coin\",       \"finished-number\": \"50\"", "\"watch\",       \"finished-number\": \"2\""));
+
+        string lacking = run.Run("call LevelSelectController.OpenPotionPopup", "wait 3", "call PotionController.clickShapingBtn 1", "wait 3", "show");
+        Assert.Contains("Potions/NotEnough/Lack \"160\"", lacking);
+        Assert.Equal(-1, PlayerPrefs.GetInt("Potion", -1));
+
+        string brewing = run.Run("call PotionController.CloseNotEnoughPopup", "wait 1", "call PotionController.clickShapingBtn 0", "wait 6", "show");
+        Assert.Equal(5, PlayerPrefs.GetInt("Red"));
+        Assert.Contains("Current/Brewing/Time \"00:59:", brewing);
+        Assert.Contains("Current/Brewing/WatchVideo/Text \"Finish 2\"", brewing);
+
+        run.Run("call PotionInProgress.WatchToFinishQuicklyPotion", "wait 2");
+        Assert.Contains("Current/Brewing/WatchVideo/Text \"Finish 1\"", run.Run("show"));
+        string ready = run.Run("call PotionInProgress.WatchToFinishQuicklyPotion", "wait 2", "show");
+        Assert.Contains("Current/Brewing/Title \"Finished\"", ready);
+        Assert.Contains("PotionBadge/Number \"1\"", ready);
+
+        run.Run("call PotionController.Claim");
+        Assert.Contains("Gift(Clone)/Amount \"+1\"", OpenBox(run, 1));
+        Assert.Equal(1, PlayerPrefs.GetInt("Lava"));
+        Assert.Equal(-1, PlayerPrefs.GetInt("Potion"));
+    }
+
+    [Fact]
+    public void ThePotionTutorialWalksThroughOneFreePotionOnce()
+    {
+        var run = Boot();
+        PlayerPrefs.SetInt("LevelUnlocked-2", 1);
+        Assert.Contains("MapTutorial/PotionStep1(Clone)", Visit(run));
+        run.Run("call LevelSelectController.OpenPotionPopup", "wait 4", "call PotionController.clickShapingBtn 1", "wait 7");
+        Assert.Contains("MapTutorial/PotionStep3(Clone)", run.Run("show"));
+        run.Run("call PotionInProgress.BuyToFinishQuicklyPotion", "wait 1", "call PotionController.Claim", "wait 1");
+        OpenBox(run, 1);
+        run.Run("touch 360 640", "wait 1");
+        Assert.False(MapTutorialController.instance.onTutorialProcess);
+        Assert.Equal(1, PlayerPrefs.GetInt("rainbow"));
+        Assert.Equal(0, Coins);
+
+        run = Relaunch(() => { });
+        Assert.DoesNotContain("PotionStep", Visit(run));
+    }
+
+    // ---- J22 sale-off ----
+
+    [Fact]
+    public void TheTimedOfferShowsItsCountdownSellsThroughTheStoreAndEndsAtItsTime()
+    {
+        var run = Boot();
+        string offer = Visit(run) + run.Run("call LevelSelectController.CloseLuckyWheelPage", "wait 1", "call LevelSelectController.OpenSaleOffPopup", "wait 1", "show");
+        Assert.Contains("SaleOffButton/Time \"47:59:", offer);
+        Assert.Contains("SaleOff/Time \"47:59:", offer);
+        Assert.Contains("SaleOff/Buy/Price \"Only $0.99\"", offer);
+        Assert.True(Map.mapSaleOffIcon.gameObject.activeSelf);
+
+        string log = Logged(run, "call SaleOffPopupController.PurChaseSaleOffItem", "wait 2");
+        Assert.Contains("purchase answered unpaid: com.vg.bubblejourney.iap.specialoffer", log);
+        Assert.Equal(0, Coins);
+
+        DateTime end = DateTime.UtcNow.AddSeconds(8);
+        run = Relaunch(() => PlayerPrefs.SetString("saleoff_timestamp_01", (end - new DateTime(1970, 1, 1)).TotalSeconds.ToString()));
+        Assert.Contains("SaleOffButton/Time \"00:00:0", Visit(run));
+        System.Threading.Thread.Sleep(end - DateTime.UtcNow + TimeSpan.FromMilliseconds(300));
+        run.Run("wait 1");
+        Assert.False(Map.mapSaleOffBtn.activeSelf);
+
+        run = Relaunch(() => { });
+        Visit(run);
+        Assert.False(SaleOffManager.instance.IsInited);
+        Assert.False(Map.mapSaleOffIcon.gameObject.activeSelf);
+    }
+
+    // ---- J23 gift box and level rewards ----
+
+    [Fact]
+    public void ReachingARewardLevelGivesItsRewardOnceDoubledByVideo()
+    {
+        var run = Boot();
+        for (int level = 2; level <= 4; level++)
+            PlayerPrefs.SetInt("LevelUnlocked-" + level, 1);
+        PlayerPrefs.SetInt("show_potion_tutorial", 1);
+        string offer = Visit(run);
+        Assert.Contains("DoubleCoin/Reward \"20x\"", offer);
+        Assert.Contains("DoubleCoin/DoubleReward \"40x\"", offer);
+        Assert.Equal(20, Coins);
+
+        run.Run("call DoubleCoinPopupController.WatchVideoForDoubleCoin", "wait 3");
+        Assert.Contains("Gift(Clone)/Amount \"+40\"", OpenBox(run, 1));
+        Assert.Equal(40, Coins);
+        Assert.Equal(1, PlayerPrefs.GetInt("LevelRewarded_3"));
+
+        run = Relaunch(() => { });
+        Assert.DoesNotContain("DoubleCoin", Visit(run));
+        Assert.Equal(40, Coins);
+    }
+
+    [Fact]
+    public void EveryRewardIsGrantedAtOnceThenShownOneATapInTheBox()
+    {
+        var run = Boot();
+        OnMap(run);
+        var gifts = new System.Collections.Generic.List<GiftData> { new GiftData("", "coin", 5), new GiftData("", "fire", 2) };
+        StubEngine.RunOnMain(() => GiftManager.instance.StartCoroutine(GiftManager.instance.StartGetGiftsProcess(Map.shop.giftBg, Map.shop.tapToOpenImg, gifts, false)));
+        Assert.Equal(5, Coins);
+        Assert.Equal(2, PlayerPrefs.GetInt("FireBubble"));
+
+        string shown = OpenBox(run, 2);
+        int first = shown.IndexOf("Gift(Clone)/Amount \"+5\"");
+        int second = shown.IndexOf("Gift(Clone)/Amount \"+2\"");
+        Assert.True(first >= 0 && second > first);
+        Assert.DoesNotContain("Gift(Clone)/Amount \"+5\"", shown.Substring(second));
+        Assert.DoesNotContain("GiftBox(Clone)/body", run.Run("show"));
+    }
+
+    [Fact]
+    public void EachRewardTypeGrantsWhatItNames()
+    {
+        var run = Boot();
+        PlayerPrefs.SetInt("heart_function", 1);
+        OnMap(run);
+        Action<string, int> grant = (type, number) => StubEngine.RunOnMain(() => GiftManager.instance.GetLevelReward(type, number));
+        foreach (string type in new[] { "coin", "rainbow", "fire", "lava", "fairy", "10_extra_bubble" })
+            grant(type, 2);
+        Assert.Equal(new[] { 2, 2, 2, 2, 2, 2 }, new[] { "Coin", "rainbow", "FireBubble", "Lava", "Fairy", "10ExtralBubbles" }.Select(k => PlayerPrefs.GetInt(k)));
+
+        grant("remove_ad", 1);
+        Assert.Equal(1, PlayerPrefs.GetInt("Purchased"));
+
+        grant("heart", 5400);
+        Assert.Contains("Lives/Timer \"1 hrs\"", run.Run("wait 1", "show"));
+        Assert.False(PelneVia.pelneVia.GetUnlimitedLivesAllTime());
+        grant("heart", 0);
+        Assert.True(PelneVia.pelneVia.GetUnlimitedLivesAllTime());
+        Assert.Equal("Full", LivesManager.instance.GetTimeLeftMsg());
+
+        grant("extend_heart", 2);
+        grant("extend_heart", 2);
+        Assert.Equal(2, PlayerPrefs.GetInt(LivesManager.EXTRA_LIFE_SLOTS));
+        run.Run("call BuyHeartPopupController.OpenBuyHeartPopup", "wait 1");
+        Assert.True(Map.buyHeartPopup.maxHeartItem.activeSelf);
+        Assert.False(Map.buyHeartPopup.expandHeartItem.activeSelf);
+    }
+
+    [Fact]
+    public void TheDailyStreakGoesOnAfterADayWrapsAfterTheLastAndRestartsAfterAMissedDay()
+    {
+        Boot();
+        var run = Relaunch(() =>
+        {
+            PlayerPrefs.SetInt(DailyGiftManager.CURRENT_GIFT_DAY, 20);
+            Pass(DailyGiftManager.LAST_DAILYGIFT_TIMESTAMP, 84600 + 60);
+        });
+        Assert.Equal(1, DailyGiftManager.Instance.currentGiftDay);
+        Assert.True(DailyGiftManager.Instance.readyForDailyGift);
+
+        run = Relaunch(() =>
+        {
+            PlayerPrefs.SetInt(DailyGiftManager.READY_FOR_DAILY_GIFT, 0);
+            PlayerPrefs.SetInt(DailyGiftManager.CURRENT_GIFT_DAY, 6);
+            Pass(DailyGiftManager.LAST_DAILYGIFT_TIMESTAMP, 2 * 84600 + 60);
+        });
+        Assert.Equal(0, DailyGiftManager.Instance.currentGiftDay);
+        Assert.False(DailyGiftManager.Instance.readyForDailyGift);
+    }
+
+    // ---- J24 rating ----
+
+    [Fact]
+    public void TheRatingPromptOpensAfterItsLevelUntilTheGameIsRated()
+    {
+        var run = Boot();
+        PlayerPrefs.SetInt("last_level_play", 4);
+        Visit(run);
+        Assert.False(Map.ratingGameController.isOpening);
+
+        run = Relaunch(() => PlayerPrefs.SetInt("last_level_play", 5));
+        string prompt = Visit(run);
+        Assert.Contains("Rating/Stars", prompt);
+        Assert.DoesNotContain("LuckyWheel/Content", prompt);
+        Assert.Equal("5", PlayerPrefs.GetString("level_rated"));
+
+        run.Run("call RatingGameController.ratingGame", "wait 1");
+        Assert.False(Map.ratingGameController.gameObject.activeSelf);
+        Assert.Equal("-1", PlayerPrefs.GetString("level_rated"));
+
+        run = Relaunch(() => { });
+        Visit(run);
+        Assert.False(Map.ratingGameController.isOpening);
+    }
+}
