@@ -11,7 +11,7 @@ public static partial class Scenes
         StubEngine.RegisterScene(VGSceneManager.LOADING_SCENE, LoadingScene);
         StubEngine.RegisterScene(VGSceneManager.HOME_SCENE, HomeScene);
         StubEngine.RegisterScene(VGSceneManager.LEVEL_SELECT_SCENE, () => { LevelSelect(); MapEconomy(); });
-        StubEngine.RegisterScene(VGSceneManager.MAIN_GAME_SCENE, () => { GameScene(); GameEconomy(); });
+        StubEngine.RegisterScene(VGSceneManager.MAIN_GAME_SCENE, () => { GameScene(); GameEconomy(); GameCreatures(); });
         StubEngine.RegisterScene(VGSceneManager.TRANSITION_SCENE, TransitionScene);
     }
 
