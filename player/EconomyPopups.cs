@@ -54,7 +54,12 @@ public static partial class Scenes
         }
         var aim = UnityEngine.Object.FindObjectOfType<GiftController>();
         if (aim != null)
+        {
             Economy.AimBooster(aim);
+            // The cart closes (and shows again) the same aim booster popup the gift controller opens.
+            if (shop != null)
+                shop.AimBoosterPopup = aim.giftPopup;
+        }
     }
 
     // The parts of the economy's popups.

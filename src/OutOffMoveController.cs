@@ -160,7 +160,7 @@ public class OutOffMoveController : MonoBehaviour {
 			popup2.SetActive(true);
 			
 			if (OutOffMoveSaleOffManager.instance.canShowSaleOff()) {
-				saleoffPopup.SetActive(true);
+				InitSaleOffUI();
 				saleoffPopup.transform.DOScale(new Vector3(1, 1, 1), 0.4f).SetEase(Ease.OutBack);
 			}
 		});

@@ -31,6 +31,7 @@ public class OutOffMoveSaleOffManager : MonoBehaviour
 				return;
 			
 			var saleOffDataTmp = PlayerPrefUtils.getOutOffMoveSaleOffData();
+			this.saleOffData = new OutOffMoveSaleOffData();
 			bool result = this.saleOffData.getOutOffSaleOff (saleOffDataTmp, GlobalData.GetCurrentLevel ());
 			if(!result) {
 				return;

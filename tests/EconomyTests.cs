@@ -154,6 +154,25 @@ public class EconomyTests
         Assert.True(Map.shop.buyCoinController.gameObject.activeSelf);
     }
 
+    [Fact]
+    public void InGameTheBalanceShowsAndTheAimBoosterCostsItsCoinsOrOpensTheShop()
+    {
+        var run = Play.Level(2, ("FirstBonusCoin", 1), ("Coin", 90));
+        Assert.Contains("UI/TopBar/Coins \"90\"", run.Run("show"));
+
+        string offer = run.Run("call GiftController.showAimBoosterPopup false", "wait 1", "show");
+        Assert.Contains("AimBoosterGift/BuyWithCoins/Price \"80\"", offer);
+        run.Run("call BoosterItem[1].BuyAimBooster", "wait 1");
+        Assert.Equal(10, Coins);
+        Assert.True(BubbleBoard.m_instatance.isUsingSuperAim);
+        Assert.False(GiftController.instance.giftPopup.activeSelf);
+        Assert.Contains("UI/TopBar/Coins \"10\"", run.Run("show"));
+
+        run.Run("call CartController.reshowAimBoosterPopup", "call BoosterItem[1].BuyAimBooster", "wait 1");
+        Assert.Equal(10, Coins);
+        Assert.True(CartController.cartcontroller.buyCoinController.gameObject.activeSelf);
+    }
+
     // ---- J17 lives ----
 
     [Fact]
@@ -301,6 +320,25 @@ public class EconomyTests
     }
 
     [Fact]
+    public void BubblesPoppedInALevelCountTowardTheQuestOfTheirColour()
+    {
+        var run = Play.Level(1);
+        int colour = Play.Fired.color;
+        run.Run(Play.AtOwnColour());
+        run.Run("wait 3");
+        Assert.Equal(GameManager.GAMESTATE.WIN, GameManager.m_instance.state);
+        InGameQuestCounter counter = InGameQuestCounter.instance;
+        int popped = new[] { counter.blueBubbleNumber, counter.redBubbleNumber, counter.yellowBubbleNumber }[colour];
+        Assert.True(popped >= 3);
+        string[] quests = { "2", "1", "3" };   // the quests of blue, red and yellow bubbles
+        Assert.Equal(0, PlayerPrefs.GetInt("in-progress-quest-" + quests[colour]));
+
+        run.Run("wait 10", "call StateController.DoAction 0", "wait 3");
+        Assert.Equal(popped, PlayerPrefs.GetInt("in-progress-quest-" + quests[colour]));
+        Assert.Equal(0, PlayerPrefs.GetInt("in-progress-quest-" + quests[(colour + 1) % 3]));
+    }
+
+    [Fact]
     public void QuestProgressStopsAtItsTargetAndDoesNotCountWhileTheQuestWaits()
     {
         var run = Boot();
@@ -396,6 +434,46 @@ public class EconomyTests
         Visit(run);
         Assert.False(SaleOffManager.instance.IsInited);
         Assert.False(Map.mapSaleOffIcon.gameObject.activeSelf);
+    }
+
+    // A row of two colours in pairs with one move: a shot cannot clear it.
+    static readonly string OneMove = "{\"level\":{\"mode\":\"classic\",\"moves\":1,\"gaps\":11,\"targets\":[100,200,300],\"randomColors\":2,"
+        + "\"mapSizeY\":1,\"graph\":[" + "0,0,1,1,0,0,1,1,0,0,1".Split(',').Select((c, x) =>
+            "{\"type\":\"1\",\"x\":" + x + ",\"y\":0,\"color\":" + c + "}").Aggregate((a, b) => a + "," + b) + "]}}";
+
+    // The offer's picture is asked of its (outside, unreachable) host when the level starts: the request ends in an
+    // error in real time, and the offer shows once it has.
+    static void WaitForPicture(GameRun run)
+    {
+        for (int i = 0; i < 100 && !OutOffMoveSaleOffManager.instance.canShowSaleOff(); i++)
+        {
+            System.Threading.Thread.Sleep(50);
+            run.Run("wait 0.05");
+        }
+    }
+
+    [Fact]
+    public void OutOfMovesTheSaleOffPackIsOfferedOnItsLevelOnly()
+    {
+        // GameRun points the game at the project's level files when first used: before the test's levels.
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GameRun).TypeHandle);
+        using (Play.Levels(OneMove, OneMove, OneMove))
+        {
+            var run = Play.Level(2);
+            WaitForPicture(run);
+            string offer = run.Run("drag 360 900 360 1000", "wait 6", "show");
+            Assert.Contains("OutOfMoves/Popup/SaleOff/Price \"Only $0.99\"", offer);
+            Assert.True(OutOffMoveController.instance.saleoffPopup.activeInHierarchy);
+            string log = Logged(run, "call OutOffMoveController.PurChaseSaleOffItem", "wait 2");
+            Assert.Contains("purchase answered unpaid: com.vg.bubblejourney.iap.specialoffer", log);
+
+            run.Run("call GlobalData.SetCurrentLevel 3", "call LoadingSceneController.AsyncLoadScene GameScene true", "wait 8",
+                "call TutorialController.Play", "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1");
+            System.Threading.Thread.Sleep(1000);
+            run.Run("drag 360 900 360 1000", "wait 6");
+            Assert.True(OutOffMoveController.instance.popup.activeInHierarchy);
+            Assert.False(OutOffMoveController.instance.saleoffPopup.activeInHierarchy);
+        }
     }
 
     // ---- J23 gift box and level rewards ----
