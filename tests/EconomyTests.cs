@@ -6,7 +6,6 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class EconomyTests
@@ -423,7 +422,7 @@ public class EconomyTests
         Assert.Contains("purchase answered unpaid: com.vg.bubblejourney.iap.specialoffer", log);
         Assert.Equal(0, Coins);
 
-        DateTime end = DateTime.UtcNow.AddSeconds(8);
+        DateTime end = DateTime.UtcNow.AddSeconds(3);
         run = Relaunch(() => PlayerPrefs.SetString("saleoff_timestamp_01", (end - new DateTime(1970, 1, 1)).TotalSeconds.ToString()));
         Assert.Contains("SaleOffButton/Time \"00:00:0", Visit(run));
         System.Threading.Thread.Sleep(end - DateTime.UtcNow + TimeSpan.FromMilliseconds(300));

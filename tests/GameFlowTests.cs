@@ -32,7 +32,7 @@ public class GameFlowTests
         Assert.Contains("UI/Popups/GameOverPopup/Score \"" + Play.Score + "\"", over);
         Assert.Equal(lives - 1, PlayerPrefs.GetInt("current_lives"));
 
-        run.Run("call GameOverPopupController.WatchVideoToReplayWithBooster", "wait 9");
+        run.Run("call GameOverPopupController.WatchVideoToReplayWithBooster", "wait 9", "call TutorialController.Play", "wait 2");
         Assert.Equal(VGSceneManager.MAIN_GAME_SCENE, SceneManager.GetActiveScene().name);
         Assert.Equal(25, BubbleBoard.m_instatance.getBallCount());
         Assert.True(BubbleBoard.m_instatance.isUsingSuperAim);       // the aim booster the video gave
@@ -72,16 +72,21 @@ public class GameFlowTests
     {
         var run = Play.Level(2);
         run.Run("call PelneVia.AddCoin 5000 false");
+        DrawLine line = DrawLine.instance;
+        run.Run(Play.At(-3.2f, -1.1f), "wait 3");
+        Assert.InRange(line.topLineParticle.transform.position.x, -1.5f, 0f);
         Use(run, 7);                                         // +10
-        Assert.Equal(35, BubbleBoard.m_instatance.getBallCount());
+        Assert.Equal(34, BubbleBoard.m_instatance.getBallCount());
 
         run.Run("call BoosterItem[4].OnClickBTN", "wait 1", "call BuyBoosterController.BuyComboX3", "wait 1", "call BoosterItem[4].OnClickBTN", "wait 0.5");
         Assert.Equal(GameManager.GAMESTATE.PAUSE, GameManager.m_instance.state);   // the aim line sweeps
         run.Run("wait 4");
         Assert.Equal(GameManager.GAMESTATE.PLAYING, GameManager.m_instance.state);
         Assert.True(BubbleBoard.m_instatance.isUsingSuperAim);
-        run.Run("drag 360 900 700 1200");                    // past the wall: the long line reaches far beyond it
-        Assert.True(Vector2.Distance(DrawLine.waypoints[0], DrawLine.waypoints[1]) > 5f);
+        // Aimed low at the left wall: the bounce runs on to the right wall (the short line ends 6 units from the
+        // launcher, near the middle).
+        run.Run(Play.At(-3.2f, -1.1f));
+        Assert.True(line.topLineParticle.transform.position.x > 3f);
         run.Run("wait 4");
 
         // The morphing wand: the colour of the bubble picked goes, after the confirm, to another colour.
@@ -109,12 +114,12 @@ public class GameFlowTests
         Assert.Contains("UI/Popups/BuyBooster/Count1 \"x 3\"", popup);
         Assert.Equal(0, Play.Fired.getEffectID());
 
-        run.Run("call BuyBoosterController.BuyComboX3", "wait 1");
-        Assert.Equal(3, CoinControl.instance.getCurrentCoins() == 0 ? PlayerPrefs.GetInt("Lava") + 3 : -1);  // too few coins
+        Assert.Equal(0, CoinControl.instance.getCurrentCoins());
+        run.Run("call BuyBoosterController.BuyComboX3", "wait 1");      // too few coins: nothing bought
         Assert.Equal(0, PlayerPrefs.GetInt("Lava"));
         run.Run("call PelneVia.AddCoin 300 false", "call BuyBoosterController.BuyComboX3", "wait 1");
         Assert.Equal(3, PlayerPrefs.GetInt("Lava"));
-        Assert.Equal(90, CoinControl.instance.getCurrentCoins() - 0);
+        Assert.Equal(90, CoinControl.instance.getCurrentCoins());
         Assert.DoesNotContain("BuyBooster/", run.Run("show"));
     }
 
@@ -208,9 +213,9 @@ public class GameFlowTests
             var run = Play.Level(1);
             run.Run("call PelneVia.AddCoin 300 false");
             Use(run, 1);
-            run.Run(Play.At(-1.64f, 3.5f), "wait 4");          // under x 1 (A) and x 2 (B)
+            run.Run(Play.At(-2.29f, 3.5f), "wait 4");          // under x 1 (A) and x 2 (B)
             Assert.Equal(new[] { 0f }, Play.Alive(b => b.color != 8).Select(b => (float)Math.Round(b.transform.position.x, 2)));
-            Assert.Equal(6, Play.Alive().Count);
+            Assert.Equal(7, Play.Alive().Count);                        // the blacks and the A apart stay
         }
     }
 
