@@ -170,8 +170,8 @@ public static partial class Scenes
         var quit = Board.Closed("QuitLevelPopup", popups, typeof(QuitLevelPopupController)).GetComponent<QuitLevelPopupController>();
         quit.animCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
         quit.backgroundBG = Board.Closed("Background", popups);
-        quit.enableLife = Make("LifeLost", quit.transform);
-        quit.disableLife = Make("NoLifeLost", quit.transform);
+        quit.enableLife = Make("Hearts", quit.transform);
+        quit.disableLife = Make("NoHearts", quit.transform);
 
         // The shop side: the backdrop the popups share, the buy-booster popup, the out-of-moves offer, the
         // extra-bubbles offer at start, the aim-booster gift.

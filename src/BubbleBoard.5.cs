@@ -911,6 +911,7 @@ public partial class BubbleBoard : MonoBehaviour
 			Bubble bottomBubble = GetBottomBubble();
 			isUsingMorphingWand = true;
 			ActiveMorphingWand(bottomBubble);
+			beforItem = item;
 			break;
 		}
 		case CoinManager.BoosterType._10EXTRAL:

@@ -266,8 +266,10 @@ static class Play
         }
     }
 
-    public static Ball Fired { get { return BubbleBoard.m_instatance.firedBall.GetComponent<Ball>(); } }
-    public static Ball Waiting { get { return BubbleBoard.m_instatance.waitBall.GetComponent<Ball>(); } }
+    // The balls in the launcher (null when there is none).
+    public static Ball Fired { get { return BallOf(BubbleBoard.m_instatance.firedBall); } }
+    public static Ball Waiting { get { return BallOf(BubbleBoard.m_instatance.waitBall); } }
+    static Ball BallOf(GameObject go) { return go ? go.GetComponent<Ball>() : null; }
     public static int Score { get { return int.Parse(GameManager.m_instance.scoretxt.text); } }
 
     public static List<Bubble> Alive(Func<Bubble, bool> where = null)
@@ -294,7 +296,7 @@ static class Play
     {
         Bubble target = Reachable(Fired.color);
         string swap = "wait 0";
-        if (target == null)
+        if (target == null && Waiting != null)
         {
             target = Reachable(Waiting.color);
             swap = "touch 360 440";

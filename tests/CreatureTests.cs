@@ -29,11 +29,11 @@ public class CreatureTests
         Console.SetError(err);
         try
         {
-            var run = Play.Level(level);
+            var run = Open(level);
             log.WriteLine(Dump());
             for (int i = 0; i < 40 && GameManager.m_instance.state == GameManager.GAMESTATE.PLAYING; i++)
             {
-                string[] shot = Shooter.Next();
+                string[] shot = Shooter.Next(Shooter.AtShield);
                 run.Run(shot);
                 run.Run("wait 4");
                 log.WriteLine("shot " + i + ": " + shot[0] + " " + shot[2] + " -> target " + BubbleBoard.m_instatance.getTargetCount1() + " alive " + Play.Alive().Count + " state " + GameManager.m_instance.state + " moves " + BubbleBoard.m_instatance.getBallCount());
@@ -51,6 +51,16 @@ public class CreatureTests
         }
     }
 
+    // A shipped level open and playing (as Play.Level), with the extra-bubbles offer that comes after Morgana flew in
+    // declined too.
+    static GameRun Open(int level)
+    {
+        GameRun run = Play.Level(level);
+        if (BubbleBoard.m_instatance.m_mode == GlobalData.GameMode.HIT)
+            run.Run("wait 2", "call ExtraBubbleStartGameController.closePopup", "wait 1");
+        return run;
+    }
+
     string Dump()
     {
         var sb = new System.Text.StringBuilder();
@@ -61,6 +71,20 @@ public class CreatureTests
         }
         var board = BubbleBoard.m_instatance;
         sb.AppendLine("fired " + (board.firedBall ? Play.Fired.color : -99) + " waiting " + (board.waitBall ? Play.Waiting.color : -99) + " target " + board.getTargetCount1() + " state " + GameManager.m_instance.state);
+        sb.AppendLine(Fields(board, "state", "bubbleSwapping", "touchArea", "flyingBall", "iskillprocessed", "isOnFireBall", "m_morgana") + " eff " + (board.effball != null && board.effball.isEffectApllying));
+        return sb.ToString();
+    }
+
+    static string Fields(object o, params string[] names)
+    {
+        var sb = new System.Text.StringBuilder();
+        foreach (string n in names)
+        {
+            var f = o.GetType().GetField(n, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            object v = f == null ? "?" : f.GetValue(o);
+            if (v is UnityEngine.Object uo) v = uo ? uo.name + (v is Morgana m ? ":" + m.state : "") : "none";
+            sb.Append(n + "=" + v + " ");
+        }
         return sb.ToString();
     }
 }
@@ -80,8 +104,9 @@ static class Shooter
         float ceiling = BubbleBoard.m_instatance.topLine.transform.position.y;
         foreach (bool swap in new[] { false, true })
         {
-            Ball ball = swap ? Play.Waiting : Play.Fired;
-            if (ball == null) continue;
+            GameObject loaded = swap ? BubbleBoard.m_instatance.waitBall : BubbleBoard.m_instatance.firedBall;
+            if (!loaded) continue;
+            Ball ball = loaded.GetComponent<Ball>();
             for (float angle = 12f; angle <= 168f; angle += 1.5f)
             {
                 Bubble hit;
@@ -98,6 +123,13 @@ static class Shooter
         float a = bestAngle * Mathf.Deg2Rad;
         Vector2 at = new Vector2(0f, Launcher) + 3f * new Vector2(Mathf.Cos(a), Mathf.Sin(a));
         return new[] { bestSwap ? "touch 360 440" : "wait 0", "wait 0.5", Play.At(at.x, at.y) };
+    }
+
+    // HIT: a shield bubble Morgana is in, with a ball of her colour.
+    public static float AtShield(Bubble hit, int colour)
+    {
+        var morgana = hit.getEnemy() as Morgana;
+        return morgana != null && hit.getMorganaFill() && colour == morgana.getMorganaColor() ? 100f : 0f;
     }
 
     // Where the ball's centre stops: by the first bubble it comes within reach of, or at the ceiling.

@@ -89,9 +89,14 @@ public class GameFlowTests
         Assert.True(line.topLineParticle.transform.position.x > 3f);
         run.Run("wait 4");
 
-        // The morphing wand: the colour of the bubble picked goes, after the confirm, to another colour.
+        // The morphing wand: No gives it back; after Yes the colour of the bubble picked goes to another colour.
         Use(run, 6, "wait 1");
         Assert.Contains("UI/Popups/MorphingConfirm", run.Run("show"));
+        Assert.Equal(2, PlayerPrefs.GetInt("MorphingWand"));
+        run.Run("call StateController.ConfirmMorphingWand false", "wait 1");
+        Assert.Equal(3, PlayerPrefs.GetInt("MorphingWand"));
+        Assert.DoesNotContain("MorphingGlow", run.Run("show"));
+        Use(run, 6, "wait 1");
         int[] before = Play.Alive().Select(b => b.color).Distinct().ToArray();
         run.Run("call StateController.ConfirmMorphingWand true", "wait 1");
         int[] after = Play.Alive().Select(b => b.color).Distinct().ToArray();
@@ -138,8 +143,10 @@ public class GameFlowTests
         Assert.Contains("UI/Popups/PausePopup", run.Run("key escape", "wait 1", "show"));
         Assert.DoesNotContain("PausePopup", run.Run("key escape", "wait 1", "show"));
 
+        // Back from another app: paused.
+        Assert.Contains("UI/Popups/PausePopup", run.Run("focus 0", "wait 1", "focus 1", "wait 2", "show"));
         int lives = PlayerPrefs.GetInt("current_lives");
-        run.Run("call StateController.PauseOn", "wait 1", "call QuitLevelPopupController.OpenQuitLevelPopup", "wait 1");
+        run.Run("call QuitLevelPopupController.OpenQuitLevelPopup", "wait 1");
         Assert.Contains("UI/Popups/QuitLevelPopup", run.Run("show"));
         run.Run("call QuitLevelPopupController.QuitToMainMenu", "wait 3");
         Assert.Equal(VGSceneManager.LEVEL_SELECT_SCENE, SceneManager.GetActiveScene().name);
