@@ -111,6 +111,8 @@ static class Shooter
             {
                 Bubble hit;
                 Vector2 end = Follow(angle, alive, ceiling, out hit);
+                if (hit == null && BubbleBoard.m_instatance.isOnWheelMode())
+                    continue;   // the wheel has no ceiling: a ball that meets nothing is lost
                 float value = Value(end, ball.color, alive) + (worth != null && hit != null ? worth(hit, ball.color) : 0f) - (swap ? 0.01f : 0f);
                 if (value > best)
                 {
@@ -138,10 +140,16 @@ static class Shooter
         float a = angle * Mathf.Deg2Rad;
         Vector2 p = new Vector2(0f, Launcher), d = new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * 0.04f;
         hit = null;
+        int bounces = 0;
         for (int i = 0; i < 1000; i++)
         {
             p += d;
-            if (Mathf.Abs(p.x) > Wall) { d.x = -d.x; p.x = Mathf.Sign(p.x) * Wall; }
+            if (Mathf.Abs(p.x) > Wall)
+            {
+                if (++bounces > 1) return p;
+                d.x = -d.x;
+                p.x = Mathf.Sign(p.x) * Wall;
+            }
             if (p.y >= ceiling - R / 2f) return p;
             foreach (Bubble b in alive)
                 if (Vector2.Distance(p, b.transform.position) < Hit)
