@@ -37,7 +37,7 @@ namespace AudienceNetwork
 
         public void LoadAd()
         {
-            FanFrames.Later(() =>
+            StubEngine.Later(() =>
             {
                 if (disposed)
                 {

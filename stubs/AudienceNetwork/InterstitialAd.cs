@@ -31,7 +31,7 @@ namespace AudienceNetwork
 
         public void LoadAd()
         {
-            FanFrames.Later(() =>
+            StubEngine.Later(() =>
             {
                 if (disposed)
                 {
@@ -57,7 +57,7 @@ namespace AudienceNetwork
             {
                 InterstitialAdWillLogImpression();
             }
-            FanFrames.Later(() =>
+            StubEngine.Later(() =>
             {
                 if (InterstitialAdWillClose != null)
                 {

@@ -49,7 +49,7 @@ namespace AudienceNetwork
 
         public void LoadAd()
         {
-            FanFrames.Later(() =>
+            StubEngine.Later(() =>
             {
                 if (disposed)
                 {

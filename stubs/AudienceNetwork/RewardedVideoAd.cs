@@ -23,7 +23,7 @@ namespace AudienceNetwork
 
         public void LoadAd()
         {
-            FanFrames.Later(() =>
+            StubEngine.Later(() =>
             {
                 if (RewardedVideoAdDidLoad != null)
                 {

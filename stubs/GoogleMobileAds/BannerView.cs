@@ -29,7 +29,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            AdFrames.Later(() =>
+            StubEngine.Later(() =>
             {
                 if (Application.internetReachability == NetworkReachability.NotReachable)
                 {

@@ -27,7 +27,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            AdFrames.Later(() =>
+            StubEngine.Later(() =>
             {
                 if (destroyed)
                 {
@@ -58,7 +58,7 @@ namespace GoogleMobileAds.Api
             {
                 OnAdOpening(this, EventArgs.Empty);
             }
-            AdFrames.Later(() =>
+            StubEngine.Later(() =>
             {
                 if (OnAdClosed != null)
                 {

@@ -59,7 +59,7 @@ namespace GoogleMobileAds.Api
                 return;
             }
             loading = true;
-            AdFrames.Later(() =>
+            StubEngine.Later(() =>
             {
                 loading = false;
                 loaded = true;
@@ -91,7 +91,7 @@ namespace GoogleMobileAds.Api
             {
                 OnAdStarted(this, EventArgs.Empty);
             }
-            AdFrames.Later(() =>
+            StubEngine.Later(() =>
             {
                 Debug.Log("[ads] admob rewarded video watched to the end: " + adUnitId);
                 if (OnAdRewarded != null)

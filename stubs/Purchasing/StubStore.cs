@@ -65,7 +65,7 @@ namespace UnityEngine.Purchasing
             public void InitiatePurchase(Product product)
             {
                 Debug.Log("[iap] purchase asked: " + product.definition.id);
-                StoreFrames.Later(() =>
+                StubEngine.Later(() =>
                 {
                     if (Paid)
                     {
@@ -84,7 +84,7 @@ namespace UnityEngine.Purchasing
             public void FetchAdditionalProducts(HashSet<ProductDefinition> additionalProducts, Action successCallback, Action<InitializationFailureReason> failCallback)
             {
                 List<ProductDefinition> definitions = new List<ProductDefinition>(additionalProducts);
-                StoreFrames.Later(() =>
+                StubEngine.Later(() =>
                 {
                     foreach (ProductDefinition definition in definitions)
                     {
@@ -112,7 +112,7 @@ namespace UnityEngine.Purchasing
             // Nothing was ever paid for, so there is nothing to restore.
             public void RestoreTransactions(Action<bool> callback)
             {
-                StoreFrames.Later(() => callback(false));
+                StubEngine.Later(() => callback(false));
             }
         }
     }

@@ -9,7 +9,7 @@ namespace UnityEngine.Purchasing
         {
             List<ProductDefinition> definitions = new List<ProductDefinition>(builder.products);
             Debug.Log("[iap] store starting with " + definitions.Count + " products");
-            StoreFrames.Later(() =>
+            StubEngine.Later(() =>
             {
                 if (definitions.Count == 0)
                 {

@@ -21,7 +21,7 @@ namespace UnityEngine.Advertisements
                 return;
             }
             initialized = true;
-            UnityAdsFrames.Later(() => ready = true);
+            StubEngine.Later(() => ready = true);
         }
 
         public static bool IsReady()
@@ -44,7 +44,7 @@ namespace UnityEngine.Advertisements
             }
             ready = false;
             Debug.Log("[ads] unity video shown: " + placement);
-            UnityAdsFrames.Later(() =>
+            StubEngine.Later(() =>
             {
                 Debug.Log("[ads] unity video watched to the end: " + placement);
                 if (callback != null)
@@ -52,7 +52,7 @@ namespace UnityEngine.Advertisements
                     callback(ShowResult.Finished);
                 }
                 // The SDK caches the next ad by itself once one has played.
-                UnityAdsFrames.Later(() => ready = true);
+                StubEngine.Later(() => ready = true);
             });
         }
 

@@ -1,6 +1,5 @@
 // Stand-in for the Vungle plugin (global class Vungle): only the members the game calls; an ad is cached a frame after init, a played ad starts, is watched to the end a frame later, and the next one is cached the frame after that.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class Vungle
@@ -8,7 +7,6 @@ public static class Vungle
     private static bool initialized;
     private static bool available;
     private static bool hooked;
-    private static readonly List<Action> waiting = new List<Action>();
 
     public static event Action onAdStartedEvent;
 
@@ -28,7 +26,7 @@ public static class Vungle
             return;
         }
         initialized = true;
-        Later(Cache);
+        StubEngine.Later(Cache);
     }
 
     public static bool isAdvertAvailable()
@@ -48,7 +46,7 @@ public static class Vungle
         {
             onAdStartedEvent();
         }
-        Later(() =>
+        StubEngine.Later(() =>
         {
             Debug.Log("[ads] vungle video watched to the end");
             if (onAdFinishedEvent != null)
@@ -56,7 +54,7 @@ public static class Vungle
                 onAdFinishedEvent(new AdFinishedEventArgs { IsCompletedView = true });
             }
             // The SDK caches the next ad by itself once one has played.
-            Later(Cache);
+            StubEngine.Later(Cache);
         });
     }
 
@@ -69,33 +67,9 @@ public static class Vungle
         }
     }
 
-    // Runs an action once, on the first UpdateStep of a frame after the one it was asked in.
-    private static void Later(Action action)
-    {
-        int askedAt = Time.frameCount;
-        Action step = null;
-        step = () =>
-        {
-            if (Time.frameCount <= askedAt)
-            {
-                return;
-            }
-            StubEngine.UpdateStep -= step;
-            waiting.Remove(step);
-            action();
-        };
-        waiting.Add(step);
-        StubEngine.UpdateStep += step;
-    }
-
     // StubEngine.Reset: a fresh start of the game meets an SDK that is not set up yet.
     private static void Forget()
     {
-        foreach (Action step in waiting)
-        {
-            StubEngine.UpdateStep -= step;
-        }
-        waiting.Clear();
         initialized = false;
         available = false;
         onAdStartedEvent = null;

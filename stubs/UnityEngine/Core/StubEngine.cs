@@ -112,6 +112,24 @@ namespace UnityEngine
         /// <summary>Runs game code from outside the frame loop (the player's `call`, tests) as engine work on the
         /// main thread: task continuations it starts come back to the main-thread queue, and a scene load it asks
         /// for happens when it returns, as at the end of a frame.</summary>
+        /// <summary>Runs an action once, at the UpdateStep of the next frame (a plug-in's answer that comes a
+        /// frame after it was asked for). Reset drops what is still waiting.</summary>
+        internal static void Later(Action action)
+        {
+            int askedAt = Time.frameCount;
+            Action step = null;
+            step = () =>
+            {
+                if (Time.frameCount <= askedAt) return;
+                UpdateStep -= step;
+                waitingLater.Remove(step);
+                action();
+            };
+            waitingLater.Add(step);
+            UpdateStep += step;
+        }
+        static readonly List<Action> waitingLater = new List<Action>();
+
         public static void RunOnMain(Action action)
         {
             OnMain(() =>
@@ -288,6 +306,8 @@ namespace UnityEngine
             scheduler.Clear();
             pendingLoad = null;
             deferredWakes = null;
+            foreach (Action step in waitingLater) UpdateStep -= step;
+            waitingLater.Clear();
             asyncLoads.Clear();
             activeScene = default(UnityEngine.SceneManagement.Scene);
             ActiveHandle = 0;
