@@ -25,18 +25,18 @@ public static partial class Scenes
             if (shop.MoreHeartPopup == null)
                 shop.MoreHeartPopup = map.moreHeartPopup;
         }
-        Economy.MoreHearts(map.moreHeartPopup ??= Economy.Closed<MoreHeartPopupController>("MoreHearts", canvas));
-        Economy.BuyHearts(map.buyHeartPopup ??= Economy.Closed<BuyHeartPopupController>("BuyHearts", canvas));
-        Economy.DailyGift(map.dailyGiftController ??= Economy.Closed<DailyGiftPopupController>("DailyGift", canvas));
-        map.luckyWheelPage ??= Economy.Closed("LuckyWheel", canvas);
+        Economy.MoreHearts(map.moreHeartPopup ??= Closed<MoreHeartPopupController>("MoreHearts", canvas));
+        Economy.BuyHearts(map.buyHeartPopup ??= Closed<BuyHeartPopupController>("BuyHearts", canvas));
+        Economy.DailyGift(map.dailyGiftController ??= Closed<DailyGiftPopupController>("DailyGift", canvas));
+        map.luckyWheelPage ??= Closed("LuckyWheel", canvas, typeof(RectTransform));
         map.luckyWheelContent ??= Make("Content", map.luckyWheelPage.transform, typeof(RectTransform));
         if (map.luckyWheelContent.GetComponent<RectTransform>() == null)
             map.luckyWheelContent.AddComponent<RectTransform>();
         Economy.Wheel(map.luckyWheelUIManager ??= Make("Wheel", map.luckyWheelContent.transform, typeof(FortuneWheelManager)).GetComponent<FortuneWheelManager>());
-        Economy.Quests(map.questPopupController ??= Economy.Closed<QuestController>("Quests", canvas));
-        Economy.Potions(map.potionController ??= Economy.Closed<PotionController>("Potions", canvas));
-        Economy.SaleOff(map.saleOffPopup ??= Economy.Closed<SaleOffPopupController>("SaleOff", canvas));
-        Economy.Rating(map.ratingGameController ??= Economy.Closed<RatingGameController>("Rating", canvas));
+        Economy.Quests(map.questPopupController ??= Closed<QuestController>("Quests", canvas));
+        Economy.Potions(map.potionController ??= Closed<PotionController>("Potions", canvas));
+        Economy.SaleOff(map.saleOffPopup ??= Closed<SaleOffPopupController>("SaleOff", canvas));
+        Economy.Rating(map.ratingGameController ??= Closed<RatingGameController>("Rating", canvas));
         var tutorial = UnityEngine.Object.FindObjectOfType<MapTutorialController>();
         if (tutorial != null)
             Economy.Tutorials(tutorial);
@@ -49,7 +49,7 @@ public static partial class Scenes
         if (shop != null)
         {
             Economy.Shop(shop);
-            shop.MoreHeartPopup ??= Economy.Closed<MoreHeartPopupController>("MoreHearts", shop.transform);
+            shop.MoreHeartPopup ??= Closed<MoreHeartPopupController>("MoreHearts", shop.transform);
             Economy.MoreHearts(shop.MoreHeartPopup);
         }
         var aim = UnityEngine.Object.FindObjectOfType<GiftController>();
@@ -103,12 +103,12 @@ public static partial class Scenes
             Transform t = shop.transform;
             if (shop.coinNumbers == null || shop.coinNumbers.Length == 0)
                 shop.coinNumbers = new[] { Label("Coins", t) };
-            shop.bg ??= Closed("ShopBackground", t);
-            shop.giftBg ??= Closed("GiftBackground", t);
-            shop.tapToOpenImg ??= Closed("TapToOpen", t);
-            shop.waitDialog ??= Closed("Wait", t);
-            shop.connectFailed ??= Closed("ConnectFailed", t);
-            shop.AimBoosterPopup ??= Closed("AimBooster", t);
+            shop.bg ??= Closed("ShopBackground", t, typeof(RectTransform));
+            shop.giftBg ??= Closed("GiftBackground", t, typeof(RectTransform));
+            shop.tapToOpenImg ??= Closed("TapToOpen", t, typeof(RectTransform));
+            shop.waitDialog ??= Closed("Wait", t, typeof(RectTransform));
+            shop.connectFailed ??= Closed("ConnectFailed", t, typeof(RectTransform));
+            shop.AimBoosterPopup ??= Closed("AimBooster", t, typeof(RectTransform));
             CoinShop(shop.buyCoinController ??= Closed<BuyCoinController>("BuyCoin", t));
             shop.BuyCoin ??= shop.buyCoinController.gameObject;
             ClaimCoins(shop.claimCoinPopup ??= Closed<ClaimCoinPopupController>("ClaimCoin", t));
@@ -121,7 +121,7 @@ public static partial class Scenes
         {
             Transform t = coins.transform;
             coins.animCurve ??= Curve();
-            coins.popupBG ??= Closed("PopupBackground", t);
+            coins.popupBG ??= Closed("PopupBackground", t, typeof(RectTransform));
             coins.backgroundBG ??= Make("Frame", t, typeof(RectTransform));
             Transform frame = coins.backgroundBG.transform;
             coins.titleBG ??= Make("Title", frame, typeof(RectTransform));
@@ -163,9 +163,9 @@ public static partial class Scenes
             Transform t = claim.transform;
             claim.animCurve ??= Curve();
             claim.coinNumberTxt ??= Label("Amount", t);
-            claim.coinEffect ??= Closed("CoinEffect", t);
+            claim.coinEffect ??= Closed("CoinEffect", t, typeof(RectTransform));
             claim.coinEffectTarget ??= Make("CoinEffectTarget", t, typeof(RectTransform)).transform;
-            claim.backgroundBG ??= Closed("ClaimBackground", t.parent);
+            claim.backgroundBG ??= Closed("ClaimBackground", t.parent, typeof(RectTransform));
         }
 
         static void DoubleCoins(DoubleCoinPopupController twice)
@@ -177,17 +177,17 @@ public static partial class Scenes
             twice.txtDoubleNumGift ??= Label("DoubleReward", t);
             twice.imgGift ??= Picture("RewardIcon", t);
             twice.imgDoubleGift ??= Picture("DoubleRewardIcon", t);
-            twice.coinEffect ??= Closed("CoinEffect", t);
+            twice.coinEffect ??= Closed("CoinEffect", t, typeof(RectTransform));
             twice.coinEffectTarget ??= Make("CoinEffectTarget", t, typeof(RectTransform)).transform;
-            twice.backgroundBG ??= Closed("DoubleBackground", t.parent);
+            twice.backgroundBG ??= Closed("DoubleBackground", t.parent, typeof(RectTransform));
         }
 
         // The aim booster offer in game: for coins or by video, and its close button.
         internal static void AimBooster(GiftController offer)
         {
-            offer.giftPopup ??= Closed("AimBoosterGift", offer.transform);
+            offer.giftPopup ??= Closed("AimBoosterGift", offer.transform, typeof(RectTransform));
             Transform t = offer.giftPopup.transform;
-            offer.bg ??= Closed("Background", offer.transform);
+            offer.bg ??= Closed("Background", offer.transform, typeof(RectTransform));
             offer.btnEnableGiftClick ??= Make("GiftButton", offer.transform, typeof(RectTransform), typeof(Button));
             offer.btnDisableGiftClick ??= Make("GiftButtonOff", offer.transform, typeof(RectTransform), typeof(Button));
             offer.animCurve ??= Curve();
@@ -206,7 +206,7 @@ public static partial class Scenes
         {
             Transform t = hearts.transform;
             hearts.animCurve ??= Curve();
-            hearts.backgroundBG ??= Closed("Background", t);
+            hearts.backgroundBG ??= Closed("Background", t, typeof(RectTransform));
             hearts.iconHeartAvailable ??= new Sprite { name = "HeartAvailable" };
             hearts.iconHeartNotAvailable ??= new Sprite { name = "HeartNotAvailable" };
             hearts.timeRemaining ??= Label("TimeLeft", t);
@@ -226,7 +226,7 @@ public static partial class Scenes
         {
             Transform t = hearts.transform;
             hearts.animCurve ??= Curve();
-            hearts.backgroundBG ??= Closed("Background", t);
+            hearts.backgroundBG ??= Closed("Background", t, typeof(RectTransform));
             hearts.expandHeartItem ??= HeartItem("ExpandHearts", t, IAPController.EXPANDLIVES);
             hearts.maxHeartItem ??= HeartItem("UnlimitedHearts", t, IAPController.UNLIMITEDLIVESALLTIME);
         }
@@ -245,11 +245,11 @@ public static partial class Scenes
         {
             Transform t = daily.transform;
             daily.animCurve ??= Curve();
-            daily.backgroundBG ??= Closed("Background", t);
+            daily.backgroundBG ??= Closed("Background", t, typeof(RectTransform));
             daily.countdownTimeObj ??= Make("Countdown", t, typeof(RectTransform));
             daily.timeCountdownTxt ??= Label("Time", daily.countdownTimeObj.transform);
             daily.notificationToggle ??= Make("Reminder", t, typeof(RectTransform), typeof(Toggle)).GetComponent<Toggle>();
-            daily.handObj ??= Closed("Hand", t).transform;
+            daily.handObj ??= Closed("Hand", t, typeof(RectTransform)).transform;
             daily.listItems ??= Make("Days", t, typeof(RectTransform), typeof(ScrollRect)).GetComponent<ScrollRect>();
             daily.listItems.content ??= Make("Content", daily.listItems.transform, typeof(RectTransform)).GetComponent<RectTransform>();
             daily.contrainerList ??= daily.listItems.content;
@@ -290,7 +290,7 @@ public static partial class Scenes
             wheel.wheelCircleBorder ??= Picture("Border", t);
             wheel.nextSpinTimeTxt ??= Label("NextSpin", t);
             wheel.notificationToggle ??= Make("Reminder", t, typeof(RectTransform), typeof(Toggle)).GetComponent<Toggle>();
-            wheel.hand ??= Closed("Hand", t);
+            wheel.hand ??= Closed("Hand", t, typeof(RectTransform));
             if (wheel.wheelGifts == null || wheel.wheelGifts.Count == 0)
             {
                 wheel.wheelGifts = new System.Collections.Generic.List<WheelGiftItemUI>();
@@ -310,12 +310,12 @@ public static partial class Scenes
         {
             Transform t = quests.transform;
             quests.animCurve ??= Curve();
-            quests.popupBG ??= Closed("PopupBackground", t);
+            quests.popupBG ??= Closed("PopupBackground", t, typeof(RectTransform));
             quests.backgroundBG ??= Make("Frame", t, typeof(RectTransform));
             quests.titleBG ??= Make("Title", quests.backgroundBG.transform, typeof(RectTransform));
             quests.titleText ??= Make("TitleText", quests.backgroundBG.transform, typeof(RectTransform));
             quests.loadingTxt ??= Make("Loading", quests.backgroundBG.transform, typeof(RectTransform));
-            quests.handObj ??= Closed("Hand", t).transform;
+            quests.handObj ??= Closed("Hand", t, typeof(RectTransform)).transform;
             if (quests.questBubbleIcons == null || quests.questBubbleIcons.Length < 6)
                 quests.questBubbleIcons = Sprites("QuestBubble", 6);
             if (quests.questItemsContainer == null || quests.questItems == null || quests.questItems.Length == 0)
@@ -357,7 +357,7 @@ public static partial class Scenes
             potions.animCurve ??= Curve();
             if (potions.rewards == null || potions.rewards.Length < 6)
                 potions.rewards = Sprites("PotionReward", 6);
-            potions.popupBG ??= Closed("PopupBackground", t);
+            potions.popupBG ??= Closed("PopupBackground", t, typeof(RectTransform));
             potions.backgroundBG ??= Make("Frame", t, typeof(RectTransform));
             if (potions.backgroundBG.GetComponent<RectTransform>() == null)
                 potions.backgroundBG.AddComponent<RectTransform>();
@@ -365,7 +365,7 @@ public static partial class Scenes
             potions.titleBG ??= Make("Title", frame, typeof(RectTransform));
             potions.titleText ??= Make("TitleText", frame, typeof(RectTransform));
             potions.blanceBtn ??= Make("Balance", frame, typeof(RectTransform), typeof(Button));
-            potions.loadingTxt ??= Closed("Loading", frame);
+            potions.loadingTxt ??= Closed("Loading", frame, typeof(RectTransform));
             potions.currentPotion ??= Make("Current", frame, typeof(RectTransform));
             Transform current = potions.currentPotion.transform;
             potions.nothing ??= Make("Nothing", current, typeof(RectTransform));
@@ -383,14 +383,14 @@ public static partial class Scenes
             }
             if (potions.balancePopup == null || potions.itemsCount == null || potions.itemsCount.Length < 4)
             {
-                potions.balancePopup ??= Closed("BalancePopup", t);
+                potions.balancePopup ??= Closed("BalancePopup", t, typeof(RectTransform));
                 string[] collected = { "Blue", "Red", "Yellow", "Star" };
                 potions.itemsCount = new Text[collected.Length];
                 for (int i = 0; i < collected.Length; i++)
                     potions.itemsCount[i] = Label(collected[i], potions.balancePopup.transform);
             }
-            potions.waitingPopup ??= Closed("Waiting", t);
-            potions.connectFailPopup ??= Closed("ConnectFailed", t);
+            potions.waitingPopup ??= Closed("Waiting", t, typeof(RectTransform));
+            potions.connectFailPopup ??= Closed("ConnectFailed", t, typeof(RectTransform));
             potions.potionInWorkingPopup ??= Brewing("InWorking", t, true).gameObject;
             if (potions.notEnoughBubbles == null)
             {
@@ -408,7 +408,7 @@ public static partial class Scenes
         // panel's script for the reward, so its other parts are there, closed.
         static PotionInProgress Shortfall(Transform parent)
         {
-            GameObject panel = Closed("NotEnough", parent);
+            GameObject panel = Closed("NotEnough", parent, typeof(RectTransform));
             var shortfall = panel.AddComponent<PotionInProgress>();
             Transform t = panel.transform;
             shortfall.rewardIcon = Picture("RewardIcon", t);
@@ -417,7 +417,7 @@ public static partial class Scenes
             Label("Text", shortfall.btnWatchVideo.transform).text = "Watch";
             shortfall.btnBuy = Make("Buy", t, typeof(RectTransform), typeof(Button));
             Label("Text", shortfall.btnBuy.transform).text = "Buy";
-            GameObject unused = Closed("Brewing", t);
+            GameObject unused = Closed("Brewing", t, typeof(RectTransform));
             shortfall.title = shortfall.description = shortfall.tileText = shortfall.timeDisplay = Label("Text", unused.transform);
             shortfall.progressBar = Picture("Progress", unused.transform);
             shortfall.btnClaim = shortfall.handClaim = unused;
@@ -434,7 +434,7 @@ public static partial class Scenes
             potion.time = Label("Time", t);
             potion.giftItem = Picture("RewardIcon", t);
             potion.gift = Label("Reward", t);
-            potion.hand = Closed("Hand", t);
+            potion.hand = Closed("Hand", t, typeof(RectTransform));
             return potion;
         }
 
@@ -459,7 +459,7 @@ public static partial class Scenes
             brewing.btnBuy = Make("Buy", t, typeof(RectTransform), typeof(Button));
             Label("Text", brewing.btnBuy.transform);
             brewing.btnClaim = Make("Claim", t, typeof(RectTransform), typeof(Button));
-            brewing.handClaim = Closed("Hand", t);
+            brewing.handClaim = Closed("Hand", t, typeof(RectTransform));
             return brewing;
         }
 
@@ -468,7 +468,7 @@ public static partial class Scenes
         {
             Transform t = sale.transform;
             sale.animCurve ??= Curve();
-            sale.backgroundBG ??= Closed("Background", t);
+            sale.backgroundBG ??= Closed("Background", t, typeof(RectTransform));
             sale.saleOffPopupBG ??= Picture("Picture", t);
             sale.saleOffTime ??= Label("Time", t);
             sale.saleOffBtnTxt ??= Label("Price", Make("Buy", t, typeof(RectTransform), typeof(Button)).transform);
@@ -479,8 +479,8 @@ public static partial class Scenes
         {
             Transform t = rating.transform;
             rating.ratingPopup ??= Make("Stars", t, typeof(RectTransform));
-            rating.feedBackPopup ??= Closed("Feedback", t);
-            rating.background ??= Closed("Background", t.parent);
+            rating.feedBackPopup ??= Closed("Feedback", t, typeof(RectTransform));
+            rating.background ??= Closed("Background", t.parent, typeof(RectTransform));
         }
 
         // The potion and quest tutorials: one step a tap (potion: open, brew, claim; quest: open,
@@ -510,28 +510,6 @@ public static partial class Scenes
         internal static AnimationCurve Curve()
         {
             return AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
-        }
-
-        internal static Text Label(string name, Transform parent)
-        {
-            return Make(name, parent, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
-        }
-
-        internal static Image Picture(string name, Transform parent)
-        {
-            return Make(name, parent, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-        }
-
-        internal static GameObject Closed(string name, Transform parent)
-        {
-            GameObject go = Make(name, parent, typeof(RectTransform));
-            go.SetActive(false);
-            return go;
-        }
-
-        internal static T Closed<T>(string name, Transform parent) where T : Component
-        {
-            return Closed(name, parent).AddComponent<T>();
         }
 
         internal static Sprite[] Sprites(string name, int count)

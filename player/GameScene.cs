@@ -69,8 +69,8 @@ public static partial class Scenes
         game.directArrow = Make("DirectArrow", board.bottomBar.transform);
 
         // The booster being readied (its sparkle and the flash behind it).
-        board.activeItem = Board.Closed("ActiveBooster", boardObject.transform, typeof(ParticleSystem));
-        board.bgItem = Board.Closed("BoosterFlash", boardObject.transform, typeof(SpriteRenderer));
+        board.activeItem = Closed("ActiveBooster", boardObject.transform, typeof(ParticleSystem));
+        board.bgItem = Closed("BoosterFlash", boardObject.transform, typeof(SpriteRenderer));
 
         // The aiming line, from the launcher.
         var line = Make("DrawLine", null, typeof(DrawLine)).GetComponent<DrawLine>();
@@ -94,15 +94,15 @@ public static partial class Scenes
         Transform top = Make("TopBar", ui, typeof(RectTransform)).transform;
         game.topbar1 = top.gameObject;
         game.topbar2 = Make("TopBar2", ui, typeof(RectTransform));
-        game.tartget = Board.Label("Target", top);
-        game.scoretxt = Board.Label("Score", top);
-        game.levltxt = Board.Label("Level", top);
+        game.tartget = Label("Target", top);
+        game.scoretxt = Label("Score", top);
+        game.levltxt = Label("Level", top);
         game.targetPos = top;
         string[] modes = Enum.GetNames(typeof(GlobalData.GameMode));
         game.IconTargets = new GameObject[modes.Length];
         for (int i = 0; i < modes.Length; i++)
-            game.IconTargets[i] = Board.Closed(modes[i] + "Goal", top);
-        game.LightOnTarget = Board.Closed("LightOnTarget", top, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+            game.IconTargets[i] = Closed(modes[i] + "Goal", top);
+        game.LightOnTarget = Closed("LightOnTarget", top, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         game.Starbar = Make("StarBar", top, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
         game.Starbar.fillAmount = 0f;
         game.StarTargetFlags = new GameObject[3];
@@ -111,13 +111,13 @@ public static partial class Scenes
         for (int i = 0; i < 3; i++)
         {
             game.StarTargetFlags[i] = Make("StarFlag" + (i + 1), game.Starbar.transform, typeof(RectTransform));
-            Board.Closed("Star", game.StarTargetFlags[i].transform);
-            game.EffectStar[i] = Board.Closed("EffectStar" + (i + 1), top);
-            game.StarDisplay[i] = Board.Closed("StarDisplay" + (i + 1), top);
+            Closed("Star", game.StarTargetFlags[i].transform);
+            game.EffectStar[i] = Closed("EffectStar" + (i + 1), top);
+            game.StarDisplay[i] = Closed("StarDisplay" + (i + 1), top);
         }
-        game.FirstBubbleEffect = Board.Closed("FirstBubbleEffect", boardObject.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        game.FirstBubbleEffect = Closed("FirstBubbleEffect", boardObject.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         game.LightBubble2 = Make("LightBubble", boardObject.transform);
-        game.winBg = Board.Closed("WinBackground", null);
+        game.winBg = Closed("WinBackground", null);
         Make("Sky", game.winBg.transform);
         Make("Curtain", game.winBg.transform, typeof(RectTransform), typeof(Image));
         game.bg1 = Make("Background", null);
@@ -128,7 +128,7 @@ public static partial class Scenes
         foreach (CoinManager.BoosterType kind in new[] { CoinManager.BoosterType.RAINBOW, CoinManager.BoosterType.FIREBUBBLE,
                      CoinManager.BoosterType.LAVA, CoinManager.BoosterType.SUPERAIM, CoinManager.BoosterType.FAIRY,
                      CoinManager.BoosterType.MORPHING_WAND, CoinManager.BoosterType._10EXTRAL })
-            board.boosters.Add(Board.Booster(kind, boosterBar));
+            board.boosters.Add(Booster(kind, boosterBar));
         board.boosterRainbow = board.boosters[0];
         board.boosterFireball = board.boosters[1];
         board.boosterLava = board.boosters[2];
@@ -136,40 +136,40 @@ public static partial class Scenes
         // The tutorial hint and the help clip.
         var tutorial = Make("Tutorial", ui, typeof(RectTransform), typeof(TutorialController)).GetComponent<TutorialController>();
         game.tutorial = tutorial;
-        tutorial.PopupTutorial = Board.Closed("PopupTutorial", tutorial.transform);
-        tutorial.text_tutorial = Board.Label("Text", tutorial.PopupTutorial.transform);
+        tutorial.PopupTutorial = Closed("PopupTutorial", tutorial.transform);
+        tutorial.text_tutorial = Label("Text", tutorial.PopupTutorial.transform);
         tutorial.Image_tutorial = Make("Image", tutorial.PopupTutorial.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
         tutorial.Frametutorial = Make("Frame", tutorial.PopupTutorial.transform, typeof(RectTransform), typeof(Image));
         tutorial.Frame_tutorial = tutorial.Frametutorial.GetComponent<Image>();
-        var help = Board.Closed("HelpClip", ui, typeof(HelpClip)).GetComponent<HelpClip>();
+        var help = Closed("HelpClip", ui, typeof(HelpClip)).GetComponent<HelpClip>();
         board.help = help;
         help.frames = new[] { Make("Frame1", help.transform), Make("Frame2", help.transform) };
-        help.giftname = Board.Label("GiftName", help.transform);
+        help.giftname = Label("GiftName", help.transform);
 
         // StateController: the goal banner, the pause button and the popups.
         Transform popups = Make("Popups", ui, typeof(RectTransform)).transform;
         var state = Make("StateController", ui, typeof(RectTransform), typeof(StateController)).GetComponent<StateController>();
-        state.popupBackEnd = Board.Closed("PopupBackground", popups);
+        state.popupBackEnd = Closed("PopupBackground", popups);
         state.pausebtn = Make("PauseButton", top, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
-        state.GoalPopups = Board.Closed("GoalBanner", popups);
+        state.GoalPopups = Closed("GoalBanner", popups);
         // By the code's index: 0 CLASSIC, 1 WHEEL, 2 TIMED, 3 HIT.
         string[] goals = { "ClearTheTop", "FreeTheGhost", "SaveTheAnimals", "DefeatMorgana" };
         state.TargetText = new GameObject[goals.Length];
         for (int i = 0; i < goals.Length; i++)
-            state.TargetText[i] = Board.Closed(goals[i], state.GoalPopups.transform);
-        state.rateMenu = Board.Closed("RateMenu", popups);
-        state.morphingConfirm = Board.Closed("MorphingConfirm", popups);
-        state.DailyTaskComplete = Board.Closed("DailyTaskComplete", popups, typeof(RectTransform));
+            state.TargetText[i] = Closed(goals[i], state.GoalPopups.transform);
+        state.rateMenu = Closed("RateMenu", popups);
+        state.morphingConfirm = Closed("MorphingConfirm", popups);
+        state.DailyTaskComplete = Closed("DailyTaskComplete", popups, typeof(RectTransform));
         state.completePopupController = Board.CompletePopup(popups, game);
         state.completed = state.completePopupController.gameObject;
         state.gameoverPopupController = Board.GameOverPopup(popups, game);
         state.gameover = state.gameoverPopupController.gameObject;
-        state.pausePopupController = Board.Closed("PausePopup", popups, typeof(PausePopupController)).GetComponent<PausePopupController>();
+        state.pausePopupController = Closed("PausePopup", popups, typeof(PausePopupController)).GetComponent<PausePopupController>();
         state.pausePopupController.popup = Make("Panel", state.pausePopupController.transform, typeof(RectTransform));
-        state.goalText_gamescene = Board.Label("Goal", top);
-        var quit = Board.Closed("QuitLevelPopup", popups, typeof(QuitLevelPopupController)).GetComponent<QuitLevelPopupController>();
+        state.goalText_gamescene = Label("Goal", top);
+        var quit = Closed("QuitLevelPopup", popups, typeof(QuitLevelPopupController)).GetComponent<QuitLevelPopupController>();
         quit.animCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
-        quit.backgroundBG = Board.Closed("Background", popups);
+        quit.backgroundBG = Closed("Background", popups);
         quit.enableLife = Make("Hearts", quit.transform);
         quit.disableLife = Make("NoHearts", quit.transform);
 
@@ -180,28 +180,28 @@ public static partial class Scenes
         cart.levelSelectController = new LevelSelectController();
         cart.potions = new PotionController();
         cart.quest = new QuestController();
-        cart.bg = Board.Closed("Backdrop", popups);
-        cart.giftBg = Board.Closed("GiftBackdrop", popups);
-        cart.waitDialog = Board.Closed("Wait", popups);
-        cart.connectFailed = Board.Closed("ConnectFailed", popups);
-        cart.AimBoosterPopup = Board.Closed("AimBooster", popups);
-        cart.coinNumbers = new[] { Board.Label("Coins", top) };
-        cart.BuyBoosterPopup = Board.Closed("BuyBooster", popups, typeof(BuyBoosterController));
+        cart.bg = Closed("Backdrop", popups);
+        cart.giftBg = Closed("GiftBackdrop", popups);
+        cart.waitDialog = Closed("Wait", popups);
+        cart.connectFailed = Closed("ConnectFailed", popups);
+        cart.AimBoosterPopup = Closed("AimBooster", popups);
+        cart.coinNumbers = new[] { Label("Coins", top) };
+        cart.BuyBoosterPopup = Closed("BuyBooster", popups, typeof(BuyBoosterController));
         var buyBooster = cart.BuyBoosterPopup.GetComponent<BuyBoosterController>();
         buyBooster.itemPrices = new Text[3];
         buyBooster.itemTotal = new Text[3];
         for (int i = 0; i < 3; i++)
         {
-            buyBooster.itemPrices[i] = Board.Label("Price" + (i + 1), cart.BuyBoosterPopup.transform);
-            buyBooster.itemTotal[i] = Board.Label("Count" + (i + 1), cart.BuyBoosterPopup.transform);
+            buyBooster.itemPrices[i] = Label("Price" + (i + 1), cart.BuyBoosterPopup.transform);
+            buyBooster.itemTotal[i] = Label("Count" + (i + 1), cart.BuyBoosterPopup.transform);
         }
         cart._icon = Make("Icon", cart.BuyBoosterPopup.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-        cart._desc = Board.Label("Description", cart.BuyBoosterPopup.transform);
+        cart._desc = Label("Description", cart.BuyBoosterPopup.transform);
         cart.outOffMoveController = Board.OutOfMovesPopup(popups, cart.bg);
         cart.extraBubbleStartGameController = Board.ExtraBubblesPopup(popups, cart.bg);
         var gift = Make("GiftController", ui, typeof(RectTransform), typeof(GiftController)).GetComponent<GiftController>();
         gift.bg = cart.bg;
-        gift.giftPopup = Board.Closed("AimBoosterGift", popups);
+        gift.giftPopup = Closed("AimBoosterGift", popups);
         gift.btnEnableGiftClick = Make("GiftButton", top, typeof(RectTransform), typeof(Button));
         gift.btnDisableGiftClick = Make("GiftButtonOff", top, typeof(RectTransform), typeof(Button));
         gift.animCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
@@ -212,24 +212,12 @@ public static partial class Scenes
     {
         const float Radius = 7.2f / 11f;
 
-        internal static GameObject Closed(string name, Transform parent, params Type[] components)
-        {
-            GameObject go = Make(name, parent, components);
-            go.SetActive(false);
-            return go;
-        }
-
         // A reference the scene leaves empty (None): an object that is gone, so the code's null checks see none.
         internal static GameObject None()
         {
             var none = new GameObject("None");
             UnityEngine.Object.DestroyImmediate(none);
             return none;
-        }
-
-        internal static Text Label(string name, Transform parent)
-        {
-            return Make(name, parent, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
         }
 
         internal static Texture[] Textures(string name, int count)
@@ -410,22 +398,6 @@ public static partial class Scenes
                 if (id == Const.ANIMATION_GEARRABBIT)
                     anim.AddComponent<RabbitGear>();
             };
-        }
-
-        internal static BoosterItem Booster(CoinManager.BoosterType kind, Transform parent)
-        {
-            var item = Make(kind.ToString().TrimStart('_'), parent, typeof(RectTransform), typeof(Button), typeof(BoosterItem)).GetComponent<BoosterItem>();
-            item.type = kind;
-            item.activeObject = Make("Active", item.transform, typeof(RectTransform));
-            item.lockObject = Make("Locked", item.transform, typeof(RectTransform), typeof(Button));
-            item.count = Label("Count", item.activeObject.transform);
-            item.num = Make("Number", item.activeObject.transform, typeof(RectTransform));
-            item.plus = Make("Plus", item.activeObject.transform, typeof(RectTransform));
-            item.tick = Closed("Tick", item.activeObject.transform, typeof(RectTransform));
-            item.price = Label("Price", item.transform);
-            item.desc = Label("Description", item.transform);
-            item.activeSprite = new Sprite { name = kind.ToString() };
-            return item;
         }
 
         internal static CompletePopupController CompletePopup(Transform parent, GameManager game)

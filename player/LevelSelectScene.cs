@@ -56,22 +56,22 @@ public static partial class Scenes
         map.btFreeCoin = Make("FreeCoinButton", canvas, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
         map.btnShop = Make("ShopButton", canvas, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
         map.btnLevelAds = Make("LevelAdsButton", canvas, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
-        map.FreeCoinRemainCoinText = MapParts.Label("Coins", canvas);
+        map.FreeCoinRemainCoinText = Label("Coins", canvas);
         map.livesCount = Make("Lives", canvas, typeof(RectTransform));
-        map.currentLivesTxt = MapParts.Label("Count", map.livesCount.transform);
-        map.livesTimmerTxt = MapParts.Label("Timer", map.livesCount.transform);
+        map.currentLivesTxt = Label("Count", map.livesCount.transform);
+        map.livesTimmerTxt = Label("Timer", map.livesCount.transform);
         map.openBuyLiveBtn = Make("BuyLives", map.livesCount.transform, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
         map.questNotifyObj = Make("QuestBadge", canvas, typeof(RectTransform));
-        map.questNotifyNumber = MapParts.Label("Number", map.questNotifyObj.transform);
+        map.questNotifyNumber = Label("Number", map.questNotifyObj.transform);
         map.potionNotifyObj = Make("PotionBadge", canvas, typeof(RectTransform));
-        map.potionNotifyNumber = MapParts.Label("Number", map.potionNotifyObj.transform);
+        map.potionNotifyNumber = Label("Number", map.potionNotifyObj.transform);
         GameObject wheelButton = Make("LuckyWheelButton", canvas, typeof(RectTransform));
-        map.luckyWheelTime = MapParts.Label("Time", wheelButton.transform);
+        map.luckyWheelTime = Label("Time", wheelButton.transform);
         map.spinNowText = Make("SpinNow", wheelButton.transform, typeof(RectTransform));
         map.mapSaleOffBtn = Make("SaleOffButton", canvas, typeof(RectTransform));
         map.mapSaleOffIcon = Make("Icon", map.mapSaleOffBtn.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
         map.mapSaleOffIcon.gameObject.SetActive(false);
-        map.mapSaleOffText = MapParts.Label("Time", map.mapSaleOffBtn.transform);
+        map.mapSaleOffText = Label("Time", map.mapSaleOffBtn.transform);
         map.FadeInScene = Make("FadeInScene", canvas, typeof(RectTransform), typeof(Animation));
         map.loadingBg = Make("LoadingBg", canvas, typeof(RectTransform));
         map.loadingBg.SetActive(false);
@@ -81,9 +81,9 @@ public static partial class Scenes
         var confirm = dialog.GetComponent<ConfirmPlayPopupController>();
         map.ConfirmPlayMenu = dialog;
         map.ConfirmPlayPopup = Make("Popup", dialog.transform, typeof(RectTransform));
-        map.LevelText = MapParts.Label("Level", dialog.transform);
-        map.goalText = MapParts.Label("Goal", dialog.transform);
-        map.PlayDialogRemailCoinText = MapParts.Label("Coins", dialog.transform);
+        map.LevelText = Label("Level", dialog.transform);
+        map.goalText = Label("Goal", dialog.transform);
+        map.PlayDialogRemailCoinText = Label("Coins", dialog.transform);
         map.imageMode = new Image[4];
         string[] goals = { "ClassicGoal", "HitGoal", "SaveGoal", "WheelGoal" };
         for (int i = 0; i < goals.Length; i++)
@@ -97,12 +97,12 @@ public static partial class Scenes
         confirm.boosters = new GameObject[kinds.Length];
         for (int i = 0; i < kinds.Length; i++)
         {
-            map.boosters[i] = MapParts.Booster(kinds[i], dialog.transform);
+            map.boosters[i] = Booster(kinds[i], dialog.transform);
             confirm.boosters[i] = map.boosters[i].gameObject;
         }
         map.PlayButton = Make("Play", dialog.transform, typeof(RectTransform), typeof(Button), typeof(Animator)).GetComponent<Button>();
         confirm.playBtn = map.PlayButton.gameObject;
-        confirm.levelRewardTxt = MapParts.Label("Reward", dialog.transform);
+        confirm.levelRewardTxt = Label("Reward", dialog.transform);
         confirm.animCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
         dialog.SetActive(false);
 
@@ -122,61 +122,61 @@ public static partial class Scenes
             item.AddComponent<Button>();
             var ui = item.AddComponent<ChapterItemUI>();
             ui.chapterIcon = Make("Icon", item.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-            ui.chapterLevel = MapParts.Label("Levels", item.transform);
+            ui.chapterLevel = Label("Levels", item.transform);
         });
         chapters.SetActive(false);
 
         // The popups the map opens, closed.
         var shop = map.shop = shopObject.GetComponent<CartController>();
-        shop.bg = MapParts.Closed("ShopBackground", shopObject.transform);
-        shop.giftBg = MapParts.Closed("GiftBackground", shopObject.transform);
-        shop.tapToOpenImg = MapParts.Closed("TapToOpen", shopObject.transform);
-        shop.waitDialog = MapParts.Closed("Wait", shopObject.transform);
-        shop.connectFailed = MapParts.Closed("ConnectFailed", shopObject.transform);
-        shop.AimBoosterPopup = MapParts.Closed("AimBooster", shopObject.transform);
+        shop.bg = Closed("ShopBackground", shopObject.transform, typeof(RectTransform));
+        shop.giftBg = Closed("GiftBackground", shopObject.transform, typeof(RectTransform));
+        shop.tapToOpenImg = Closed("TapToOpen", shopObject.transform, typeof(RectTransform));
+        shop.waitDialog = Closed("Wait", shopObject.transform, typeof(RectTransform));
+        shop.connectFailed = Closed("ConnectFailed", shopObject.transform, typeof(RectTransform));
+        shop.AimBoosterPopup = Closed("AimBooster", shopObject.transform, typeof(RectTransform));
         shop.BuyBoosterPopup = MapParts.BuyBoosterPopup(shopObject.transform);
         shop._icon = Make("Icon", shop.BuyBoosterPopup.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-        shop._desc = MapParts.Label("Description", shop.BuyBoosterPopup.transform);
-        shop.buyCoinController = MapParts.Closed<BuyCoinController>("BuyCoin", shopObject.transform);
+        shop._desc = Label("Description", shop.BuyBoosterPopup.transform);
+        shop.buyCoinController = Closed<BuyCoinController>("BuyCoin", shopObject.transform);
         shop.BuyCoin = shop.buyCoinController.gameObject;
-        shop.claimCoinPopup = MapParts.Closed<ClaimCoinPopupController>("ClaimCoin", shopObject.transform);
-        shop.doubleCoinPopup = MapParts.Closed<DoubleCoinPopupController>("DoubleCoin", shopObject.transform);
-        shop.outOffMoveController = MapParts.Closed<OutOffMoveController>("OutOfMoves", shopObject.transform);
-        shop.extraBubbleStartGameController = MapParts.Closed<ExtraBubbleStartGameController>("ExtraBubbles", shopObject.transform);
-        map.moreHeartPopup = shop.MoreHeartPopup = MapParts.Closed<MoreHeartPopupController>("MoreHearts", canvas);
+        shop.claimCoinPopup = Closed<ClaimCoinPopupController>("ClaimCoin", shopObject.transform);
+        shop.doubleCoinPopup = Closed<DoubleCoinPopupController>("DoubleCoin", shopObject.transform);
+        shop.outOffMoveController = Closed<OutOffMoveController>("OutOfMoves", shopObject.transform);
+        shop.extraBubbleStartGameController = Closed<ExtraBubbleStartGameController>("ExtraBubbles", shopObject.transform);
+        map.moreHeartPopup = shop.MoreHeartPopup = Closed<MoreHeartPopupController>("MoreHearts", canvas);
         map.moreHeartPopup.animCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
-        map.moreHeartPopup.backgroundBG = MapParts.Closed("Background", map.moreHeartPopup.transform);
-        map.buyHeartPopup = MapParts.Closed<BuyHeartPopupController>("BuyHearts", canvas);
-        map.questPopupController = shop.quest = MapParts.Closed<QuestController>("Quests", canvas);
-        map.potionController = shop.potions = MapParts.Closed<PotionController>("Potions", canvas);
-        map.dailyGiftController = MapParts.Closed<DailyGiftPopupController>("DailyGift", canvas);
-        map.saleOffPopup = MapParts.Closed<SaleOffPopupController>("SaleOff", canvas);
-        map.ratingGameController = MapParts.Closed<RatingGameController>("Rating", canvas);
+        map.moreHeartPopup.backgroundBG = Closed("Background", map.moreHeartPopup.transform, typeof(RectTransform));
+        map.buyHeartPopup = Closed<BuyHeartPopupController>("BuyHearts", canvas);
+        map.questPopupController = shop.quest = Closed<QuestController>("Quests", canvas);
+        map.potionController = shop.potions = Closed<PotionController>("Potions", canvas);
+        map.dailyGiftController = Closed<DailyGiftPopupController>("DailyGift", canvas);
+        map.saleOffPopup = Closed<SaleOffPopupController>("SaleOff", canvas);
+        map.ratingGameController = Closed<RatingGameController>("Rating", canvas);
         map.levelAdsController = Make("LevelAds", canvas, typeof(LevelAdsController)).GetComponent<LevelAdsController>();
-        map.levelAdsController.levelAds = MapParts.Closed("Popup", map.levelAdsController.transform);
-        map.luckyWheelPage = MapParts.Closed("LuckyWheel", canvas);
+        map.levelAdsController.levelAds = Closed("Popup", map.levelAdsController.transform, typeof(RectTransform));
+        map.luckyWheelPage = Closed("LuckyWheel", canvas, typeof(RectTransform));
         map.luckyWheelContent = Make("Content", map.luckyWheelPage.transform, typeof(RectTransform));
         map.luckyWheelUIManager = Make("Wheel", map.luckyWheelContent.transform, typeof(FortuneWheelManager)).GetComponent<FortuneWheelManager>();
 
         // The booster unlock notice.
-        var notice = map.noticeUnlockBoosterController = MapParts.Closed<NotifceUnLockBoosterController>("UnlockBoosterNotice", canvas);
+        var notice = map.noticeUnlockBoosterController = Closed<NotifceUnLockBoosterController>("UnlockBoosterNotice", canvas);
         notice.unlocklBooster = Make("Booster", notice.transform, typeof(RectTransform));
-        notice.title = MapParts.Label("Title", notice.unlocklBooster.transform);
-        notice.background = MapParts.Closed("Background", canvas);
+        notice.title = Label("Title", notice.unlocklBooster.transform);
+        notice.background = Closed("Background", canvas, typeof(RectTransform));
 
         // The map tutorial (its steps are wired by MapEconomy).
         var tutorial = Make("MapTutorial", canvas, typeof(RectTransform), typeof(MapTutorialController)).GetComponent<MapTutorialController>();
         tutorial.handObj = Make("Hand", tutorial.transform, typeof(RectTransform)).GetComponent<RectTransform>();
         tutorial.handObj.gameObject.SetActive(false);
-        tutorial.tutorialBackground = MapParts.Closed("Background", tutorial.transform);
-        tutorial.tutorialLockedPopup = MapParts.Closed("LockedPopup", tutorial.transform);
-        tutorial.tutorialUnlockedPopup = MapParts.Closed("UnlockedPopup", tutorial.transform);
+        tutorial.tutorialBackground = Closed("Background", tutorial.transform, typeof(RectTransform));
+        tutorial.tutorialLockedPopup = Closed("LockedPopup", tutorial.transform, typeof(RectTransform));
+        tutorial.tutorialUnlockedPopup = Closed("UnlockedPopup", tutorial.transform, typeof(RectTransform));
         tutorial.animCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 
         // The new-version prompt: it opens itself on Start when the store's version differs.
         var update = Make("NewUpdate", canvas, typeof(RectTransform), typeof(NewUpdateController)).GetComponent<NewUpdateController>();
-        update.NewUpdatePopup = MapParts.Closed("Popup", update.transform);
-        update.background = MapParts.Closed("Background", update.transform);
+        update.NewUpdatePopup = Closed("Popup", update.transform, typeof(RectTransform));
+        update.background = Closed("Background", update.transform, typeof(RectTransform));
         update.animCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
     }
 
@@ -205,24 +205,7 @@ public static partial class Scenes
                 level.stars[i] = Make("Star" + (i + 1), button.transform, typeof(RectTransform));
             level.lockIcon = Make("Lock", button.transform, typeof(RectTransform));
             // SetLevel clears it and AddBoxGiftToLevels gives it the reward box; closed, so that no box shows before.
-            level.giftBox = Closed("NoGift", button.transform);
-        }
-
-        internal static BoosterItem Booster(CoinManager.BoosterType kind, Transform parent)
-        {
-            var item = Make(kind.ToString().TrimStart('_'), parent, typeof(RectTransform), typeof(Button), typeof(BoosterItem)).GetComponent<BoosterItem>();
-            item.type = kind;
-            item.activeObject = Make("Active", item.transform, typeof(RectTransform));
-            item.lockObject = Make("Locked", item.transform, typeof(RectTransform), typeof(Button));
-            item.count = Label("Count", item.activeObject.transform);
-            item.num = Make("Number", item.activeObject.transform, typeof(RectTransform));
-            item.plus = Make("Plus", item.activeObject.transform, typeof(RectTransform));
-            item.tick = Make("Tick", item.activeObject.transform, typeof(RectTransform));
-            item.tick.SetActive(false);
-            item.price = Label("Price", item.transform);
-            item.desc = Label("Description", item.transform);
-            item.activeSprite = new Sprite { name = kind.ToString() };
-            return item;
+            level.giftBox = Closed("NoGift", button.transform, typeof(RectTransform));
         }
 
         // The combo offer for one booster: three counts and prices (3, 9, 18).
@@ -240,25 +223,6 @@ public static partial class Scenes
                 popup.itemPrices[i] = Label("Price", combo);
             }
             return popup.gameObject;
-        }
-
-        internal static Text Label(string name, Transform parent)
-        {
-            return Make(name, parent, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
-        }
-
-        internal static GameObject Closed(string name, Transform parent)
-        {
-            GameObject go = Make(name, parent, typeof(RectTransform));
-            go.SetActive(false);
-            return go;
-        }
-
-        internal static T Closed<T>(string name, Transform parent) where T : Component
-        {
-            GameObject go = Make(name, parent, typeof(RectTransform), typeof(T));
-            go.SetActive(false);
-            return go.GetComponent<T>();
         }
 
         internal static Sprite[] Sprites(string name, int count)

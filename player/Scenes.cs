@@ -3,6 +3,7 @@
 // to be specific; the engine stand-in gives every other serialized reference a blank placeholder.
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static partial class Scenes
 {
@@ -21,6 +22,46 @@ public static partial class Scenes
         if (parent != null)
             go.transform.SetParent(parent, false);
         return go;
+    }
+
+    static Text Label(string name, Transform parent)
+    {
+        return Make(name, parent, typeof(RectTransform), typeof(Text)).GetComponent<Text>();
+    }
+
+    static Image Picture(string name, Transform parent)
+    {
+        return Make(name, parent, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+    }
+
+    // An object that starts closed (a popup, a mark that shows later).
+    static GameObject Closed(string name, Transform parent, params Type[] components)
+    {
+        GameObject go = Make(name, parent, components);
+        go.SetActive(false);
+        return go;
+    }
+
+    static T Closed<T>(string name, Transform parent) where T : Component
+    {
+        return Closed(name, parent, typeof(RectTransform), typeof(T)).GetComponent<T>();
+    }
+
+    // A booster button (the map's confirm dialog and the board's bar).
+    static BoosterItem Booster(CoinManager.BoosterType kind, Transform parent)
+    {
+        var item = Make(kind.ToString().TrimStart('_'), parent, typeof(RectTransform), typeof(Button), typeof(BoosterItem)).GetComponent<BoosterItem>();
+        item.type = kind;
+        item.activeObject = Make("Active", item.transform, typeof(RectTransform));
+        item.lockObject = Make("Locked", item.transform, typeof(RectTransform), typeof(Button));
+        item.count = Label("Count", item.activeObject.transform);
+        item.num = Make("Number", item.activeObject.transform, typeof(RectTransform));
+        item.plus = Make("Plus", item.activeObject.transform, typeof(RectTransform));
+        item.tick = Closed("Tick", item.activeObject.transform, typeof(RectTransform));
+        item.price = Label("Price", item.transform);
+        item.desc = Label("Description", item.transform);
+        item.activeSprite = new Sprite { name = kind.ToString() };
+        return item;
     }
 
     // The boot scene: the loading screen, and the managers the game keeps across scenes
@@ -78,7 +119,7 @@ public static partial class Scenes
         moreApp.ListParent = Make("List", controller.MoreApp.transform).transform;
         moreApp.ItemPrefab = StubEngine.Prefab("MoreAppItem", MoreAppItem);
         controller.FullScreen = Make("FullScreen", home.transform);
-        Make("Image", controller.FullScreen.transform, typeof(UnityEngine.UI.Image));
+        Make("Image", controller.FullScreen.transform, typeof(Image));
         controller.SmartMoreApp = Make("SmartMoreApp", home.transform, typeof(SmartMoreAppsController));
         controller.FullScreen.SetActive(false);
         controller.MoreApp.SetActive(false);
@@ -86,8 +127,8 @@ public static partial class Scenes
 
         // The native ad panel: NativeController fills it from the loaded native ad, or hides it.
         var native = Make("NativeAd", home.transform, typeof(NativeController)).GetComponent<NativeController>();
-        native.title = Make("Title", native.transform, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
-        native.CallToActionText = Make("CallToAction", native.transform, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+        native.title = Make("Title", native.transform, typeof(Text)).GetComponent<Text>();
+        native.CallToActionText = Make("CallToAction", native.transform, typeof(Text)).GetComponent<Text>();
 
         // The language buttons.
         Make("Vietnamese", home.transform, typeof(I2.Loc.SetLanguage)).GetComponent<I2.Loc.SetLanguage>()._Language = "Vietnamese";
@@ -99,10 +140,10 @@ public static partial class Scenes
     static void MoreAppItem(GameObject item)
     {
         var entry = item.AddComponent<Item>();
-        entry.image = Make("Image", item.transform, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+        entry.image = Make("Image", item.transform, typeof(Image)).GetComponent<UnityEngine.UI.Image>();
         Make("Loading", item.transform);
-        entry.Title = Make("Title", item.transform, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
-        entry.Description = Make("Description", item.transform, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+        entry.Title = Make("Title", item.transform, typeof(Text)).GetComponent<Text>();
+        entry.Description = Make("Description", item.transform, typeof(Text)).GetComponent<Text>();
         entry.Star = Make("Star", item.transform, typeof(RectTransform));
     }
 
