@@ -66,6 +66,7 @@ public static partial class Scenes
             Part("Back", go, typeof(SpriteRenderer));
             Part("Spiral", go, typeof(SpriteRenderer));
             morgana.skeletonAnim = Skeleton("Morgana", go, "dung yen");
+            morgana.avatar = morgana.skeletonAnim.gameObject;
             GameObject highlight = Part("HitModeHighlight", go, typeof(Animator));
             Part("Particles", highlight, typeof(ParticleSystem));
         }
@@ -74,7 +75,7 @@ public static partial class Scenes
         internal static void Ghost(GameObject go)
         {
             var ghost = Enemy<Ghosh>(go);
-            Part("Avatar", go, typeof(SpriteRenderer), typeof(Animator));
+            ghost.avatar = Part("Avatar", go, typeof(SpriteRenderer), typeof(Animator));
             ghost.cloudSmoke = Part("CloudSmoke", go, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         }
 
@@ -83,7 +84,7 @@ public static partial class Scenes
         internal static void Caged<T>(GameObject go) where T : global::Enemy
         {
             var animal = Enemy<T>(go);
-            Part("Avatar", go, typeof(SpriteRenderer));
+            animal.avatar = Part("Avatar", go, typeof(SpriteRenderer));
             GameObject light = Part("Light", go, typeof(SpriteRenderer));
             var icon = Part("Icon", go, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
             icon.enabled = false;
@@ -91,7 +92,7 @@ public static partial class Scenes
             {
                 frog._light = light;
                 frog.icon = icon;
-                Part("FrogShield", go, typeof(SpriteRenderer));
+                frog.shield = Part("FrogShield", go, typeof(SpriteRenderer));
             }
             else if (animal is Mice mice)
             {
@@ -109,8 +110,7 @@ public static partial class Scenes
         // controller holds the clip whose length the eye waits for.
         internal static void Frobble(GameObject go)
         {
-            Enemy<Frobble3eyes>(go);
-            GameObject avatar = Part("Avatar", go, typeof(SpriteRenderer), typeof(Animator));
+            GameObject avatar = Enemy<Frobble3eyes>(go).avatar = Part("Avatar", go, typeof(SpriteRenderer), typeof(Animator));
             var body = avatar.AddComponent<global::Frobble>();
             string[] eyes = { "CenterEye", "LeftEye", "RightEye" };
             body.frobbleEyes = new GameObject[eyes.Length];
@@ -127,7 +127,7 @@ public static partial class Scenes
         {
             var bat = Enemy<global::Bat>(go);
             bat.nextBubbleToHook = new Bubble();
-            Skeleton("Avatar", go, "dung im");
+            bat.avatar = Skeleton("Avatar", go, "dung im").gameObject;
         }
 
         internal static void Chameleon(GameObject go)
@@ -142,7 +142,7 @@ public static partial class Scenes
         {
             var dragon = Enemy<global::Dragon>(go);
             dragon.nextBubbleToHook = new Bubble();
-            Skeleton("Sleep", go, "animation");
+            dragon.avatar = Skeleton("Sleep", go, "animation").gameObject;
             Skeleton("Flying", go, "animation").gameObject.SetActive(false);
             Skeleton("Breaking", go, "animation").gameObject.SetActive(false);
             Part("Egg", go, typeof(SpriteRenderer));

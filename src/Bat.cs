@@ -359,7 +359,7 @@ public class Bat : Enemy
                             this.hookPos = BubbleBoard.getInstance().getBestPositionNextTo(this.nextBubbleToHook);
                             if (this.hookPos != Util.getInstance().dumyVector)
                             {
-                                if (Vector3.Distance(this.nextBubbleToHook.transform.localPosition, this.hook.transform.localPosition) < 0.6f)
+                                if (Vector3.Distance(this.nextBubbleToHook.transform.localPosition, this.hook.transform.localPosition) < GameManager.BUBBLE_RADIUS * 1.1f)
                                 {
                                     BubbleBoard.getInstance().addBubbleNextTo(this.hook, this.nextBubbleToHook);
                                 }

@@ -257,7 +257,7 @@ public class Dragon : Enemy {
                         hookPos = BubbleBoard.getInstance().getBestPositionNextTo(nextBubbleToHook);
                         if (hookPos != Util.getInstance().dumyVector)
                         {
-                            if (Vector3.Distance(nextBubbleToHook.transform.localPosition, hook.transform.localPosition) < 0.6f)
+                            if (Vector3.Distance(nextBubbleToHook.transform.localPosition, hook.transform.localPosition) < GameManager.BUBBLE_RADIUS * 1.1f)
                             {
                                 BubbleBoard.getInstance().addBubbleNextTo(hook, nextBubbleToHook);
                             }

@@ -3,197 +3,384 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+// The rules the modes and creatures rest on (J9–J11, J14), on small levels of the test's own: a top row of black
+// bubbles (no colour: they never pop) holds what the test needs; one colour, so every ball is of it. Grouped: what
+// counts toward a mode's goal, what a ball beside a special bubble does, what each turn does, and what the creatures
+// do when hit or cut off.
 public class CreatureTests
 {
-    readonly ITestOutputHelper log;
-    public CreatureTests(ITestOutputHelper log) { this.log = log; }
+    // ---- what counts toward the goal ----
 
-    [Theory]
-    [InlineData(4)]
-    [InlineData(7)]
-    [InlineData(9)]
-    [InlineData(11)]
-    [InlineData(14)]
-    [InlineData(16)]
-    [InlineData(19)]
-    [InlineData(22)]
-    [InlineData(24)]
-    [InlineData(27)]
-    [InlineData(33)]
-    [InlineData(5)]
-    [InlineData(6)]
-    [InlineData(8)]
-    [InlineData(10)]
-    [InlineData(12)]
-    [InlineData(13)]
-    [InlineData(15)]
-    [InlineData(17)]
-    [InlineData(18)]
-    [InlineData(20)]
-    [InlineData(21)]
-    [InlineData(23)]
-    [InlineData(25)]
-    [InlineData(26)]
-    [InlineData(28)]
-    [InlineData(30)]
-    [InlineData(32)]
-    [InlineData(37)]
-    [InlineData(38)]
-    [InlineData(39)]
-    [InlineData(40)]
-    public void Scratch(int level)
+    [Fact]
+    public void SaveAnAnimalCountsWhenWhatHoldsItPopsSoFreeingTheFrogTheMouseOrTheBirdWins()
     {
-        var err = new System.IO.StringWriter();
-        var old = Console.Error;
-        Console.SetError(err);
-        try
+        // The animal hangs from a group of the colour on row 1; a ball beside the group pops it and the animal falls.
+        string held = Row0 + "," + Cells(6, 1, 0, 1, 2) + "," + Cells(1, 1, 4, 5, 6, 7, 8);
+        using (Play.Levels(Save(held, "1", 5, 2), Save(held, "0", 5, 2), Save(held, "2", 5, 3)))
         {
-            var run = Open(level);
-            log.WriteLine(Dump());
-            for (int i = 0; i < 40 && GameManager.m_instance.state == GameManager.GAMESTATE.PLAYING; i++)
+            foreach (int level in new[] { 1, 2, 3 })
             {
-                string[] shot = Shooter.Next(Shooter.AtShield);
-                run.Run(shot);
-                run.Run("wait 4");
-                log.WriteLine("shot " + i + ": " + shot[0] + " " + shot[2] + " -> target " + BubbleBoard.m_instatance.getTargetCount1() + " alive " + Play.Alive().Count + " state " + GameManager.m_instance.state + " moves " + BubbleBoard.m_instatance.getBallCount());
-                if (Environment.GetEnvironmentVariable("W5_DUMP") == "1") log.WriteLine(Dump());
-            }
-            run.Run("wait 10");
-            log.WriteLine("END state " + GameManager.m_instance.state);
-            log.WriteLine(run.Run("show").Split('\n').Where(l => !l.Contains("Bubble(Clone)") && !l.StartsWith("UI/Boosters") && !l.StartsWith("Buckets") && (!l.StartsWith("UI/Popups") || l.Contains("Complete") || l.Contains("GameOver"))).Aggregate("", (x, y) => x + y + "\n"));
-        }
-        finally
-        {
-            Console.SetError(old);
-            foreach (var l in err.ToString().Split('\n').Where(l => l.Contains("xception")).GroupBy(l => l.Length > 300 ? l.Substring(0, 300) : l))
-                log.WriteLine("ERR x" + l.Count() + " " + l.Key);
-        }
-    }
-
-    // A shipped level open and playing (as Play.Level), with the extra-bubbles offer that comes after Morgana flew in
-    // declined too.
-    static GameRun Open(int level)
-    {
-        GameRun run = Play.Level(level);
-        if (BubbleBoard.m_instatance.m_mode == GlobalData.GameMode.HIT)
-            run.Run("wait 2", "call ExtraBubbleStartGameController.closePopup", "wait 1");
-        return run;
-    }
-
-    string Dump()
-    {
-        var sb = new System.Text.StringBuilder();
-        foreach (Bubble b in Play.Alive().OrderByDescending(b => Math.Round(b.transform.position.y, 1)).ThenBy(b => b.transform.position.x))
-        {
-            Enemy e = b.getEnemy();
-            sb.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "({0:0.00},{1:0.00}) c{2} t{3} {4}{5}\n", b.transform.position.x, b.transform.position.y, b.color, b.typeId, e == null ? "" : e.getType().ToString(), b.isroot ? " root" : "");
-        }
-        var board = BubbleBoard.m_instatance;
-        sb.AppendLine("fired " + (board.firedBall ? Play.Fired.color : -99) + " waiting " + (board.waitBall ? Play.Waiting.color : -99) + " target " + board.getTargetCount1() + " state " + GameManager.m_instance.state);
-        sb.AppendLine(Fields(board, "state", "bubbleSwapping", "touchArea", "flyingBall", "iskillprocessed", "isOnFireBall", "m_morgana") + " eff " + (board.effball != null && board.effball.isEffectApllying));
-        return sb.ToString();
-    }
-
-    static string Fields(object o, params string[] names)
-    {
-        var sb = new System.Text.StringBuilder();
-        foreach (string n in names)
-        {
-            var f = o.GetType().GetField(n, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-            object v = f == null ? "?" : f.GetValue(o);
-            if (v is UnityEngine.Object uo) v = uo ? uo.name + (v is Morgana m ? ":" + m.state : "") : "none";
-            sb.Append(n + "=" + v + " ");
-        }
-        return sb.ToString();
-    }
-}
-
-// Test helper: the next shot of a plain player. It follows the ball along each of a fan of directions (bouncing off
-// the walls) to the first bubble it meets, and takes the direction whose landing joins the biggest group of the ball's
-// colour (with the waiting ball too, swapping first); `worth` adds what a level's goal prefers.
-static class Shooter
-{
-    const float Launcher = -1.6f, Wall = 3.27f, Hit = 0.45f, R = 7.2f / 11f;
-
-    public static string[] Next(Func<Bubble, int, float> worth = null)
-    {
-        List<Bubble> alive = Play.Alive();
-        float best = float.MinValue, bestAngle = 90f;
-        bool bestSwap = false;
-        float ceiling = BubbleBoard.m_instatance.topLine.transform.position.y;
-        foreach (bool swap in new[] { false, true })
-        {
-            GameObject loaded = swap ? BubbleBoard.m_instatance.waitBall : BubbleBoard.m_instatance.firedBall;
-            if (!loaded) continue;
-            Ball ball = loaded.GetComponent<Ball>();
-            for (float angle = 12f; angle <= 168f; angle += 1.5f)
-            {
-                Bubble hit;
-                Vector2 end = Follow(angle, alive, ceiling, out hit);
-                if (hit == null && BubbleBoard.m_instatance.isOnWheelMode())
-                    continue;   // the wheel has no ceiling: a ball that meets nothing is lost
-                float value = Value(end, ball.color, alive) + (worth != null && hit != null ? worth(hit, ball.color) : 0f) - (swap ? 0.01f : 0f);
-                if (value > best)
-                {
-                    best = value;
-                    bestAngle = angle;
-                    bestSwap = swap;
-                }
+                var run = Play.Level(level);
+                Enemy animal = UnityEngine.Object.FindObjectsOfType<Enemy>().Single(e => !(e is TopStar));
+                Assert.Contains("UI/TopBar/Target \"0/1\"", run.Run("show"));
+                run.Run(Play.At(2.95f, 3.3f), "wait 3");
+                Assert.Equal(Enemy.ENEMYTYPE.FROG + level - 1, animal.getType());
+                Assert.Equal(1, BubbleBoard.m_instatance.getTargetCount());
+                Assert.Equal(GameManager.GAMESTATE.WIN, GameManager.m_instance.state);
             }
         }
-        float a = bestAngle * Mathf.Deg2Rad;
-        Vector2 at = new Vector2(0f, Launcher) + 3f * new Vector2(Mathf.Cos(a), Mathf.Sin(a));
-        return new[] { bestSwap ? "touch 360 440" : "wait 0", "wait 0.5", Play.At(at.x, at.y) };
     }
 
-    // HIT: a shield bubble Morgana is in, with a ball of her colour.
-    public static float AtShield(Bubble hit, int colour)
+    [Fact]
+    public void HitAWrongColourRecoloursTheShieldAndCountsNothingHerColourBreaksItAndCounts()
     {
-        var morgana = hit.getEnemy() as Morgana;
-        return morgana != null && hit.getMorganaFill() && colour == morgana.getMorganaColor() ? 100f : 0f;
-    }
-
-    // Where the ball's centre stops: by the first bubble it comes within reach of, or at the ceiling.
-    static Vector2 Follow(float angle, List<Bubble> alive, float ceiling, out Bubble hit)
-    {
-        float a = angle * Mathf.Deg2Rad;
-        Vector2 p = new Vector2(0f, Launcher), d = new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * 0.04f;
-        hit = null;
-        int bounces = 0;
-        for (int i = 0; i < 1000; i++)
+        var run = Modes.Open(7);
+        var morgana = UnityEngine.Object.FindObjectOfType<Morgana>();
+        bool wrong = false;
+        for (int i = 0; i < 12 && BubbleBoard.m_instatance.getTargetCount() == 0; i++)
         {
-            p += d;
-            if (Mathf.Abs(p.x) > Wall)
+            int shield = morgana.getMorganaColor();
+            bool hers = Play.Fired.color == shield || Play.Waiting.color == shield;
+            string[] shot = Shooter.Next((at, colour) => at.getMorganaFill() && (colour == shield) == (hers && wrong) ? 100f : 0f);
+            int ball = shot[0] == "wait 0" ? Play.Fired.color : Play.Waiting.color;
+            run.Run(shot);
+            run.Run("wait 4");
+            if (ball != shield)
             {
-                if (++bounces > 1) return p;
-                d.x = -d.x;
-                p.x = Mathf.Sign(p.x) * Wall;
+                Assert.NotEqual(shield, morgana.getMorganaColor());
+                Assert.NotEqual(ball, morgana.getMorganaColor());
+                Assert.Equal(0, BubbleBoard.m_instatance.getTargetCount());
+                wrong = true;
             }
-            if (p.y >= ceiling - R / 2f) return p;
-            foreach (Bubble b in alive)
-                if (Vector2.Distance(p, b.transform.position) < Hit)
-                {
-                    hit = b;
-                    return p;
-                }
         }
-        return p;
+        Assert.True(wrong);
+        Assert.Equal(1, BubbleBoard.m_instatance.getTargetCount());
+        Assert.Equal(GameManager.GAMESTATE.WIN, GameManager.m_instance.state);
     }
 
-    // The ball's colour next to where it lands: the group it joins (3 or more pop), and a little for height.
-    static float Value(Vector2 end, int colour, List<Bubble> alive)
+    [Fact]
+    public void WheelAShotTurnsTheWheelByTheSideItHitsAndClearingItFreesTheGhost()
     {
-        var group = new List<Bubble>();
-        foreach (Bubble b in alive)
-            if (b.color == colour && Vector2.Distance(end, b.transform.position) < R * 1.3f)
-                group.Add(b);
-        for (int i = 0; i < group.Count; i++)
-            foreach (Bubble o in alive)
-                if (o.color == colour && !group.Contains(o) && Vector2.Distance(o.transform.position, group[i].transform.position) < R * 1.15f)
-                    group.Add(o);
-        float value = group.Count >= 2 ? 10f + group.Count : group.Count;
-        return value + end.y * 0.01f;
+        // The ghost in a ring of six: blacks (they stay), or of the colour (one ball pops them all).
+        string[] ring = { "5,0", "6,0", "4,1", "6,1", "5,2", "6,2" };
+        Func<int, string> wheel = type => "{\"level\":{\"mode\":\"wheel\",\"moves\":9,\"gaps\":1,\"targets\":[10,20,30],\"randomColors\":1,"
+            + "\"mapSizeY\":3,\"graph\":[" + Cell(5, 1, 4) + "," + string.Join(",", ring.Select(c => Cell(int.Parse(c.Split(',')[0]), int.Parse(c.Split(',')[1]), type))) + "]}}";
+        using (Play.Levels(wheel(6), wheel(1)))
+        {
+            var turns = new List<float>();
+            foreach (float x in new[] { 1.25f, -0.59f })   // beside the ring's right bubble, then the left one
+            {
+                var run = Play.Level(1);
+                Vector2 centre = UnityEngine.Object.FindObjectOfType<Ghosh>().transform.position;
+                Dictionary<Bubble, float> before = Play.Alive(b => !b.isGhosh()).ToDictionary(b => b, b => Modes.Angle(b, centre));
+                run.Run(Play.At(x, 1.45f), "wait 4");
+                turns.Add(before.Keys.Average(b => Mathf.DeltaAngle(before[b], Modes.Angle(b, centre))));
+            }
+            Assert.True(turns[0] * turns[1] < 0f, "opposite turns: " + string.Join(", ", turns));
+            Assert.All(turns, t => Assert.InRange(Mathf.Abs(t), 5f, 60f));
+
+            var cleared = Play.Level(2);
+            Ghosh ghost = UnityEngine.Object.FindObjectOfType<Ghosh>();
+            cleared.Run(Play.At(0.33f, 1f), "wait 1");
+            Assert.Equal(Ghosh.GHOSHSTATE.FLY, ghost.state);
+            cleared.Run("wait 3");
+            Assert.Equal(1, BubbleBoard.m_instatance.getTargetCount());
+            Assert.Equal(GameManager.GAMESTATE.WIN, GameManager.m_instance.state);
+        }
+    }
+
+    // ---- a ball beside a special bubble ----
+
+    [Fact]
+    public void BesideItAnElectricClearsItsRowASleepyExplodesItsNeighboursAPlus3GivesThreeMovesASpiralAbsorbsThreeBalls()
+    {
+        // Row 1 black but for the special bubble at x 5 (world 0.33, 3.52); the ball lands below it.
+        using (Play.Levels(Classic(Row0 + "," + Row1Around(15)), Classic(Row0 + "," + Row1Around(17)),
+                   Classic(Row0 + "," + Row1Around(18)), Classic(Row0 + "," + Row1Around(10))))
+        {
+            var run = Play.Level(1);
+            run.Run(Below, "wait 4");
+            Assert.Empty(Play.Alive(b => Row(b) == 1));
+
+            run = Play.Level(2);
+            run.Run(Below, "wait 4");
+            Assert.Equal(new[] { -2.95f, -2.29f, -1.64f, -0.98f, 1.64f, 2.29f, 2.95f }, Xs(1));   // it and its two neighbours
+            Assert.Equal(9, Play.Alive(b => Row(b) == 0).Count);                                        // and the two above it
+
+            run = Play.Level(3);
+            run.Run(Below, "wait 4");
+            Assert.Equal(9 - 1 + 3, BubbleBoard.m_instatance.getBallCount());
+            Assert.Contains("BottomBar/BallNumber \"11\"", run.Run("show"));
+
+            run = Play.Level(4);
+            Bubble spiral = Play.Alive(b => b.isASpriral()).Single();
+            int alive = Play.Alive().Count;
+            run.Run(Below, "wait 4", Below, "wait 4");
+            Assert.True(spiral.getAlive());
+            Assert.Equal(alive, Play.Alive().Count);                 // the balls went in
+            run.Run(Below, "wait 4");
+            Assert.False(spiral.getAlive());
+            Assert.Equal(alive - 1, Play.Alive().Count);
+        }
+    }
+
+    [Fact]
+    public void AMonsterTakesTheBallThatLandsBesideItAndFiveMonstersPop()
+    {
+        using (Play.Levels(Classic(Row0 + "," + Cells(6, 1, 0, 1, 2, 3, 6, 7, 8, 9) + "," + Cells(19, 1, 4, 5))))
+        {
+            var run = Play.Level(1);
+            var counts = new List<int>();
+            foreach (float dx in new[] { -0.33f, -0.98f, 0.33f })
+            {
+                Bubble low = Play.Alive(b => b.isMonster()).OrderBy(b => b.transform.position.y).ThenBy(b => b.transform.position.x).First();
+                run.Run(Play.At(low.transform.position.x + dx + 0.33f, low.transform.position.y - 0.35f), "wait 4");
+                counts.Add(Play.Alive(b => b.isMonster()).Count);
+            }
+            Assert.Equal(new[] { 3, 4, 0 }, counts);
+            Assert.Equal(8, Play.Alive(b => Row(b) == 1).Count);
+        }
+    }
+
+    [Fact]
+    public void ABombCountsDownEachShotAndAtZeroTurnsItsRowIntoSpirals()
+    {
+        using (Play.Levels(Classic(Row0 + "," + Row1Around(26, ",\"bombTimer\":2"))))
+        {
+            var run = Play.Level(1);
+            Assert.Contains("BombBubble(Clone)/Counter \"2\"", run.Run("show"));
+            run.Run(Play.At(-3f, 2.9f), "wait 4");
+            Assert.Contains("BombBubble(Clone)/Counter \"1\"", run.Run("show"));
+            run.Run(Play.At(3f, 2.9f), "wait 4");
+            Assert.Empty(Play.Alive(b => b.isBomb()));
+            Assert.All(Play.Alive(b => Row(b) == 1), b => Assert.True(b.isASpriral()));
+            Assert.Equal(9, Play.Alive(b => Row(b) == 1).Count);
+        }
+    }
+
+    // ---- what each turn does ----
+
+    [Fact]
+    public void ACloudHidesItsColourUntilANeighbourPopsIceSpreadsEachTurnAndBreaksBesideAPopTheChameleonRecolours()
+    {
+        // A pair of the colour at x 2 and 3 on row 1, popped by a ball beside it at x 1; the cloud or the ice at x 4.
+        string pairAt2 = Cells(1, 1, 2, 3);
+        using (Play.Levels(
+            Classic(Row0 + "," + pairAt2 + "," + Cell(4, 1, 9) + "," + Cells(6, 1, 7, 8)),
+            Classic(Row0 + "," + pairAt2 + "," + Cells(6, 1, 0, 1, 5, 6, 7, 8) + "," + Cell(4, 1, 6, 0, ",\"modifiers\":[3]")),
+            Classic(Row0 + "," + string.Join(",", Enumerable.Range(0, 10).Where(x => x != 5).Select(x => Cell(x, 1, 1, x % 3)))
+                + "," + Cell(5, 1, 1, 0, ",\"modifiers\":[2]"), 3)))
+        {
+            var run = Play.Level(1);
+            Bubble cloud = Play.Alive(b => b.isCloudy()).Single();
+            run.Run(PopThePair, "wait 4");
+            Assert.Empty(Play.Alive(b => Row(b) == 1 && b.color == 0 && b != cloud));
+            Assert.False(cloud.isCloudy());
+
+            Dragon.active = 0;
+            run = Play.Level(2);
+            run.Run(Play.At(2.8f, 2.9f), "wait 4");                    // far off: the ice spreads
+            Assert.Equal(2, Play.Alive(b => b.isIce()).Count);
+            run.Run(PopThePair, "wait 4");                              // the ice beside the pair breaks
+            Assert.DoesNotContain(Play.Alive(b => b.transform.position.x < -0.5f && Row(b) == 1), b => b.isIce());
+
+            run = Play.Level(3);
+            Bubble chameleon = Play.Alive(b => b.getEnemy() is Chameleon).Single();
+            var colours = new List<int> { chameleon.color };
+            foreach (float x in new[] { -2.8f, 2.8f })
+            {
+                run.Run(Play.At(x, 2.9f), "wait 4");
+                colours.Add(chameleon.color);
+            }
+            Assert.Equal(3, colours.Count);
+            Assert.NotEqual(colours[0], colours[1]);
+            Assert.NotEqual(colours[1], colours[2]);
+        }
+    }
+
+    [Fact]
+    public void ThePlantsLeavesCannotPopAndWitherWithItsRoot()
+    {
+        // The root at x 5 with leaves left, right and below it, and one bubble of the colour beside it.
+        using (Play.Levels(Classic(Row0 + "," + Cells(6, 1, 0, 1, 2, 3, 7, 8, 9) + "," + Cell(5, 1, 1, 0, ",\"modifiers\":[4]") + ","
+            + Cell(4, 1, 1, 0, ",\"modifiers\":[5]") + "," + Cell(6, 1, 1, 0, ",\"modifiers\":[5]") + "," + Cell(5, 2, 1, 0, ",\"modifiers\":[5]")
+            + "," + Cell(6, 2, 1))))
+        {
+            var run = Play.Level(1);
+            Carnivous[] plant = UnityEngine.Object.FindObjectsOfType<Carnivous>();
+            Assert.Equal(new[] { false, false, false, true }, plant.Select(p => p.isRoot()).OrderBy(r => r));
+            Assert.True(plant.Single(p => p.isRoot()).root.activeSelf);
+            run.Run(Play.At(0.75f, 2.6f), "wait 4");                   // beside the bubble under the root: they pop
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<Carnivous>());
+            Assert.Equal(3, Play.Alive(b => b.color == 0).Count);     // the leaves are plain bubbles now
+            Assert.All(Play.Alive(b => b.color == 0), b => Assert.False(b.isCarnivousLeaf()));
+        }
+    }
+
+    // ---- creatures ----
+
+    [Fact]
+    public void TheFrobbleOpensAnEyeEachShotAddsThreeBubblesAtTheThirdAndFallingScoresInABucket()
+    {
+        using (Play.Levels(Classic(Row0 + "," + Row1Around(14)), Classic(Row0 + "," + Cells(1, 1, 4, 5) + "," + Cell(5, 2, 14))))
+        {
+            var run = Play.Level(1);
+            var frobble = UnityEngine.Object.FindObjectOfType<Frobble3eyes>();
+            var eyes = new List<int>();
+            int alive = Play.Alive().Count;
+            foreach (Vector2 at in new[] { new Vector2(-2.8f, 2.9f), new Vector2(2.8f, 2.9f), new Vector2(-2.4f, 2.3f) })   // off to the sides
+            {
+                run.Run(Play.At(at.x, at.y), "wait 4");
+                eyes.Add(frobble.getNumOfEyes());
+            }
+            Assert.Equal(new[] { 1, 2, 3 }, eyes);
+            Assert.Equal(alive + 3 + 3, Play.Alive().Count);           // three balls and three new bubbles
+            Assert.Equal(3, BubbleBoard.m_instatance.bubbleList.Count(b => b.name == "ADDED_3EYES"));
+
+            run = Play.Level(2);
+            frobble = UnityEngine.Object.FindObjectOfType<Frobble3eyes>();
+            run.Run(Play.At(-0.55f, 2.8f), "wait 0.5");                // the pair it hangs from pops: it falls
+            Assert.Equal(Frobble3eyes.FROBBLE.DEAD, frobble.state);
+            int score = Play.Score;
+            run.Run("wait 3");
+            Assert.Contains(Play.Score - score, new[] { 100, 500, 1000 });
+            Assert.False(frobble);                                     // gone at the bottom
+        }
+    }
+
+    [Fact]
+    public void ABatCutOffFliesWithItsBubbleToANewSpotAndHooksItThere()
+    {
+        // The bat's bubble hangs from a black held by the pair; blacks on the right give it a place to go.
+        using (Play.Levels(Classic(Row0 + "," + Cells(1, 1, 4, 5) + "," + Cell(5, 2, 6) + "," + Cell(5, 3, 1, 0, ",\"modifiers\":[1]")
+            + "," + Cell(9, 1, 6) + "," + Cell(9, 2, 6))))
+        {
+            var run = Play.Level(1);
+            var bat = UnityEngine.Object.FindObjectOfType<Bat>();
+            Bubble carried = Play.Alive(b => b.isBat()).Single();
+            run.Run(Play.At(-0.55f, 2.8f), "wait 0.5");
+            Assert.Equal(Bat.BATSTATE.FLY, bat.state);
+            run.Run("wait 4");
+            Assert.Equal(Bat.BATSTATE.STATIC, bat.state);
+            Assert.True(carried.getAlive());
+            Assert.Equal((Vector2)carried.transform.position, (Vector2)bat.transform.position);
+            Assert.Contains(Play.Alive(b => b != carried), b => Vector2.Distance(b.transform.position, carried.transform.position) < 0.7f);
+        }
+    }
+
+    [Fact]
+    public void AHitDragonHatchesFiresThreeBulletsRelandsSpreadingIceAndLeavesAfterItsThirdHit()
+    {
+        Dragon.active = 0;
+        using (Play.Levels(Classic(Row0 + "," + Cells(6, 1, Enumerable.Range(0, 10).Where(x => x != 1).ToArray()) + "," + Cell(1, 1, 6, 0, ",\"modifiers\":[3]")
+            + "," + Cells(6, 2, 2, 8) + "," + Cell(5, 2, 23), 1, 20)))
+        {
+            var run = Play.Level(1);
+            var dragon = UnityEngine.Object.FindObjectOfType<Dragon>();
+            Bubble home = Play.Alive(b => b.isDragon()).Single();
+            Vector3 from = home.transform.position;
+            int alive = Play.Alive().Count;
+            run.Run(Play.At(0f, 2.4f));                                  // below it
+            Until(run, () => dragon.state == Dragon.DRAGONSTATE.IDLE);
+            Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<DragonBullet>().Length);
+            Until(run, () => dragon.state == Dragon.DRAGONSTATE.FLY);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<DragonBullet>());
+            Assert.True(Play.Alive().Count <= alive - 3, "three bubbles shot");
+            int ice = Play.Alive(b => b.isIce()).Count;
+            Until(run, () => dragon.state == Dragon.DRAGONSTATE.STATIC);
+            Assert.NotEqual(from, home.transform.position);              // landed elsewhere with its bubble
+            Assert.Equal(ice + 1, Play.Alive(b => b.isIce()).Count);
+
+            for (int hit = 2; hit <= 3; hit++)
+            {
+                run.Run(Shooter.Next((at, colour) => at.isDragon() ? 100f : 0f));
+                Until(run, () => dragon.state == Dragon.DRAGONSTATE.IDLE);
+                Until(run, () => dragon.state == Dragon.DRAGONSTATE.STATIC || !dragon.gameObject.activeSelf);
+            }
+            Assert.False(dragon.gameObject.activeSelf);                  // flown off after its third hit
+            Assert.Empty(Play.Alive(b => b.isDragon()));
+        }
+    }
+
+    static void Until(GameRun run, Func<bool> done)
+    {
+        for (int i = 0; i < 100 && !done(); i++)
+            run.Run("wait 0.1");
+        Assert.True(done());
+    }
+
+    [Fact]
+    public void AShotTurnsTheGearsChainAndTheRabbitRuns()
+    {
+        const string gears = ",\"gears\":[{\"direction\":0,\"gears\":[[5,2]],\"chains\":[[4,2],[6,2],[4,1],[5,1],[4,3],[5,3]]}]";
+        using (Play.Levels(Classic(Row0 + "," + Cells(6, 1, 1, 4, 5) + "," + Cells(6, 2, 4, 6) + "," + Cell(5, 2, 21) + "," + Cells(6, 3, 4, 5), 1, 9, gears)))
+        {
+            var run = Play.Level(1);
+            Bubble gear = Play.Alive(b => b.isGear()).Single();
+            List<Bubble> chain = Play.Alive(b => !b.isGear() && Row(b) > 0 && Vector2.Distance(b.transform.position, gear.transform.position) < 0.8f);
+            Dictionary<Bubble, Vector2> before = chain.ToDictionary(b => b, b => (Vector2)b.transform.position);
+            var rabbit = UnityEngine.Object.FindObjectOfType<RabbitGear>().GetComponent<Spine.Unity.SkeletonAnimation>();
+            run.Run(Play.At(-2.3f, 2.9f));                              // far from it
+            var played = new List<string>();
+            for (int i = 0; i < 30; i++)
+                played.Add(run.Run("wait 0.1") + rabbit.AnimationName);
+            Assert.Equal(new[] { "Idle", "run" }, played.Distinct().Take(2));
+            Assert.Equal(6, chain.Count);
+            Assert.All(chain, b =>                                      // each moved on to another's place
+            {
+                Vector2 now = b.transform.position;
+                Assert.True(Vector2.Distance(before[b], now) > 0.5f);
+                Assert.Contains(before.Values, p => Vector2.Distance(p, now) < 0.05f);
+            });
+        }
+    }
+
+    // ---- levels ----
+
+    static readonly string Row0 = Cells(6, 0, Enumerable.Range(0, 11).ToArray());
+
+    // Beside the pair at row 1, x 2 and 3 (the ball meets the top row and settles at x 1).
+    static readonly string PopThePair = Play.At(-2f, 3.3f);
+
+    // Below the special bubble at row 1, x 5.
+    static readonly string Below = Play.At(0.33f, 2.9f);
+
+    static string Row1Around(int type, string extra = "")
+    {
+        return Cells(6, 1, 0, 1, 2, 3, 4, 6, 7, 8, 9) + "," + Cell(5, 1, type, 0, extra);
+    }
+
+    static string Classic(string cells, int colours = 1, int moves = 9, string extra = "")
+    {
+        return "{\"level\":{\"mode\":\"classic\",\"moves\":" + moves + ",\"gaps\":6,\"targets\":[10,20,30],\"randomColors\":" + colours
+            + ",\"mapSizeY\":4,\"graph\":[" + cells + "]" + extra + "}}";
+    }
+
+    static string Save(string cells, string animal, int x, int y)
+    {
+        return "{\"level\":{\"mode\":\"save\",\"moves\":9,\"gaps\":1,\"targets\":[10,20,30],\"randomColors\":1,\"mapSizeY\":5,\"graph\":[" + cells
+            + "],\"groups\":[{\"type\":\"" + animal + "\",\"behaviour\":0,\"x\":" + x + ",\"y\":" + y + "}]}}";
+    }
+
+    static string Cells(int type, int y, params int[] xs)
+    {
+        return string.Join(",", xs.Select(x => Cell(x, y, type)));
+    }
+
+    static string Cell(int x, int y, int type, int colour = 0, string extra = "")
+    {
+        return "{\"type\":\"" + type + "\",\"x\":" + x + ",\"y\":" + y + ",\"color\":" + colour + extra + "}";
+    }
+
+    // The row of a bubble of these levels (the top row at y 4.1, 0.585 apart).
+    static int Row(Bubble b)
+    {
+        return (int)Math.Round((4.1f - b.transform.position.y) / 0.585f);
+    }
+
+    static float[] Xs(int row)
+    {
+        return Play.Alive(b => Row(b) == row).Select(b => (float)Math.Round(b.transform.position.x, 2)).OrderBy(x => x).ToArray();
     }
 }
