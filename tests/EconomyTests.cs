@@ -21,24 +21,8 @@ public class EconomyTests
         PlayerPrefs.SetInt("Coin", coins);
     }
 
-    // The statics a new start of the game begins with.
-    static void NewStart()
-    {
-        LevelSelectController.NewUnlockedLevel = LevelSelectController.LastVisit = -1;
-        LevelSelectController.CurrentID = LevelSelectController.newButtonID = -1;
-        LevelSelectController.needShowPlayDialog = LevelSelectController.needUpdateMoveSquirrelIcon = false;
-        LevelSelectController.NewButton = LevelSelectController.LastButton = LevelSelectController.HighestButton = null;
-        PopupSessionManager.currOpenPopupType = PopupSessionType.None;
-        PopupSessionManager.listPopupAlreadyOpened.Clear();
-        GlobalData.autoOpenPopup = GlobalData.Auto_Open_Popup.NONE;
-        GlobalData.numberTurnWheelByVideo = 0;
-        CartController.isWatchVideoforDoubleReward = CartController.isDoubleRewardReady = false;
-        PotionInProgress.finishCountDown = false;
-    }
-
     static GameRun Boot()
     {
-        NewStart();
         return GameRun.Start("wait 5");
     }
 
@@ -50,7 +34,6 @@ public class EconomyTests
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
         StubEngine.Reset();
         change();
-        NewStart();
         run.Player.Start();
         run.Run("wait 5");
         return run;

@@ -28,7 +28,24 @@ public sealed class GameRun
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory("game-test").FullName);
         StubEngine.Reset();
+        NewStart();
         Player = new Player(Output);
+    }
+
+    // The game's statics as a new start of the game leaves them.
+    static void NewStart()
+    {
+        LevelSelectController.NewUnlockedLevel = LevelSelectController.LastVisit = -1;
+        LevelSelectController.CurrentID = LevelSelectController.newButtonID = -1;
+        LevelSelectController.needShowPlayDialog = LevelSelectController.needUpdateMoveSquirrelIcon = false;
+        LevelSelectController.NewButton = LevelSelectController.LastButton = LevelSelectController.HighestButton = null;
+        PopupSessionManager.currOpenPopupType = PopupSessionType.None;
+        PopupSessionManager.listPopupAlreadyOpened.Clear();
+        GlobalData.autoOpenPopup = GlobalData.Auto_Open_Popup.NONE;
+        GlobalData.SelectedBoosters.Clear();
+        GlobalData.numberTurnWheelByVideo = 0;
+        CartController.isWatchVideoforDoubleReward = CartController.isDoubleRewardReady = false;
+        PotionInProgress.finishCountDown = false;
     }
 
     // Starts the player from LoadingScene and runs the given commands.

@@ -11,17 +11,9 @@ public class MapTests
 {
     static LevelSelectController Map { get { return LevelSelectController._instance; } }
 
-    // Booted to Home with the map's statics as a new start of the game leaves them.
+    // Booted to Home.
     static GameRun Boot()
     {
-        LevelSelectController.NewUnlockedLevel = LevelSelectController.LastVisit = -1;
-        LevelSelectController.CurrentID = LevelSelectController.newButtonID = -1;
-        LevelSelectController.needShowPlayDialog = LevelSelectController.needUpdateMoveSquirrelIcon = false;
-        LevelSelectController.NewButton = LevelSelectController.LastButton = LevelSelectController.HighestButton = null;
-        PopupSessionManager.currOpenPopupType = PopupSessionType.None;
-        PopupSessionManager.listPopupAlreadyOpened.Clear();
-        GlobalData.autoOpenPopup = GlobalData.Auto_Open_Popup.NONE;
-        GlobalData.SelectedBoosters.Clear();
         return GameRun.Start("wait 5");
     }
 
