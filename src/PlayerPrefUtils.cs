@@ -95,7 +95,7 @@ public class PlayerPrefUtils : MonoBehaviour
 	}
 
 	public static string getRatingGameData(){
-		return PlayerPrefs.GetString ("rating_game", "{\"email\":\"\",\"title\":\"Feedback\",\"body\":\"\",\"level\":\"5\"}");
+		return PlayerPrefs.GetString ("rating_game", string.Empty);
 	}
 
 	public static string getLastLevelPlay(){

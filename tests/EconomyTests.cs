@@ -557,6 +557,8 @@ public class EconomyTests
     public void TheRatingPromptOpensAfterItsLevelUntilTheGameIsRated()
     {
         var run = Boot();
+        // The prompt's settings come from the server (the game's own default, "", keeps it off).
+        PlayerPrefs.SetString("rating_game", "{\"email\":\"\",\"title\":\"Feedback\",\"body\":\"\",\"level\":\"5\"}");
         PlayerPrefs.SetInt("last_level_play", 4);
         Visit(run);
         Assert.False(Map.ratingGameController.isOpening);
