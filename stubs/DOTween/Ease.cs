@@ -49,7 +49,8 @@ namespace DG.Tweening
             }
         }
 
-        static float OutBounce(float t)
+        // The bounce curve, also LeanTween's easeInBounce.
+        internal static float OutBounce(float t)
         {
             const float k = 7.5625f, d = 2.75f;
             if (t < 1 / d) return k * t * t;

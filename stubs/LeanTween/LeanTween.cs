@@ -46,18 +46,9 @@ public class LTDescr
                 t *= 2f;
                 if (t < 1f) return 0.5f * (t * t * ((s2 + 1) * t - s2));
                 t -= 2f; return 0.5f * (t * t * ((s2 + 1) * t + s2) + 2f);
-            case LeanTweenType.easeInBounce: return 1f - OutBounce(1f - t);
+            case LeanTweenType.easeInBounce: return 1f - DG.Tweening.EaseFunctions.OutBounce(1f - t);
             default: return t;
         }
-    }
-
-    static float OutBounce(float t)
-    {
-        const float k = 7.5625f, d = 2.75f;
-        if (t < 1 / d) return k * t * t;
-        if (t < 2 / d) { t -= 1.5f / d; return k * t * t + 0.75f; }
-        if (t < 2.5f / d) { t -= 2.25f / d; return k * t * t + 0.9375f; }
-        t -= 2.625f / d; return k * t * t + 0.984375f;
     }
 }
 
