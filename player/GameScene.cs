@@ -32,11 +32,9 @@ public static partial class Scenes
         game.bubble = StubEngine.Prefab("Bubble", Board.BubblePrefab);
         game.ball = StubEngine.Prefab("Ball", Board.BallPrefab);
         board.GM = gm;
-        // Set at run time, empty in the scene: the balls in the launcher, the ball a booster is readied on; the
-        // level list nothing reads.
+        // Set at run time, empty in the scene: the balls in the launcher, the ball a booster is readied on.
         board.firedBall = board.waitBall = board.postBall = Board.None();
         board.effball = new Ball();
-        board.mapDataList = new MapDataList();
 
         // The ceiling, the walls and the buckets.
         GameObject topline = Make("Topline", null, typeof(Topline), typeof(SpriteRenderer), typeof(BoxCollider2D));

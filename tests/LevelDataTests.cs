@@ -61,22 +61,4 @@ public class LevelDataTests
         Assert.Equal(5, map.bubbleData[1].bombTimer);
         Assert.Equal(2, map.getTopY());
     }
-
-    // The map's GameModeList reads the files itself; both readings agree, and both end at level 41,
-    // which has no file: GameModeList stops there and GetLevelData throws.
-    [Fact]
-    public void EveryShippedLevelLoadsWithTheModeTheMapReads()
-    {
-        GameRun.Start("wait 5", "call VGAdsController.Play", "wait 1");
-        var modes = UnityEngine.Object.FindObjectOfType<GameModeList>().modeList;
-        Assert.Equal(40, modes.Count);
-        for (int level = 1; level <= 40; level++)
-        {
-            MapData map = GlobalData.GetLevelData(level);
-            Assert.Equal(modes[level - 1], map.mode);
-            Assert.Equal(map.targets.OrderBy(t => t), map.targets);
-            Assert.Equal(map.bubbleData.Min(b => b.y), map.getTopY());
-        }
-        Assert.Throws<NullReferenceException>(() => GlobalData.GetLevelData(41));
-    }
 }

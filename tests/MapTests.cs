@@ -143,6 +143,26 @@ public class MapTests
     }
 
     [Fact]
+    public void WinningLevelFortyAndTakingNextOpensLevelFortyOneOnItsPage()
+    {
+        var run = Player(40);
+        OnMap(run);
+        run.Run("call SelectLevel[20].OnLevelClick", "wait 1", "call LevelSelectController.PlayGame", "wait 8",
+            "call TutorialController.Play", "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1");
+        // Level 40's goal reached as its shots would reach it (its board is no easy one for a test to clear).
+        StubEngine.RunOnMain(() => { while (GameManager.m_instance.state == GameManager.GAMESTATE.PLAYING) BubbleBoard.m_instatance.IncreaseTargetCount(); });
+        Assert.Equal(GameManager.GAMESTATE.WIN, GameManager.m_instance.state);
+
+        string dialog = run.Run("wait 10", "call StateController.DoAction 0", "wait 8", "show");
+        Assert.Equal(2, GlobalData.currentMap);
+        Assert.Contains("ConfirmPlay/Level \"41\"", dialog);
+        Assert.Contains("ConfirmPlay/Goal \"Clear the top\"", dialog);
+        run.Run("call LevelSelectController.PlayGame", "wait 3");
+        Assert.Equal(41, GlobalData.GetCurrentLevel());
+        Assert.Equal(10, Play.Alive().Count);
+    }
+
+    [Fact]
     public void ALockedLevelGivesNoDialogAndWithoutALifeTheHeartsPopupOpensInstead()
     {
         var run = Boot();

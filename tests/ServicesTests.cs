@@ -3,6 +3,7 @@
 // and the game's log.
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using Firebase.Database;
 using UnityEngine;
@@ -330,14 +331,12 @@ public class ServicesTests : IDisposable
         var run = GameRun.Start("wait 5");
         var tools = new GameObject("LevelTools", typeof(GameModeList), typeof(MapDataList), typeof(ReadMap));
         string log = Logged(run, "wait 0.1");
-        // Levels 1–40 are shipped: each tool stops at the first missing file.
-        Assert.Equal(40, tools.GetComponent<GameModeList>().modeList.Count);
-        Assert.Equal(GlobalData.GameMode.CLASSIC, tools.GetComponent<GameModeList>().modeList[0]);
-        Assert.Equal(40, tools.GetComponent<MapDataList>().dataList.Count);
-        Assert.Equal(tools.GetComponent<GameModeList>().modeList[25], tools.GetComponent<MapDataList>().dataList[25].mode);
-        Assert.Empty(tools.GetComponent<ReadMap>().types);   // it reads 401–600
-        Assert.Contains("041.json", log);
-        Assert.Contains("401.json", log);
+        // Levels 1–600 are shipped: each tool reads them all; ReadMap logs the types it first sees in 401–600.
+        Assert.Equal(600, tools.GetComponent<GameModeList>().modeList.Count);
+        Assert.Equal(600, tools.GetComponent<MapDataList>().dataList.Count);
+        Assert.Equal(tools.GetComponent<GameModeList>().modeList, tools.GetComponent<MapDataList>().dataList.Select(d => d.mode));
+        Assert.Contains("Level  401: 1", log);
+        Assert.DoesNotContain("Exception", log);
     }
 
     // J34
