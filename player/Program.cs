@@ -58,7 +58,8 @@ public class Player
                 default: Console.Error.WriteLine("unknown command: " + words[0]); break;
             }
         }
-        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException
+                                   || e is InvalidCastException || e is OverflowException)
         {
             Console.Error.WriteLine("bad command: " + line);
         }
@@ -102,8 +103,8 @@ public class Player
         StubEngine.RunFrame();
     }
 
-    // What a tapped button does: the public handler of the loaded component of that type (or a static one);
-    // Type[n].Method taps the n-th active one (1 = the first), e.g. the fifth level button of a page.
+    // What a tapped button does: a public handler (void, at most one argument) of a game component on an object of the
+    // loaded scene; Type[n].Method taps the n-th active one (1 = the first), e.g. the fifth level button of a page.
     void Call(string target, string[] args)
     {
         int dot = target.LastIndexOf('.');
@@ -116,32 +117,26 @@ public class Player
             typeName = typeName.Substring(0, bracket);
         }
         Type type = typeof(GameManager).Assembly.GetType(typeName);
-        if (type == null)
-        {
-            Console.Error.WriteLine("unknown type: " + typeName);
-            return;
-        }
-        MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-            .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Count(p => !p.IsOptional) <= args.Length
+        MethodInfo method = type == null ? null : type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
+            .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.ReturnType == typeof(void) && IsGameComponent(m.DeclaringType)
+                                 && m.GetParameters().Length <= 1 && m.GetParameters().Count(p => !p.IsOptional) <= args.Length
                                  && m.GetParameters().Length >= args.Length);
         if (method == null)
         {
             Console.Error.WriteLine("unknown handler: " + target);
             return;
         }
-        object instance = null;
-        if (!method.IsStatic)
+        // Not the managers the boot scene keeps across scenes: no button of the loaded scene points at them.
+        Func<Component, bool> inScene = c => c.gameObject.scene == SceneManager.GetActiveScene();
+        Component[] found = UnityEngine.Object.FindObjectsOfType(type).Cast<Component>().Where(inScene).ToArray();
+        // A button may also point at a closed popup's handler (e.g. the pause menu's quit opens its popup).
+        if (found.Length == 0)
+            found = StubEngine.RootObjects().SelectMany(root => root.GetComponentsInChildren(type, true)).Where(inScene).ToArray();
+        object instance = nth >= 1 && nth <= found.Length ? found[nth - 1] : null;
+        if (instance == null)
         {
-            UnityEngine.Object[] found = UnityEngine.Object.FindObjectsOfType(type);
-            // A button may also point at a closed popup's handler (e.g. the pause menu's quit opens its popup).
-            if (found.Length == 0)
-                found = StubEngine.RootObjects().SelectMany(root => root.GetComponentsInChildren(type, true)).ToArray();
-            instance = nth >= 1 && nth <= found.Length ? found[nth - 1] : null;
-            if (instance == null)
-            {
-                Console.Error.WriteLine("no active " + type.Name + (nth > 1 ? " #" + nth : ""));
-                return;
-            }
+            Console.Error.WriteLine("no active " + type.Name + (nth > 1 ? " #" + nth : ""));
+            return;
         }
         ParameterInfo[] parameters = method.GetParameters();
         object[] values = new object[parameters.Length];
@@ -156,6 +151,12 @@ public class Player
             // As in Unity, an exception in a button's handler is logged and the game goes on.
             Debug.LogException(e.InnerException);
         }
+    }
+
+    // A component of the game's own, not a stand-in's (Spine's skeleton is the one stand-in MonoBehaviour).
+    static bool IsGameComponent(Type type)
+    {
+        return type.IsSubclassOf(typeof(MonoBehaviour)) && type.Namespace != typeof(Spine.Unity.SkeletonAnimation).Namespace;
     }
 
     static object Convert(string word, Type type)

@@ -234,9 +234,13 @@ static class Play
     // The level open and playing: its hint closed and the extra-bubbles offer declined.
     public static GameRun Level(int level, params (string key, int value)[] prefs)
     {
-        GameRun run = Boot(prefs);
-        run.Run("call GlobalData.SetCurrentLevel " + level, "call LoadingSceneController.AsyncLoadScene GameScene true", "wait 8",
-            "call TutorialController.Play", "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1");
+        return Open(Boot(prefs), level);
+    }
+
+    public static GameRun Open(GameRun run, int level)
+    {
+        GameRun.Open(level);
+        run.Run("wait 8", "call TutorialController.Play", "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1");
         Assert.Equal(GameManager.GAMESTATE.PLAYING, GameManager.m_instance.state);
         return run;
     }

@@ -5,6 +5,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -164,12 +165,12 @@ public class EconomyTests
         PlayerPrefs.SetInt("heart_function", 1);
         Wallet(100);
         for (int i = 0; i < 5; i++)
-            run.Run("call LivesManager.LooseOneLife");
+            StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
         Pass(LivesManager.LAST_REFILL_TIMESTAMP, 1800 + 600);
         Assert.Contains("Lives/Count \"1\"", OnMap(run));
         Assert.InRange(TimeSpan.ParseExact(Map.livesTimmerTxt.text, @"mm\:ss", null).TotalSeconds, 1190, 1200);
 
-        run.Run("call LivesManager.LooseOneLife");
+        StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
         string refused = run.Run("wait 1", "call SelectLevel[1].OnLevelClick", "wait 1", "show");
         Assert.Contains("Lives/Count \"0\"", refused);
         Assert.Contains("MoreHearts/Refill/Price \"120\"", refused);
@@ -423,17 +424,6 @@ public class EconomyTests
         + "\"mapSizeY\":1,\"graph\":[" + "0,0,1,1,0,0,1,1,0,0,1".Split(',').Select((c, x) =>
             "{\"type\":\"1\",\"x\":" + x + ",\"y\":0,\"color\":" + c + "}").Aggregate((a, b) => a + "," + b) + "]}}";
 
-    // The offer's picture is asked of its (outside, unreachable) host when the level starts: the request ends in an
-    // error in real time, and the offer shows once it has.
-    static void WaitForPicture(GameRun run)
-    {
-        for (int i = 0; i < 100 && !OutOffMoveSaleOffManager.instance.canShowSaleOff(); i++)
-        {
-            System.Threading.Thread.Sleep(50);
-            run.Run("wait 0.05");
-        }
-    }
-
     [Fact]
     public void OutOfMovesTheSaleOffPackIsOfferedOnItsLevelOnly()
     {
@@ -441,17 +431,20 @@ public class EconomyTests
         System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GameRun).TypeHandle);
         using (Play.Levels(OneMove, OneMove, OneMove))
         {
-            var run = Play.Level(2);
-            WaitForPicture(run);
+            // The offer's picture, which the game asks for when the level starts, from this machine.
+            var run = Play.Boot();
+            string picture = Path.Combine(Directory.CreateTempSubdirectory("offer").FullName, "offer.png");
+            File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
+            PlayerPrefs.SetString("out_of_move_saleoff_data", Regex.Replace(PlayerPrefs.GetString("out_of_move_saleoff_data"),
+                "\"image\": *\"[^\"]*\"", "\"image\": \"file://" + picture + "\""));
+            Play.Open(run, 2);
             string offer = run.Run("drag 360 900 360 1000", "wait 6", "show");
             Assert.Contains("OutOfMoves/Popup/SaleOff/Price \"Only $0.99\"", offer);
             Assert.True(OutOffMoveController.instance.saleoffPopup.activeInHierarchy);
             string log = Logged(run, "call OutOffMoveController.PurChaseSaleOffItem", "wait 2");
             Assert.Contains("purchase answered unpaid: com.vg.bubblejourney.iap.specialoffer", log);
 
-            run.Run("call GlobalData.SetCurrentLevel 3", "call LoadingSceneController.AsyncLoadScene GameScene true", "wait 8",
-                "call TutorialController.Play", "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1");
-            System.Threading.Thread.Sleep(1000);
+            Play.Open(run, 3);
             run.Run("drag 360 900 360 1000", "wait 6");
             Assert.True(OutOffMoveController.instance.popup.activeInHierarchy);
             Assert.False(OutOffMoveController.instance.saleoffPopup.activeInHierarchy);

@@ -12,7 +12,7 @@ public class GameFlowTests
     public void OutOfMovesOffersMovesForCoinsThenDecliningEndsTheGameLosesALifeAndReplaysWithABooster()
     {
         var run = Play.Level(2);
-        run.Run("call PelneVia.AddCoin 500 false");
+        StubEngine.RunOnMain(() => PelneVia.pelneVia.AddCoin(500, false));
         OutOfMoves(run, 25);
         string offer = run.Run("show");
         Assert.Equal(GameManager.GAMESTATE.LOSE, GameManager.m_instance.state);
@@ -42,7 +42,7 @@ public class GameFlowTests
     public void TheBallBoostersRainbowFireAndLavaChangeTheBallAndWhatItHits()
     {
         var run = Play.Level(2);
-        run.Run("call PelneVia.AddCoin 2000 false");
+        StubEngine.RunOnMain(() => PelneVia.pelneVia.AddCoin(2000, false));
         Assert.Equal(1, Use(run, 1));                       // rainbow
         Assert.Equal(2, Play.Fired.getEffectID());
         Assert.Contains("BubbleBoard/Ball(Clone)/RainbowBubble(Clone)", run.Run("show"));
@@ -71,7 +71,7 @@ public class GameFlowTests
     public void SuperAimFairyMorphingWandAndTenMoreBubbles()
     {
         var run = Play.Level(2);
-        run.Run("call PelneVia.AddCoin 5000 false");
+        StubEngine.RunOnMain(() => PelneVia.pelneVia.AddCoin(5000, false));
         DrawLine line = DrawLine.instance;
         run.Run(Play.At(-3.2f, -1.1f), "wait 3");
         Assert.InRange(line.topLineParticle.transform.position.x, -1.5f, 0f);
@@ -122,7 +122,8 @@ public class GameFlowTests
         Assert.Equal(0, CoinControl.instance.getCurrentCoins());
         run.Run("call BuyBoosterController.BuyComboX3", "wait 1");      // too few coins: nothing bought
         Assert.Equal(0, PlayerPrefs.GetInt("Lava"));
-        run.Run("call PelneVia.AddCoin 300 false", "call BuyBoosterController.BuyComboX3", "wait 1");
+        StubEngine.RunOnMain(() => PelneVia.pelneVia.AddCoin(300, false));
+        run.Run("call BuyBoosterController.BuyComboX3", "wait 1");
         Assert.Equal(3, PlayerPrefs.GetInt("Lava"));
         Assert.Equal(90, CoinControl.instance.getCurrentCoins());
         Assert.DoesNotContain("BuyBooster/", run.Run("show"));
@@ -157,7 +158,8 @@ public class GameFlowTests
     public void TheHintOnItsLevelsTheStartOfferAndTheHelpClip()
     {
         var run = Play.Boot();
-        run.Run("call GlobalData.SetCurrentLevel 2", "call LoadingSceneController.AsyncLoadScene GameScene true", "wait 8");
+        GameRun.Open(2);
+        run.Run("wait 8");
         Assert.Contains("UI/Tutorial/PopupTutorial/Text", run.Run("show"));
         Assert.Equal(GameManager.GAMESTATE.TUTOR, GameManager.m_instance.state);   // play waits for the hint
         string offer = run.Run("call TutorialController.Play", "wait 3", "show");
@@ -165,7 +167,8 @@ public class GameFlowTests
         Assert.Contains("UI/Popups/ExtraBubbles/Popup/Price \"100\"", offer);
         run.Run("drag 360 900 360 1000", "wait 2");           // the offer covers the board
         Assert.Equal(25, BubbleBoard.m_instatance.getBallCount());
-        run.Run("call PelneVia.AddCoin 100 false", "call ExtraBubbleStartGameController.BuyExtraBubble", "wait 4");
+        StubEngine.RunOnMain(() => PelneVia.pelneVia.AddCoin(100, false));
+        run.Run("call ExtraBubbleStartGameController.BuyExtraBubble", "wait 4");
         Assert.Contains("BottomBar/BallNumber \"30\"", run.Run("show"));
         Assert.Equal(0, CoinControl.instance.getCurrentCoins());
 
@@ -179,7 +182,8 @@ public class GameFlowTests
         Assert.Equal(GameManager.GAMESTATE.PLAYING, GameManager.m_instance.state);
 
         // A level without a hint starts straight away.
-        run.Run("call GlobalData.SetCurrentLevel 10", "call LoadingSceneController.AsyncLoadScene GameScene true", "wait 8");
+        GameRun.Open(10);
+        run.Run("wait 8");
         Assert.DoesNotContain("PopupTutorial", run.Run("show"));
         Assert.Equal(GameManager.GAMESTATE.PLAYING, GameManager.m_instance.state);
     }
@@ -218,7 +222,7 @@ public class GameFlowTests
         using (Play.Levels(level))
         {
             var run = Play.Level(1);
-            run.Run("call PelneVia.AddCoin 300 false");
+            StubEngine.RunOnMain(() => PelneVia.pelneVia.AddCoin(300, false));
             Use(run, 1);
             run.Run(Play.At(-2.29f, 3.5f), "wait 4");          // under x 1 (A) and x 2 (B)
             Assert.Equal(new[] { 0f }, Play.Alive(b => b.color != 8).Select(b => (float)Math.Round(b.transform.position.x, 2)));

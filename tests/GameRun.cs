@@ -57,6 +57,16 @@ public sealed class GameRun
         return run;
     }
 
+    // The level chosen and GameScene loaded through the transition scene, as the map's Play does.
+    public static void Open(int level)
+    {
+        StubEngine.RunOnMain(() =>
+        {
+            GlobalData.SetCurrentLevel(level);
+            LoadingSceneController.AsyncLoadScene(VGSceneManager.MAIN_GAME_SCENE, true);
+        });
+    }
+
     // Runs the commands and returns what they printed.
     public string Run(params string[] commands)
     {

@@ -17,7 +17,9 @@ public class LivesTests
     [Fact]
     public void ALostLifeStartsTheTimerAndComesBackAfterTheRefillTime()
     {
-        var run = GameRun.Start("wait 5", "call LivesManager.LooseOneLife", "call LivesManager.LooseOneLife");
+        var run = GameRun.Start("wait 5");
+        StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
+        StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
         Assert.Contains("current_lives=3", run.Run("prefs"));
         Assert.Equal("30:00", Lives.GetTimeLeftMsg());
 
@@ -37,7 +39,7 @@ public class LivesTests
         PassSeconds(10 * 3600);
         Assert.Equal("5", Lives.GetCurrentLivesMsg());
 
-        run.Run("call LivesManager.LooseOneLife");
+        StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
         Assert.Equal("4", Lives.GetCurrentLivesMsg());
         Assert.Equal("30:00", Lives.GetTimeLeftMsg());
     }
@@ -47,12 +49,12 @@ public class LivesTests
     {
         var run = GameRun.Start("wait 5");
         for (int i = 0; i < 5; i++)
-            run.Run("call LivesManager.LooseOneLife");
+            StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
         Assert.Equal("0", Lives.GetCurrentLivesMsg());
         Assert.False(Lives.CanPlay());
         Assert.False(Lives.CanLooseLife());
 
-        run.Run("call LivesManager.GetUnlimitedLives 60");
+        StubEngine.RunOnMain(() => LivesManager.instance.GetUnlimitedLives(60));
         Assert.True(Lives.CanPlay());
         Assert.False(Lives.CanLooseLife());
         Assert.False(Lives.CanGetUnlimitedLives());
@@ -65,11 +67,12 @@ public class LivesTests
     [Fact]
     public void TheExtraSlotsRaiseTheMaxUpToTheirLimit()
     {
-        var run = GameRun.Start("wait 5", "call LivesManager.GetExtraLifeSlot 1");
+        var run = GameRun.Start("wait 5");
+        StubEngine.RunOnMain(() => LivesManager.instance.GetExtraLifeSlot(1));
         Assert.False(Lives.IsMaxLives());
         Assert.True(Lives.CanGetExtraLifeSlot());
 
-        run.Run("call LivesManager.GetExtraLifeSlot 5", "call LivesManager.RefillAllLives");
+        StubEngine.RunOnMain(() => { LivesManager.instance.GetExtraLifeSlot(5); LivesManager.instance.RefillAllLives(); });
         Assert.False(Lives.CanGetExtraLifeSlot());
         Assert.Equal("7", Lives.GetCurrentLivesMsg());
         Assert.True(Lives.IsMaxLives());

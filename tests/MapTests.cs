@@ -106,7 +106,8 @@ public class MapTests
         LevelSelectController.CurrentID = LevelSelectController.LastVisit = 37;
         LevelSelectController.NewUnlockedLevel = 38;
         LevelSelectController.needUpdateMoveSquirrelIcon = true;
-        run.Run("call LoadingSceneController.AsyncLoadScene LevelSelect true", "wait 1");
+        StubEngine.RunOnMain(() => LoadingSceneController.AsyncLoadScene(VGSceneManager.LEVEL_SELECT_SCENE, true));
+        run.Run("wait 1");
 
         Assert.False(Map.mapScrollRect.enabled);
         Assert.Equal(-450f, Map.rt.anchoredPosition.y, 3);
@@ -168,7 +169,7 @@ public class MapTests
         var run = Boot();
         PlayerPrefs.SetInt("heart_function", 1);
         for (int i = 0; i < 5; i++)
-            run.Run("call LivesManager.LooseOneLife");
+            StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
         OnMap(run);
 
         run.Run("call SelectLevel[2].OnLevelClick", "wait 1");

@@ -34,7 +34,8 @@ public class ModeTests
     public void HitMorganaFliesInBeforePlayEachShieldOfHerColourBreaksAndTheLastWins()
     {
         GameRun run = Play.Boot();
-        run.Run("call GlobalData.SetCurrentLevel 16", "call LoadingSceneController.AsyncLoadScene GameScene true", "wait 2");
+        GameRun.Open(16);
+        run.Run("wait 2");
         var morgana = UnityEngine.Object.FindObjectOfType<Morgana>();
         Assert.Equal(Morgana.MORGANASTATE.INVISIBLE, morgana.state);
         for (int i = 0; i < 40 && GameManager.m_instance.state != GameManager.GAMESTATE.MORGANAFLYING; i++)

@@ -46,6 +46,22 @@ public class ServicesTests : IDisposable
         return log.ToString();
     }
 
+    // What a video button of the game asks for a heart, and the log of it.
+    static string WatchHeartVideo(GameRun run)
+    {
+        return Logged(() =>
+        {
+            StubEngine.RunOnMain(() => VideoController.instance.WatchVideo(VideoController.VIDEO_TYPE.HEART));
+            run.Run("wait 1");
+        });
+    }
+
+    // What a shop button of the game asks of the store.
+    static void Purchase(string id)
+    {
+        StubEngine.RunOnMain(() => IAPController.Instance.PurchaseItem(id));
+    }
+
     // A fresh player with these prefs stored before it starts (as a phone keeps them from an earlier session).
     static GameRun StartWith(Action prefs, params string[] commands)
     {
@@ -129,7 +145,7 @@ public class ServicesTests : IDisposable
         var run = GameRun.Start("wait 5");
         PlayerPrefs.SetString("ad_priority", "{\"banner\":\"1\",\"fullscreen\":\"2\",\"video\":\"unity\"}");
         // Facebook first; while its ad is open it has none loaded, so the next show falls back to AdMob.
-        string log = Logged(run, "call VgAds.ShowInterstitial game_win", "call VgAds.ShowInterstitial game_lose");
+        string log = Logged(() => StubEngine.RunOnMain(() => { VgAds.instance.ShowInterstitial("game_win"); VgAds.instance.ShowInterstitial("game_lose"); }));
         Assert.Contains("[ads] facebook interstitial shown", log);
         Assert.Contains("[ads] admob interstitial shown", log);
         Assert.True(log.IndexOf("facebook interstitial") < log.IndexOf("admob interstitial"));
@@ -139,7 +155,7 @@ public class ServicesTests : IDisposable
         // Both ads reload once closed; with AdMob preferred it is AdMob's.
         run.Run("wait 0.5");
         PlayerPrefs.SetString("ad_priority", "{\"banner\":\"1\",\"fullscreen\":\"1\",\"video\":\"unity\"}");
-        log = Logged(run, "call VgAds.ShowInterstitial game_win");
+        log = Logged(() => StubEngine.RunOnMain(() => VgAds.instance.ShowInterstitial("game_win")));
         Assert.Contains("[ads] admob interstitial shown", log);
         Assert.DoesNotContain("facebook", log);
     }
@@ -150,8 +166,12 @@ public class ServicesTests : IDisposable
         // As the purchase code sets it: Purchased=1 and the banner hidden.
         var run = GameRun.Start("wait 5", "call VGAdsController.Play", "wait 1");
         PlayerPrefs.SetInt("Purchased", 1);
-        run.Run("call VgAds.HideBanner");
-        Assert.DoesNotContain("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5", "call VgAds.ShowInterstitial game_win"));
+        StubEngine.RunOnMain(VgAds.instance.HideBanner);
+        Assert.DoesNotContain("interstitial shown", Logged(() =>
+        {
+            run.Run("focus 0", "focus 1", "wait 0.5");
+            StubEngine.RunOnMain(() => VgAds.instance.ShowInterstitial("game_win"));
+        }));
 
         // The next start loads no banner, interstitial or native ad.
         run = StartWith(() => PlayerPrefs.SetInt("Purchased", 1));
@@ -166,9 +186,10 @@ public class ServicesTests : IDisposable
     [Fact]
     public void AVideoForAHeartPlaysThroughTheFirstNetworkAndGivesALife()
     {
-        var run = GameRun.Start("wait 5", "call LivesManager.LooseOneLife");
+        var run = GameRun.Start("wait 5");
+        StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
         Assert.Equal(4, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
-        string log = Logged(run, "call VideoController.WatchVideo HEART", "wait 1");
+        string log = WatchHeartVideo(run);
         Assert.Contains("[ads] unity video shown", log);
         Assert.Contains("[analytics] watch_rewarded_video video_network=Unity", log);
         Assert.Equal(5, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
@@ -177,9 +198,10 @@ public class ServicesTests : IDisposable
         Offline(true);
         try
         {
-            run = GameRun.Start("wait 5", "call LivesManager.LooseOneLife");
+            run = GameRun.Start("wait 5");
+            StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
             Assert.False(VideoController.instance.isVideoAvailable());
-            log = Logged(run, "call VideoController.WatchVideo HEART", "wait 1");
+            log = WatchHeartVideo(run);
             Assert.DoesNotContain("video shown", log);
             Assert.Equal(4, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
         }
@@ -191,8 +213,9 @@ public class ServicesTests : IDisposable
     {
         // The order stored by the last session's remote config is read when the video networks start.
         var run = StartWith(() => PlayerPrefs.SetString("ad_priority", "{\"banner\":\"1\",\"fullscreen\":\"1\",\"video\":\"admob,unity\"}"),
-            "wait 5", "call LivesManager.LooseOneLife");
-        string log = Logged(run, "call VideoController.WatchVideo HEART", "wait 1");
+            "wait 5");
+        StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
+        string log = WatchHeartVideo(run);
         Assert.Contains("[analytics] watch_rewarded_video video_network=Admob", log);
         Assert.DoesNotContain("unity video shown", log);
         Assert.Equal(5, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
@@ -247,12 +270,14 @@ public class ServicesTests : IDisposable
     {
         var run = GameRun.Start("wait 5");
         string userId = PlayerPrefs.GetString(PelneVia.USER_ID);
-        run.Run("call DailyGiftManager.SetTimeForNextDailyGift", "wait 0.1");
+        StubEngine.RunOnMain(DailyGiftManager.Instance.SetTimeForNextDailyGift);
+        run.Run("wait 0.1");
         string reminder = FirebaseDatabase.StubDump("push-daily-gift-notification/" + userId);
         Assert.Contains("\"time-waiting\":\"84600\"", reminder);
         Assert.Contains("\"tokenid\":\"local-", reminder);
 
-        run.Run("call PelneVia.DeleteDailyGiftNotification", "wait 0.1");
+        StubEngine.RunOnMain(PelneVia.pelneVia.DeleteDailyGiftNotification);
+        run.Run("wait 0.1");
         Assert.Equal("null", FirebaseDatabase.StubDump("push-daily-gift-notification/" + userId));
 
         string log = Logged(run, "push screen=lucky_wheel");
@@ -357,7 +382,7 @@ public class ServicesTests : IDisposable
             Assert.Equal("$0.99", IAPController.Instance.GetLocalPrice(IAPController.GETCOIN100));   // iap_packages
             Assert.Equal("", IAPController.Instance.GetLocalPrice("no.such.product"));
 
-            log = Logged(run, "call IAPController.PurchaseItem " + IAPController.GETCOIN100, "wait 0.1");
+            log = Logged(() => { Purchase(IAPController.GETCOIN100); run.Run("wait 0.1"); });
             Assert.Contains("[analytics] IAP_Prepare package=" + IAPController.GETCOIN100, log);
             Assert.Contains("Purchase failed: " + IAPController.GETCOIN100, log);
             Assert.Equal(0, PlayerPrefs.GetInt("Coin"));
@@ -373,8 +398,13 @@ public class ServicesTests : IDisposable
         try
         {
             int coins = PlayerPrefs.GetInt("Coin");
-            string log = Logged(run, "call IAPController.PurchaseItem " + IAPController.GETREMOVEADS, "wait 0.5",
-                "call IAPController.PurchaseItem " + IAPController.UNLIMITEDLIVESALLTIME, "wait 0.5");
+            string log = Logged(() =>
+            {
+                Purchase(IAPController.GETREMOVEADS);
+                run.Run("wait 0.5");
+                Purchase(IAPController.UNLIMITEDLIVESALLTIME);
+                run.Run("wait 0.5");
+            });
             Assert.Contains("Purchase OK: " + IAPController.GETREMOVEADS, log);
             Assert.Contains("Invalid receipt, not unlocking content", log);
             Assert.DoesNotContain("IAP_Successful", log);

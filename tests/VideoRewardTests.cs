@@ -28,7 +28,14 @@ public class VideoRewardTests
         var run = new GameRun();
         PlayerPrefs.SetString("ad_priority", "{\"video\": \"admob,unity\"}");
         run.Player.Start();
-        run.Run("wait 5", "call LivesManager.LooseOneLife", "call LivesManager.LooseOneLife", "call VideoController.WatchVideo HEART", "wait 2");
+        run.Run("wait 5");
+        StubEngine.RunOnMain(() =>
+        {
+            LivesManager.instance.LooseOneLife();
+            LivesManager.instance.LooseOneLife();
+            VideoController.instance.WatchVideo(VideoController.VIDEO_TYPE.HEART);
+        });
+        run.Run("wait 2");
         Assert.Equal("4", LivesManager.instance.GetCurrentLivesMsg());
         Assert.True(Advertisement.IsReady()); // the Unity video was not the one played
         Assert.NotEqual(0, PelneVia.pelneVia.GetLastTimeWatchVideoForHeart());
@@ -38,11 +45,14 @@ public class VideoRewardTests
     [Fact]
     public void WithNoVideoAvailableNothingIsGranted()
     {
-        var run = GameRun.Start("wait 5", "call LivesManager.LooseOneLife", "call VGAdsController.Play", "wait 1");
+        var run = GameRun.Start("wait 5");
+        StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
+        run.Run("call VGAdsController.Play", "wait 1");
         Environment.SetEnvironmentVariable("UNITY_OFFLINE", "1");
         try
         {
-            run.Run("call VideoController.WatchVideo HEART", "wait 2");
+            StubEngine.RunOnMain(() => VideoController.instance.WatchVideo(VideoController.VIDEO_TYPE.HEART));
+            run.Run("wait 2");
         }
         finally
         {

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Application, Screen, SystemInfo, Debug and their enums (RuntimePlatform,
 // NetworkReachability, SystemLanguage). The player stands in for an Android phone on a network that reaches no outside host; the log goes to
-// standard error, one line a message.
+// standard error, one line a message (an exception with its stack, a line a frame).
 using System;
 using System.IO;
 
@@ -96,8 +96,7 @@ namespace UnityEngine
         public static void LogException(Exception exception) { LogException(exception, null); }
         public static void LogException(Exception exception, Object context)
         {
-            string at = exception.StackTrace == null ? "" : " " + exception.StackTrace.Split('\n')[0].Trim();
-            Write("Exception: ", exception.GetType().FullName + ": " + exception.Message + at);
+            Console.Error.WriteLine("Exception: " + exception);
         }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
