@@ -3,9 +3,10 @@
  * in the ad_priority setting's "video" list (unity, admob, facebook, vungle), in that order, and
  * starts loading them; Vungle is driven through the VungleController object. WatchVideo remembers
  * what the video is for in video_type and plays it through the first network in the list that has
- * one loaded. When a network reports the video finished, FinishVideoAds grants the reward of that
- * type once and sets video_type back to NONE, so a failure or close reported after it grants and
- * undoes nothing. A failure or skip before it clears what the callers wait on.
+ * one loaded, telling the screen that the focus the video takes is lost to it (so its return shows
+ * no interstitial). When a network reports the video finished, FinishVideoAds grants the reward of
+ * that type once and sets video_type back to NONE, so a failure or close reported after it grants
+ * and undoes nothing. A failure or skip before it clears what the callers wait on.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -162,6 +163,14 @@ public class VideoController : MonoBehaviour
         {
             doCallBackAdFailed();
             return;
+        }
+        if (GameManager.m_instance != null)
+        {
+            GameManager.m_instance.setLostFocusBecause(VGMonoBehaviour.LOST_FOCUS_BECAUSE.WATCH_VIDEO);
+        }
+        if (LevelSelectController._instance != null)
+        {
+            LevelSelectController._instance.setLostFocusBecause(VGMonoBehaviour.LOST_FOCUS_BECAUSE.WATCH_VIDEO);
         }
 
         if (videoStateCheck != null)

@@ -1,4 +1,4 @@
-// Stand-in for Audience Network InterstitialAd: only the members the game calls; loads a frame after LoadAd, Show logs the impression and the ad closes a frame later; a shown ad is spent.
+// Stand-in for Audience Network InterstitialAd: only the members the game calls; loads a frame after LoadAd, Show logs the impression and the ad closes a frame later, taking the app's focus till then; a shown ad is spent.
 using UnityEngine;
 
 namespace AudienceNetwork
@@ -57,7 +57,7 @@ namespace AudienceNetwork
             {
                 InterstitialAdWillLogImpression();
             }
-            StubEngine.Later(() =>
+            StubEngine.FocusTakenUntilLater(() =>
             {
                 if (InterstitialAdWillClose != null)
                 {

@@ -1,4 +1,4 @@
-// Stand-in for Google Mobile Ads InterstitialAd: only the members the game calls; loads a frame after LoadAd, Show opens it and it closes a frame later; a shown ad is spent.
+// Stand-in for Google Mobile Ads InterstitialAd: only the members the game calls; loads a frame after LoadAd, Show opens it and it closes a frame later, taking the app's focus till then; a shown ad is spent.
 using System;
 using UnityEngine;
 
@@ -58,7 +58,7 @@ namespace GoogleMobileAds.Api
             {
                 OnAdOpening(this, EventArgs.Empty);
             }
-            StubEngine.Later(() =>
+            StubEngine.FocusTakenUntilLater(() =>
             {
                 if (OnAdClosed != null)
                 {

@@ -1,4 +1,4 @@
-// Stand-in for Google Mobile Ads RewardBasedVideoAd: only the members the game calls; a video loads a frame after LoadAd, and a shown video starts, is watched to the end (OnAdRewarded) and closes a frame later.
+// Stand-in for Google Mobile Ads RewardBasedVideoAd: only the members the game calls; a video loads a frame after LoadAd, and a shown video starts, is watched to the end (OnAdRewarded) and closes a frame later, taking the app's focus till then.
 using System;
 using UnityEngine;
 
@@ -91,7 +91,7 @@ namespace GoogleMobileAds.Api
             {
                 OnAdStarted(this, EventArgs.Empty);
             }
-            StubEngine.Later(() =>
+            StubEngine.FocusTakenUntilLater(() =>
             {
                 Debug.Log("[ads] admob rewarded video watched to the end: " + adUnitId);
                 if (OnAdRewarded != null)

@@ -1,4 +1,4 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements.Advertisement): only the members the game calls; an ad is ready a frame after Initialize, a shown ad is watched to the end (ShowResult.Finished) a frame later, and the next one is ready the frame after that.
+// Stand-in for Unity Ads (UnityEngine.Advertisements.Advertisement): only the members the game calls; an ad is ready a frame after Initialize, a shown ad is watched to the end (ShowResult.Finished) a frame later, taking the app's focus till then, and the next one is ready the frame after that.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -44,7 +44,7 @@ namespace UnityEngine.Advertisements
             }
             ready = false;
             Debug.Log("[ads] unity video shown: " + placement);
-            StubEngine.Later(() =>
+            StubEngine.FocusTakenUntilLater(() =>
             {
                 Debug.Log("[ads] unity video watched to the end: " + placement);
                 if (callback != null)

@@ -1,4 +1,4 @@
-// Stand-in for the Vungle plugin (global class Vungle): only the members the game calls; an ad is cached a frame after init, a played ad starts, is watched to the end a frame later, and the next one is cached the frame after that.
+// Stand-in for the Vungle plugin (global class Vungle): only the members the game calls; an ad is cached a frame after init, a played ad starts, is watched to the end a frame later, taking the app's focus till then, and the next one is cached the frame after that.
 using System;
 using UnityEngine;
 
@@ -46,7 +46,7 @@ public static class Vungle
         {
             onAdStartedEvent();
         }
-        StubEngine.Later(() =>
+        StubEngine.FocusTakenUntilLater(() =>
         {
             Debug.Log("[ads] vungle video watched to the end");
             if (onAdFinishedEvent != null)

@@ -130,6 +130,14 @@ namespace UnityEngine
         }
         static readonly List<Action> waitingLater = new List<Action>();
 
+        /// <summary>A full-screen ad or video takes the app's focus while it is up: the loss now, and at the next
+        /// frame the return, then `closed` (the ad's close callbacks).</summary>
+        internal static void FocusTakenUntilLater(Action closed)
+        {
+            SendApplicationFocus(false);
+            Later(() => { SendApplicationFocus(true); closed(); });
+        }
+
         public static void RunOnMain(Action action)
         {
             OnMain(() =>
