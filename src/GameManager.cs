@@ -423,6 +423,7 @@ public class GameManager : VGMonoBehaviour
 
         TutorialController.m_tutorial.removeTutor();
         StateController.state.removeGoalPopup(); 
+        VgAds.instance.ShowBanner();
         setOnPlaying();
     }
 

@@ -54,11 +54,12 @@ public class VgAds : MonoBehaviour
     }
 
     /// <summary>
-    /// The first interstitial is asked for at start; after that each network asks for its next one
-    /// when its ad closes.
+    /// The banner and the first interstitial are asked for at start; after that each network asks for
+    /// its next interstitial when its ad closes.
     /// </summary>
     private void Start()
     {
+        this.RequestBanner();
         this.RequestInterstitial();
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for Audience Network AdView: only the members the game calls; the banner loads a frame after LoadAd (with no network
-// it fails to load instead), Show/Dispose hold its visibility, and it tests true until disposed.
+// it fails to load instead); Show puts it on the screen as an object of its own, kept across scenes (so the player's `show`
+// lists it), Dispose takes it away, and it tests true until disposed.
 using UnityEngine;
 
 namespace AudienceNetwork
@@ -22,8 +23,8 @@ namespace AudienceNetwork
         // The object Register tied the view to.
         public GameObject RegisteredObject { get; private set; }
 
-        // True while shown; Dispose takes the banner away.
-        public bool Visible { get; private set; }
+        // The banner on the screen while shown.
+        private GameObject view;
 
         public static implicit operator bool(AdView adView)
         {
@@ -64,7 +65,11 @@ namespace AudienceNetwork
             {
                 return;
             }
-            Visible = true;
+            if (view == null)
+            {
+                view = new GameObject("[banner] facebook " + placementId);
+                Object.DontDestroyOnLoad(view);
+            }
             Debug.Log("[ads] facebook banner shown at y=" + y + ": " + placementId);
             if (AdViewWillLogImpression != null)
             {
@@ -75,7 +80,10 @@ namespace AudienceNetwork
         public void Dispose()
         {
             disposed = true;
-            Visible = false;
+            if (view != null)
+            {
+                Object.Destroy(view);
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Google Mobile Ads BannerView: only the members the game calls; the banner loads a frame after LoadAd (with no
-// network it fails to load instead), Show/Hide hold its visibility.
+// network it fails to load instead); Show puts it on the screen as an object of its own, kept across scenes (so the
+// player's `show` lists it), and Hide takes it off.
 using System;
 using UnityEngine;
 
@@ -24,8 +25,8 @@ namespace GoogleMobileAds.Api
 
         public event EventHandler<EventArgs> OnAdLeavingApplication;
 
-        // What Show and Hide last set.
-        public bool Visible { get; private set; }
+        // The banner on the screen: active while shown.
+        private GameObject view;
 
         public void LoadAd(AdRequest request)
         {
@@ -48,13 +49,21 @@ namespace GoogleMobileAds.Api
 
         public void Show()
         {
-            Visible = true;
+            if (view == null)
+            {
+                view = new GameObject("[banner] admob " + adUnitId);
+                UnityEngine.Object.DontDestroyOnLoad(view);
+            }
+            view.SetActive(true);
             Debug.Log("[ads] admob banner shown: " + adUnitId);
         }
 
         public void Hide()
         {
-            Visible = false;
+            if (view != null)
+            {
+                view.SetActive(false);
+            }
         }
     }
 }
