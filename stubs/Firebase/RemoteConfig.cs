@@ -1,9 +1,13 @@
 // Stand-in for Firebase Remote Config (Firebase.RemoteConfig, the static FirebaseRemoteConfig API): only the members the
-// game calls. There is no server: a fetch completes at once with no remote values, so every value read is the
-// default the game set (or empty for a key without one).
+// game calls. The console's values are a JSON file (an object, key → value) that the setting FIREBASE_REMOTE_CONFIG_FILE
+// names: a fetch reads it at once (without the setting there are no remote values), ActivateFetched makes them the
+// values read, and a key the file does not give reads as the default the game set (or empty for a key without one).
+// A value that is not a JSON string is read as its JSON text (1, 1800.5, {"banner":"1"}).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Text.Json;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -37,10 +41,10 @@ namespace Firebase.RemoteConfig
 
 		public LastFetchStatus LastFetchStatus { get; private set; }
 
-		/// <summary>A fetch here never fails, so there is no reason to report.</summary>
+		/// <summary>A fetch here fails only when the file cannot be read.</summary>
 		public FetchFailureReason LastFetchFailureReason
 		{
-			get { return FetchFailureReason.Invalid; }
+			get { return LastFetchStatus == LastFetchStatus.Failure ? FetchFailureReason.Error : FetchFailureReason.Invalid; }
 		}
 
 		/// <summary>A fetch here is never throttled.</summary>
@@ -73,6 +77,8 @@ namespace Firebase.RemoteConfig
 	public static class FirebaseRemoteConfig
 	{
 		private static readonly Dictionary<string, string> defaults = new Dictionary<string, string>();
+		private static Dictionary<string, string> fetched = new Dictionary<string, string>();
+		private static Dictionary<string, string> active = new Dictionary<string, string>();
 		private static LastFetchStatus lastFetchStatus = LastFetchStatus.Pending;
 
 		static FirebaseRemoteConfig()
@@ -80,6 +86,8 @@ namespace Firebase.RemoteConfig
 			StubEngine.Resetting += () =>
 			{
 				defaults.Clear();
+				fetched = new Dictionary<string, string>();
+				active = new Dictionary<string, string>();
 				lastFetchStatus = LastFetchStatus.Pending;
 				Settings = new ConfigSettings();
 			};
@@ -99,24 +107,40 @@ namespace Firebase.RemoteConfig
 				defaults[pair.Key] = ToConfigString(pair.Value);
 		}
 
-		/// <summary>The server holds no values: the fetch succeeds at once with nothing new.</summary>
+		/// <summary>The console's values from the file, at once; a file that cannot be read fails the fetch.</summary>
 		public static Task FetchAsync(TimeSpan cacheExpiration)
 		{
+			string file = Environment.GetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE");
+			try
+			{
+				fetched = new Dictionary<string, string>();
+				if (!string.IsNullOrEmpty(file))
+					using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
+						foreach (JsonProperty p in doc.RootElement.EnumerateObject())
+							fetched[p.Name] = p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString() : p.Value.GetRawText();
+			}
+			catch (Exception e)
+			{
+				lastFetchStatus = LastFetchStatus.Failure;
+				return Task.FromException(e);
+			}
 			lastFetchStatus = LastFetchStatus.Success;
-			Debug.Log("[remote-config] fetch: no server values, " + defaults.Count + " defaults in use");
+			Debug.Log("[remote-config] fetch: " + fetched.Count + " server values, " + defaults.Count + " defaults");
 			return Task.CompletedTask;
 		}
 
-		/// <summary>Nothing was fetched that could replace a default; the (empty) fetched set is now active.</summary>
+		/// <summary>The fetched values become the ones read.</summary>
 		public static bool ActivateFetched()
 		{
+			active = fetched;
 			return true;
 		}
 
 		public static ConfigValue GetValue(string key)
 		{
 			string value;
-			defaults.TryGetValue(key, out value);
+			if (!active.TryGetValue(key, out value))
+				defaults.TryGetValue(key, out value);
 			return new ConfigValue(value);
 		}
 
