@@ -2,6 +2,8 @@
 // nothing from): only the members the game calls. Requests are real: file:// URLs are read from disk, http(s) goes
 // through HttpClient off the main thread (5 s timeout); the result shows (isDone, text, bytes, error) on the next
 // frame after it is in. With no network, a request to an outside host ends in an error, as on a phone offline.
+// The setting WEB_SERVERS_FOLDER names a folder that answers for outside web servers: while the phone has a network, a
+// request to http(s)://HOST/PATH is answered with the file HOST/PATH under it, if there is one (stubs/web holds one).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,8 +55,11 @@ namespace UnityEngine
 		{
 			this.url = url;
 			method = form == null ? "GET" : "POST";
+			string served = ServedFile(url);
 			if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 				request = Task.FromResult(ReadFile(Uri.UnescapeDataString(url.Substring("file://".Length))));
+			else if (served != null)
+				request = Task.FromResult(ReadFile(served));
 			else
 			{
 				CancellationToken token = cancel.Token;
@@ -118,6 +123,18 @@ namespace UnityEngine
 			{
 				return new KeyValuePair<byte[], string>(new byte[0], "Cannot read " + path + ": " + e.Message);
 			}
+		}
+
+		// The file under WEB_SERVERS_FOLDER that answers for the URL, or null.
+		private static string ServedFile(string url)
+		{
+			string folder = Environment.GetEnvironmentVariable("WEB_SERVERS_FOLDER");
+			Uri uri;
+			if (string.IsNullOrEmpty(folder) || Application.internetReachability == NetworkReachability.NotReachable
+			    || !Uri.TryCreate(url, UriKind.Absolute, out uri) || (uri.Scheme != "http" && uri.Scheme != "https"))
+				return null;
+			string path = Path.Combine(folder, uri.Host + Uri.UnescapeDataString(uri.AbsolutePath));
+			return File.Exists(path) ? path : null;
 		}
 
 		private static async Task<KeyValuePair<byte[], string>> Fetch(string url, WWWForm form, CancellationToken token)
