@@ -60,6 +60,14 @@ public class ServicesTests : IDisposable
         Environment.SetEnvironmentVariable("UNITY_OFFLINE", on ? "1" : null);
     }
 
+    // Runs the body with the setting (an environment variable) set, and clears it after.
+    static void With(string setting, string value, Action body)
+    {
+        Environment.SetEnvironmentVariable(setting, value);
+        try { body(); }
+        finally { Environment.SetEnvironmentVariable(setting, null); }
+    }
+
     // J27
     [Fact]
     public void AdsLoadAtStartAndAnInterstitialShowsWhenFocusReturnsOnTheMap()
@@ -85,34 +93,24 @@ public class ServicesTests : IDisposable
         Assert.Equal("play_button", VgAdmob.openInterstitalAtScreen);
     }
 
+    // The banner, asked for when the ads start, shows once a level's play begins; none for a player who removed the ads.
     [Fact]
-    public void TheLevelAdShowsThePromotedAppWhenThePublisherSentOne()
+    public void TheBannerShowsWhenALevelsPlayBeginsButNotAfterRemoveAds()
     {
-        var run = GameRun.Start("wait 5", "call VGAdsController.Play", "wait 1");
-        var levelAds = UnityEngine.Object.FindObjectOfType<LevelAdsController>();
-        run.Run("call LevelAdsController.OpenLevelAds");   // no answer from the publisher's host: nothing to show
-        Assert.False(levelAds.levelAds.activeSelf);
-
-        string picture = Path.Combine(Directory.CreateTempSubdirectory("promo").FullName, "level.png");
-        File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
-        PelneVia.pelneVia.dataInfo = new Parse().GetFullScreen("{\"thumbnailUrl\":\"\",\"appUrl\":\"\",\"levelAds\":{\"url\":\"https://example.com/promo\",\"image\":\"file://" + picture + "\"}}");
-        run.Run("call LevelAdsController.OpenLevelAds", "wait 0.5");
-        Assert.True(levelAds.levelAds.activeSelf);
-        Assert.NotNull(levelAds.levelAdsImage.sprite);
-        run.Run("call LevelAdsController.ClickLevelAds");
-        Assert.Equal("https://example.com/promo", Application.StubLastOpenedUrl);
-        Assert.False(levelAds.levelAds.activeSelf);
+        string[] play = { "wait 5", "call VGAdsController.Play", "wait 1", "call LevelSelectController.CloseLuckyWheelPage", "wait 1",
+            "call SelectLevel[1].OnLevelClick", "wait 1", "call LevelSelectController.PlayGame", "wait 8", "call TutorialController.Play",
+            "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1", "show" };
+        Assert.Contains("[banner] admob YOUR_ADMOB_BANNER_UNIT_ID", GameRun.Start(play).Output.ToString());
+        Assert.DoesNotContain("[banner]", StartWith(() => PlayerPrefs.SetInt("Purchased", 1), play).Output.ToString());
     }
 
     [Fact]
-    public void FocusShowsNoInterstitialRightAfterAnAdNorOnALevelNotListed()
+    public void EveryReturnShowsAnInterstitialButNotTheAdsOwnNorOnALevelNotListed()
     {
         var run = GameRun.Start("wait 5", "call VGAdsController.Play", "wait 1");
-        Assert.Contains("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
-        // The focus that comes back when the ad closes shows none; the one after does.
-        Assert.DoesNotContain("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
-        Assert.Contains("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
-        run.Run("focus 0", "focus 1", "wait 0.5");   // back from that ad
+        // The ad takes the focus and gives it back when it closes: that return shows none, the player's next one does.
+        for (int i = 0; i < 4; i++)
+            Assert.Contains("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
 
         // game_focus names levels: only on those, by the last level played.
         PlayerPrefs.SetString("level_show_fullscreen", "{\"play_button\":\"-1\",\"game_focus\":\"5,7\",\"win\":\"-1\",\"lose\":\"-1\"}");
@@ -120,6 +118,16 @@ public class ServicesTests : IDisposable
         Assert.DoesNotContain("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
         GlobalData.SetCurrentLevel(7);
         Assert.Contains("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
+    }
+
+    // A rewarded video takes the focus too; its return shows no interstitial over the reward.
+    [Fact]
+    public void TheReturnFromAVideoShowsNoInterstitial()
+    {
+        var run = GameRun.Start("wait 5", "call VGAdsController.Play", "wait 1");
+        string log = Logged(run, "call CartController.WatchVideoToGetCoin", "wait 1");
+        Assert.Contains("[ads] unity video watched to the end", log);
+        Assert.DoesNotContain("interstitial shown", log);
     }
 
     [Fact]
@@ -240,6 +248,20 @@ public class ServicesTests : IDisposable
         finally { Offline(false); }
     }
 
+    // The console's values (the config file the setting names) replace the game's defaults at the fetch.
+    [Fact]
+    public void TheConsolesHeartFunctionOpensTheHeartsPopupForAPlayerWithoutLives()
+    {
+        string config = Path.Combine(Directory.CreateTempSubdirectory("config").FullName, "remote-config.json");
+        File.WriteAllText(config, "{\"heart_function\": 1}");
+        With("FIREBASE_REMOTE_CONFIG_FILE", config, () =>
+        {
+            var run = StartWith(() => PlayerPrefs.SetInt(LivesManager.CURRENT_LIVES, 0), "wait 5", "call VGAdsController.Play", "wait 1",
+                "call LevelSelectController.CloseLuckyWheelPage", "wait 1");
+            Assert.Contains("Canvas/MoreHearts", run.Run("call SelectLevel[1].OnLevelClick", "wait 1", "show"));
+        });
+    }
+
     // J30
     [Fact]
     public void RemindersAreRecordedAndRemovedAndAPushNamesThePopup()
@@ -261,26 +283,28 @@ public class ServicesTests : IDisposable
         Assert.Equal(GlobalData.Auto_Open_Popup.NONE, GlobalData.autoOpenPopup);
     }
 
-    // J31
+    // J31: the publisher's server (the folder shipped in stubs/web) fills the more-apps list, the level ad and the rate URL.
     [Fact]
-    public void MoreAppsListsTheAppsThePublisherSent()
+    public void ThePublishersAnswersFillTheMoreAppsTheLevelAdAndTheRateUrl()
     {
-        // The publisher's host is unreachable here: the list opens empty.
-        var run = GameRun.Start("wait 5");
-        Assert.Contains("HomeController/MoreApp/List", run.Run("call VGAdsController.MoreAppShow", "wait 1", "show"));
-        Assert.DoesNotContain("HomeController/MoreApp/List/", run.Run("show"));
-        run.Run("call MoreApp.CloseMoreApp");
+        With("WEB_SERVERS_FOLDER", Path.Combine(ProjectFolder(), "stubs", "web"), () =>
+        {
+            var run = GameRun.Start("wait 5");
+            string shown = run.Run("call VGAdsController.MoreAppShow", "wait 1", "show");
+            Assert.Contains("HomeController/MoreApp/List/MoreAppItem(Clone)/Title \"Sample Garden\"", shown);
+            Assert.Contains("HomeController/MoreApp/List/MoreAppItem(Clone)/Title \"Sample Rally\"", shown);
+            Assert.DoesNotContain("MoreAppItem(Clone)/Loading", shown);   // the pictures came in
+            Assert.Equal(2, PelneVia.pelneVia.InstallApp.Count);
 
-        // With an answer from it (read as the game reads the server's text), one entry per app.
-        string picture = Path.Combine(Directory.CreateTempSubdirectory("promo").FullName, "icon.png");
-        File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
-        PelneVia.pelneVia.MoreApp = new Parse().GetMoreApp("{\"apps\":[{\"title\":\"Bubble Adventure Deluxe\",\"description\":\"Pop\",\"star\":\"3\","
-            + "\"thumbnailUrl\":\"file://" + picture + "\",\"appUrl\":\"https://example.com/app\"}]}");
-        string shown = run.Run("call VGAdsController.MoreAppShow", "wait 1", "show");
-        Assert.Contains("HomeController/MoreApp/List/MoreAppItem(Clone)/Title \"Bubble Adventur...\"", shown);
-        Assert.DoesNotContain("MoreAppItem(Clone)/Loading", shown);   // the picture came in
-        run.Run("call Item.ItemClick");
-        Assert.Equal("https://example.com/app", Application.StubLastOpenedUrl);
+            run.Run("call MoreApp.CloseMoreApp", "call VGAdsController.Play", "wait 1", "call LevelAdsController.OpenLevelAds", "wait 1");
+            var levelAds = UnityEngine.Object.FindObjectOfType<LevelAdsController>();
+            Assert.True(levelAds.levelAds.activeSelf);
+            Assert.NotNull(levelAds.levelAdsImage.sprite);
+            run.Run("call LevelAdsController.ClickLevelAds");
+            Assert.Equal("https://play.google.com/store/apps/details?id=com.example.samplerally", Application.StubLastOpenedUrl);
+            run.Run("call CartController.GetRewardRateApp");
+            Assert.Equal("https://play.google.com/store/apps/details?id=com.example.samplebubbles", Application.StubLastOpenedUrl);
+        });
     }
 
     [Fact]
