@@ -665,6 +665,7 @@ public class LevelSelectController : VGMonoBehaviour
 
             LevelText.text = QueuedLevel.ToString();
 
+            GlobalData.gameMode = mapLoader.gameModeList.modeList[QueuedLevel - 1];
             ActiveGamemodeText();
 
             for (int i = 0; i < 3; i++)

@@ -143,6 +143,18 @@ public class MapTests
     }
 
     [Fact]
+    public void NextAfterALevelOpensTheDialogWithTheNextLevelsGoal()
+    {
+        var run = Player(4);
+        OnMap(run);
+        run.Run("call SelectLevel[3].OnLevelClick", "wait 1", "call LevelSelectController.PlayGame", "wait 8");
+
+        string dialog = run.Run("call StateController.NextLevel", "wait 4", "show");
+        Assert.Contains("ConfirmPlay/Level \"4\"", dialog);
+        Assert.Contains("ConfirmPlay/Goal \"Save the animals\"", dialog);
+    }
+
+    [Fact]
     public void ALockedLevelGivesNoDialogAndWithoutALifeTheHeartsPopupOpensInstead()
     {
         var run = Boot();
