@@ -152,7 +152,7 @@ public static partial class Scenes
         state.popupBackEnd = Closed("PopupBackground", popups);
         state.pausebtn = Make("PauseButton", top, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
         state.GoalPopups = Closed("GoalBanner", popups);
-        // By the code's index: 0 CLASSIC, 1 WHEEL, 2 TIMED, 3 HIT.
+        // By the code's index: 0 CLASSIC, 1 WHEEL, 2 SAVE, 3 HIT.
         string[] goals = { "ClearTheTop", "FreeTheGhost", "SaveTheAnimals", "DefeatMorgana" };
         state.TargetText = new GameObject[goals.Length];
         for (int i = 0; i < goals.Length; i++)

@@ -195,7 +195,7 @@ public class StateController : MonoBehaviour {
 
 	public void GoalAnim()
 	{
-		if (BubbleBoard.m_instatance.dmap.mode == GlobalData.GameMode.TIMED)  
+		if (BubbleBoard.m_instatance.dmap.mode == GlobalData.GameMode.SAVE)  
 			TargetText [2].SetActive(true);
 		else if (BubbleBoard.m_instatance.dmap.mode == GlobalData.GameMode.CLASSIC) {
 			TargetText [0].SetActive (true);
