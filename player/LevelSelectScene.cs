@@ -91,8 +91,8 @@ public static partial class Scenes
         map.HighestStars = confirm.stars = new GameObject[3];
         for (int i = 0; i < 3; i++)
             map.HighestStars[i] = Make("Star" + (i + 1), dialog.transform, typeof(RectTransform));
-        CoinManager.BoosterType[] kinds = { CoinManager.BoosterType.LAVA, CoinManager.BoosterType.RAINBOW, CoinManager.BoosterType.FAIRY,
-                                            CoinManager.BoosterType.FIREBUBBLE, CoinManager.BoosterType._10EXTRAL };
+        // The boosters the game applies at the start of a level (GameManager.ShowTutor).
+        CoinManager.BoosterType[] kinds = { CoinManager.BoosterType.LAVA, CoinManager.BoosterType.FAIRY, CoinManager.BoosterType._10EXTRAL };
         map.boosters = new BoosterItem[kinds.Length];
         confirm.boosters = new GameObject[kinds.Length];
         for (int i = 0; i < kinds.Length; i++)

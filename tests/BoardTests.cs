@@ -16,8 +16,8 @@ public class BoardTests
         var run = Play.Boot(("Lava", 1), ("Fairy", 1), ("10ExtralBubbles", 1));
         run.Run("call VGAdsController.Play", "wait 2", "call LevelSelectController.CloseLuckyWheelPage", "wait 1",
             "call SelectLevel[1].OnLevelClick", "wait 1");
-        // The dialog's booster buttons: lava, rainbow, fairy, fire, +10.
-        run.Run("call BoosterItem[1].OnClickBTN", "call BoosterItem[3].OnClickBTN", "call BoosterItem[5].OnClickBTN",
+        // The dialog's booster buttons: lava, fairy, +10.
+        run.Run("call BoosterItem[1].OnClickBTN", "call BoosterItem[2].OnClickBTN", "call BoosterItem[3].OnClickBTN",
             "call LevelSelectController.PlayGame", "wait 1");
         Assert.Equal(VGSceneManager.MAIN_GAME_SCENE, SceneManager.GetActiveScene().name);
 

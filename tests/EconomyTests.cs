@@ -115,7 +115,7 @@ public class EconomyTests
     public void ABoosterComboCostsItsPriceForItsCountAndTooFewCoinsOpenTheShop()
     {
         var run = Boot();
-        PlayerPrefs.SetInt("Max_Level_Complete", 11);
+        PlayerPrefs.SetInt("Max_Level_Complete", 19);
         PlayerPrefs.SetString("unlock_booster_notice", "{\"lava\":1,\"fairy\":1,\"rainbow\":1,\"extra_bubble_10\":1,\"fire\":1}");
         Wallet(700);
         OnMap(run);
@@ -129,10 +129,10 @@ public class EconomyTests
         Assert.Equal(9, PlayerPrefs.GetInt("Lava"));
         run.Run("call BoosterItem[2].OnClickBTN", "call BuyBoosterController.BuyComboX3", "wait 1");
         Assert.Equal(0, Coins);
-        Assert.Equal(3, PlayerPrefs.GetInt("rainbow"));
+        Assert.Equal(3, PlayerPrefs.GetInt("Fairy"));
 
         run.Run("call BoosterItem[3].OnClickBTN", "call BuyBoosterController.BuyComboX3", "wait 1");
-        Assert.Equal(0, PlayerPrefs.GetInt("Fairy"));
+        Assert.Equal(0, PlayerPrefs.GetInt("10ExtralBubbles"));
         Assert.True(Map.shop.buyCoinController.gameObject.activeSelf);
     }
 

@@ -155,6 +155,21 @@ public class MapTests
     }
 
     [Fact]
+    public void TheDialogOffersOnlyTheBoostersTheGameAppliesAtTheStart()
+    {
+        var run = Player(20);
+        foreach (string key in new[] { "Lava", "rainbow", "Fairy", "FireBubble", "10ExtralBubbles" })
+            PlayerPrefs.SetInt(key, 1);
+        OnMap(run);
+        run.Run("call SelectLevel[1].OnLevelClick", "wait 1");
+        for (int i = 1; i <= Map.boosters.Length; i++)
+            run.Run("call BoosterItem[" + i + "].OnClickBTN");
+
+        Assert.Equal(new[] { CoinManager.BoosterType.LAVA, CoinManager.BoosterType.FAIRY, CoinManager.BoosterType._10EXTRAL },
+            GlobalData.SelectedBoosters);
+    }
+
+    [Fact]
     public void ALockedLevelGivesNoDialogAndWithoutALifeTheHeartsPopupOpensInstead()
     {
         var run = Boot();
@@ -263,34 +278,34 @@ public class MapTests
     {
         var run = Player(23);
         PlayerPrefs.SetInt("Lava", 1);
-        PlayerPrefs.SetInt("rainbow", 1);
+        PlayerPrefs.SetInt("Fairy", 1);
         OnMap(run);
         run.Run("call SelectLevel[3].OnLevelClick", "wait 1");
-        BoosterItem lava = Map.boosters[0], rainbow = Map.boosters[1];
+        BoosterItem lava = Map.boosters[0], fairy = Map.boosters[1];
 
         run.Run("call BoosterItem[1].OnClickBTN", "call BoosterItem[2].OnClickBTN");
         Assert.Equal(0, PlayerPrefs.GetInt("Lava"));
         Assert.Equal("0", lava.count.text);
         Assert.True(Shown(lava.tick));
         Assert.False(Shown(lava.plus));
-        Assert.Equal(new[] { CoinManager.BoosterType.LAVA, CoinManager.BoosterType.RAINBOW }, GlobalData.SelectedBoosters);
+        Assert.Equal(new[] { CoinManager.BoosterType.LAVA, CoinManager.BoosterType.FAIRY }, GlobalData.SelectedBoosters);
 
         run.Run("call BoosterItem[1].OnClickBTN");
         Assert.Equal(1, PlayerPrefs.GetInt("Lava"));
         Assert.True(Shown(lava.num));
         Assert.False(Shown(lava.tick));
-        Assert.Equal(new[] { CoinManager.BoosterType.RAINBOW }, GlobalData.SelectedBoosters);
+        Assert.Equal(new[] { CoinManager.BoosterType.FAIRY }, GlobalData.SelectedBoosters);
 
         string offer = run.Run("call BoosterItem[3].OnClickBTN", "wait 1", "show");
         Assert.Contains("BuyBooster/Combo1/Count \"x 3\"", offer);
         Assert.Contains("BuyBooster/Combo3/Price \"750\"", offer);
-        Assert.Equal(new[] { CoinManager.BoosterType.RAINBOW }, GlobalData.SelectedBoosters);
+        Assert.Equal(new[] { CoinManager.BoosterType.FAIRY }, GlobalData.SelectedBoosters);
 
         run.Run("key escape", "wait 1", "key escape", "wait 1");
         Assert.False(Map.shop.BuyBoosterPopup.activeSelf);
         Assert.False(Map.ConfirmPlayMenu.activeSelf);
-        Assert.Equal(1, PlayerPrefs.GetInt("rainbow"));
-        Assert.False(rainbow.isTicked);
+        Assert.Equal(1, PlayerPrefs.GetInt("Fairy"));
+        Assert.False(fairy.isTicked);
         Assert.Empty(GlobalData.SelectedBoosters);
     }
 
