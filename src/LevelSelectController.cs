@@ -642,6 +642,12 @@ public class LevelSelectController : VGMonoBehaviour
             GlobalData.autoOpenPopup = GlobalData.Auto_Open_Popup.NONE;
             OpenLuckyWheelPage();
         }
+        else if (GlobalData.autoOpenPopup == GlobalData.Auto_Open_Popup.SALE_OFF && SaleOffManager.instance.IsInited && !SaleOffManager.instance.IsSaleOffEnd())
+        {
+            VGSceneManager.instance.TriggerPopupSession = false;
+            GlobalData.autoOpenPopup = GlobalData.Auto_Open_Popup.NONE;
+            saleOffPopup.OpenSaleOffPopup();
+        }
 
         if (ratingGameController.isOpening || PopupSessionManager.currOpenPopupType != PopupSessionType.None || potionController.gameObject.activeInHierarchy)
         {

@@ -232,6 +232,17 @@ public class MapTests
         Assert.Contains("Canvas/DailyGift", map);
     }
 
+    [Fact]
+    public void ASaleOffPushOpensTheSaleOffPopupOnTheMap()
+    {
+        var run = Player(4);
+        OnMap(run);
+        Assert.False(Map.saleOffPopup.isOpening);
+
+        Assert.Contains("Canvas/SaleOff/Time \"47:59:", run.Run("push screen=sale_off", "wait 2", "show"));
+        Assert.Equal(GlobalData.Auto_Open_Popup.NONE, GlobalData.autoOpenPopup);
+    }
+
     // The rules the map rests on.
 
     [Theory]
