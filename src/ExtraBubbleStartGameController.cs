@@ -146,6 +146,7 @@ public class ExtraBubbleStartGameController : MonoBehaviour {
 
                 currentCoin -= price;
                 CoinControl.instance.updateCurrentCoins(price * -1, CoinManager.CoinChange.COIN_USED,true);
+                CartController.cartcontroller.SetcoinNumber(currentCoin);
                 GameManager.getInstance().setOnPlaying();
             }
             this.getExtraBubble();

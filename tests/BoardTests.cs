@@ -241,6 +241,16 @@ static class Play
         return run;
     }
 
+    // The level unlocked and opened from the map as a user does: its button tapped, then Play.
+    public static GameRun FromMap(int level, params (string key, int value)[] prefs)
+    {
+        GameRun run = Boot(prefs);
+        PlayerPrefs.SetInt("LevelUnlocked-" + level, 1);
+        run.Run("call VGAdsController.Play", "wait 2", "call LevelSelectController.CloseLuckyWheelPage", "wait 1",
+            "call SelectLevel[" + level + "].OnLevelClick", "wait 1", "call LevelSelectController.PlayGame");
+        return run;
+    }
+
     // Level files of the test (001, 002, …) in a project folder of their own, until disposed.
     public static IDisposable Levels(params string[] files)
     {

@@ -184,6 +184,15 @@ public class GameFlowTests
         Assert.Equal(GameManager.GAMESTATE.PLAYING, GameManager.m_instance.state);
     }
 
+    [Fact]
+    public void ExtraBubblesBoughtAtTheStartTakeTheirPriceOffTheCoinsShown()
+    {
+        var run = Play.FromMap(2, ("FirstBonusCoin", 1), ("Coin", 1000));
+        run.Run("wait 8", "call TutorialController.Play", "wait 3");
+        string bought = run.Run("call ExtraBubbleStartGameController.BuyExtraBubble", "wait 4", "show");
+        Assert.Contains("UI/TopBar/Coins \"900\"", bought);
+    }
+
     // ---- rules ----
 
     [Fact]

@@ -33,9 +33,7 @@ public class ModeTests
     [Fact]
     public void ASaveLevelOpensWithItsGoalBanner()
     {
-        var run = Play.Boot(("LevelUnlocked-4", 1));
-        string intro = run.Run("call VGAdsController.Play", "wait 2", "call LevelSelectController.CloseLuckyWheelPage", "wait 1",
-            "call SelectLevel[4].OnLevelClick", "wait 1", "call LevelSelectController.PlayGame", "wait 1", "show");
+        string intro = Play.FromMap(4).Run("wait 1", "show");
         Assert.Contains("UI/Popups/GoalBanner/SaveTheAnimals", intro);
     }
 
