@@ -119,6 +119,7 @@ public class DailyGiftManager : MonoBehaviour {
                 if ((currentTimeStamp - lastDailyGiftTimestamp) > (intervalTime * TICKS_IN_SECOND) * 2)
                 {
                     currentGiftDay = 0;
+                    lastDailyGiftTimestamp = currentTimeStamp;
                     SetDailyGiftTimeStamp(currentTimeStamp);
                     SetCurrentGiftDay(currentGiftDay);
                 }

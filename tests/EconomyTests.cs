@@ -549,6 +549,8 @@ public class EconomyTests
         });
         Assert.Equal(0, DailyGiftManager.Instance.currentGiftDay);
         Assert.False(DailyGiftManager.Instance.readyForDailyGift);
+        OnMap(run);
+        Assert.Contains("DailyGift/Countdown/Time \"23:29:", run.Run("call LevelSelectController.OpenDailyGiftPopup", "wait 1", "show"));
     }
 
     // ---- J24 rating ----
