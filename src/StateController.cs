@@ -129,6 +129,7 @@ public class StateController : MonoBehaviour {
 
 	public void RestartButton()
 	{
+		if (InGameQuestCounter.instance != null) InGameQuestCounter.instance.SaveBubbleCounter ();
 		LoadingSceneController.AsyncLoadScene("GameScene",true);
 	}
 

@@ -321,6 +321,21 @@ public class EconomyTests
     }
 
     [Fact]
+    public void TheBubblesOfALostGameCountWhenItIsReplayed()
+    {
+        var run = Play.FromMap(2);
+        run.Run("wait 8", "call TutorialController.Play", "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1");
+        for (int i = 0; i < 25; i++)
+            run.Run("drag 360 900 40 640", "wait 2");
+        run.Run("wait 3", "call OutOffMoveController.CloseAddExtraBubble", "wait 3");
+        int red = InGameQuestCounter.instance.redBubbleNumber;
+        Assert.True(red > 0);
+
+        run.Run("call StateController.DoAction 1", "wait 3");
+        Assert.Equal(red, PlayerPrefs.GetInt("in-progress-quest-1"));
+    }
+
+    [Fact]
     public void QuestProgressStopsAtItsTargetAndDoesNotCountWhileTheQuestWaits()
     {
         var run = Boot();
