@@ -317,6 +317,7 @@ public class PotionController : MonoBehaviour {
 
 		        	} else {
                         tmpSelectedPotion = index;
+                        PlayerPrefs.SetInt("FinishNumber", potionItems[index].data.finish_num);
                         OpenNotEnoughPopup(index);
                         onCheckingTime=false;
 

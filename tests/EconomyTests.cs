@@ -386,6 +386,22 @@ public class EconomyTests
     }
 
     [Fact]
+    public void TooFewBubblesOfferToFinishForThatPotionsNumber()
+    {
+        var run = Boot();
+        PlayerPrefs.SetInt("show_potion_tutorial", 1);
+        PlayerPrefs.SetInt("Red", 10);
+        Wallet(100);
+        OnMap(run);
+        run.Run("call LevelSelectController.OpenPotionPopup", "wait 3", "call PotionController.clickShapingBtn 0", "wait 3");
+
+        string watched = run.Run("call PotionController.WatchToFinishQuicklyCollected", "wait 2", "show");
+        Assert.Contains("NotEnough/WatchVideo/Text \"Finish 49\"", watched);
+        run.Run("call PotionController.BuyToFinishQuicklyCollected", "wait 2");
+        Assert.Equal(100 - 49, Coins);
+    }
+
+    [Fact]
     public void ThePotionTutorialWalksThroughOneFreePotionOnce()
     {
         var run = Boot();
