@@ -41,7 +41,7 @@ public class Dragon : Enemy {
 	public override void setEnemy (Enemy aenemy)
 	{
 		m_enemy = aenemy;
-		if (m_enemy != null) {
+		if (m_enemy != null && m_enemy.isTopStar) {
 			((TopStar)m_enemy).setVisible (false);
 		}
 	}
@@ -54,7 +54,7 @@ public class Dragon : Enemy {
 	public void clearEnemy()
 	{
 		Enemy enemy = getEnemy ();
-		if (enemy != null) {
+		if (enemy != null && enemy.isTopStar) {
 			TopStar ts = (TopStar)enemy;
             ts.setOnDead();
 		}

@@ -303,6 +303,23 @@ public class CreatureTests
         }
     }
 
+    [Fact]
+    public void IceSpreadOntoADragonBreaksBesideAPopAndGivesItsBubbleBack()
+    {
+        Dragon.active = 0;
+        using (Play.Levels(Classic(Row0 + "," + Cell(1, 1, 6, 0, ",\"modifiers\":[3]") + "," + Cell(2, 1, 23) + "," + Cells(1, 2, 2, 3), 1, 20)))
+        {
+            var run = Play.FromMap(1);
+            run.Run("wait 8", "call ExtraBubbleStartGameController.closePopup", "wait 1");
+            Bubble dragon = Play.Alive(b => b.isDragon()).Single();
+            run.Run(Play.At(3f, 3.3f), "wait 4");                      // far off: the ice spreads onto the dragon's bubble
+            Assert.True(dragon.isIce());
+            run.Run(Play.At(-1.6f, 2.7f), "wait 4");                   // the pair below it pops
+            Assert.False(dragon.isIce());
+            Assert.IsType<Dragon>(dragon.getEnemy());
+        }
+    }
+
     static void Until(GameRun run, Func<bool> done)
     {
         for (int i = 0; i < 100 && !done(); i++)
