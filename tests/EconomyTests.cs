@@ -116,7 +116,7 @@ public class EconomyTests
     public void ABoosterComboCostsItsPriceForItsCountAndTooFewCoinsOpenTheShop()
     {
         var run = Boot();
-        PlayerPrefs.SetInt("Max_Level_Complete", 11);
+        PlayerPrefs.SetInt("Max_Level_Complete", 19);
         PlayerPrefs.SetString("unlock_booster_notice", "{\"lava\":1,\"fairy\":1,\"rainbow\":1,\"extra_bubble_10\":1,\"fire\":1}");
         Wallet(700);
         OnMap(run);
@@ -130,10 +130,10 @@ public class EconomyTests
         Assert.Equal(9, PlayerPrefs.GetInt("Lava"));
         run.Run("call BoosterItem[2].OnClickBTN", "call BuyBoosterController.BuyComboX3", "wait 1");
         Assert.Equal(0, Coins);
-        Assert.Equal(3, PlayerPrefs.GetInt("rainbow"));
+        Assert.Equal(3, PlayerPrefs.GetInt("Fairy"));
 
         run.Run("call BoosterItem[3].OnClickBTN", "call BuyBoosterController.BuyComboX3", "wait 1");
-        Assert.Equal(0, PlayerPrefs.GetInt("Fairy"));
+        Assert.Equal(0, PlayerPrefs.GetInt("10ExtralBubbles"));
         Assert.True(Map.shop.buyCoinController.gameObject.activeSelf);
     }
 
@@ -322,6 +322,21 @@ public class EconomyTests
     }
 
     [Fact]
+    public void TheBubblesOfALostGameCountWhenItIsReplayed()
+    {
+        var run = Play.FromMap(2);
+        run.Run("wait 8", "call TutorialController.Play", "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1");
+        for (int i = 0; i < 25; i++)
+            run.Run("drag 360 900 40 640", "wait 2");
+        run.Run("wait 3", "call OutOffMoveController.CloseAddExtraBubble", "wait 3");
+        int red = InGameQuestCounter.instance.redBubbleNumber;
+        Assert.True(red > 0);
+
+        run.Run("call StateController.DoAction 1", "wait 3");
+        Assert.Equal(red, PlayerPrefs.GetInt("in-progress-quest-1"));
+    }
+
+    [Fact]
     public void QuestProgressStopsAtItsTargetAndDoesNotCountWhileTheQuestWaits()
     {
         var run = Boot();
@@ -369,6 +384,22 @@ public class EconomyTests
         Assert.Contains("Gift(Clone)/Amount \"+1\"", OpenBox(run, 1));
         Assert.Equal(1, PlayerPrefs.GetInt("Lava"));
         Assert.Equal(-1, PlayerPrefs.GetInt("Potion"));
+    }
+
+    [Fact]
+    public void TooFewBubblesOfferToFinishForThatPotionsNumber()
+    {
+        var run = Boot();
+        PlayerPrefs.SetInt("show_potion_tutorial", 1);
+        PlayerPrefs.SetInt("Red", 10);
+        Wallet(100);
+        OnMap(run);
+        run.Run("call LevelSelectController.OpenPotionPopup", "wait 3", "call PotionController.clickShapingBtn 0", "wait 3");
+
+        string watched = run.Run("call PotionController.WatchToFinishQuicklyCollected", "wait 2", "show");
+        Assert.Contains("NotEnough/WatchVideo/Text \"Finish 49\"", watched);
+        run.Run("call PotionController.BuyToFinishQuicklyCollected", "wait 2");
+        Assert.Equal(100 - 49, Coins);
     }
 
     [Fact]
@@ -542,6 +573,8 @@ public class EconomyTests
         });
         Assert.Equal(0, DailyGiftManager.Instance.currentGiftDay);
         Assert.False(DailyGiftManager.Instance.readyForDailyGift);
+        OnMap(run);
+        Assert.Contains("DailyGift/Countdown/Time \"23:29:", run.Run("call LevelSelectController.OpenDailyGiftPopup", "wait 1", "show"));
     }
 
     // ---- J24 rating ----

@@ -31,6 +31,13 @@ public class ModeTests
     }
 
     [Fact]
+    public void ASaveLevelOpensWithItsGoalBanner()
+    {
+        string intro = Play.FromMap(4).Run("wait 1", "show");
+        Assert.Contains("UI/Popups/GoalBanner/SaveTheAnimals", intro);
+    }
+
+    [Fact]
     public void HitMorganaFliesInBeforePlayEachShieldOfHerColourBreaksAndTheLastWins()
     {
         GameRun run = Play.Boot();
