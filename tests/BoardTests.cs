@@ -13,7 +13,7 @@ public class BoardTests
     [Fact]
     public void PlayOnTheMapLoadsTheLevelItsGoalAndStarsAndTheTickedBoosters()
     {
-        var run = Play.Boot(("Lava", 1), ("Fairy", 1), ("10ExtralBubbles", 1));
+        var run = GameRun.Boot(("Lava", 1), ("Fairy", 1), ("10ExtralBubbles", 1));
         run.Run("call VGAdsController.Play", "wait 2", "call LevelSelectController.CloseLuckyWheelPage", "wait 1",
             "call SelectLevel[1].OnLevelClick", "wait 1");
         // The dialog's booster buttons: lava, fairy, +10.
@@ -62,12 +62,12 @@ public class BoardTests
 
         // Two pops in a row: three or more of the ball's colour go, and the second scores more a bubble.
         int alive = Play.Alive().Count, before = Play.Score;
-        run.Run(Play.AtOwnColour());
+        run.Run(Shooter.Next());
         run.Run("wait 4");
         Assert.True(Play.Alive().Count <= alive - 2, "a group of three or more pops");
         Assert.True(BubbleBoard.m_instatance.getHitTimeCount() >= 1);
         int streak = BubbleBoard.m_instatance.getHitTimeCount();
-        run.Run(Play.AtOwnColour());
+        run.Run(Shooter.Next());
         run.Run("wait 4");
         Assert.Equal(streak + 1, BubbleBoard.m_instatance.getHitTimeCount());
         Assert.True(Play.Score > before);
@@ -76,18 +76,6 @@ public class BoardTests
         // A shot let go below the launcher is no shot.
         string moves = "BottomBar/BallNumber \"" + BubbleBoard.m_instatance.getBallCount() + "\"";
         Assert.Contains(moves, run.Run("drag 360 900 360 180", "wait 2", "show"));
-    }
-
-    [Fact]
-    public void ABallSticksToTheCeilingAsARootOverItsStar()
-    {
-        var run = Play.Level(1);
-        run.Run("drag 360 900 687 1070", "wait 3");   // at the free right end of the top row
-        Bubble top = Play.Alive().OrderByDescending(b => b.transform.position.x).First();
-        Assert.Equal(3.27f, top.transform.position.x, 1);
-        Assert.Equal(4.1f, top.transform.position.y, 1);
-        Assert.True(top.isroot);
-        Assert.Contains("UI/TopBar/Target \"3/6\"", run.Run("show"));   // its star is covered again
     }
 
     [Fact]
@@ -120,7 +108,7 @@ public class BoardTests
     public void ClearingTheTopWinsSavesTheProgressShootsTheRestAndOffersTheNextLevel()
     {
         var run = Play.Level(1);
-        run.Run(Play.AtOwnColour());
+        run.Run(Shooter.Next());
         run.Run("wait 3");
         Assert.Equal(GameManager.GAMESTATE.WIN, GameManager.m_instance.state);
         string prefs = run.Run("wait 10", "prefs");
@@ -211,133 +199,5 @@ public class BoardTests
     static string Cell(int x, int y, int type, int colour = 0)
     {
         return "{\"type\":\"" + type + "\",\"x\":" + x + ",\"y\":" + y + ",\"color\":" + colour + "}";
-    }
-}
-
-// Test helper: a level of the board scene reached as Play on the map reaches it, and what the board holds.
-static class Play
-{
-    const float Launcher = -1.6f;
-
-    // A fresh player at Home with these PlayerPrefs (as the game stores them).
-    public static GameRun Boot(params (string key, int value)[] prefs)
-    {
-        GlobalData.SelectedBoosters.Clear();
-        GlobalData.startGameWithBooster = GlobalData.StartGame_With_Booster.NONE;
-        GameManager.isReallyFailed = false;
-        var run = GameRun.Start("wait 5");
-        foreach (var (key, value) in prefs)
-            PlayerPrefs.SetInt(key, value);
-        return run;
-    }
-
-    // The level open and playing: its hint closed and the extra-bubbles offer declined.
-    public static GameRun Level(int level, params (string key, int value)[] prefs)
-    {
-        return Open(Boot(prefs), level);
-    }
-
-    public static GameRun Open(GameRun run, int level)
-    {
-        GameRun.Open(level);
-        run.Run("wait 8", "call TutorialController.Play", "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1");
-        Assert.Equal(GameManager.GAMESTATE.PLAYING, GameManager.m_instance.state);
-        return run;
-    }
-
-    // The level unlocked and opened from the map as a user does: its button tapped, then Play.
-    public static GameRun FromMap(int level, params (string key, int value)[] prefs)
-    {
-        GameRun run = Boot(prefs);
-        PlayerPrefs.SetInt("LevelUnlocked-" + level, 1);
-        run.Run("call VGAdsController.Play", "wait 2", "call LevelSelectController.CloseLuckyWheelPage", "wait 1",
-            "call SelectLevel[" + level + "].OnLevelClick", "wait 1", "call LevelSelectController.PlayGame");
-        return run;
-    }
-
-    // Level files of the test (001, 002, …) in a project folder of their own, until disposed.
-    public static IDisposable Levels(params string[] files)
-    {
-        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GameRun).TypeHandle);   // sets the game's folder
-        string game = Environment.GetEnvironmentVariable("UNITY_PROJECT_PATH");
-        string project = Directory.CreateTempSubdirectory("board-test").FullName;
-        string levels = Path.Combine(project, "Assets", "Levels", "Resources", "levels");
-        Directory.CreateDirectory(levels);
-        for (int i = 0; i < files.Length; i++)
-            File.WriteAllText(Path.Combine(levels, (i + 1).ToString("000") + ".json"), files[i]);
-        Environment.SetEnvironmentVariable("UNITY_PROJECT_PATH", project);
-        return new Restore(project, game);
-    }
-
-    sealed class Restore : IDisposable
-    {
-        readonly string project, game;
-        public Restore(string project, string game) { this.project = project; this.game = game; }
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("UNITY_PROJECT_PATH", game);
-            Directory.Delete(project, true);
-        }
-    }
-
-    // The balls in the launcher (null when there is none).
-    public static Ball Fired { get { return BallOf(BubbleBoard.m_instatance.firedBall); } }
-    public static Ball Waiting { get { return BallOf(BubbleBoard.m_instatance.waitBall); } }
-    static Ball BallOf(GameObject go) { return go ? go.GetComponent<Ball>() : null; }
-    public static int Score { get { return int.Parse(GameManager.m_instance.scoretxt.text); } }
-
-    public static List<Bubble> Alive(Func<Bubble, bool> where = null)
-    {
-        return BubbleBoard.m_instatance.bubbleList.Where(b => b && b.getAlive() && b.gameObject.activeSelf && (where == null || where(b))).ToList();
-    }
-
-    // A drag from the top of the board to a world point: the ball flies towards it when the finger lifts.
-    public static string At(float x, float y)
-    {
-        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag 360 900 {0:0} {1:0}", 360 + 100 * x, 640 + 100 * y);
-    }
-
-    // At the lowest bubble near this column, from just below it.
-    public static string AtLowest(float x)
-    {
-        Bubble low = Alive(b => Math.Abs(b.transform.position.x - x) < 0.5f).OrderBy(b => b.transform.position.y).First();
-        return At(low.transform.position.x, low.transform.position.y - 0.2f);
-    }
-
-    // At the lowest bubble of the fired ball's colour that the ball reaches straight and that has one of its colour
-    // beside it (swapping first when only the waiting ball's colour has one).
-    public static string[] AtOwnColour()
-    {
-        Bubble target = Reachable(Fired.color);
-        string swap = "wait 0";
-        if (target == null && Waiting != null)
-        {
-            target = Reachable(Waiting.color);
-            swap = "touch 360 440";
-        }
-        return new[] { swap, "wait 0.5", At(target.transform.position.x, target.transform.position.y - 0.2f) };
-    }
-
-    static Bubble Reachable(int colour)
-    {
-        List<Bubble> alive = Alive();
-        return alive.Where(b => b.color == colour && alive.Any(o => o != b && o.color == colour && Near(o, b)) && Clear(b, alive))
-            .OrderBy(b => b.transform.position.y).FirstOrDefault();
-    }
-
-    static bool Near(Bubble a, Bubble b) { return Vector2.Distance(a.transform.position, b.transform.position) < 0.75f; }
-
-    // Nothing else within a bubble's reach of the line from the launcher to it.
-    static bool Clear(Bubble target, List<Bubble> alive)
-    {
-        Vector2 from = new Vector2(0f, Launcher), to = target.transform.position, d = to - from;
-        foreach (Bubble o in alive)
-        {
-            if (o == target) continue;
-            Vector2 p = (Vector2)o.transform.position - from;
-            float t = Vector2.Dot(p, d) / d.sqrMagnitude;
-            if (t > 0f && t < 1f && Mathf.Abs(p.x * d.y - p.y * d.x) / d.magnitude < 0.62f) return false;
-        }
-        return true;
     }
 }

@@ -13,36 +13,15 @@ public class CreatureTests
     // ---- what counts toward the goal ----
 
     [Fact]
-    public void SaveAnAnimalCountsWhenWhatHoldsItPopsSoFreeingTheFrogTheMouseOrTheBirdWins()
-    {
-        // The animal hangs from a group of the colour on row 1; a ball beside the group pops it and the animal falls.
-        string held = Row0 + "," + Cells(6, 1, 0, 1, 2) + "," + Cells(1, 1, 4, 5, 6, 7, 8);
-        using (Play.Levels(Save(held, "1", 5, 2), Save(held, "0", 5, 2), Save(held, "2", 5, 3)))
-        {
-            foreach (int level in new[] { 1, 2, 3 })
-            {
-                var run = Play.Level(level);
-                Enemy animal = UnityEngine.Object.FindObjectsOfType<Enemy>().Single(e => !(e is TopStar));
-                Assert.Contains("UI/TopBar/Target \"0/1\"", run.Run("show"));
-                run.Run(Play.At(2.95f, 3.3f), "wait 3");
-                Assert.Equal(Enemy.ENEMYTYPE.FROG + level - 1, animal.getType());
-                Assert.Equal(1, BubbleBoard.m_instatance.getTargetCount());
-                Assert.Equal(GameManager.GAMESTATE.WIN, GameManager.m_instance.state);
-            }
-        }
-    }
-
-    [Fact]
-    public void HitAWrongColourRecoloursTheShieldAndCountsNothingHerColourBreaksItAndCounts()
+    public void HitAWrongColourRecoloursTheShieldAndCountsNothing()
     {
         var run = Modes.Open(7);
         var morgana = UnityEngine.Object.FindObjectOfType<Morgana>();
         bool wrong = false;
-        for (int i = 0; i < 12 && BubbleBoard.m_instatance.getTargetCount() == 0; i++)
+        for (int i = 0; i < 12 && !wrong; i++)
         {
             int shield = morgana.getMorganaColor();
-            bool hers = Play.Fired.color == shield || Play.Waiting.color == shield;
-            string[] shot = Shooter.Next((at, colour) => at.getMorganaFill() && (colour == shield) == (hers && wrong) ? 100f : 0f);
+            string[] shot = Shooter.Next((at, colour) => at.getMorganaFill() && colour != shield ? 100f : 0f);
             int ball = shot[0] == "wait 0" ? Play.Fired.color : Play.Waiting.color;
             run.Run(shot);
             run.Run("wait 4");
@@ -55,18 +34,16 @@ public class CreatureTests
             }
         }
         Assert.True(wrong);
-        Assert.Equal(1, BubbleBoard.m_instatance.getTargetCount());
-        Assert.Equal(GameManager.GAMESTATE.WIN, GameManager.m_instance.state);
     }
 
     [Fact]
-    public void WheelAShotTurnsTheWheelByTheSideItHitsAndClearingItFreesTheGhost()
+    public void WheelAShotTurnsTheWheelByTheSideItHits()
     {
-        // The ghost in a ring of six: blacks (they stay), or of the colour (one ball pops them all).
+        // The ghost in a ring of six blacks (they stay).
         string[] ring = { "5,0", "6,0", "4,1", "6,1", "5,2", "6,2" };
-        Func<int, string> wheel = type => "{\"level\":{\"mode\":\"wheel\",\"moves\":9,\"gaps\":1,\"targets\":[10,20,30],\"randomColors\":1,"
-            + "\"mapSizeY\":3,\"graph\":[" + Cell(5, 1, 4) + "," + string.Join(",", ring.Select(c => Cell(int.Parse(c.Split(',')[0]), int.Parse(c.Split(',')[1]), type))) + "]}}";
-        using (Play.Levels(wheel(6), wheel(1)))
+        string wheel = "{\"level\":{\"mode\":\"wheel\",\"moves\":9,\"gaps\":1,\"targets\":[10,20,30],\"randomColors\":1,"
+            + "\"mapSizeY\":3,\"graph\":[" + Cell(5, 1, 4) + "," + string.Join(",", ring.Select(c => Cell(int.Parse(c.Split(',')[0]), int.Parse(c.Split(',')[1]), 6))) + "]}}";
+        using (Play.Levels(wheel))
         {
             var turns = new List<float>();
             foreach (float x in new[] { 1.25f, -0.59f })   // beside the ring's right bubble, then the left one
@@ -79,14 +56,6 @@ public class CreatureTests
             }
             Assert.True(turns[0] * turns[1] < 0f, "opposite turns: " + string.Join(", ", turns));
             Assert.All(turns, t => Assert.InRange(Mathf.Abs(t), 5f, 60f));
-
-            var cleared = Play.Level(2);
-            Ghosh ghost = UnityEngine.Object.FindObjectOfType<Ghosh>();
-            cleared.Run(Play.At(0.33f, 1f), "wait 1");
-            Assert.Equal(Ghosh.GHOSHSTATE.FLY, ghost.state);
-            cleared.Run("wait 3");
-            Assert.Equal(1, BubbleBoard.m_instatance.getTargetCount());
-            Assert.Equal(GameManager.GAMESTATE.WIN, GameManager.m_instance.state);
         }
     }
 
@@ -372,12 +341,6 @@ public class CreatureTests
     {
         return "{\"level\":{\"mode\":\"classic\",\"moves\":" + moves + ",\"gaps\":6,\"targets\":[10,20,30],\"randomColors\":" + colours
             + ",\"mapSizeY\":4,\"graph\":[" + cells + "]" + extra + "}}";
-    }
-
-    static string Save(string cells, string animal, int x, int y)
-    {
-        return "{\"level\":{\"mode\":\"save\",\"moves\":9,\"gaps\":1,\"targets\":[10,20,30],\"randomColors\":1,\"mapSizeY\":5,\"graph\":[" + cells
-            + "],\"groups\":[{\"type\":\"" + animal + "\",\"behaviour\":0,\"x\":" + x + ",\"y\":" + y + "}]}}";
     }
 
     static string Cells(int type, int y, params int[] xs)

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static GameRun;
 
 public class EconomyTests
 {
@@ -20,30 +21,6 @@ public class EconomyTests
     {
         PlayerPrefs.SetInt("FirstBonusCoin", 1);
         PlayerPrefs.SetInt("Coin", coins);
-    }
-
-    static GameRun Boot()
-    {
-        return GameRun.Start("wait 5");
-    }
-
-    // The game started again on the same device (the same PlayerPrefs), after `change` edits what is stored.
-    static GameRun Relaunch(Action change)
-    {
-        string folder = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-        var run = new GameRun();
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
-        StubEngine.Reset();
-        change();
-        run.Player.Start();
-        run.Run("wait 5");
-        return run;
-    }
-
-    // Sets a stored tick stamp back by that many seconds, as if they had passed.
-    static void Pass(string key, long seconds)
-    {
-        PlayerPrefs.SetString(key, (long.Parse(PlayerPrefs.GetString(key)) - seconds * TimeSpan.TicksPerSecond).ToString());
     }
 
     // Play on Home: the map (visited before, so its first-visit scroll does not run) with the popup it opened by
@@ -71,23 +48,6 @@ public class EconomyTests
             shown += run.Run("touch 360 640", "wait 0.5", "show");
         run.Run("touch 360 640", "wait 3.5");
         return shown;
-    }
-
-    // What the game logged while the commands ran.
-    static string Logged(GameRun run, params string[] commands)
-    {
-        TextWriter error = Console.Error;
-        var log = new StringWriter();
-        Console.SetError(log);
-        try
-        {
-            run.Run(commands);
-        }
-        finally
-        {
-            Console.SetError(error);
-        }
-        return log.ToString();
     }
 
     // ---- J16 coins ----
@@ -307,7 +267,7 @@ public class EconomyTests
     {
         var run = Play.Level(1);
         int colour = Play.Fired.color;
-        run.Run(Play.AtOwnColour());
+        run.Run(Shooter.Next());
         run.Run("wait 3");
         Assert.Equal(GameManager.GAMESTATE.WIN, GameManager.m_instance.state);
         InGameQuestCounter counter = InGameQuestCounter.instance;
@@ -463,7 +423,7 @@ public class EconomyTests
         using (Play.Levels(OneMove, OneMove, OneMove))
         {
             // The offer's picture, which the game asks for when the level starts, from this machine.
-            var run = Play.Boot();
+            var run = GameRun.Boot();
             string picture = Path.Combine(Directory.CreateTempSubdirectory("offer").FullName, "offer.png");
             File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
             PlayerPrefs.SetString("out_of_move_saleoff_data", Regex.Replace(PlayerPrefs.GetString("out_of_move_saleoff_data"),

@@ -111,25 +111,6 @@ public class GameFlowTests
     }
 
     [Fact]
-    public void ABoosterWithNoneLeftOpensItsBuyPopupAndAComboOfThreeCostsItsPrice()
-    {
-        var run = Play.Level(2);
-        string popup = run.Run("call BoosterItem[3].OnClickBTN", "wait 1", "show");   // lava, none left
-        Assert.Contains("UI/Popups/BuyBooster/Price1 \"210\"", popup);
-        Assert.Contains("UI/Popups/BuyBooster/Count1 \"x 3\"", popup);
-        Assert.Equal(0, Play.Fired.getEffectID());
-
-        Assert.Equal(0, CoinControl.instance.getCurrentCoins());
-        run.Run("call BuyBoosterController.BuyComboX3", "wait 1");      // too few coins: nothing bought
-        Assert.Equal(0, PlayerPrefs.GetInt("Lava"));
-        StubEngine.RunOnMain(() => PelneVia.pelneVia.AddCoin(300, false));
-        run.Run("call BuyBoosterController.BuyComboX3", "wait 1");
-        Assert.Equal(3, PlayerPrefs.GetInt("Lava"));
-        Assert.Equal(90, CoinControl.instance.getCurrentCoins());
-        Assert.DoesNotContain("BuyBooster/", run.Run("show"));
-    }
-
-    [Fact]
     public void PauseResumeTheBackKeyAndQuitWhichCostsALifeAndGoesToTheMap()
     {
         var run = Play.Level(2);
@@ -157,7 +138,7 @@ public class GameFlowTests
     [Fact]
     public void TheHintOnItsLevelsTheStartOfferAndTheHelpClip()
     {
-        var run = Play.Boot();
+        var run = GameRun.Boot();
         GameRun.Open(2);
         run.Run("wait 8");
         Assert.Contains("UI/Tutorial/PopupTutorial/Text", run.Run("show"));

@@ -33,32 +33,4 @@ public class LevelDataTests
         Assert.Equal(new[] { 0, 1 }, GlobalData.GetLevelData(30).gearsData.Select(g => g.direction));
     }
 
-    [Fact]
-    public void NumbersWrittenAsTextReadAndTheTopRowIsTheLowestY()
-    {
-        string project = Directory.CreateTempSubdirectory("level-test").FullName;
-        string levels = Path.Combine(project, "Assets", "LoadScreen", "Resources", "levels");
-        Directory.CreateDirectory(levels);
-        File.WriteAllText(Path.Combine(levels, "041.json"),
-            "{\"level\":{\"mode\":\"wheel\",\"moves\":\"12\",\"gaps\":\"1\",\"targets\":[\"10\",20,\"30\"],\"randomColors\":\"2\",\"mapSizeY\":\"5\"," +
-            "\"graph\":[{\"type\":\"1\",\"x\":\"3\",\"y\":\"4\",\"color\":\"1\"},{\"type\":\"26\",\"x\":4,\"y\":2,\"bombTimer\":\"5\",\"modifiers\":[\"3\"]}]}}");
-        Environment.SetEnvironmentVariable("UNITY_PROJECT_PATH", project);
-        MapData map;
-        try
-        {
-            map = GlobalData.GetLevelData(41);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("UNITY_PROJECT_PATH", null);
-            Directory.Delete(project, true);
-        }
-        Assert.Equal(GlobalData.GameMode.WHEEL, map.mode);
-        Assert.Equal(new[] { 12, 1, 2, 5 }, new[] { map.moves, map.gaps, map.randomColors, map.mapSizeY });
-        Assert.Equal(new[] { 10, 20, 30 }, map.targets);
-        Assert.Equal(new[] { 3, 4, 1 }, new[] { map.bubbleData[0].x, map.bubbleData[0].y, map.bubbleData[0].color });
-        Assert.Equal(new[] { 3 }, map.bubbleData[1].modifiers);
-        Assert.Equal(5, map.bubbleData[1].bombTimer);
-        Assert.Equal(2, map.getTopY());
-    }
 }

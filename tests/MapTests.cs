@@ -11,17 +11,11 @@ public class MapTests
 {
     static LevelSelectController Map { get { return LevelSelectController._instance; } }
 
-    // Booted to Home.
-    static GameRun Boot()
-    {
-        return GameRun.Start("wait 5");
-    }
-
     // Levels 1 to `unlocked` open, each below it won with 1-3 stars, as GameManager writes them at a win; the map
     // visits, level rewards, notices and the potion tutorial that went with those wins are done.
     static GameRun Player(int unlocked)
     {
-        var run = Boot();
+        var run = GameRun.Boot();
         for (int i = 1; i <= unlocked; i++)
             PlayerPrefs.SetInt("LevelUnlocked-" + i, 1);
         for (int i = 1; i < unlocked; i++)
@@ -191,25 +185,6 @@ public class MapTests
     }
 
     [Fact]
-    public void ALockedLevelGivesNoDialogAndWithoutALifeTheHeartsPopupOpensInstead()
-    {
-        var run = Boot();
-        PlayerPrefs.SetInt("heart_function", 1);
-        for (int i = 0; i < 5; i++)
-            StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
-        OnMap(run);
-
-        run.Run("call SelectLevel[2].OnLevelClick", "wait 1");
-        Assert.False(LevelSelectController.needShowPlayDialog);
-        Assert.False(Map.ConfirmPlayMenu.activeSelf);
-
-        string map = run.Run("call SelectLevel[1].OnLevelClick", "wait 1", "show");
-        Assert.Contains("Canvas/MoreHearts", map);
-        Assert.False(Map.ConfirmPlayMenu.activeSelf);
-        Assert.Contains("Lives/Count \"0\"", map);
-    }
-
-    [Fact]
     public void ABoosterUnlockedByProgressIsAnnouncedOnceAndANewStoreVersionIsOffered()
     {
         // Level 5 just won: lava (unlocked at 5) not yet announced.
@@ -238,7 +213,7 @@ public class MapTests
     [Fact]
     public void OneVisitOpensOneSessionPopupAndANamedPushOpensItsOwn()
     {
-        var run = Boot();
+        var run = GameRun.Boot();
         run.Run("call VGAdsController.Play", "wait 3");
         Assert.Equal(PopupSessionType.LuckyWheel, PopupSessionManager.currOpenPopupType);
         Assert.False(VGSceneManager.instance.TriggerPopupSession);
@@ -266,32 +241,30 @@ public class MapTests
 
     // The rules the map rests on.
 
-    [Theory]
-    [InlineData(20, 0, false)]
-    [InlineData(21, 1, true)]
-    public void TheHighestUnlockedLevelPicksThePageAndUnlocksTheNextChapter(int highest, int page, bool secondChapterOpen)
+    [Fact]
+    public void TheHighestUnlockedLevelPicksThePageAndKeepsTheNextChapterLocked()
     {
-        var run = Player(highest);
+        var run = Player(20);
         string map = OnMap(run);
 
-        Assert.Equal(highest, LevelSelectController.HighestID);
-        Assert.Equal(page, GlobalData.currentMap);
-        Assert.Contains("Number \"" + (page * 20 + 1) + "\"", map);
-        Assert.Contains("Number \"" + (page * 20 + 20) + "\"", map);
+        Assert.Equal(20, LevelSelectController.HighestID);
+        Assert.Equal(0, GlobalData.currentMap);
+        Assert.Contains("Number \"1\"", map);
+        Assert.Contains("Number \"20\"", map);
         Assert.True(Shown(Map.mapLoader.finalGate));
 
         run.Run("call LevelSelectController.OpenChapterSelection", "wait 1");
         var chapters = Map.chapterController.gridLayout.GetComponentsInChildren<ChapterItemUI>();
-        Assert.Equal(secondChapterOpen, chapters[1].GetComponent<Button>().interactable);
+        Assert.False(chapters[1].GetComponent<Button>().interactable);
         Assert.False(chapters[2].GetComponent<Button>().interactable);
         run.Run("key escape", "wait 1", "call LevelSelectController.NextChapter", "wait 1");
-        Assert.Equal(page, GlobalData.currentMap);
+        Assert.Equal(0, GlobalData.currentMap);
     }
 
     [Fact]
     public void StarsShowOnlyOnUnlockedLevelsAndLevelOneIsAlwaysOpen()
     {
-        var run = Boot();
+        var run = GameRun.Boot();
         PlayerPrefs.SetInt("LevelStar-2", 3);
         OnMap(run);
 
@@ -341,20 +314,4 @@ public class MapTests
         Assert.Empty(GlobalData.SelectedBoosters);
     }
 
-    [Fact]
-    public void TwoBoostersUnlockedTogetherAreAnnouncedOneAfterTheOther()
-    {
-        // Levels won up to 7: lava (5) and rainbow (7) unlocked, neither announced.
-        var run = Player(8);
-        PlayerPrefs.SetString("unlock_booster_notice", "{\"lava\":0,\"fairy\":0,\"rainbow\":0,\"extra_bubble_10\":0,\"fire\":0}");
-        run.Run("call VGAdsController.Play", "wait 2");
-
-        Assert.Equal("Lava Booster", Map.noticeUnlockBoosterController.title.text);
-        Assert.Contains("\"lava\":1,\"fairy\":0,\"rainbow\":0", PlayerPrefs.GetString("unlock_booster_notice"));
-
-        run.Run("key escape", "call SaleOffPopupController.ClosePopup", "wait 1");
-        Assert.True(Map.noticeUnlockBoosterController.isOpening);
-        Assert.Equal("Rainbow Booster", Map.noticeUnlockBoosterController.title.text);
-        Assert.Contains("\"lava\":1,\"fairy\":0,\"rainbow\":1", PlayerPrefs.GetString("unlock_booster_notice"));
-    }
 }

@@ -40,7 +40,7 @@ public class ModeTests
     [Fact]
     public void HitMorganaFliesInBeforePlayEachShieldOfHerColourBreaksAndTheLastWins()
     {
-        GameRun run = Play.Boot();
+        GameRun run = GameRun.Boot();
         GameRun.Open(16);
         run.Run("wait 2");
         var morgana = UnityEngine.Object.FindObjectOfType<Morgana>();
@@ -108,107 +108,5 @@ static class Modes
     {
         Vector2 d = (Vector2)b.transform.position - centre;
         return Mathf.Atan2(d.y, d.x) * Mathf.Rad2Deg;
-    }
-}
-
-// Test helper: the next shot of a plain player. It follows the ball along each of a fan of directions (bouncing off
-// the walls) to the first bubble it meets, and takes the direction whose landing joins the biggest group of the ball's
-// colour (with the waiting ball too, swapping first); `worth` adds what a level's goal prefers.
-static class Shooter
-{
-    const float Launcher = -1.6f, Wall = 3.27f, Hit = 0.36f, R = 7.2f / 11f;
-
-    // A shot that left the board as it was (the ball went by): its direction is not taken again until the board changes.
-    static string lastBoard;
-    static float lastAngle;
-    static readonly List<float> missed = new List<float>();
-
-    public static string[] Next(Func<Bubble, int, float> worth = null)
-    {
-        List<Bubble> alive = Play.Alive();
-        string board = string.Join(";", alive.Select(b => b.color + "@" + b.transform.position));
-        if (board == lastBoard)
-            missed.Add(lastAngle);
-        else
-            missed.Clear();
-        float best = float.MinValue, bestAngle = 90f;
-        bool bestSwap = false;
-        float ceiling = BubbleBoard.m_instatance.topLine.transform.position.y;
-        foreach (bool swap in new[] { false, true })
-        {
-            GameObject loaded = swap ? BubbleBoard.m_instatance.waitBall : BubbleBoard.m_instatance.firedBall;
-            if (!loaded) continue;
-            Ball ball = loaded.GetComponent<Ball>();
-            for (float angle = 12f; angle <= 168f; angle += 1.5f)
-            {
-                if (missed.Any(a => Mathf.Abs(a - angle) < 2f))
-                    continue;
-                Bubble hit;
-                Vector2 end = Follow(angle, alive, ceiling, out hit);
-                if (hit == null && BubbleBoard.m_instatance.isOnWheelMode())
-                    continue;   // the wheel has no ceiling: a ball that meets nothing is lost
-                float value = Value(end, ball.color, alive) + (worth != null && hit != null ? worth(hit, ball.color) : 0f) - (swap ? 0.01f : 0f);
-                if (value > best)
-                {
-                    best = value;
-                    bestAngle = angle;
-                    bestSwap = swap;
-                }
-            }
-        }
-        lastBoard = board;
-        lastAngle = bestAngle;
-        float a = bestAngle * Mathf.Deg2Rad;
-        Vector2 at = new Vector2(0f, Launcher) + 3f * new Vector2(Mathf.Cos(a), Mathf.Sin(a));
-        return new[] { bestSwap ? "touch 360 440" : "wait 0", "wait 0.5", Play.At(at.x, at.y) };
-    }
-
-    // HIT: a shield bubble Morgana is in, with a ball of her colour.
-    public static float AtShield(Bubble hit, int colour)
-    {
-        var morgana = hit.getEnemy() as Morgana;
-        return morgana != null && hit.getMorganaFill() && colour == morgana.getMorganaColor() ? 100f : 0f;
-    }
-
-    // Where the ball's centre stops: by the first bubble it comes within reach of, or at the ceiling.
-    static Vector2 Follow(float angle, List<Bubble> alive, float ceiling, out Bubble hit)
-    {
-        float a = angle * Mathf.Deg2Rad;
-        Vector2 p = new Vector2(0f, Launcher), d = new Vector2(Mathf.Cos(a), Mathf.Sin(a)) * 0.04f;
-        hit = null;
-        int bounces = 0;
-        for (int i = 0; i < 1000; i++)
-        {
-            p += d;
-            if (Mathf.Abs(p.x) > Wall)
-            {
-                if (++bounces > 1) return p;
-                d.x = -d.x;
-                p.x = Mathf.Sign(p.x) * Wall;
-            }
-            if (p.y >= ceiling - R / 2f) return p;
-            foreach (Bubble b in alive)
-                if (Vector2.Distance(p, b.transform.position) < Hit)
-                {
-                    hit = b;
-                    return p;
-                }
-        }
-        return p;
-    }
-
-    // The ball's colour next to where it lands: the group it joins (3 or more pop), and a little for height.
-    static float Value(Vector2 end, int colour, List<Bubble> alive)
-    {
-        var group = new List<Bubble>();
-        foreach (Bubble b in alive)
-            if (b.color == colour && Vector2.Distance(end, b.transform.position) < R * 1.3f)
-                group.Add(b);
-        for (int i = 0; i < group.Count; i++)
-            foreach (Bubble o in alive)
-                if (o.color == colour && !group.Contains(o) && Vector2.Distance(o.transform.position, group[i].transform.position) < R * 1.15f)
-                    group.Add(o);
-        float value = group.Count >= 2 ? 10f + group.Count : group.Count;
-        return value + end.y * 0.01f;
     }
 }

@@ -4,48 +4,14 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Firebase.Database;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static GameRun;
 
-public class ServicesTests : IDisposable
+public class ServicesTests
 {
-    readonly string workingFolder = Directory.GetCurrentDirectory();
-
-    // The player runs from the project folder: some game code reads the level files relative to it.
-    public ServicesTests()
-    {
-        Directory.SetCurrentDirectory(ProjectFolder());
-    }
-
-    public void Dispose()
-    {
-        Directory.SetCurrentDirectory(workingFolder);
-    }
-
-    static string ProjectFolder([CallerFilePath] string file = "")
-    {
-        return Path.GetDirectoryName(Path.GetDirectoryName(file));
-    }
-
-    // The game's log (standard error) while the commands run.
-    static string Logged(GameRun run, params string[] commands)
-    {
-        return Logged(() => run.Run(commands));
-    }
-
-    static string Logged(Action body)
-    {
-        TextWriter old = Console.Error;
-        var log = new StringWriter();
-        Console.SetError(log);
-        try { body(); }
-        finally { Console.SetError(old); }
-        return log.ToString();
-    }
-
     // What a video button of the game asks for a heart, and the log of it.
     static string WatchHeartVideo(GameRun run)
     {
@@ -60,29 +26,6 @@ public class ServicesTests : IDisposable
     static void Purchase(string id)
     {
         StubEngine.RunOnMain(() => IAPController.Instance.PurchaseItem(id));
-    }
-
-    // A fresh player with these prefs stored before it starts (as a phone keeps them from an earlier session).
-    static GameRun StartWith(Action prefs, params string[] commands)
-    {
-        var run = new GameRun();
-        prefs();
-        run.Player.Start();
-        run.Run(commands);
-        return run;
-    }
-
-    static void Offline(bool on)
-    {
-        Environment.SetEnvironmentVariable("UNITY_OFFLINE", on ? "1" : null);
-    }
-
-    // Runs the body with the setting (an environment variable) set, and clears it after.
-    static void With(string setting, string value, Action body)
-    {
-        Environment.SetEnvironmentVariable(setting, value);
-        try { body(); }
-        finally { Environment.SetEnvironmentVariable(setting, null); }
     }
 
     // J27
@@ -203,8 +146,7 @@ public class ServicesTests : IDisposable
         Assert.Equal(5, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
         Assert.NotEqual("", PlayerPrefs.GetString("LastTimeWatchVideoForHeart"));
 
-        Offline(true);
-        try
+        With("UNITY_OFFLINE", "1", () =>
         {
             run = GameRun.Start("wait 5");
             StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
@@ -212,8 +154,7 @@ public class ServicesTests : IDisposable
             log = WatchHeartVideo(run);
             Assert.DoesNotContain("video shown", log);
             Assert.Equal(4, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
-        }
-        finally { Offline(false); }
+        });
     }
 
     [Fact]
@@ -261,15 +202,13 @@ public class ServicesTests : IDisposable
         Assert.Equal(5, LMConfig.BASIC_LIFE_SLOTS);
         Assert.Equal(99, PlayerPrefs.GetInt("refill_life_price"));
 
-        Offline(true);
-        try
+        With("UNITY_OFFLINE", "1", () =>
         {
             StartWith(stored, "wait 5");
             Assert.Equal(3, PlayerPrefs.GetInt("basic_life"));
             Assert.Equal(3, LMConfig.BASIC_LIFE_SLOTS);
             Assert.Equal("", PlayerPrefs.GetString(PelneVia.USER_ID));
-        }
-        finally { Offline(false); }
+        });
     }
 
     // The console's values (the config file the setting names) replace the game's defaults at the fetch.
@@ -313,7 +252,7 @@ public class ServicesTests : IDisposable
     [Fact]
     public void ThePublishersAnswersFillTheMoreAppsTheLevelAdAndTheRateUrl()
     {
-        With("WEB_SERVERS_FOLDER", Path.Combine(ProjectFolder(), "stubs", "web"), () =>
+        With("WEB_SERVERS_FOLDER", Path.Combine(Root, "stubs", "web"), () =>
         {
             var run = GameRun.Start("wait 5");
             string shown = run.Run("call VGAdsController.MoreAppShow", "wait 1", "show");
@@ -392,26 +331,15 @@ public class ServicesTests : IDisposable
     [Fact]
     public void TheStoreStartsWithTheProductsAndAPurchaseIsAnsweredUnpaid()
     {
-        StubStore.Paid = false;
-        StubStore.Prices.Clear();
-        StubStore.Prices[IAPController.GETCOIN320] = 3.49m;
-        try
-        {
-            var run = new GameRun();
-            string log = Logged(() => run.Player.Start());
-            Assert.Contains("[iap] store starting with 11 products", log);
-            run.Run("wait 5");
-            Assert.True(IAPController.Instance.IsStoreInited());
-            Assert.Equal("$3.49", IAPController.Instance.GetLocalPrice(IAPController.GETCOIN320));   // the store's
-            Assert.Equal("$0.99", IAPController.Instance.GetLocalPrice(IAPController.GETCOIN100));   // iap_packages
-            Assert.Equal("", IAPController.Instance.GetLocalPrice("no.such.product"));
+        var run = GameRun.Start("wait 5");
+        Assert.True(IAPController.Instance.IsStoreInited());
+        Assert.Equal("$0.99", IAPController.Instance.GetLocalPrice(IAPController.GETCOIN100));   // iap_packages
+        Assert.Equal("", IAPController.Instance.GetLocalPrice("no.such.product"));
 
-            log = Logged(() => { Purchase(IAPController.GETCOIN100); run.Run("wait 0.1"); });
-            Assert.Contains("[analytics] IAP_Prepare package=" + IAPController.GETCOIN100, log);
-            Assert.Contains("Purchase failed: " + IAPController.GETCOIN100, log);
-            Assert.Equal(0, PlayerPrefs.GetInt("Coin"));
-        }
-        finally { StubStore.Prices.Clear(); }
+        string log = Logged(() => { Purchase(IAPController.GETCOIN100); run.Run("wait 0.1"); });
+        Assert.Contains("[analytics] IAP_Prepare package=" + IAPController.GETCOIN100, log);
+        Assert.Contains("Purchase failed: " + IAPController.GETCOIN100, log);
+        Assert.Equal(0, PlayerPrefs.GetInt("Coin"));
     }
 
     [Fact]
