@@ -1,8 +1,8 @@
 // The economy's popups and their wiring in the map and board scenes (coins, hearts, daily gift,
-// lucky wheel, quests, potions, sale-off, gifts, rating), run after each scene's own builder. The
-// builders make the controllers (closed); this wires their insides: the texts the jobs read, the
-// arrays the code indexes, the prefabs it instantiates, and real curves for the popups' scale
-// tweens. A field a builder already set is kept.
+// lucky wheel, quests, potions, sale-off, gifts, rating, free coins), run after each scene's own
+// builder. The builders make the controllers (closed); this wires their insides: the texts the jobs
+// read, the arrays the code indexes, the prefabs it instantiates, and real curves for the popups'
+// scale tweens. A field a builder already set is kept.
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -37,6 +37,7 @@ public static partial class Scenes
         Economy.Potions(map.potionController ??= Closed<PotionController>("Potions", canvas));
         Economy.SaleOff(map.saleOffPopup ??= Closed<SaleOffPopupController>("SaleOff", canvas));
         Economy.Rating(map.ratingGameController ??= Closed<RatingGameController>("Rating", canvas));
+        Economy.FreeCoins(Closed<GetFreeCoinController>("FreeCoins", canvas));
         var tutorial = UnityEngine.Object.FindObjectOfType<MapTutorialController>();
         if (tutorial != null)
             Economy.Tutorials(tutorial);
@@ -115,8 +116,8 @@ public static partial class Scenes
             DoubleCoins(shop.doubleCoinPopup ??= Closed<DoubleCoinPopupController>("DoubleCoin", t));
         }
 
-        // The coin shop: remove-ads (or 100 coins once ads are removed), the coin packs, and free
-        // coins by video.
+        // The coin shop: remove-ads (or 100 coins once ads are removed), the coin packs, free
+        // coins by video, and restore purchases.
         static void CoinShop(BuyCoinController coins)
         {
             Transform t = coins.transform;
@@ -143,8 +144,10 @@ public static partial class Scenes
                     item.buyCoinBtn = Make("Button", pack.transform, typeof(RectTransform), typeof(Animator));
                 }
             }
-            coins.watchVideoBtn ??= Make("WatchVideo", frame, typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
+            coins.watchVideoBtn ??= Make("WatchVideo", frame, typeof(RectTransform), typeof(Image), typeof(Button), typeof(WatchVideoCheker)).GetComponent<Button>();
             coins.watchVideoCoinsTxt ??= Label("Coins", coins.watchVideoBtn.transform);
+            // Restore purchases: it refreshes the shop's item buttons.
+            coins.gameObject.AddComponent<GetCoinHandler>().itemButtonList = new System.Collections.Generic.List<ItemButtonController>(coins.GetComponentsInChildren<ItemButtonController>(true));
         }
 
         // A store button: its product and the price label it fills in.
@@ -198,7 +201,11 @@ public static partial class Scenes
                 offer.btnCoin = Make("BuyWithCoins", t, typeof(RectTransform), typeof(Image), typeof(Button));
                 Make("Price", offer.btnCoin.transform, typeof(RectTransform), typeof(Text), typeof(PriceItem)).GetComponent<PriceItem>().type = PriceItem.PRICEITEMTYPE.BUYAIMBOOSTER;
             }
-            offer.btnVideo ??= Make("WatchVideo", t, typeof(RectTransform), typeof(Image), typeof(Button));
+            if (offer.btnVideo == null)
+            {
+                offer.btnVideo = Make("WatchVideo", t, typeof(RectTransform), typeof(Image), typeof(Button));
+                offer.btnVideo.AddComponent<WatchVideoCheker>().video_for = WatchVideoCheker.VIDEO_FOR.NEED_ABOOSTER;
+            }
         }
 
         // More hearts: the time to the next life, refill with coins, a life by video.
@@ -461,6 +468,45 @@ public static partial class Scenes
             brewing.btnClaim = Make("Claim", t, typeof(RectTransform), typeof(Button));
             brewing.handClaim = Closed("Hand", t, typeof(RectTransform));
             return brewing;
+        }
+
+        // The free coins: the balance, and the items that grow in one after another: coins by video,
+        // rate for coins while the rating pays (isRateAvaileble), and the publisher's apps to install
+        // for coins, made from the prefab when the items open.
+        internal static void FreeCoins(GetFreeCoinController free)
+        {
+            Transform t = free.transform;
+            free.animCurve = Curve();
+            free.popupBG = Closed("PopupBackground", t, typeof(RectTransform));
+            free.backgroundBG = Make("Frame", t, typeof(RectTransform));
+            Transform frame = free.backgroundBG.transform;
+            free.titleBG = Make("Title", frame, typeof(RectTransform));
+            free.titleText = Make("TitleText", frame, typeof(RectTransform));
+            free.coinItem = Make("CoinItem", frame, typeof(RectTransform));
+            Make("Coins", free.coinItem.transform, typeof(RectTransform), typeof(Text), typeof(CoinLabel));
+            free.freeCoinsContainer = Make("Items", frame, typeof(RectTransform));
+            FreeCoinItem("Video", free.freeCoinsContainer.transform).AddComponent<WatchVideoCheker>();
+            FreeCoinItem("Rate", free.freeCoinsContainer.transform).transform.parent.gameObject.SetActive(PelneVia.pelneVia.isRateAvaileble());
+            var install = Make("InstallApps", free.freeCoinsContainer.transform, typeof(RectTransform), typeof(InstallAppController)).GetComponent<InstallAppController>();
+            install.ListParent = Make("List", install.transform, typeof(RectTransform)).transform;
+            install.ItemPrefab = StubEngine.Prefab("InstallApp", app =>
+            {
+                app.AddComponent<RectTransform>();
+                var item = app.AddComponent<InstallAppItem>();
+                item.icon = Picture("Icon", app.transform);
+                item.Loading = Make("Loading", app.transform, typeof(RectTransform));
+                item.appname = Label("Name", app.transform);
+                item.description = Label("Description", app.transform);
+                item.coin = Label("Coins", app.transform);
+                item.GetButton = Make("Install", app.transform, typeof(RectTransform), typeof(Button)).GetComponent<Button>();
+            });
+        }
+
+        // A free-coins item; its button is returned.
+        static GameObject FreeCoinItem(string name, Transform parent)
+        {
+            var item = Make(name, parent, typeof(RectTransform), typeof(GetFreeCoinItem)).GetComponent<GetFreeCoinItem>();
+            return item.freeCoinBtn = Make("Button", item.transform, typeof(RectTransform), typeof(Image), typeof(Button));
         }
 
         // The timed sale-off offer: its picture, countdown and price.

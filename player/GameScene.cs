@@ -22,7 +22,7 @@ public static partial class Scenes
 
         GameObject gm = Make("GameManager", null, typeof(GameManager), typeof(InGameQuestCounter));
         var game = gm.GetComponent<GameManager>();
-        GameObject boardObject = Make("BubbleBoard", null, typeof(BubbleBoard));
+        GameObject boardObject = Make("BubbleBoard", null, typeof(BubbleBoard), typeof(MultiResolution));
         var board = boardObject.GetComponent<BubbleBoard>();
         Make("PoolManager", null, typeof(PoolManager));
         var prefabs = Make("PrefabManager", null, typeof(PrefabManager)).GetComponent<PrefabManager>();

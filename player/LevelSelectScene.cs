@@ -1,6 +1,6 @@
 // The level map scene (LevelSelect): LevelSelectController on the main camera (CartController finds it there), the
 // map page (BranchPairSetup with its level button prefab, reward box, final gate and one layout of twenty
-// positions), GameModeList, the chapter list, the confirm-play dialog with its booster buttons, the buy-booster
+// positions), GameModeList, the chapter list and gallery, the confirm-play dialog with its booster buttons, the buy-booster
 // popup, the booster unlock notice, the map tutorial, the new-version prompt and the popups the map opens. Popups
 // start closed, as the map's checks of their activeSelf expect; their insides are wired by MapEconomy
 // (EconomyPopups.cs), which runs after this builder.
@@ -125,6 +125,16 @@ public static partial class Scenes
             ui.chapterLevel = Label("Levels", item.transform);
         });
         chapters.SetActive(false);
+
+        // The chapter gallery: a tag a chapter, TagWidth apart; its row is placed at the current map when it first opens.
+        var gallery = Closed<GalleryChapterController>("Gallery", canvas);
+        gallery.rt = Make("Tags", gallery.transform, typeof(RectTransform)).GetComponent<RectTransform>();
+        for (int i = 0; i < 15; i++)
+        {
+            var tag = Make("Chapter" + (i + 1), gallery.rt, typeof(RectTransform), typeof(ItemChapterInfo)).GetComponent<ItemChapterInfo>();
+            tag.indexChapter = tag.indexMap = i;
+            tag.GetComponent<RectTransform>().anchoredPosition = new Vector2(i * GalleryChapterController.TagWidth, 0f);
+        }
 
         // The popups the map opens, closed.
         var shop = map.shop = shopObject.GetComponent<CartController>();

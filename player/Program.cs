@@ -16,7 +16,8 @@ public static class Program
         var player = new Player(Console.Out);
         player.Start();
         string line;
-        while ((line = Console.In.ReadLine()) != null)
+        // The game ends the run as the phone closes the app: at Application.Quit.
+        while (!StubEngine.QuitRequested && (line = Console.In.ReadLine()) != null)
             player.Execute(line);
         return 0;
     }

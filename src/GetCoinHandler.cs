@@ -63,7 +63,7 @@ public class GetCoinHandler : MonoBehaviour, IPurchaseListener
 
 	public void Button_RestoreTransactions()
 	{
-		IAPController.Instance.RestoreTransactions ();
+		IAPController.Instance.RestoreTransactions (this);
 	}
 
 	public void Button_ReloadLevel()

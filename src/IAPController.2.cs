@@ -102,8 +102,9 @@ public class IAPController : MonoBehaviour
 	{
 	}
 
-	public void RestoreTransactions()
+	public void RestoreTransactions(IPurchaseListener listener)
 	{
+		m_Singleton.RestoreTransactions(listener.onTransactionsRestored);
 	}
 
 

@@ -325,6 +325,22 @@ public class UnityIAPStoreListener : IStoreListener
 
 
 
+	/// <summary>
+	/// Asks the store to restore through the extension kept in OnInitialized; the answer goes to
+	/// the caller's callback after it is logged.
+	/// </summary>
+	public void RestoreTransactions(Action<bool> callback)
+	{
+		if (IsInitialized ()) {
+			m_AppleExtensions.RestoreTransactions (success => {
+				OnTransactionsRestored (success);
+				callback (success);
+			});
+		} else {
+			Debug.Log ("RestoreTransactions FAIL. Not initialized.");
+		}
+	}
+
 	private void OnTransactionsRestored(bool success)
 	{
 		Debug.Log("Transactions restored.");

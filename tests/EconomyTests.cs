@@ -111,6 +111,21 @@ public class EconomyTests
         Assert.True(Map.shop.buyCoinController.gameObject.activeSelf);
     }
 
+    // J37: the screen hears back and redraws its items (a price label gone stale comes back).
+    [Fact]
+    public void RestoreOnTheCoinShopAsksTheStoreAndTheScreenHearsBack()
+    {
+        var run = Boot();
+        OnMap(run);
+        run.Run("call CartController.OpenBuyCoinPopup", "wait 1");
+        var removeAds = Map.shop.buyCoinController.buyRemoveAdsBtn.GetComponent<ItemButtonController>();
+        StubEngine.RunOnMain(() => removeAds.textItemPrice.text = "");
+
+        string log = Logged(run, "call GetCoinHandler.Button_RestoreTransactions", "wait 1");
+        Assert.Contains("[iap] restore asked: nothing restored", log);
+        Assert.Equal("$1.99", removeAds.textItemPrice.text);
+    }
+
     [Fact]
     public void ABoosterComboCostsItsPriceForItsCountAndTooFewCoinsOpenTheShop()
     {

@@ -1,6 +1,6 @@
-// The level map (J3, J4, J25, J26) through the player's LevelSelect scene: the page of twenty levels, chapters, the
-// squirrel after a win, the confirm-play dialog and its boosters, Play, the booster unlock notice, the new-version
-// prompt and the popup the map opens by itself; then the rules they rest on.
+// The level map (J3, J4, J25, J26, J36) through the player's LevelSelect scene: the page of twenty levels, chapters,
+// the chapter gallery, the squirrel after a win, the confirm-play dialog and its boosters, Play, the booster unlock
+// notice, the new-version prompt and the popup the map opens by itself; then the rules they rest on.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -95,6 +95,18 @@ public class MapTests
 
         run.Run("key escape", "wait 1");
         Assert.Equal(VGSceneManager.HOME_SCENE, SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void TheChapterGalleryOpensAtTheCurrentMapAndCloses()
+    {
+        var run = Player(23);
+        OnMap(run);
+
+        Assert.Contains("Canvas/Gallery/Tags/Chapter2", run.Run("call GalleryChapterController.OpenGalleryChapter", "wait 1", "show"));
+        var gallery = Object.FindObjectOfType<GalleryChapterController>();
+        Assert.Equal(-GalleryChapterController.TagWidth, gallery.rt.anchoredPosition.x);
+        Assert.DoesNotContain("Canvas/Gallery", run.Run("call GalleryChapterController.CloseGalleryChapter", "wait 1", "show"));
     }
 
     [Fact]

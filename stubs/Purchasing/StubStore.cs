@@ -112,6 +112,7 @@ namespace UnityEngine.Purchasing
             // Nothing was ever paid for, so there is nothing to restore.
             public void RestoreTransactions(Action<bool> callback)
             {
+                Debug.Log("[iap] restore asked: nothing restored");
                 StubEngine.Later(() => callback(false));
             }
         }
