@@ -129,6 +129,7 @@ public class StateController : MonoBehaviour {
 
 	public void RestartButton()
 	{
+		if (InGameQuestCounter.instance != null) InGameQuestCounter.instance.SaveBubbleCounter ();
 		LoadingSceneController.AsyncLoadScene("GameScene",true);
 	}
 
@@ -195,7 +196,7 @@ public class StateController : MonoBehaviour {
 
 	public void GoalAnim()
 	{
-		if (BubbleBoard.m_instatance.dmap.mode == GlobalData.GameMode.TIMED)  
+		if (BubbleBoard.m_instatance.dmap.mode == GlobalData.GameMode.SAVE)  
 			TargetText [2].SetActive(true);
 		else if (BubbleBoard.m_instatance.dmap.mode == GlobalData.GameMode.CLASSIC) {
 			TargetText [0].SetActive (true);

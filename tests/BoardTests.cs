@@ -16,8 +16,8 @@ public class BoardTests
         var run = Play.Boot(("Lava", 1), ("Fairy", 1), ("10ExtralBubbles", 1));
         run.Run("call VGAdsController.Play", "wait 2", "call LevelSelectController.CloseLuckyWheelPage", "wait 1",
             "call SelectLevel[1].OnLevelClick", "wait 1");
-        // The dialog's booster buttons: lava, rainbow, fairy, fire, +10.
-        run.Run("call BoosterItem[1].OnClickBTN", "call BoosterItem[3].OnClickBTN", "call BoosterItem[5].OnClickBTN",
+        // The dialog's booster buttons: lava, fairy, +10.
+        run.Run("call BoosterItem[1].OnClickBTN", "call BoosterItem[2].OnClickBTN", "call BoosterItem[3].OnClickBTN",
             "call LevelSelectController.PlayGame", "wait 1");
         Assert.Equal(VGSceneManager.MAIN_GAME_SCENE, SceneManager.GetActiveScene().name);
 
@@ -234,10 +234,24 @@ static class Play
     // The level open and playing: its hint closed and the extra-bubbles offer declined.
     public static GameRun Level(int level, params (string key, int value)[] prefs)
     {
-        GameRun run = Boot(prefs);
-        run.Run("call GlobalData.SetCurrentLevel " + level, "call LoadingSceneController.AsyncLoadScene GameScene true", "wait 8",
-            "call TutorialController.Play", "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1");
+        return Open(Boot(prefs), level);
+    }
+
+    public static GameRun Open(GameRun run, int level)
+    {
+        GameRun.Open(level);
+        run.Run("wait 8", "call TutorialController.Play", "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1");
         Assert.Equal(GameManager.GAMESTATE.PLAYING, GameManager.m_instance.state);
+        return run;
+    }
+
+    // The level unlocked and opened from the map as a user does: its button tapped, then Play.
+    public static GameRun FromMap(int level, params (string key, int value)[] prefs)
+    {
+        GameRun run = Boot(prefs);
+        PlayerPrefs.SetInt("LevelUnlocked-" + level, 1);
+        run.Run("call VGAdsController.Play", "wait 2", "call LevelSelectController.CloseLuckyWheelPage", "wait 1",
+            "call SelectLevel[" + level + "].OnLevelClick", "wait 1", "call LevelSelectController.PlayGame");
         return run;
     }
 

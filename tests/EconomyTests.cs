@@ -5,6 +5,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -130,7 +131,7 @@ public class EconomyTests
     public void ABoosterComboCostsItsPriceForItsCountAndTooFewCoinsOpenTheShop()
     {
         var run = Boot();
-        PlayerPrefs.SetInt("Max_Level_Complete", 11);
+        PlayerPrefs.SetInt("Max_Level_Complete", 19);
         PlayerPrefs.SetString("unlock_booster_notice", "{\"lava\":1,\"fairy\":1,\"rainbow\":1,\"extra_bubble_10\":1,\"fire\":1}");
         Wallet(700);
         OnMap(run);
@@ -144,10 +145,10 @@ public class EconomyTests
         Assert.Equal(9, PlayerPrefs.GetInt("Lava"));
         run.Run("call BoosterItem[2].OnClickBTN", "call BuyBoosterController.BuyComboX3", "wait 1");
         Assert.Equal(0, Coins);
-        Assert.Equal(3, PlayerPrefs.GetInt("rainbow"));
+        Assert.Equal(3, PlayerPrefs.GetInt("Fairy"));
 
         run.Run("call BoosterItem[3].OnClickBTN", "call BuyBoosterController.BuyComboX3", "wait 1");
-        Assert.Equal(0, PlayerPrefs.GetInt("Fairy"));
+        Assert.Equal(0, PlayerPrefs.GetInt("10ExtralBubbles"));
         Assert.True(Map.shop.buyCoinController.gameObject.activeSelf);
     }
 
@@ -179,12 +180,12 @@ public class EconomyTests
         PlayerPrefs.SetInt("heart_function", 1);
         Wallet(100);
         for (int i = 0; i < 5; i++)
-            run.Run("call LivesManager.LooseOneLife");
+            StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
         Pass(LivesManager.LAST_REFILL_TIMESTAMP, 1800 + 600);
         Assert.Contains("Lives/Count \"1\"", OnMap(run));
         Assert.InRange(TimeSpan.ParseExact(Map.livesTimmerTxt.text, @"mm\:ss", null).TotalSeconds, 1190, 1200);
 
-        run.Run("call LivesManager.LooseOneLife");
+        StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
         string refused = run.Run("wait 1", "call SelectLevel[1].OnLevelClick", "wait 1", "show");
         Assert.Contains("Lives/Count \"0\"", refused);
         Assert.Contains("MoreHearts/Refill/Price \"120\"", refused);
@@ -336,6 +337,21 @@ public class EconomyTests
     }
 
     [Fact]
+    public void TheBubblesOfALostGameCountWhenItIsReplayed()
+    {
+        var run = Play.FromMap(2);
+        run.Run("wait 8", "call TutorialController.Play", "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1");
+        for (int i = 0; i < 25; i++)
+            run.Run("drag 360 900 40 640", "wait 2");
+        run.Run("wait 3", "call OutOffMoveController.CloseAddExtraBubble", "wait 3");
+        int red = InGameQuestCounter.instance.redBubbleNumber;
+        Assert.True(red > 0);
+
+        run.Run("call StateController.DoAction 1", "wait 3");
+        Assert.Equal(red, PlayerPrefs.GetInt("in-progress-quest-1"));
+    }
+
+    [Fact]
     public void QuestProgressStopsAtItsTargetAndDoesNotCountWhileTheQuestWaits()
     {
         var run = Boot();
@@ -383,6 +399,22 @@ public class EconomyTests
         Assert.Contains("Gift(Clone)/Amount \"+1\"", OpenBox(run, 1));
         Assert.Equal(1, PlayerPrefs.GetInt("Lava"));
         Assert.Equal(-1, PlayerPrefs.GetInt("Potion"));
+    }
+
+    [Fact]
+    public void TooFewBubblesOfferToFinishForThatPotionsNumber()
+    {
+        var run = Boot();
+        PlayerPrefs.SetInt("show_potion_tutorial", 1);
+        PlayerPrefs.SetInt("Red", 10);
+        Wallet(100);
+        OnMap(run);
+        run.Run("call LevelSelectController.OpenPotionPopup", "wait 3", "call PotionController.clickShapingBtn 0", "wait 3");
+
+        string watched = run.Run("call PotionController.WatchToFinishQuicklyCollected", "wait 2", "show");
+        Assert.Contains("NotEnough/WatchVideo/Text \"Finish 49\"", watched);
+        run.Run("call PotionController.BuyToFinishQuicklyCollected", "wait 2");
+        Assert.Equal(100 - 49, Coins);
     }
 
     [Fact]
@@ -438,17 +470,6 @@ public class EconomyTests
         + "\"mapSizeY\":1,\"graph\":[" + "0,0,1,1,0,0,1,1,0,0,1".Split(',').Select((c, x) =>
             "{\"type\":\"1\",\"x\":" + x + ",\"y\":0,\"color\":" + c + "}").Aggregate((a, b) => a + "," + b) + "]}}";
 
-    // The offer's picture is asked of its (outside, unreachable) host when the level starts: the request ends in an
-    // error in real time, and the offer shows once it has.
-    static void WaitForPicture(GameRun run)
-    {
-        for (int i = 0; i < 100 && !OutOffMoveSaleOffManager.instance.canShowSaleOff(); i++)
-        {
-            System.Threading.Thread.Sleep(50);
-            run.Run("wait 0.05");
-        }
-    }
-
     [Fact]
     public void OutOfMovesTheSaleOffPackIsOfferedOnItsLevelOnly()
     {
@@ -456,17 +477,20 @@ public class EconomyTests
         System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(GameRun).TypeHandle);
         using (Play.Levels(OneMove, OneMove, OneMove))
         {
-            var run = Play.Level(2);
-            WaitForPicture(run);
+            // The offer's picture, which the game asks for when the level starts, from this machine.
+            var run = Play.Boot();
+            string picture = Path.Combine(Directory.CreateTempSubdirectory("offer").FullName, "offer.png");
+            File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
+            PlayerPrefs.SetString("out_of_move_saleoff_data", Regex.Replace(PlayerPrefs.GetString("out_of_move_saleoff_data"),
+                "\"image\": *\"[^\"]*\"", "\"image\": \"file://" + picture + "\""));
+            Play.Open(run, 2);
             string offer = run.Run("drag 360 900 360 1000", "wait 6", "show");
             Assert.Contains("OutOfMoves/Popup/SaleOff/Price \"Only $0.99\"", offer);
             Assert.True(OutOffMoveController.instance.saleoffPopup.activeInHierarchy);
             string log = Logged(run, "call OutOffMoveController.PurChaseSaleOffItem", "wait 2");
             Assert.Contains("purchase answered unpaid: com.vg.bubblejourney.iap.specialoffer", log);
 
-            run.Run("call GlobalData.SetCurrentLevel 3", "call LoadingSceneController.AsyncLoadScene GameScene true", "wait 8",
-                "call TutorialController.Play", "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1");
-            System.Threading.Thread.Sleep(1000);
+            Play.Open(run, 3);
             run.Run("drag 360 900 360 1000", "wait 6");
             Assert.True(OutOffMoveController.instance.popup.activeInHierarchy);
             Assert.False(OutOffMoveController.instance.saleoffPopup.activeInHierarchy);
@@ -564,6 +588,8 @@ public class EconomyTests
         });
         Assert.Equal(0, DailyGiftManager.Instance.currentGiftDay);
         Assert.False(DailyGiftManager.Instance.readyForDailyGift);
+        OnMap(run);
+        Assert.Contains("DailyGift/Countdown/Time \"23:29:", run.Run("call LevelSelectController.OpenDailyGiftPopup", "wait 1", "show"));
     }
 
     // ---- J24 rating ----

@@ -46,6 +46,22 @@ public class ServicesTests : IDisposable
         return log.ToString();
     }
 
+    // What a video button of the game asks for a heart, and the log of it.
+    static string WatchHeartVideo(GameRun run)
+    {
+        return Logged(() =>
+        {
+            StubEngine.RunOnMain(() => VideoController.instance.WatchVideo(VideoController.VIDEO_TYPE.HEART));
+            run.Run("wait 1");
+        });
+    }
+
+    // What a shop button of the game asks of the store.
+    static void Purchase(string id)
+    {
+        StubEngine.RunOnMain(() => IAPController.Instance.PurchaseItem(id));
+    }
+
     // A fresh player with these prefs stored before it starts (as a phone keeps them from an earlier session).
     static GameRun StartWith(Action prefs, params string[] commands)
     {
@@ -59,6 +75,14 @@ public class ServicesTests : IDisposable
     static void Offline(bool on)
     {
         Environment.SetEnvironmentVariable("UNITY_OFFLINE", on ? "1" : null);
+    }
+
+    // Runs the body with the setting (an environment variable) set, and clears it after.
+    static void With(string setting, string value, Action body)
+    {
+        Environment.SetEnvironmentVariable(setting, value);
+        try { body(); }
+        finally { Environment.SetEnvironmentVariable(setting, null); }
     }
 
     // J27
@@ -86,34 +110,24 @@ public class ServicesTests : IDisposable
         Assert.Equal("play_button", VgAdmob.openInterstitalAtScreen);
     }
 
+    // The banner, asked for when the ads start, shows once a level's play begins; none for a player who removed the ads.
     [Fact]
-    public void TheLevelAdShowsThePromotedAppWhenThePublisherSentOne()
+    public void TheBannerShowsWhenALevelsPlayBeginsButNotAfterRemoveAds()
     {
-        var run = GameRun.Start("wait 5", "call VGAdsController.Play", "wait 1");
-        var levelAds = UnityEngine.Object.FindObjectOfType<LevelAdsController>();
-        run.Run("call LevelAdsController.OpenLevelAds");   // no answer from the publisher's host: nothing to show
-        Assert.False(levelAds.levelAds.activeSelf);
-
-        string picture = Path.Combine(Directory.CreateTempSubdirectory("promo").FullName, "level.png");
-        File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
-        PelneVia.pelneVia.dataInfo = new Parse().GetFullScreen("{\"thumbnailUrl\":\"\",\"appUrl\":\"\",\"levelAds\":{\"url\":\"https://example.com/promo\",\"image\":\"file://" + picture + "\"}}");
-        run.Run("call LevelAdsController.OpenLevelAds", "wait 0.5");
-        Assert.True(levelAds.levelAds.activeSelf);
-        Assert.NotNull(levelAds.levelAdsImage.sprite);
-        run.Run("call LevelAdsController.ClickLevelAds");
-        Assert.Equal("https://example.com/promo", Application.StubLastOpenedUrl);
-        Assert.False(levelAds.levelAds.activeSelf);
+        string[] play = { "wait 5", "call VGAdsController.Play", "wait 1", "call LevelSelectController.CloseLuckyWheelPage", "wait 1",
+            "call SelectLevel[1].OnLevelClick", "wait 1", "call LevelSelectController.PlayGame", "wait 8", "call TutorialController.Play",
+            "wait 3", "call ExtraBubbleStartGameController.closePopup", "wait 1", "show" };
+        Assert.Contains("[banner] admob YOUR_ADMOB_BANNER_UNIT_ID", GameRun.Start(play).Output.ToString());
+        Assert.DoesNotContain("[banner]", StartWith(() => PlayerPrefs.SetInt("Purchased", 1), play).Output.ToString());
     }
 
     [Fact]
-    public void FocusShowsNoInterstitialRightAfterAnAdNorOnALevelNotListed()
+    public void EveryReturnShowsAnInterstitialButNotTheAdsOwnNorOnALevelNotListed()
     {
         var run = GameRun.Start("wait 5", "call VGAdsController.Play", "wait 1");
-        Assert.Contains("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
-        // The focus that comes back when the ad closes shows none; the one after does.
-        Assert.DoesNotContain("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
-        Assert.Contains("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
-        run.Run("focus 0", "focus 1", "wait 0.5");   // back from that ad
+        // The ad takes the focus and gives it back when it closes: that return shows none, the player's next one does.
+        for (int i = 0; i < 4; i++)
+            Assert.Contains("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
 
         // game_focus names levels: only on those, by the last level played.
         PlayerPrefs.SetString("level_show_fullscreen", "{\"play_button\":\"-1\",\"game_focus\":\"5,7\",\"win\":\"-1\",\"lose\":\"-1\"}");
@@ -123,13 +137,23 @@ public class ServicesTests : IDisposable
         Assert.Contains("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5"));
     }
 
+    // A rewarded video takes the focus too; its return shows no interstitial over the reward.
+    [Fact]
+    public void TheReturnFromAVideoShowsNoInterstitial()
+    {
+        var run = GameRun.Start("wait 5", "call VGAdsController.Play", "wait 1");
+        string log = Logged(run, "call CartController.WatchVideoToGetCoin", "wait 1");
+        Assert.Contains("[ads] unity video watched to the end", log);
+        Assert.DoesNotContain("interstitial shown", log);
+    }
+
     [Fact]
     public void InterstitialComesFromThePreferredNetworkElseTheOther()
     {
         var run = GameRun.Start("wait 5");
         PlayerPrefs.SetString("ad_priority", "{\"banner\":\"1\",\"fullscreen\":\"2\",\"video\":\"unity\"}");
         // Facebook first; while its ad is open it has none loaded, so the next show falls back to AdMob.
-        string log = Logged(run, "call VgAds.ShowInterstitial game_win", "call VgAds.ShowInterstitial game_lose");
+        string log = Logged(() => StubEngine.RunOnMain(() => { VgAds.instance.ShowInterstitial("game_win"); VgAds.instance.ShowInterstitial("game_lose"); }));
         Assert.Contains("[ads] facebook interstitial shown", log);
         Assert.Contains("[ads] admob interstitial shown", log);
         Assert.True(log.IndexOf("facebook interstitial") < log.IndexOf("admob interstitial"));
@@ -139,7 +163,7 @@ public class ServicesTests : IDisposable
         // Both ads reload once closed; with AdMob preferred it is AdMob's.
         run.Run("wait 0.5");
         PlayerPrefs.SetString("ad_priority", "{\"banner\":\"1\",\"fullscreen\":\"1\",\"video\":\"unity\"}");
-        log = Logged(run, "call VgAds.ShowInterstitial game_win");
+        log = Logged(() => StubEngine.RunOnMain(() => VgAds.instance.ShowInterstitial("game_win")));
         Assert.Contains("[ads] admob interstitial shown", log);
         Assert.DoesNotContain("facebook", log);
     }
@@ -150,8 +174,12 @@ public class ServicesTests : IDisposable
         // As the purchase code sets it: Purchased=1 and the banner hidden.
         var run = GameRun.Start("wait 5", "call VGAdsController.Play", "wait 1");
         PlayerPrefs.SetInt("Purchased", 1);
-        run.Run("call VgAds.HideBanner");
-        Assert.DoesNotContain("interstitial shown", Logged(run, "focus 0", "focus 1", "wait 0.5", "call VgAds.ShowInterstitial game_win"));
+        StubEngine.RunOnMain(VgAds.instance.HideBanner);
+        Assert.DoesNotContain("interstitial shown", Logged(() =>
+        {
+            run.Run("focus 0", "focus 1", "wait 0.5");
+            StubEngine.RunOnMain(() => VgAds.instance.ShowInterstitial("game_win"));
+        }));
 
         // The next start loads no banner, interstitial or native ad.
         run = StartWith(() => PlayerPrefs.SetInt("Purchased", 1));
@@ -166,9 +194,10 @@ public class ServicesTests : IDisposable
     [Fact]
     public void AVideoForAHeartPlaysThroughTheFirstNetworkAndGivesALife()
     {
-        var run = GameRun.Start("wait 5", "call LivesManager.LooseOneLife");
+        var run = GameRun.Start("wait 5");
+        StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
         Assert.Equal(4, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
-        string log = Logged(run, "call VideoController.WatchVideo HEART", "wait 1");
+        string log = WatchHeartVideo(run);
         Assert.Contains("[ads] unity video shown", log);
         Assert.Contains("[analytics] watch_rewarded_video video_network=Unity", log);
         Assert.Equal(5, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
@@ -177,9 +206,10 @@ public class ServicesTests : IDisposable
         Offline(true);
         try
         {
-            run = GameRun.Start("wait 5", "call LivesManager.LooseOneLife");
+            run = GameRun.Start("wait 5");
+            StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
             Assert.False(VideoController.instance.isVideoAvailable());
-            log = Logged(run, "call VideoController.WatchVideo HEART", "wait 1");
+            log = WatchHeartVideo(run);
             Assert.DoesNotContain("video shown", log);
             Assert.Equal(4, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
         }
@@ -191,8 +221,9 @@ public class ServicesTests : IDisposable
     {
         // The order stored by the last session's remote config is read when the video networks start.
         var run = StartWith(() => PlayerPrefs.SetString("ad_priority", "{\"banner\":\"1\",\"fullscreen\":\"1\",\"video\":\"admob,unity\"}"),
-            "wait 5", "call LivesManager.LooseOneLife");
-        string log = Logged(run, "call VideoController.WatchVideo HEART", "wait 1");
+            "wait 5");
+        StubEngine.RunOnMain(LivesManager.instance.LooseOneLife);
+        string log = WatchHeartVideo(run);
         Assert.Contains("[analytics] watch_rewarded_video video_network=Admob", log);
         Assert.DoesNotContain("unity video shown", log);
         Assert.Equal(5, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
@@ -241,18 +272,34 @@ public class ServicesTests : IDisposable
         finally { Offline(false); }
     }
 
+    // The console's values (the config file the setting names) replace the game's defaults at the fetch.
+    [Fact]
+    public void TheConsolesHeartFunctionOpensTheHeartsPopupForAPlayerWithoutLives()
+    {
+        string config = Path.Combine(Directory.CreateTempSubdirectory("config").FullName, "remote-config.json");
+        File.WriteAllText(config, "{\"heart_function\": 1}");
+        With("FIREBASE_REMOTE_CONFIG_FILE", config, () =>
+        {
+            var run = StartWith(() => PlayerPrefs.SetInt(LivesManager.CURRENT_LIVES, 0), "wait 5", "call VGAdsController.Play", "wait 1",
+                "call LevelSelectController.CloseLuckyWheelPage", "wait 1");
+            Assert.Contains("Canvas/MoreHearts", run.Run("call SelectLevel[1].OnLevelClick", "wait 1", "show"));
+        });
+    }
+
     // J30
     [Fact]
     public void RemindersAreRecordedAndRemovedAndAPushNamesThePopup()
     {
         var run = GameRun.Start("wait 5");
         string userId = PlayerPrefs.GetString(PelneVia.USER_ID);
-        run.Run("call DailyGiftManager.SetTimeForNextDailyGift", "wait 0.1");
+        StubEngine.RunOnMain(DailyGiftManager.Instance.SetTimeForNextDailyGift);
+        run.Run("wait 0.1");
         string reminder = FirebaseDatabase.StubDump("push-daily-gift-notification/" + userId);
         Assert.Contains("\"time-waiting\":\"84600\"", reminder);
         Assert.Contains("\"tokenid\":\"local-", reminder);
 
-        run.Run("call PelneVia.DeleteDailyGiftNotification", "wait 0.1");
+        StubEngine.RunOnMain(PelneVia.pelneVia.DeleteDailyGiftNotification);
+        run.Run("wait 0.1");
         Assert.Equal("null", FirebaseDatabase.StubDump("push-daily-gift-notification/" + userId));
 
         string log = Logged(run, "push screen=lucky_wheel");
@@ -262,26 +309,28 @@ public class ServicesTests : IDisposable
         Assert.Equal(GlobalData.Auto_Open_Popup.NONE, GlobalData.autoOpenPopup);
     }
 
-    // J31
+    // J31: the publisher's server (the folder shipped in stubs/web) fills the more-apps list, the level ad and the rate URL.
     [Fact]
-    public void MoreAppsListsTheAppsThePublisherSent()
+    public void ThePublishersAnswersFillTheMoreAppsTheLevelAdAndTheRateUrl()
     {
-        // The publisher's host is unreachable here: the list opens empty.
-        var run = GameRun.Start("wait 5");
-        Assert.Contains("HomeController/MoreApp/List", run.Run("call VGAdsController.MoreAppShow", "wait 1", "show"));
-        Assert.DoesNotContain("HomeController/MoreApp/List/", run.Run("show"));
-        run.Run("call MoreApp.CloseMoreApp");
+        With("WEB_SERVERS_FOLDER", Path.Combine(ProjectFolder(), "stubs", "web"), () =>
+        {
+            var run = GameRun.Start("wait 5");
+            string shown = run.Run("call VGAdsController.MoreAppShow", "wait 1", "show");
+            Assert.Contains("HomeController/MoreApp/List/MoreAppItem(Clone)/Title \"Sample Garden\"", shown);
+            Assert.Contains("HomeController/MoreApp/List/MoreAppItem(Clone)/Title \"Sample Rally\"", shown);
+            Assert.DoesNotContain("MoreAppItem(Clone)/Loading", shown);   // the pictures came in
+            Assert.Equal(2, PelneVia.pelneVia.InstallApp.Count);
 
-        // With an answer from it (read as the game reads the server's text), one entry per app.
-        string picture = Path.Combine(Directory.CreateTempSubdirectory("promo").FullName, "icon.png");
-        File.WriteAllBytes(picture, new byte[] { 137, 80, 78, 71 });
-        PelneVia.pelneVia.MoreApp = new Parse().GetMoreApp("{\"apps\":[{\"title\":\"Bubble Adventure Deluxe\",\"description\":\"Pop\",\"star\":\"3\","
-            + "\"thumbnailUrl\":\"file://" + picture + "\",\"appUrl\":\"https://example.com/app\"}]}");
-        string shown = run.Run("call VGAdsController.MoreAppShow", "wait 1", "show");
-        Assert.Contains("HomeController/MoreApp/List/MoreAppItem(Clone)/Title \"Bubble Adventur...\"", shown);
-        Assert.DoesNotContain("MoreAppItem(Clone)/Loading", shown);   // the picture came in
-        run.Run("call Item.ItemClick");
-        Assert.Equal("https://example.com/app", Application.StubLastOpenedUrl);
+            run.Run("call MoreApp.CloseMoreApp", "call VGAdsController.Play", "wait 1", "call LevelAdsController.OpenLevelAds", "wait 1");
+            var levelAds = UnityEngine.Object.FindObjectOfType<LevelAdsController>();
+            Assert.True(levelAds.levelAds.activeSelf);
+            Assert.NotNull(levelAds.levelAdsImage.sprite);
+            run.Run("call LevelAdsController.ClickLevelAds");
+            Assert.Equal("https://play.google.com/store/apps/details?id=com.example.samplerally", Application.StubLastOpenedUrl);
+            run.Run("call CartController.GetRewardRateApp");
+            Assert.Equal("https://play.google.com/store/apps/details?id=com.example.samplebubbles", Application.StubLastOpenedUrl);
+        });
     }
 
     [Fact]
@@ -357,7 +406,7 @@ public class ServicesTests : IDisposable
             Assert.Equal("$0.99", IAPController.Instance.GetLocalPrice(IAPController.GETCOIN100));   // iap_packages
             Assert.Equal("", IAPController.Instance.GetLocalPrice("no.such.product"));
 
-            log = Logged(run, "call IAPController.PurchaseItem " + IAPController.GETCOIN100, "wait 0.1");
+            log = Logged(() => { Purchase(IAPController.GETCOIN100); run.Run("wait 0.1"); });
             Assert.Contains("[analytics] IAP_Prepare package=" + IAPController.GETCOIN100, log);
             Assert.Contains("Purchase failed: " + IAPController.GETCOIN100, log);
             Assert.Equal(0, PlayerPrefs.GetInt("Coin"));
@@ -373,8 +422,13 @@ public class ServicesTests : IDisposable
         try
         {
             int coins = PlayerPrefs.GetInt("Coin");
-            string log = Logged(run, "call IAPController.PurchaseItem " + IAPController.GETREMOVEADS, "wait 0.5",
-                "call IAPController.PurchaseItem " + IAPController.UNLIMITEDLIVESALLTIME, "wait 0.5");
+            string log = Logged(() =>
+            {
+                Purchase(IAPController.GETREMOVEADS);
+                run.Run("wait 0.5");
+                Purchase(IAPController.UNLIMITEDLIVESALLTIME);
+                run.Run("wait 0.5");
+            });
             Assert.Contains("Purchase OK: " + IAPController.GETREMOVEADS, log);
             Assert.Contains("Invalid receipt, not unlocking content", log);
             Assert.DoesNotContain("IAP_Successful", log);
