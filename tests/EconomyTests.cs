@@ -1,5 +1,5 @@
-// Coins, lives and the map's features (J16-J24) through the player's scenes: the coin shop and the store, booster
-// combos, hearts, the daily gift, the lucky wheel, quests, potions, the sale-off offer, gift boxes and level rewards,
+// Coins, lives and the map's features (J16-J24, J35, J37) through the player's scenes: the coin shop, the store and
+// restore, the free coins, booster combos, hearts, the daily gift, the lucky wheel, quests, potions, the sale-off offer, gift boxes and level rewards,
 // and the rating prompt; then the rules they rest on. Times move as the game stores them: the stamps in PlayerPrefs
 // are set back, as if the time had passed with the game closed, and the game is started again.
 using System;
@@ -110,6 +110,39 @@ public class EconomyTests
         Assert.Equal(250, Coins);
         Assert.Equal(0, PlayerPrefs.GetInt("Purchased", 0));
         Assert.True(Map.shop.buyCoinController.gameObject.activeSelf);
+    }
+
+    // J35: the free-coin button's popup, with the publisher's install offers (its server folder, and the config giving
+    // their coins): Install pays once an app.
+    [Fact]
+    public void TheFreeCoinsPopupOffersAVideoAndTheAppsToInstallEachPayingOnce()
+    {
+        string config = Path.Combine(Directory.CreateTempSubdirectory("config").FullName, "remote-config.json");
+        File.WriteAllText(config, "{\"number_coin_install_app\": 50}");
+        Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", config);
+        Environment.SetEnvironmentVariable("WEB_SERVERS_FOLDER", Path.Combine("stubs", "web"));
+        try
+        {
+            var run = Boot();
+            Assert.Contains("Canvas/FreeCoinButton", OnMap(run));
+            string popup = run.Run("call GetFreeCoinController.OpenFreeCoinPopup", "wait 2", "show");
+            Assert.Contains("FreeCoins/Frame/Items/Video/Button", popup);
+            Assert.DoesNotContain("Video/Button (disabled)", popup);
+            Assert.Contains("List/InstallApp(Clone)/Name \"Sample Chess\"", popup);
+
+            string paid = run.Run("call InstallAppItem[1].InstallNow", "wait 1", "show");
+            Assert.Equal(50, Coins);
+            Assert.Contains("CoinItem/Coins \"50\"", paid);
+            Assert.Contains("InstallApp(Clone)/Install (disabled)", paid);
+            string next = Relaunch(() => { }).Run("call VGAdsController.Play", "wait 2", "call GetFreeCoinController.OpenFreeCoinPopup", "wait 2", "show");
+            Assert.DoesNotContain("Sample Chess", next);
+            Assert.Contains("InstallApp(Clone)/Name \"Sample Cards\"", next);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", null);
+            Environment.SetEnvironmentVariable("WEB_SERVERS_FOLDER", null);
+        }
     }
 
     // J37: the screen hears back and redraws its items (a price label gone stale comes back).
