@@ -1,6 +1,6 @@
 // Coins, lives and the map's features (J16-J24, J35, J37) through the player's scenes: the coin shop, the store and
-// restore, the free coins, booster combos, hearts, the daily gift, the lucky wheel, quests, potions, the sale-off offer, gift boxes and level rewards,
-// and the rating prompt; then the rules they rest on. Times move as the game stores them: the stamps in PlayerPrefs
+// restore, the free coins, booster combos, hearts, the daily gift, the lucky wheel, quests, potions, the sale-off
+// offer, gift boxes and level rewards, and the rating prompt; then the rules they rest on. Times move as the game stores them: the stamps in PlayerPrefs
 // are set back, as if the time had passed with the game closed, and the game is started again.
 using System;
 using System.IO;
@@ -79,9 +79,7 @@ public class EconomyTests
     {
         string config = Path.Combine(Directory.CreateTempSubdirectory("config").FullName, "remote-config.json");
         File.WriteAllText(config, "{\"number_coin_install_app\": 50}");
-        Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", config);
-        Environment.SetEnvironmentVariable("WEB_SERVERS_FOLDER", Path.Combine("stubs", "web"));
-        try
+        With("FIREBASE_REMOTE_CONFIG_FILE", config, () => With("WEB_SERVERS_FOLDER", Path.Combine("stubs", "web"), () =>
         {
             var run = Boot();
             Assert.Contains("Canvas/FreeCoinButton", OnMap(run));
@@ -97,12 +95,7 @@ public class EconomyTests
             string next = Relaunch(() => { }).Run("call VGAdsController.Play", "wait 2", "call GetFreeCoinController.OpenFreeCoinPopup", "wait 2", "show");
             Assert.DoesNotContain("Sample Chess", next);
             Assert.Contains("InstallApp(Clone)/Name \"Sample Cards\"", next);
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", null);
-            Environment.SetEnvironmentVariable("WEB_SERVERS_FOLDER", null);
-        }
+        }));
     }
 
     // J37: the screen hears back and redraws its items (a price label gone stale comes back).
