@@ -47,12 +47,6 @@ public static partial class Scenes
     {
         Economy.GiftBox();
         var shop = UnityEngine.Object.FindObjectOfType<CartController>();
-        if (shop != null)
-        {
-            Economy.Shop(shop);
-            shop.MoreHeartPopup ??= Closed<MoreHeartPopupController>("MoreHearts", shop.transform);
-            Economy.MoreHearts(shop.MoreHeartPopup);
-        }
         var aim = UnityEngine.Object.FindObjectOfType<GiftController>();
         if (aim != null)
         {
@@ -60,6 +54,12 @@ public static partial class Scenes
             // The cart closes (and shows again) the same aim booster popup the gift controller opens.
             if (shop != null)
                 shop.AimBoosterPopup = aim.giftPopup;
+        }
+        if (shop != null)
+        {
+            Economy.Shop(shop);
+            shop.MoreHeartPopup ??= Closed<MoreHeartPopupController>("MoreHearts", shop.transform);
+            Economy.MoreHearts(shop.MoreHeartPopup);
         }
     }
 

@@ -179,10 +179,6 @@ public static partial class Scenes
         cart.potions = new PotionController();
         cart.quest = new QuestController();
         cart.bg = Closed("Backdrop", popups);
-        cart.giftBg = Closed("GiftBackdrop", popups);
-        cart.waitDialog = Closed("Wait", popups);
-        cart.connectFailed = Closed("ConnectFailed", popups);
-        cart.AimBoosterPopup = Closed("AimBooster", popups);
         cart.coinNumbers = new[] { Label("Coins", top) };
         cart.BuyBoosterPopup = Closed("BuyBooster", popups, typeof(BuyBoosterController));
         var buyBooster = cart.BuyBoosterPopup.GetComponent<BuyBoosterController>();

@@ -138,19 +138,9 @@ public static partial class Scenes
 
         // The popups the map opens, closed.
         var shop = map.shop = shopObject.GetComponent<CartController>();
-        shop.bg = Closed("ShopBackground", shopObject.transform, typeof(RectTransform));
-        shop.giftBg = Closed("GiftBackground", shopObject.transform, typeof(RectTransform));
-        shop.tapToOpenImg = Closed("TapToOpen", shopObject.transform, typeof(RectTransform));
-        shop.waitDialog = Closed("Wait", shopObject.transform, typeof(RectTransform));
-        shop.connectFailed = Closed("ConnectFailed", shopObject.transform, typeof(RectTransform));
-        shop.AimBoosterPopup = Closed("AimBooster", shopObject.transform, typeof(RectTransform));
         shop.BuyBoosterPopup = MapParts.BuyBoosterPopup(shopObject.transform);
         shop._icon = Make("Icon", shop.BuyBoosterPopup.transform, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
         shop._desc = Label("Description", shop.BuyBoosterPopup.transform);
-        shop.buyCoinController = Closed<BuyCoinController>("BuyCoin", shopObject.transform);
-        shop.BuyCoin = shop.buyCoinController.gameObject;
-        shop.claimCoinPopup = Closed<ClaimCoinPopupController>("ClaimCoin", shopObject.transform);
-        shop.doubleCoinPopup = Closed<DoubleCoinPopupController>("DoubleCoin", shopObject.transform);
         shop.outOffMoveController = Closed<OutOffMoveController>("OutOfMoves", shopObject.transform);
         shop.extraBubbleStartGameController = Closed<ExtraBubbleStartGameController>("ExtraBubbles", shopObject.transform);
         map.moreHeartPopup = shop.MoreHeartPopup = Closed<MoreHeartPopupController>("MoreHearts", canvas);

@@ -20,9 +20,6 @@ namespace AudienceNetwork
             this.placementId = placementId;
         }
 
-        // The object Register tied the view to.
-        public GameObject RegisteredObject { get; private set; }
-
         // The banner on the screen while shown.
         private GameObject view;
 
@@ -33,7 +30,6 @@ namespace AudienceNetwork
 
         public void Register(GameObject gameObject)
         {
-            RegisteredObject = gameObject;
         }
 
         public void LoadAd()

@@ -21,12 +21,8 @@ namespace AudienceNetwork
             this.placementId = placementId;
         }
 
-        // The object Register tied the ad to.
-        public GameObject RegisteredObject { get; private set; }
-
         public void Register(GameObject gameObject)
         {
-            RegisteredObject = gameObject;
         }
 
         public void LoadAd()

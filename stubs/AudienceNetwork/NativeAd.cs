@@ -31,11 +31,6 @@ namespace AudienceNetwork
 
         public Sprite CoverImage { get; private set; }
 
-        // The object and buttons RegisterGameObjectForImpression tied the ad to.
-        public GameObject RegisteredObject { get; private set; }
-
-        public Button[] RegisteredButtons { get; private set; }
-
         public static implicit operator bool(NativeAd nativeAd)
         {
             return nativeAd != null && !nativeAd.disposed;
@@ -43,8 +38,6 @@ namespace AudienceNetwork
 
         public void RegisterGameObjectForImpression(GameObject gameObject, Button[] callToActionButtons)
         {
-            RegisteredObject = gameObject;
-            RegisteredButtons = callToActionButtons;
         }
 
         public void LoadAd()

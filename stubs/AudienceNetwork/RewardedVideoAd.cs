@@ -13,12 +13,8 @@ namespace AudienceNetwork
         {
         }
 
-        // The object Register tied the ad to.
-        public GameObject RegisteredObject { get; private set; }
-
         public void Register(GameObject gameObject)
         {
-            RegisteredObject = gameObject;
         }
 
         public void LoadAd()

@@ -4,18 +4,14 @@ using UnityEngine;
 namespace DG.Tweening.Plugins.Options
 {
     /// <summary>A path from the start position through the waypoints, walked by length along the
-    /// polyline (CatmullRom is approximated by the polyline; the mode only orients, so it is kept).</summary>
+    /// polyline (CatmullRom is approximated by the polyline; the mode only orients, so it is not used).</summary>
     public struct PathOptions
     {
-        public PathType pathType;
-        public PathMode mode;
         Vector3[] points;
         float[] lengths;
 
         internal PathOptions(PathType pathType, PathMode mode, Vector3 start, Vector3[] waypoints)
         {
-            this.pathType = pathType;
-            this.mode = mode;
             points = new Vector3[waypoints.Length + 1];
             points[0] = start;
             waypoints.CopyTo(points, 1);

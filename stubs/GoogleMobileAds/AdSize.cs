@@ -7,12 +7,6 @@ namespace GoogleMobileAds.Api
 
         public AdSize(int width, int height)
         {
-            Width = width;
-            Height = height;
         }
-
-        public int Width { get; private set; }
-
-        public int Height { get; private set; }
     }
 }

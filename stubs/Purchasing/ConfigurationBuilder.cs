@@ -10,11 +10,8 @@ namespace UnityEngine.Purchasing
 
         private ConfigurationBuilder(StandardPurchasingModule module)
         {
-            this.module = module;
             products = new HashSet<ProductDefinition>();
         }
-
-        public StandardPurchasingModule module { get; private set; }
 
         public HashSet<ProductDefinition> products { get; private set; }
 
@@ -52,11 +49,8 @@ namespace UnityEngine.Purchasing
 
         private class GooglePlayConfiguration : IGooglePlayConfiguration
         {
-            public string PublicKey { get; private set; }
-
             public void SetPublicKey(string key)
             {
-                PublicKey = key;
             }
         }
     }

@@ -7,7 +7,6 @@ namespace UnityEngine.Purchasing
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;
-            this.type = type;
         }
 
         public ProductDefinition(string id, ProductType type)
@@ -18,8 +17,6 @@ namespace UnityEngine.Purchasing
         public string id { get; private set; }
 
         public string storeSpecificId { get; private set; }
-
-        public ProductType type { get; private set; }
 
         public override bool Equals(object obj)
         {

@@ -17,7 +17,6 @@ namespace Spine
 
     public class TrackEntry
     {
-        public int TrackIndex { get; internal set; }
         public Animation Animation { get; internal set; }
         public bool Loop { get; set; }
         public float TrackTime { get; set; }
@@ -42,7 +41,6 @@ namespace Spine
             while (tracks.Count <= trackIndex) tracks.Add(null);
             var entry = new TrackEntry
             {
-                TrackIndex = trackIndex,
                 Animation = new Animation(animationName, Animation.PlaceholderDuration),
                 Loop = loop,
             };

@@ -7,21 +7,15 @@ namespace UnityEngine.Advertisements
     {
         private static bool initialized;
         private static bool ready;
-        private static bool hooked;
+
+        static Advertisement()
+        {
+            StubEngine.Resetting += Forget;
+        }
 
         public static void Initialize(string gameId)
         {
-            if (!hooked)
-            {
-                hooked = true;
-                StubEngine.Resetting += Forget;
-            }
-            if (initialized)
-            {
-                return;
-            }
-            initialized = true;
-            StubEngine.Later(() => ready = true);
+            StubEngine.InitOnce(ref initialized, () => ready = true);
         }
 
         public static bool IsReady()

@@ -1,5 +1,4 @@
-// Stand-in for the Vungle plugin's AdFinishedEventArgs: how a played ad ended.
+// Stand-in for the Vungle plugin's AdFinishedEventArgs (the game reads none of its fields).
 public class AdFinishedEventArgs : System.EventArgs
 {
-    public bool IsCompletedView { get; set; }
 }

@@ -6,7 +6,11 @@ public static class Vungle
 {
     private static bool initialized;
     private static bool available;
-    private static bool hooked;
+
+    static Vungle()
+    {
+        StubEngine.Resetting += Forget;
+    }
 
     public static event Action onAdStartedEvent;
 
@@ -16,17 +20,7 @@ public static class Vungle
 
     public static void init(string androidAppId, string iosAppId, string windowsAppId)
     {
-        if (!hooked)
-        {
-            hooked = true;
-            StubEngine.Resetting += Forget;
-        }
-        if (initialized)
-        {
-            return;
-        }
-        initialized = true;
-        StubEngine.Later(Cache);
+        StubEngine.InitOnce(ref initialized, Cache);
     }
 
     public static bool isAdvertAvailable()
@@ -51,7 +45,7 @@ public static class Vungle
             Debug.Log("[ads] vungle video watched to the end");
             if (onAdFinishedEvent != null)
             {
-                onAdFinishedEvent(new AdFinishedEventArgs { IsCompletedView = true });
+                onAdFinishedEvent(new AdFinishedEventArgs());
             }
             // The SDK caches the next ad by itself once one has played.
             StubEngine.Later(Cache);

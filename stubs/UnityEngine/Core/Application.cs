@@ -28,8 +28,6 @@ namespace UnityEngine
         public static string version { get { return "1.0"; } }
         public static string identifier { get { return "com.example.game"; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         // The phone is on a network (outside hosts still fail: there is none here); the setting
         // UNITY_OFFLINE=1 takes it off, as airplane mode would.
         public static NetworkReachability internetReachability
@@ -59,21 +57,6 @@ namespace UnityEngine
     {
         public static int width { get { return 720; } }
         public static int height { get { return 1280; } }
-        public static float dpi { get { return 320f; } }
-    }
-
-    public static class SystemInfo
-    {
-        /// <summary>A stable id made from the data folder.</summary>
-        public static string deviceUniqueIdentifier
-        {
-            get
-            {
-                using (var sha = System.Security.Cryptography.SHA1.Create())
-                    return BitConverter.ToString(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(Application.persistentDataPath))).Replace("-", "").ToLowerInvariant();
-            }
-        }
-        public static string deviceModel { get { return "Stand-in phone"; } }
     }
 
     public static class Debug
@@ -87,19 +70,13 @@ namespace UnityEngine
         }
 
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
         public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogException(Exception exception) { LogException(exception, null); }
         public static void LogException(Exception exception, Object context)
         {
             Console.Error.WriteLine("Exception: " + exception);
         }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
     }
 }

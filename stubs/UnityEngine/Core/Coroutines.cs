@@ -1,6 +1,6 @@
-// Stand-in for Unity's coroutines, yield instructions (WaitForSeconds, WaitForSecondsRealtime, WaitForEndOfFrame,
-// WaitForFixedUpdate, WaitUntil, WaitWhile, CustomYieldInstruction, nested IEnumerators, Coroutine, AsyncOperation)
-// and MonoBehaviour.Invoke, all on the simulated clock.
+// Stand-in for Unity's coroutines, yield instructions (WaitForSeconds, WaitForEndOfFrame, WaitForFixedUpdate,
+// CustomYieldInstruction, nested IEnumerators, Coroutine, AsyncOperation) and MonoBehaviour.Invoke, all on the
+// simulated clock.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,37 +24,6 @@ namespace UnityEngine
         public object Current { get { return null; } }
         public bool MoveNext() { return keepWaiting; }
         public virtual void Reset() { }
-    }
-
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float until = -1f;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (until < 0f) until = Time.realtimeSinceStartup + waitTime;
-                if (Time.realtimeSinceStartup + 1e-4f < until) return true;
-                until = -1f;
-                return false;
-            }
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -188,19 +157,6 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour owner, string name, float time, float rate)
         {
             invokes.Add(new Invocation { owner = owner, name = name, due = Time.timeRaw + time, rate = rate, frame = Time.frameCount });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string name)
-        {
-            foreach (Invocation i in invokes)
-                if (i.owner == (object)owner && (name == null || i.name == name)) i.cancelled = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string name)
-        {
-            foreach (Invocation i in invokes)
-                if (i.owner == (object)owner && !i.cancelled && (name == null || i.name == name)) return true;
-            return false;
         }
 
         internal static void RunInvokes()

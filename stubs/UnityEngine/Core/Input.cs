@@ -15,9 +15,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
@@ -42,12 +40,10 @@ namespace UnityEngine
             if (index >= touchCount) throw new System.ArgumentException("Index out of bounds.");
             TouchPhase phase = !pressed ? TouchPhase.Ended : !wasPressed ? TouchPhase.Began
                 : pos != prevPos ? TouchPhase.Moved : TouchPhase.Stationary;
-            return new Touch { fingerId = 0, position = pos, deltaPosition = wasPressed ? pos - prevPos : Vector2.zero, phase = phase, tapCount = 1 };
+            return new Touch { fingerId = 0, position = pos, phase = phase };
         }
 
-        public static bool GetKey(KeyCode key) { return keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return prevKeys.Contains(key) && !keys.Contains(key); }
 
         /// <summary>The player's pointer (mouse and one finger), in screen pixels; seen from the next frame on.</summary>
         public static void StubPointer(Vector2 screenPosition, bool isPressed)

@@ -32,11 +32,6 @@ namespace UnityEngine
                 Fill(target, doc.RootElement);
             return target;
         }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            using (JsonDocument doc = JsonDocument.Parse(json))
-                Fill(objectToOverwrite, doc.RootElement);
-        }
 
         static IEnumerable<FieldInfo> Fields(Type type)
         {

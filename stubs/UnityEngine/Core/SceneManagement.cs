@@ -9,15 +9,12 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
             isDone = true;
-            progress = 1f;
             completed?.Invoke(this);
         }
     }
@@ -30,29 +27,15 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         readonly string _name;
-        readonly int _buildIndex;
         internal readonly int handle;
 
         internal Scene(string name, int buildIndex, int handle)
         {
             _name = name;
-            _buildIndex = buildIndex;
             this.handle = handle;
         }
 
         public string name { get { return _name; } }
-        public int buildIndex { get { return handle == 0 ? -1 : _buildIndex; } }
-        public bool isLoaded { get { return handle != 0; } }
-        public bool IsValid() { return handle != 0; }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            var list = new List<GameObject>();
-            foreach (GameObject go in StubEngine.RootObjects())
-                if (go.sceneHandle == handle) list.Add(go);
-            return list.ToArray();
-        }
 
         public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
         public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
@@ -64,11 +47,7 @@ namespace UnityEngine.SceneManagement
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
-        public static int sceneCount { get { return StubEngine.ActiveScene.IsValid() ? 1 : 0; } }
-        public static int sceneCountInBuildSettings { get { return StubEngine.SceneCount; } }
-
         public static Scene GetActiveScene() { return StubEngine.ActiveScene; }
-        public static Scene GetSceneByName(string name) { return StubEngine.ActiveScene.name == name ? StubEngine.ActiveScene : default(Scene); }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode)
@@ -78,7 +57,6 @@ namespace UnityEngine.SceneManagement
             else StubEngine.LoadScene(i, mode);
         }
         public static void LoadScene(int sceneBuildIndex) { StubEngine.LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { StubEngine.LoadScene(sceneBuildIndex, mode); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -88,8 +66,6 @@ namespace UnityEngine.SceneManagement
             Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
             return null;
         }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return StubEngine.LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return StubEngine.LoadSceneAsync(sceneBuildIndex, mode); }
 
         internal static void RaiseLoaded(Scene scene, LoadSceneMode mode)
         {

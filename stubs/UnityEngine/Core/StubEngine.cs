@@ -130,6 +130,15 @@ namespace UnityEngine
         }
         static readonly List<Action> waitingLater = new List<Action>();
 
+        /// <summary>A plug-in's set-up: the first call runs `ready` a frame later; calls after it do nothing until
+        /// the plug-in's Resetting handler clears `started`.</summary>
+        internal static void InitOnce(ref bool started, Action ready)
+        {
+            if (started) return;
+            started = true;
+            Later(ready);
+        }
+
         /// <summary>A full-screen ad or video takes the app's focus while it is up: the loss now, and at the next
         /// frame the return, then `closed` (the ad's close callbacks).</summary>
         internal static void FocusTakenUntilLater(Action closed)
@@ -238,10 +247,7 @@ namespace UnityEngine
             return list;
         }
 
-        public static string ActiveSceneName { get { return activeScene.name; } }
-
         public static void SendApplicationFocus(bool focus) { RunOnMain(() => Broadcast("OnApplicationFocus", focus)); }
-        public static void SendApplicationPause(bool pause) { RunOnMain(() => Broadcast("OnApplicationPause", pause)); }
 
         static void Broadcast(string message, object arg)
         {
@@ -263,21 +269,6 @@ namespace UnityEngine
                 MethodInfo m = FindMethod(mb.GetType(), message, arg);
                 if (m != null) Call(mb, m, arg);
             }
-        }
-
-        // SendMessage: every MonoBehaviour of the object; true if one had the method.
-        internal static bool SendToAll(GameObject go, string message, object arg)
-        {
-            bool any = false;
-            foreach (Component c in go.components.ToArray())
-            {
-                if (!(c is MonoBehaviour mb) || mb.destroyed) continue;
-                MethodInfo m = FindMethod(mb.GetType(), message, arg);
-                if (m == null) continue;
-                any = true;
-                Call(mb, m, arg);
-            }
-            return any;
         }
 
         /// <summary>Makes a prefab asset: every object made while `build` runs is an asset (no messages, in no

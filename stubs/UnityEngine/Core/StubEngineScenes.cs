@@ -29,8 +29,6 @@ namespace UnityEngine
         }
 
         internal static int SceneIndex(string name) { return scenes.FindIndex(s => s.Key == name); }
-        internal static int SceneCount { get { return scenes.Count; } }
-        internal static string SceneName(int index) { return index >= 0 && index < scenes.Count ? scenes[index].Key : null; }
         internal static Scene ActiveScene { get { return activeScene; } }
 
         internal static Scene SceneOf(int handle)
@@ -80,7 +78,7 @@ namespace UnityEngine
             foreach (AsyncLoad a in asyncLoads.ToArray())
             {
                 if (Time.frameCount <= a.frame) continue;
-                if (!a.op.allowSceneActivation) { a.op.progress = 0.9f; continue; }
+                if (!a.op.allowSceneActivation) { continue; }
                 asyncLoads.Remove(a);
                 LoadNow(a.index, a.mode);
                 a.op.Complete();
@@ -132,7 +130,6 @@ namespace UnityEngine
             cam.tag = "MainCamera";
             cam.transform.position = new Vector3(0f, 0f, -10f);
             Camera c = cam.AddComponent<Camera>();
-            c.orthographic = true;
             c.orthographicSize = 6.4f;
         }
 

@@ -9,11 +9,8 @@ namespace UnityEngine
         public static float time { get { return (float)timeRaw; } }
         public static float deltaTime { get { return StubEngine.FrameTime * scale; } }
         public static float smoothDeltaTime { get { return deltaTime; } }
-        public static float fixedDeltaTime { get { return StubEngine.FrameTime; } }
         public static float unscaledTime { get { return (float)unscaledRaw; } }
         public static float unscaledDeltaTime { get { return StubEngine.FrameTime; } }
-        public static float realtimeSinceStartup { get { return (float)unscaledRaw; } }
-        public static float timeScale { get { return scale; } set { scale = value < 0f ? 0f : value; } }
         public static int frameCount { get; private set; }
 
         internal static void BeginFrame()

@@ -8,7 +8,6 @@ namespace UnityEngine
         public float inTangent;
         public float outTangent;
 
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
             this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
@@ -19,22 +18,13 @@ namespace UnityEngine
     {
         Keyframe[] m_Keys;
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-        public AnimationCurve() { m_Keys = new Keyframe[0]; }
-
         // The keys, kept sorted by time.
-        public Keyframe[] keys
+        public AnimationCurve(params Keyframe[] keys)
         {
-            get => (Keyframe[])m_Keys.Clone();
-            set
-            {
-                m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-                System.Array.Sort(m_Keys, (p, q) => p.time.CompareTo(q.time));
-            }
+            m_Keys = (Keyframe[])keys.Clone();
+            System.Array.Sort(m_Keys, (p, q) => p.time.CompareTo(q.time));
         }
-
-        public int length => m_Keys.Length;
-        public Keyframe this[int index] => m_Keys[index];
+        public AnimationCurve() { m_Keys = new Keyframe[0]; }
 
         // Value at "time": held flat before the first and after the last key, Hermite-interpolated between keys.
         public float Evaluate(float time)
@@ -54,13 +44,6 @@ namespace UnityEngine
             float s2 = s * s, s3 = s2 * s;
             float m0 = k0.outTangent * dt, m1 = k1.inTangent * dt;
             return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * m0 + (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * m1;
-        }
-
-        // Straight line from (timeStart, valueStart) to (timeEnd, valueEnd).
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = timeStart == timeEnd ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
         }
 
         // S-shaped curve with flat ends.

@@ -6,8 +6,6 @@ namespace UnityEngine
         const int DefaultSeed = 12345;
         static System.Random rng = new System.Random(DefaultSeed);
 
-        public static void InitState(int seed) { rng = new System.Random(seed); }
-
         // Restores the default seed (the stand-in engine's Reset calls it).
         internal static void StubReset() { rng = new System.Random(DefaultSeed); }
 
@@ -23,17 +21,6 @@ namespace UnityEngine
             if (minInclusive < maxExclusive) return (int)rng.NextInt64(minInclusive, maxExclusive);
             if (minInclusive > maxExclusive) return (int)(minInclusive - rng.NextInt64(0, (long)minInclusive - maxExclusive));
             return minInclusive;
-        }
-
-        // A point inside the circle of radius 1, evenly spread.
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double angle = rng.NextDouble() * 2.0 * System.Math.PI;
-                double r = System.Math.Sqrt(value);
-                return new Vector2((float)(r * System.Math.Cos(angle)), (float)(r * System.Math.Sin(angle)));
-            }
         }
     }
 }

@@ -12,13 +12,6 @@ namespace UnityEngine
         };
         static int nextFree = 8;
 
-        int mask;
-
-        public int value { get { return mask; } set { mask = value; } }
-
-        public static implicit operator int(LayerMask m) { return m.mask; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { mask = v }; }
-
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName)) return -1;
@@ -27,24 +20,6 @@ namespace UnityEngine
             if (nextFree > 31) return -1;
             byName[layerName] = nextFree;
             return nextFree++;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            foreach (var kv in byName)
-                if (kv.Value == layer) return kv.Key;
-            return "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int m = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0) m |= 1 << layer;
-            }
-            return m;
         }
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Vector2 point { get; set; }
-        public Vector2 normal { get; set; }
         public float distance { get; set; }
         public Collider2D collider { get; internal set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
@@ -23,7 +22,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         static Vector2 g = new Vector2(0f, -9.81f);
         public static Vector2 gravity { get { return g; } set { g = value; } }
@@ -65,9 +63,7 @@ namespace UnityEngine
                 float cx = ox + dx * t, cy = oy + dy * t;        // the swept circle's centre at the hit
                 float px, py;
                 s.Closest(cx, cy, out px, out py);
-                float nx = cx - px, ny = cy - py, nl = (float)Math.Sqrt(nx * nx + ny * ny);
-                if (nl > 1e-6f) { nx /= nl; ny /= nl; } else { nx = -dx; ny = -dy; }
-                hits.Add(new RaycastHit2D { point = new Vector2(px, py), normal = new Vector2(nx, ny), distance = t, collider = s.collider });
+                hits.Add(new RaycastHit2D { point = new Vector2(px, py), distance = t, collider = s.collider });
             }
             return hits.OrderBy(h => h.distance).ToList();
         }

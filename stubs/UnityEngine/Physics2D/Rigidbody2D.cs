@@ -10,8 +10,6 @@ namespace UnityEngine
         float vx, vy;      // velocity
         float fx, fy;      // forces gathered for the next step
         float bodyMass = 1f;
-        float gravity = 1f;
-        float linearDrag;
 
         public Rigidbody2D() { Physics2D.Attach(); }
 
@@ -26,10 +24,7 @@ namespace UnityEngine
             }
         }
 
-        public Vector2 velocity { get { return new Vector2(vx, vy); } set { vx = value.x; vy = value.y; } }
         public float mass { get { return bodyMass; } set { bodyMass = value; } }
-        public float gravityScale { get { return gravity; } set { gravity = value; } }
-        public float drag { get { return linearDrag; } set { linearDrag = value; } }
 
         // Force: applied over the next step (velocity += F/mass × dt); Impulse: velocity += F/mass at once.
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
@@ -46,12 +41,9 @@ namespace UnityEngine
             if (!kinematic)
             {
                 Vector2 g = Physics2D.gravity;
-                vx += (g.x * gravity + fx / bodyMass) * dt;
-                vy += (g.y * gravity + fy / bodyMass) * dt;
+                vx += (g.x + fx / bodyMass) * dt;
+                vy += (g.y + fy / bodyMass) * dt;
                 fx = fy = 0f;
-                float damp = 1f / (1f + dt * linearDrag);
-                vx *= damp;
-                vy *= damp;
             }
             if (vx != 0f || vy != 0f) StubMove(vx * dt, vy * dt);
         }
