@@ -1,5 +1,5 @@
 // The start: the shortest program that does the Unity player's part. It registers the scenes, loads
-// LoadingScene and runs frames; it reads one command a line on standard input (see README).
+// LoadingScene (or the scene its first argument names) and runs frames; it reads one command a line on standard input (see README).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,7 +14,7 @@ public static class Program
     public static int Main(string[] args)
     {
         var player = new Player(Console.Out);
-        player.Start();
+        player.Start(args.Length > 0 ? args[0] : VGSceneManager.LOADING_SCENE);
         string line;
         // The game ends the run as the phone closes the app: at Application.Quit.
         while (!StubEngine.QuitRequested && (line = Console.In.ReadLine()) != null)
@@ -32,10 +32,10 @@ public class Player
         this.output = output;
     }
 
-    public void Start()
+    public void Start(string scene = VGSceneManager.LOADING_SCENE)
     {
         Scenes.Register();
-        SceneManager.LoadScene(VGSceneManager.LOADING_SCENE);
+        SceneManager.LoadScene(scene);
     }
 
     public void Execute(string line)
@@ -104,7 +104,7 @@ public class Player
         StubEngine.RunFrame();
     }
 
-    // What a tapped button does: a public handler (void, at most one argument) of a game component on an object of the
+    // What a tapped button does: a public handler (at most one argument; what it returns is dropped) of a game component on an object of the
     // loaded scene; Type[n].Method taps the n-th active one (1 = the first), e.g. the fifth level button of a page.
     void Call(string target, string[] args)
     {
@@ -119,7 +119,7 @@ public class Player
         }
         Type type = typeof(GameManager).Assembly.GetType(typeName);
         MethodInfo method = type == null ? null : type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
-            .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.ReturnType == typeof(void) && IsGameComponent(m.DeclaringType)
+            .FirstOrDefault(m => m.Name == target.Substring(dot + 1) && IsGameComponent(m.DeclaringType)
                                  && m.GetParameters().Length <= 1 && m.GetParameters().Count(p => !p.IsOptional) <= args.Length
                                  && m.GetParameters().Length >= args.Length);
         if (method == null)

@@ -14,6 +14,8 @@ public static partial class Scenes
         StubEngine.RegisterScene(VGSceneManager.LEVEL_SELECT_SCENE, () => { LevelSelect(); MapEconomy(); });
         StubEngine.RegisterScene(VGSceneManager.MAIN_GAME_SCENE, () => { GameScene(); GameEconomy(); GameCreatures(); });
         StubEngine.RegisterScene(VGSceneManager.TRANSITION_SCENE, TransitionScene);
+        // The level-scan tool's scene, played as the editor plays it (`dotnet run --project player ReadMap`).
+        StubEngine.RegisterScene("ReadMap", () => Make("ReadMap", null, typeof(ReadMap)));
     }
 
     static GameObject Make(string name, Transform parent, params Type[] components)

@@ -98,6 +98,19 @@ public class EconomyTests
         }));
     }
 
+    // Its close, a handler that returns its time, is tapped as any other; a purchase still cannot be called.
+    [Fact]
+    public void TheFreeCoinsPopupClosesWithItsBackground()
+    {
+        var run = Boot();
+        OnMap(run);
+        Assert.Contains("Canvas/FreeCoins/Frame", run.Run("call GetFreeCoinController.OpenFreeCoinPopup", "wait 2", "show"));
+        Assert.DoesNotContain("Canvas/FreeCoins", run.Run("call GetFreeCoinController.CloseFreeCoinPopup", "wait 2", "show"));
+
+        Assert.Contains("no active IAPController", Logged(run, "call IAPController.PurchaseItem " + IAPController.GETCOIN320, "wait 1"));
+        Assert.Equal(0, Coins);
+    }
+
     // J37: the screen hears back and redraws its items (a price label gone stale comes back).
     [Fact]
     public void RestoreOnTheCoinShopAsksTheStoreAndTheScreenHearsBack()

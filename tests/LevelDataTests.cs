@@ -33,4 +33,25 @@ public class LevelDataTests
         Assert.Equal(new[] { 0, 1 }, GlobalData.GetLevelData(30).gearsData.Select(g => g.direction));
     }
 
+    // The level-scan tool's scene, started as `dotnet run --project player ReadMap` from a project folder: each tile
+    // type of levels 401–600 is logged once, with the level where it first stands.
+    [Fact]
+    public void TheReadMapSceneLogsEachTileTypeWithTheLevelWhereItFirstAppears()
+    {
+        string project = Directory.CreateTempSubdirectory("readmap").FullName;
+        string levels = Directory.CreateDirectory(Path.Combine(project, "Assets", "LoadScreen", "Resources", "levels")).FullName;
+        for (int i = 401; i <= 600; i++)
+            File.WriteAllText(Path.Combine(levels, i + ".json"), "{\"level\":{\"graph\":[{\"type\":\"" + (i == 450 ? 77 : 1) + "\"}]}}");
+        Directory.SetCurrentDirectory(project);
+        try
+        {
+            var run = new GameRun();
+            string log = GameRun.Logged(() => { run.Player.Start("ReadMap"); run.Run("wait 1"); });
+            Assert.Contains(" , Level  401: 1\n , Level  401: 1 , Level  450: 77\n", log.Replace("\r", ""));
+        }
+        finally
+        {
+            Directory.SetCurrentDirectory(GameRun.Root);
+        }
+    }
 }
