@@ -14,7 +14,7 @@ public static class Program
     public static int Main(string[] args)
     {
         var player = new Player(Console.Out);
-        player.Start(args.Length > 0 ? args[0] : VGSceneManager.LOADING_SCENE);
+        player.Start(args.FirstOrDefault());
         string line;
         // The game ends the run as the phone closes the app: at Application.Quit.
         while (!StubEngine.QuitRequested && (line = Console.In.ReadLine()) != null)
@@ -32,10 +32,10 @@ public class Player
         this.output = output;
     }
 
-    public void Start(string scene = VGSceneManager.LOADING_SCENE)
+    public void Start(string scene = null)
     {
         Scenes.Register();
-        SceneManager.LoadScene(scene);
+        SceneManager.LoadScene(scene ?? VGSceneManager.LOADING_SCENE);
     }
 
     public void Execute(string line)
