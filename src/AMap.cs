@@ -17,7 +17,7 @@ public class AMap : MonoBehaviour
     {
         if (m_instance == null)
         {
-            m_instance = new AMap();
+            m_instance = FindObjectOfType<AMap>();
         }
         return m_instance;
     }
@@ -370,7 +370,7 @@ public class AMap : MonoBehaviour
             int count = this.bottomRow.getCount();
             if (this.bottomRow.isFull() || count >= 10)
             {
-                int pick = UnityEngine.Random.Range(0, count - 1);
+                int pick = UnityEngine.Random.Range(0, count);
                 int tries = 10;
                 Bubble bubble = this.bottomRow.getBubble(pick);
                 while (!bubble.getAlive() && tries > 0)
