@@ -47,7 +47,11 @@ public class AdmobVideoController : IVideoController {
 
 			this.videoState = VideoState.Loading;
 			string videoId = string.Empty;
+#if UNITY_IOS
+			videoId = iosVideoId;
+#else
 			videoId = androidVideoId;
+#endif
 			AdRequest request = new AdRequest.Builder().Build();
 			rewardBasedVideo.LoadAd(request,videoId);
 		}
