@@ -169,6 +169,7 @@ public class Ball : MonoBehaviour
         if (effect != null)
         {
             effect.SetActive(false);
+            effect.GetComponent<MSprite>().setInUsed(false);
         }
         ball1.SetActive(false);
         ball2.SetActive(false);
@@ -640,7 +641,7 @@ public class Ball : MonoBehaviour
                     if (hit.isDragon())
                     {
                         BubbleBoard.getInstance().findDragonHitByLava(hit);
-                        Dragon e2 = (Dragon) hit.getEnemy();
+                        Dragon e2 = hit.getEnemy() as Dragon;
                         if (e2 != null)
                         {
                             e2.setFlyIdle();
@@ -671,10 +672,11 @@ public class Ball : MonoBehaviour
             }
             if (top != null && !board.isOnWheelMode() && !isFire())
             {
+                Topline hitTop = top;
                 Bubble bub = doAddBubbleAtTop();
-                if (top != null && top.isOnPullUpDown())
+                if (bub != null && hitTop.isOnPullUpDown())
                 {
-                    bub.setPullUpDown(top.getPullTime(), top.getStep());
+                    bub.setPullUpDown(hitTop.getPullTime(), hitTop.getStep());
                 }
             }
             else if (isFire() && !board.isOnWheelMode())
