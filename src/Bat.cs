@@ -113,7 +113,7 @@ public class Bat : Enemy
             {
                 num4 = 0.5f;
             }
-            this.transform.DOMove(this.hook.transform.localPosition, num4, false).SetEase(Ease.InOutQuad).OnComplete(delegate
+            this.transform.DOLocalMove(this.hook.transform.localPosition, num4, false).SetEase(Ease.InOutQuad).OnComplete(delegate
             {
                 this.OnFlyCompleted();
             });
@@ -125,9 +125,12 @@ public class Bat : Enemy
             case Bat.BATSTATE.FLY:
             {
                 this.state = Bat.BATSTATE.STATIC;
-                this.ball.GetComponent<MSprite>().setInUsed(false);
-                this.ball.SetActive(false);
-                this.ball = null;
+                if (this.ball != null)
+                {
+                    this.ball.GetComponent<MSprite>().setInUsed(false);
+                    this.ball.SetActive(false);
+                    this.ball = null;
+                }
                 this.hook.setAlive(true);
                 this.skeleton.AnimationName = "dung im";
                 this.transform.localPosition = this.hook.transform.localPosition;
@@ -172,7 +175,7 @@ public class Bat : Enemy
     public void clearEnemy()
     {
         Enemy enemy = this.getEnemy();
-        if (enemy != null)
+        if (enemy != null && enemy.isTopStar)
         {
             TopStar topStar = (TopStar)enemy;
             topStar.setOnDead();
@@ -324,8 +327,9 @@ public class Bat : Enemy
                         Debug.LogException(new Exception("bat-update - hook is null"));
                     }
                     float y = this.hook.transform.localPosition.y;
+                    float oldY = base.transform.localPosition.y;
                     base.transform.localPosition = this.hook.transform.localPosition;
-                    if (y != base.transform.localPosition.y)
+                    if (y != oldY)
                     {
                         base.transform.localPosition = this.hook.transform.localPosition;
                         if (y < 6f && y > -2f)
@@ -429,6 +433,7 @@ public class Bat : Enemy
                 if (BubbleBoard.getInstance().isClearAll)
                 {
                     this.setOnDead();
+                    break;
                 }
                 if (this.reflyTime > 0)
                 {
