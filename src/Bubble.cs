@@ -88,6 +88,7 @@ public class Bubble : MonoBehaviour
         isalive = true;
         isstatic = false;
 		isKilledByDrop = false;
+        countTimeDrop = 0;
         STEP = 1;
         ds = 0f;
         dsMax = Util.getInstance().getMaxOffset();
@@ -763,8 +764,8 @@ public class Bubble : MonoBehaviour
     {
         color = acolor;
         int spriteId = 1;// color of sprite.
-		if (acolor > 0 && acolor < 6)
-			spriteId = acolor - 1;
+		if (acolor >= 0 && acolor < 6)
+			spriteId = acolor;
 		doSetSprite(PoolManager.getInstance().getASprite(spriteId));
  
     }
@@ -1376,6 +1377,7 @@ public class Bubble : MonoBehaviour
             if (isFrog())
 			{
 				hy = -0.26f;
+				if (ball != null)
 				 ball.transform.localPosition = new Vector3(0f, -0.26f, 0f);
                  hitDir = adir;
 			}
@@ -1454,6 +1456,7 @@ public class Bubble : MonoBehaviour
             time = 98;
             state = BUBBLESTATE.KILLED;
 			isKilledByDrop = true;
+            countTimeDrop = 0;
             if (_collider != null)
             {
                 _collider.isTrigger = true;
@@ -1715,7 +1718,7 @@ public class Bubble : MonoBehaviour
 				{
 					checkVisible();
                     int pullupupdown = gearAnchor.getPullTime();
-                    int step_pullupdown = (int)gearAnchor.getPullStep();
+                    float step_pullupdown = gearAnchor.getStep();
                     if (pullupupdown > 0)
                     {
 						setPullUpDown(pullupupdown, step_pullupdown);
@@ -1774,7 +1777,8 @@ public class Bubble : MonoBehaviour
                     hx = hx + HSTEP * hitDir.x;
                     hy = hy + HSTEP * hitDir.y;
                     Vector3 vec = new Vector3(hx, hy, 0f);
-                    ball.transform.localPosition = vec;
+                    if (ball != null)
+                        ball.transform.localPosition = vec;
                     Enemy aenemy = getEnemy();
                     if (aenemy != null)
                     {
@@ -1799,7 +1803,8 @@ public class Bubble : MonoBehaviour
                 {
                     subState = SUBSTATE.NORMAL;
                     hitDir = Vector3.zero;
-                    ball.transform.localPosition = Vector3.zero;
+                    if (ball != null)
+                        ball.transform.localPosition = Vector3.zero;
                     Enemy aenemy = getEnemy();
                     if (aenemy != null)
                     {
@@ -1818,12 +1823,12 @@ public class Bubble : MonoBehaviour
                             aenemy.transform.localPosition = transform.localPosition;
                         }
                     }
-                    if (isFrog())
+                    if (isFrog() && ball != null)
                         ball.transform.localPosition = new Vector3(0f, -0.26f, 0f);
                     if (isMonster())
                         changToMonsterIdle();
                 }
-                if (effect != null)
+                if (effect != null && ball != null)
                     effect.transform.localPosition = ball.transform.localPosition;
                 break;
             case SUBSTATE.NORMAL:
