@@ -489,6 +489,7 @@ public partial class BubbleBoard : MonoBehaviour
                             bub.setAsCarnivousBranch();
                             carnivous.resetBranchOrder(11);
                             this.bubbleMap.removeBubble(next);
+                            this.bubbleList.Remove(next);
                             UnityEngine.Object.Destroy(next.gameObject);
                             break;
                         }
@@ -609,7 +610,7 @@ public partial class BubbleBoard : MonoBehaviour
         if (enemy != null && enemy.isFrobble())
         {
             Frobble3eyes frobble3eyes = (Frobble3eyes)enemy;
-            TopStar topstar = (TopStar)frobble3eyes.getEnemy();
+            TopStar topstar = frobble3eyes.getEnemy() as TopStar;
             if (topstar != null)
             {
                 topstar.setOnDead();
@@ -805,6 +806,9 @@ public partial class BubbleBoard : MonoBehaviour
                 }
                 else
                 {
+                    this.hotList.Remove(bb);
+                    bb.setAlive(true);
+                    bb.setHotByFire(false);
                     return;
                 }
             }
