@@ -31,14 +31,14 @@ public partial class BubbleBoard : MonoBehaviour
         //up
         check = bubbleMap.getABubbleAt(uu, index);
         if (check != null && check.getAlive() && !check.getKilled() &&
-            check.isMonster() && !check.isIce() && !check.isCarnivousLeaf() && !check.isCarnivousLeaf())
+            check.isMonster() && !check.isIce() && !check.isCarnivousLeaf() && !check.isCarnivousRoot())
             bub.changToMonster();
 
         check = null;
         //down
         check = bubbleMap.getABubbleAt(dd, index);
         if (check != null && check.getAlive() && !check.getKilled() &&
-             check.isMonster() && !check.isIce() && !check.isCarnivousLeaf() && !check.isCarnivousLeaf())
+             check.isMonster() && !check.isIce() && !check.isCarnivousLeaf() && !check.isCarnivousRoot())
             bub.changToMonster();
 
         check = null;
@@ -46,7 +46,7 @@ public partial class BubbleBoard : MonoBehaviour
         check = bubbleMap.getABubbleAt(lu, index - 1);
         if (check != null &&
             check.getAlive() && !check.getKilled() &&
-            check.isMonster() && !check.isIce() && !check.isCarnivousLeaf() && !check.isCarnivousLeaf())
+            check.isMonster() && !check.isIce() && !check.isCarnivousLeaf() && !check.isCarnivousRoot())
             bub.changToMonster();
 
         check = null;
@@ -54,7 +54,7 @@ public partial class BubbleBoard : MonoBehaviour
         check = bubbleMap.getABubbleAt(ru, index - 1);
         if (check != null &&
             check.getAlive() && !check.getKilled() &&
-            check.isMonster() && !check.isIce() && !check.isCarnivousLeaf() && !check.isCarnivousLeaf())
+            check.isMonster() && !check.isIce() && !check.isCarnivousLeaf() && !check.isCarnivousRoot())
             bub.changToMonster();
 
 
@@ -63,7 +63,7 @@ public partial class BubbleBoard : MonoBehaviour
         check = bubbleMap.getABubbleAt(ld, index + 1);
         if (check != null &&
             check.getAlive() && !check.getKilled() &&
-            check.isMonster() && !check.isIce() && !check.isCarnivousLeaf() && !check.isCarnivousLeaf())
+            check.isMonster() && !check.isIce() && !check.isCarnivousLeaf() && !check.isCarnivousRoot())
             bub.changToMonster();
 
         check = null;
@@ -71,7 +71,7 @@ public partial class BubbleBoard : MonoBehaviour
         check = bubbleMap.getABubbleAt(rd, index + 1);
         if (check != null &&
             check.getAlive() && !check.getKilled() &&
-            check.isMonster() && !check.isIce() && !check.isCarnivousLeaf() && !check.isCarnivousLeaf())
+            check.isMonster() && !check.isIce() && !check.isCarnivousLeaf() && !check.isCarnivousRoot())
             bub.changToMonster();
 
         doFindMonster();
@@ -610,6 +610,10 @@ public partial class BubbleBoard : MonoBehaviour
         {
             ball.setKilled(true);
 
+            if (enemy != null && enemy.isIce())
+            {
+                ((Ice)enemy).setOnBreakIce();
+            }
             Frobble3eyes f3 = (Frobble3eyes)ball.getEnemy();
             if (f3 != null)
             {
@@ -651,7 +655,11 @@ public partial class BubbleBoard : MonoBehaviour
         }
         else if (ball.isDragon())
         {
-            Dragon dragon = (Dragon)enemy;
+            if (enemy != null && enemy.isIce())
+            {
+                ((Ice)enemy).setOnBreakIce();
+            }
+            Dragon dragon = (Dragon)ball.getEnemy();
             dragon.setFlyIdle();
         }
         else if (ball.isCarnivousLeaf() || ball.isCarnivousRoot())
