@@ -493,6 +493,7 @@ public partial class BubbleBoard : MonoBehaviour
 				{
 					PelneVia.pelneVia.SendEvent("bug_game", "Social", "Click");
 					Debug.LogException(new System.Exception("doShoot - firedBall is null- level:" + GlobalData.GetCurrentLevel2()));
+					return;
 				}
 				Ball ball = firedBall.GetComponent<Ball>();
 				if (ball == null)
@@ -931,7 +932,10 @@ public partial class BubbleBoard : MonoBehaviour
 			}
 		}
 		CartController.cartcontroller.bg.SetActive(false);
-		GameManager.getInstance().isGettingGift = false;
+		if (GameManager.getInstance() != null)
+		{
+			GameManager.getInstance().isGettingGift = false;
+		}
 	}
 
 	private IEnumerator ActiveSuperAim()
