@@ -214,7 +214,7 @@ public partial class BubbleBoard : MonoBehaviour {
 			}
 			if (tmpBub != null) {
 				if(tmpBub.isDragon()){
-					drag = (Dragon)tmpBub.getEnemy();
+					drag = tmpBub.getEnemy() as Dragon;
 					if(drag != null){
 						drag.setFlyIdle();
 					}
@@ -484,7 +484,7 @@ public partial class BubbleBoard : MonoBehaviour {
 		tmpBub = bubbleMap.getABubbleAt (leftPos,row);
 		if (isMatchBubble (bub,tmpBub)) {
 			tmpBub.setHotTime (hotTime);
-			tmpBub.gameObject.transform.position = tmpBub.gameObject.transform.position + new Vector3(0, 0, bub.transform.position.z + -0.1f);
+			tmpBub.gameObject.transform.position = new Vector3(tmpBub.gameObject.transform.position.x, tmpBub.gameObject.transform.position.y, bub.transform.position.z + -0.1f);
 			checkls.Add (tmpBub);
 			tmpBub.setNcheck (true);
 			isSafe = true;
@@ -493,7 +493,7 @@ public partial class BubbleBoard : MonoBehaviour {
 		tmpBub = bubbleMap.getABubbleAt (rightPos, row);
 		if (isMatchBubble (bub,tmpBub)) {
 			tmpBub.setHotTime (hotTime);
-			tmpBub.gameObject.transform.position = tmpBub.gameObject.transform.position + new Vector3(0, 0, bub.transform.position.z + -0.1f);
+			tmpBub.gameObject.transform.position = new Vector3(tmpBub.gameObject.transform.position.x, tmpBub.gameObject.transform.position.y, bub.transform.position.z + -0.1f);
 			checkls.Add (tmpBub);
 			tmpBub.setNcheck (true);
 			isSafe = true;
@@ -502,7 +502,7 @@ public partial class BubbleBoard : MonoBehaviour {
 		tmpBub = bubbleMap.getABubbleAt (leftUpPos, row - 1);
 		if (isMatchBubble (bub,tmpBub)) {
 			tmpBub.setHotTime (hotTime);
-			tmpBub.gameObject.transform.position = tmpBub.gameObject.transform.position + new Vector3(0, 0, bub.transform.position.z + -0.1f);
+			tmpBub.gameObject.transform.position = new Vector3(tmpBub.gameObject.transform.position.x, tmpBub.gameObject.transform.position.y, bub.transform.position.z + -0.1f);
 			checkls.Add (tmpBub);
 			tmpBub.setNcheck (true);
 			isSafe = true;
@@ -511,7 +511,7 @@ public partial class BubbleBoard : MonoBehaviour {
 		tmpBub = bubbleMap.getABubbleAt (rightUpPos, row - 1);
 		if (isMatchBubble (bub,tmpBub)) {
 			tmpBub.setHotTime (hotTime);
-			tmpBub.gameObject.transform.position = tmpBub.gameObject.transform.position + new Vector3(0, 0, bub.transform.position.z + -0.1f);
+			tmpBub.gameObject.transform.position = new Vector3(tmpBub.gameObject.transform.position.x, tmpBub.gameObject.transform.position.y, bub.transform.position.z + -0.1f);
 			checkls.Add (tmpBub);
 			tmpBub.setNcheck (true);
 			isSafe = true;
@@ -520,7 +520,7 @@ public partial class BubbleBoard : MonoBehaviour {
 		tmpBub = bubbleMap.getABubbleAt (leftDownPos, row + 1);
 		if (isMatchBubble (bub,tmpBub)) {
 			tmpBub.setHotTime (hotTime);
-			tmpBub.gameObject.transform.position = tmpBub.gameObject.transform.position + new Vector3(0, 0, bub.transform.position.z + -0.1f);
+			tmpBub.gameObject.transform.position = new Vector3(tmpBub.gameObject.transform.position.x, tmpBub.gameObject.transform.position.y, bub.transform.position.z + -0.1f);
 			checkls.Add (tmpBub);
 			tmpBub.setNcheck (true);
 			isSafe = true;
@@ -529,7 +529,7 @@ public partial class BubbleBoard : MonoBehaviour {
 		tmpBub = bubbleMap.getABubbleAt (rightDownPos, row + 1);
 		if (isMatchBubble (bub,tmpBub)) {
 			tmpBub.setHotTime (hotTime);
-			tmpBub.gameObject.transform.position = tmpBub.gameObject.transform.position + new Vector3(0, 0, bub.transform.position.z + -0.1f);
+			tmpBub.gameObject.transform.position = new Vector3(tmpBub.gameObject.transform.position.x, tmpBub.gameObject.transform.position.y, bub.transform.position.z + -0.1f);
 			checkls.Add (tmpBub);
 			tmpBub.setNcheck (true);
 			isSafe = true;
