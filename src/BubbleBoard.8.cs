@@ -867,8 +867,12 @@ public partial class BubbleBoard : MonoBehaviour
                 {
                     if(touchFingerID == -1)
                     {
-                        Vector2 c = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                        Vector2 c = Camera.main.ScreenToWorldPoint((Vector3)touch.position);
                         RaycastHit2D hit = Physics2D.Raycast(c, new Vector2(0f, 0f), Mathf.Infinity);
+                        if (hit == true && hit.collider != null && hit.transform.gameObject.name == "Dragon")
+                        {
+                            continue;
+                        }
 
                         Vector3 v3m = Camera.main.ScreenToWorldPoint((Vector3)touch.position);
                         touchFingerID = touch.fingerId;
