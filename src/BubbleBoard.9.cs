@@ -720,6 +720,11 @@ public partial class BubbleBoard : MonoBehaviour
     private int GetRandomBubbleColor(int exceptColor)
     {
         totalColorInScene.Remove(exceptColor);
+        if (totalColorInScene.Count == 0)
+        {
+            int other = UnityEngine.Random.Range(0, dmap.randomColors - 1);
+            return other >= exceptColor ? other + 1 : other;
+        }
         return totalColorInScene[UnityEngine.Random.Range(0, totalColorInScene.Count)];
     }
     private Bubble GetBottomBubble()
@@ -944,7 +949,7 @@ public partial class BubbleBoard : MonoBehaviour
             }
         }
 
-        if(nbb != null && !dragonBulletTargetList.Contains(nbb))
+        if(found && nbb != null && !dragonBulletTargetList.Contains(nbb))
         {
             dragonBulletTargetList.Add(nbb);
             b1 = nbb;
