@@ -182,7 +182,7 @@ public partial class BubbleBoard : MonoBehaviour
     {
         if (m_instatance == null)
         {
-            m_instatance = new BubbleBoard();
+            m_instatance = UnityEngine.Object.FindObjectOfType<BubbleBoard>();
         }
         return m_instatance;
     }
