@@ -28,6 +28,9 @@ public class BuyCoinController : MonoBehaviour
 
     private bool popupbefore = true;
 
+    private Color watchVideoBtnColor = Color.white;
+    private bool watchVideoBtnColorSaved = false;
+
     public float scaleTime = 0.75f;
     public float scaleDelay = 0.15f;
 
@@ -78,11 +81,17 @@ public class BuyCoinController : MonoBehaviour
         // The frame starts at zero scale and grows in with an overshoot ease.
         backgroundBG.transform.DOScale(1, 0.4f).SetEase(Ease.OutBack);
 
-        var itemList = buyCoinsContainer.GetComponentsInChildren<BuyCoinItem>();
+        var itemList = buyCoinsContainer.GetComponentsInChildren<BuyCoinItem>(true);
 
         if (itemList.Length > 0)
         {
             buyCoinsContainer.SetActive(true);
+        }
+
+        if (!watchVideoBtnColorSaved && watchVideoBtn.GetComponent<Image>() != null)
+        {
+            watchVideoBtnColor = watchVideoBtn.GetComponent<Image>().color;
+            watchVideoBtnColorSaved = true;
         }
 
         if (!VideoController.instance.isVideoAvailableForAddCoin())
@@ -94,6 +103,15 @@ public class BuyCoinController : MonoBehaviour
             }
 
             watchVideoBtn.interactable = false;
+        }
+        else
+        {
+            if (watchVideoBtn.GetComponent<Image>() != null)
+            {
+                watchVideoBtn.GetComponent<Image>().color = watchVideoBtnColor;
+            }
+
+            watchVideoBtn.interactable = true;
         }
     }
 
