@@ -117,7 +117,7 @@ public class Carnivous : Enemy
     public void clearEnemy()
     {
         Enemy enemy = this.getEnemy();
-        if (enemy != null)
+        if (enemy != null && enemy.isTopStar)
         {
             TopStar topStar = (TopStar)enemy;
             topStar.setOnDead();
