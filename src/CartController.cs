@@ -200,6 +200,7 @@ public class CartController : MonoBehaviour
     {
         BuyBoosterPopup.GetComponent<BuyBoosterController>().StartPopup( _item);
         this.selectedItem = _item;
+        this.buyBoosterItem = _item;
         _icon.sprite = _item.activeSprite;
         _desc.text = CoinManager.ITEMDESC[(int)_item.type];
 
@@ -355,8 +356,8 @@ public class CartController : MonoBehaviour
         string item_Value = getItemName(item.type);
         string level_value = PlayerPrefUtils.getLastLevelPlay();
         string action_value = "buyed";
-        string number_value = CoinManager.COMBO_ITEMS[(int)combo].ToString();
-        string price_value = CoinManager.COMBO_PRICE[(int)combo].ToString() ;
+        string number_value = combo == CoinManager.BoosterCombo.None ? "1" : CoinManager.COMBO_ITEMS[(int)combo].ToString();
+        string price_value = combo == CoinManager.BoosterCombo.None ? CoinManager.BOOSTER_PRICE[(int)item.type].ToString() : CoinManager.COMBO_PRICE[(int)combo].ToString() ;
         string[] keys = { "action", "screen", "item", "number", "level", "price" };
         string[] values = { action_value, screen, item_Value, number_value, level_value, price_value };
 
