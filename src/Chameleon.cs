@@ -81,7 +81,7 @@ public class Chameleon : Enemy
     public void clearEnemy()
     {
         Enemy enemy = this.getEnemy();
-        if (enemy != null)
+        if (enemy != null && enemy.isTopStar)
         {
             TopStar topStar = (TopStar)enemy;
             topStar.setOnDead();
