@@ -30,6 +30,7 @@ public class CompletePopupController : MonoBehaviour
 
     public void OpenCompleteGamePopup(int countStar, bool showAds)
     {
+        continueWithBoosterBtn.GetComponent<Button>().interactable = true;
         if (!VideoController.instance.isVideoAvailableForNeedABooster())
         {
             continueWithBoosterBtn.GetComponent<Button>().interactable = false;
