@@ -58,13 +58,14 @@ public class DailyGiftManager : MonoBehaviour {
     {
         try
         {
-            // Items are appended to the list, so parsing twice would duplicate every day.
+            // Parses once; a retry after a failed parse starts from an empty list.
             if (isInitedData) return;
 
             var jsonStr = PlayerPrefUtils.getStringValue("daily_gift", "{\"interval\":84600,\"days\":[{\"day\":\"1,2,3,4,8,9,10,11,12,13,14,15,16,17,18,19,20\",\"gift_type\":\"coin\",\"gift_number\":\"10\",\"double_reward\":0},{\"day\":\"5,6,7\",\"gift_type\":\"coin\",\"gift_number\":\"15\",\"double_reward\":1}]}");
             var dict = Json.Deserialize(jsonStr) as Dictionary<string, object>;
             intervalTime = long.Parse(dict["interval"].ToString());
             var giftList = (List<object>)dict["days"];
+            dailyGiftItems.Clear();
 
             foreach (Dictionary<string, object> gift in giftList)
             {
@@ -97,6 +98,8 @@ public class DailyGiftManager : MonoBehaviour {
             {
                 readyForDailyGift = true;
                 currentGiftDay = PlayerPrefs.GetInt(CURRENT_GIFT_DAY, 0);
+                if (!string.IsNullOrEmpty(lastTimeStampStr))
+                    lastDailyGiftTimestamp = long.Parse(lastTimeStampStr);
             }
             else if (string.IsNullOrEmpty(lastTimeStampStr))
             {
@@ -192,7 +195,7 @@ public class DailyGiftManager : MonoBehaviour {
 
                 for (int i = currentGiftDay + 1; i <= currentGiftDay + 2; i++)
                 {
-                    list.Add(dailyGiftItems[i - 1]);
+                    list.Add(dailyGiftItems[(i - 1) % dailyGiftItems.Count]);
                 }
             }
             else
