@@ -28,7 +28,7 @@ public class DirectionArrow : MonoBehaviour {
 	public static DirectionArrow getInstance()
 	{
 		if (m_instance == null) {
-			m_instance = new DirectionArrow();
+			m_instance = FindObjectOfType<DirectionArrow>();
 		}
 		return m_instance;
 	}
@@ -66,7 +66,7 @@ public class DirectionArrow : MonoBehaviour {
 		for (int i = 0; i <dots.Count; i++) {
 			Dot dot = dots [i];
 			dot.gameObject.SetActive (false);
-			GameObject.Destroy (dot);
+			GameObject.Destroy (dot.gameObject);
 		}
 		dots.Clear ();
 
