@@ -39,8 +39,8 @@ public class DownloadImageUtils : MonoBehaviour
 	{
 		string path = Application.persistentDataPath;
 		// Base64 of the file name, stripped of every non-alphanumeric character, gives a flat name
-		// usable in the folder; this form carries no imageID prefix.
-		string imagename = Regex.Replace(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(Path.GetFileName(url))),"[^0-9a-zA-Z]+","");
+		// usable in the folder; this form matches the name saved with an empty imageID.
+		string imagename = Regex.Replace(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("_" + Path.GetFileName(url))),"[^0-9a-zA-Z]+","");
 		path = path + "/"+imagename;
 		return path;
 	} 
