@@ -230,8 +230,9 @@ public class Dragon : Enemy {
                 hook.setBallInvisible();
             }
 		    float py = hook.transform.localPosition.y;
+		    float oldy = transform.localPosition.y;
 		    transform.localPosition = hook.transform.localPosition;
-		    if (py != transform.localPosition.y) {
+		    if (py != oldy) {
 			    transform.localPosition = hook.transform.localPosition;
 			if (py < 6f && py > -2f) {
 				setVisible (true);
@@ -323,6 +324,7 @@ public class Dragon : Enemy {
                     if (BubbleBoard.getInstance().isClearAll)
                     {
                         setOnDead();
+                        break;
                     }
                     if (reflyTime > 0)
 				{
@@ -390,8 +392,8 @@ public class Dragon : Enemy {
                     flyanim.transform.localScale = new Vector3 (-scl, scl, 1);
                     LeanTween.moveLocal(gameObject, transitionPosition, 1.0f).setOnComplete(()=>{
 
-                        setOnDead ();
                         BubbleBoard.getInstance ().RemoveFlyingDragonBubble (hook);
+                        setOnDead ();
 
                     });
                 }
@@ -444,7 +446,7 @@ public class Dragon : Enemy {
             if (resultTime < 0.5f)
                 resultTime = 0.5f; // 0.5 seconds minimum
 
-            transform.DOMove(hook.transform.localPosition, resultTime).SetEase(Ease.InOutQuad).OnComplete(OnFlyCompleted);
+            transform.DOLocalMove(hook.transform.localPosition, resultTime).SetEase(Ease.InOutQuad).OnComplete(OnFlyCompleted);
             return;
         }
 
@@ -455,9 +457,11 @@ public class Dragon : Enemy {
 
 			state = DRAGONSTATE.STATIC;
 
-			ball.GetComponent<MSprite> ().setInUsed(false);
-			ball.SetActive (false);
-			ball = null;
+			if (ball != null) {
+				ball.GetComponent<MSprite> ().setInUsed(false);
+				ball.SetActive (false);
+				ball = null;
+			}
 
             hook.setAlive (true);
 			skeleton.AnimationName = "dung im";
