@@ -27,6 +27,7 @@ public class ExtraBubbleStartGameController : MonoBehaviour {
         }
         GameManager.m_instance.state = GameManager.GAMESTATE.PAUSE;
         this.gameObject.SetActive(true);
+        this.gameObject.transform.localScale = Vector3.one;
         gift.SetActive(false);
         popup.GetComponent<Animator>().enabled = true;
         popup.SetActive(true);
@@ -35,6 +36,11 @@ public class ExtraBubbleStartGameController : MonoBehaviour {
         {
             btnVideo.GetComponent<Image>().color = Color.grey;
             btnVideo.GetComponent<Button>().interactable = false;
+        }
+        else
+        {
+            btnVideo.GetComponent<Image>().color = Color.white;
+            btnVideo.GetComponent<Button>().interactable = true;
         }
         txtNumBubble.text = "+" + data.bubble.ToString();
         txtPrice.text = data.price.ToString();
