@@ -1,6 +1,6 @@
 /*
  * Loads Facebook Audience Network rewarded video. Each initVideo call builds a new ad for the
- * Android id and registers it on the given VideoController's object. It maps the load, impression
+ * Android id and registers it on the given VideoController's object. It maps the load, completion
  * and click events to the base class's loaded, finished and skipped handlers.
  */
 using UnityEngine;
@@ -21,13 +21,17 @@ public class FBVideoController : IVideoController {
 	public override void initVideo(VideoController instance = null)
 	{
 		try{
+#if UNITY_IOS
+			adUnitId = iosVideoId;
+#else
 			adUnitId = androidVideoId;
+#endif
 			this.rewardedVideoAd = new RewardedVideoAd(adUnitId);
 
 			this.rewardedVideoAd.Register(instance.gameObject);
 
 			this.rewardedVideoAd.RewardedVideoAdDidLoad += VideoLoaded;
-			this.rewardedVideoAd.RewardedVideoAdWillLogImpression += VideoPlayFinished;
+			this.rewardedVideoAd.RewardedVideoAdComplete += VideoPlayFinished;
 			this.rewardedVideoAd.RewardedVideoAdDidClick += VideoSkiped;
 
 			this.rewardedVideoAd.LoadAd();

@@ -6,7 +6,7 @@ namespace AudienceNetwork
     public class RewardedVideoAd
     {
         public FBRewardedVideoAdBridgeCallback RewardedVideoAdDidLoad;
-        public FBRewardedVideoAdBridgeCallback RewardedVideoAdWillLogImpression;
+        public FBRewardedVideoAdBridgeCallback RewardedVideoAdComplete;
         public FBRewardedVideoAdBridgeCallback RewardedVideoAdDidClick;
 
         public RewardedVideoAd(string placementId)
