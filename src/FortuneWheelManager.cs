@@ -237,12 +237,22 @@ public class FortuneWheelManager : MonoBehaviour
                     break;
                 }
                 startpoint = this.wheelGifts[i].probability;
-                endpoint = endpoint + this.wheelGifts[i + 1].probability;
+                if (i + 1 < this.wheelGifts.Count)
+                {
+                    endpoint = endpoint + this.wheelGifts[i + 1].probability;
+                }
+            }
+            if (this.finalGift == null)
+            {
+                int last = this.wheelGifts.Count - 1;
+                probability_angle = this.wheelGifts[last].sectorsAngle;
+                this.finalGift = this.wheelGifts[last].giftItem;
             }
         }
         else
         {
             probability_angle = this.wheelGifts[0].sectorsAngle;
+            this.finalGift = this.wheelGifts[0].giftItem;
         }
 
         return probability_angle;
