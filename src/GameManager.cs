@@ -621,19 +621,19 @@ public class GameManager : VGMonoBehaviour
             }
             if (tmpFillAmount >= TargetRate[0] && !StarTargetFlags[0].transform.GetChild(0).gameObject.activeSelf && !isShowingStar)
             {
-                star = 1;
+                star = Mathf.Max(star, 1);
                 AudioClipManager.instance._starwin0();
                 StartCoroutine(ShowStarBar(0));
             }
             else if (tmpFillAmount >= TargetRate[1] && !StarTargetFlags[1].transform.GetChild(0).gameObject.activeSelf && !isShowingStar)
             {
-                star = 2;
+                star = Mathf.Max(star, 2);
                 AudioClipManager.instance._starwin1();
                 StartCoroutine(ShowStarBar(1));
             }
             else if (tmpFillAmount >= TargetRate[2] && !StarTargetFlags[2].transform.GetChild(0).gameObject.activeSelf && !isShowingStar)
             {
-                star = 3;
+                star = Mathf.Max(star, 3);
                 AudioClipManager.instance._starwin2();
                 StartCoroutine(ShowStarBar(2));
             }

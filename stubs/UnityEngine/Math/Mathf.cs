@@ -18,6 +18,7 @@ namespace UnityEngine
         public static float Abs(float f) => System.Math.Abs(f);
 
         public static int Min(int a, int b) => a < b ? a : b;
+        public static int Max(int a, int b) => a > b ? a : b;
 
         // Rounding as .NET does by default: halves go to the even neighbour.
         public static float Round(float f) => (float)System.Math.Round(f);
