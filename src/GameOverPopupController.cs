@@ -29,10 +29,18 @@ public class GameOverPopupController : MonoBehaviour
                 heartAnimation.SetActive(false);
             }
         }
+        else if (heartAnimation != null)
+        {
+            heartAnimation.SetActive(true);
+        }
 
         if (!VideoController.instance.isVideoAvailableForNeedABooster())
         {
             replayWithBoosterBtn.GetComponent<UnityEngine.UI.Button>().interactable = false;
+        }
+        else
+        {
+            replayWithBoosterBtn.GetComponent<UnityEngine.UI.Button>().interactable = true;
         }
 
         backgroundBG.transform.localScale = Vector3.zero;
