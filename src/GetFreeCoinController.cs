@@ -37,7 +37,7 @@ public class GetFreeCoinController : MonoBehaviour
         titleBG.transform.DOScale(1f, scaleTime).SetEase(animCurve).SetDelay(scaleDelay);
         titleText.transform.DOScale(1f, scaleTime).SetEase(animCurve).SetDelay(scaleDelay * 2);
         coinItem.transform.DOScale(1f, scaleTime).SetEase(animCurve).SetDelay(scaleDelay * 3);
-        var freeCoinItems = freeCoinsContainer.GetComponentsInChildren<GetFreeCoinItem>();
+        var freeCoinItems = freeCoinsContainer.GetComponentsInChildren<GetFreeCoinItem>(true);
         if (freeCoinItems.Length > 0)
         {
             DOVirtual.DelayedCall(scaleDelay * 4, () =>
