@@ -17,12 +17,14 @@ public class GiftController : MonoBehaviour
 	public GameObject btnVideo;
 
 	public AnimationCurve animCurve;
+	private Color videoBtnColor;
 
 
 	void Start()
 	{
 		instance = this;
 		btnDisableGiftClick.GetComponent<Button>().interactable = false;
+		videoBtnColor = btnVideo.GetComponent<Image>().color;
 	}
 
 	public void DisableGitGiftBtn()
@@ -78,6 +80,9 @@ public class GiftController : MonoBehaviour
 		if(!VideoController.instance.isVideoAvailableForNeedABooster()){
 			btnVideo.GetComponent<Image>().color = Color.grey;
 			btnVideo.GetComponent<Button>().interactable = false;
+		} else {
+			btnVideo.GetComponent<Image>().color = videoBtnColor;
+			btnVideo.GetComponent<Button>().interactable = true;
 		}
 
 		giftPopup.transform.DOScale(1f, 0.25f).SetEase(Ease.OutBack).OnComplete(() => {
