@@ -46,7 +46,7 @@ public class HitCount : MonoBehaviour
 		if (time > 1000) {
 			time = 1000;
 		}
-		if (time >= 100) {
+		if (time > 100) {
 			return;
 		}
 
