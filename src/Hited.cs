@@ -16,6 +16,9 @@ public class Hited : MonoBehaviour
 		hitDir = dir;
 		time = 0;
 		m_position = transform.localPosition;
+		x = m_position.x;
+		y = m_position.y;
+		z = m_position.z;
 	} 
 	private float x;
 	private float y;
