@@ -68,6 +68,10 @@ public class InstallAppItem : MonoBehaviour {
 
             www.Dispose();
         }
+        else
+        {
+            www.Dispose();
+        }
     }
 
     public void InstallNow()
