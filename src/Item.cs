@@ -77,15 +77,15 @@ public class Item : MonoBehaviour {
         yield return this.www;
         if (this.www.error == null)
         {
-            this.text2d = new Texture2D(1, 1, TextureFormat.ATC_RGB4, false);
+            this.text2d = new Texture2D(1, 1, TextureFormat.RGB24, false);
             this.text2d.LoadImage(this.www.bytes);
             yield return new WaitForSeconds(0.5f);
             this.sprite = Sprite.Create(this.text2d, new Rect(0f, 0f, (float)this.text2d.width, (float)this.text2d.height), new Vector2(0.5f, 0.5f));
             this.sprite.name = this.item.title;
             this.image.sprite = this.sprite;
             Destroy(base.transform.GetChild(1).gameObject);
-            this.www.Dispose();
         }
+        this.www.Dispose();
     }
 
     /// <summary>
