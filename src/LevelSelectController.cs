@@ -1113,8 +1113,8 @@ public class LevelSelectController : VGMonoBehaviour
     public void showLoadingBgAndAutoClose() {
         StartCoroutine(showLoadingBgAndAutoClose(1f));
     }
+    private bool isCoroutineExecuting = false;
     IEnumerator showLoadingBgAndAutoClose(float delayTime) {
-        bool isCoroutineExecuting = false;
 
         if (isCoroutineExecuting) {
             yield break;
