@@ -125,6 +125,7 @@ public class LuckyWheelManager : MonoBehaviour
 			Dictionary<string, object> notification = luckyWheelData ["notification"] as Dictionary<string, object>;
 			notificationData.getNotificationInfo (notification);
 			List<object> gifts = (List<object>)luckyWheelData ["gifts"];
+			luckyWheelGifts.Clear ();
 
 			foreach (Dictionary<string, object> gift in gifts) {
 				LuckyWheelGift newGift = new LuckyWheelGift ();
