@@ -30,13 +30,25 @@ public class NewUpdateController : MonoBehaviour {
         string s_newVersion_android = Application.platform == RuntimePlatform.Android ? PlayerPrefUtils.getAndroidVersionNumber() : PlayerPrefUtils.getIosVersionNumber();
         if (!string.IsNullOrEmpty(s_newVersion_android))
         {
-            if (!s_newVersion_android.Equals(Application.version))
+            if (isNewerVersion(s_newVersion_android, Application.version))
             {
                 background.SetActive(true);
                 NewUpdatePopup.SetActive(true);
                 NewUpdatePopup.transform.localScale = Vector3.zero;
                 NewUpdatePopup.transform.DOScale(1, scaleTime).SetEase(animCurve);
             }
+        }
+    }
+
+    private static bool isNewerVersion(string remote, string installed)
+    {
+        try
+        {
+            return new System.Version(remote) > new System.Version(installed);
+        }
+        catch (System.Exception)
+        {
+            return !remote.Equals(installed);
         }
     }
 
