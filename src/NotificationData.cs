@@ -24,19 +24,26 @@ public class NotificationData
                 return;
             }
 
-            title = notificationData["title"].ToString();
-            message = notificationData["message"].ToString();
-            small_icon = notificationData["small_icon"].ToString();
-            large_icon = notificationData["large_icon"].ToString();
-            color = notificationData["color"].ToString();
-            screen = notificationData["screen"].ToString();
-            sound = notificationData["sound"].ToString();
+            title = GetValue(notificationData, "title");
+            message = GetValue(notificationData, "message");
+            small_icon = GetValue(notificationData, "small_icon");
+            large_icon = GetValue(notificationData, "large_icon");
+            color = GetValue(notificationData, "color");
+            screen = GetValue(notificationData, "screen");
+            sound = GetValue(notificationData, "sound");
         }
         catch (Exception e)
         {
             Debug.LogException(new Exception(e.Message + "- level:" + GlobalData.GetCurrentLevel2()));
         }
 
+    }
+
+
+    private static string GetValue(Dictionary<string, object> data, string key)
+    {
+        object value;
+        return data.TryGetValue(key, out value) && value != null ? value.ToString() : null;
     }
 
 
