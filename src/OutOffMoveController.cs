@@ -243,6 +243,7 @@ public class OutOffMoveController : MonoBehaviour {
 		case "fire" :
 			giftTypeId = 2;
 			break;
+		case "10_extra_bubble":
 		case "extra_bubble":
 			giftTypeId = 3;
 			break;
