@@ -32,7 +32,7 @@ public class OutOffMoveData : object
 	}
 
 	public bool isWatchVideo () {
-		if (this.coin > 0) {
+		if (this.video > 0) {
 			return true;
 		} else {
 			return false;;
