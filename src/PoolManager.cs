@@ -27,7 +27,9 @@ public class PoolManager : MonoBehaviour {
 	{
 		if(m_instance==null)
 		{  
-			m_instance = new PoolManager();   
+			m_instance = FindObjectOfType<PoolManager>();
+			if(m_instance==null)
+				m_instance = new GameObject("PoolManager").AddComponent<PoolManager>();
 		}
 
 		return m_instance;
@@ -71,12 +73,18 @@ public class PoolManager : MonoBehaviour {
 	public GameObject getABubble()
 	{
 		GameObject go=null;
-		for (int i=0; i < MAXPOOL; i++) {
-			go=pool[i];
-			if(!go.activeSelf)
+		for (int i=0; i < pool.Count; i++) {
+			if(!pool[i].activeSelf)
 			{
+				go=pool[i];
 				break;
 			}
+		}
+		if(go==null)
+		{
+			go=(GameObject) GameObject.Instantiate(bubble);
+			go.SetActive(false);
+			pool.Add(go);
 		}
 		return go;
 
