@@ -576,6 +576,8 @@ public class PotionController : MonoBehaviour {
     }
 
     void FinishQuiclyCollected(){
+        RectTransform bgRect = backgroundBG.GetComponent<RectTransform>();
+        bgRect.anchoredPosition = new Vector2(0f, bgRect.anchoredPosition.y);
         ActiveCurrentPotion(tmpSelectedPotion);
         notEnoughBubbles.SetActive(false);
         tmpSelectedPotion = -1;
