@@ -54,6 +54,11 @@ public class PotionInProgress : MonoBehaviour
             btnWatchVideo.SetActive(false);
             btnBuy.SetActive(false);
             btnClaim.SetActive(true);
+            if (title != null)
+            {
+                title.text = "Finished";
+                description.text = "Your  gift is ready to get. Click claim to get it now";
+            }
             if (!MapTutorialController.instance.onTutorialProcess)
             {
                 handClaim.SetActive(true);
