@@ -125,7 +125,7 @@ public class QuestController : MonoBehaviour
 
         if (indx < questItems.Length)
         {
-            for (int i = 0; i < questItems.Length; i++)
+            for (int i = 0; i < questItems.Length && i < listShowingQuestItems.Count; i++)
             {
                 long remainingTime = GetRemainingTime(currentTime, listShowingQuestItems[i].level);
                 if (remainingTime <= 0 && 
@@ -139,7 +139,7 @@ public class QuestController : MonoBehaviour
         
         if (indx < questItems.Length)
         {
-            for (int i = 0; i < questItems.Length; i++)
+            for (int i = 0; i < questItems.Length && i < listShowingQuestItems.Count; i++)
             {               
                 long remainingTime = GetRemainingTime(currentTime, listShowingQuestItems[i].level);
                 if (remainingTime <= 0 &&
@@ -153,7 +153,7 @@ public class QuestController : MonoBehaviour
         
         if (indx < questItems.Length)
         {
-            for (int i = 0; i < questItems.Length; i++)
+            for (int i = 0; i < questItems.Length && i < listShowingQuestItems.Count; i++)
             {
                 long remainingTime = GetRemainingTime(currentTime, listShowingQuestItems[i].level);
                 if (remainingTime > 0 && remainingTime <= QuestManager.instance.interval_quest* TimeSpan.TicksPerSecond)
@@ -166,7 +166,7 @@ public class QuestController : MonoBehaviour
 
         if (indx < questItems.Length)
         {
-            for (int i = 0; i < questItems.Length; i++)
+            for (int i = 0; i < questItems.Length && i < listShowingQuestItems.Count; i++)
             {
                 long remainingTime = GetRemainingTime(currentTime, listShowingQuestItems[i].level);
                 if (remainingTime > 0 && remainingTime > QuestManager.instance.interval_quest * TimeSpan.TicksPerSecond)
