@@ -153,9 +153,9 @@ public class RatingGameController : MonoBehaviour
     {
         setLostFocus();
         ClosePopup();
-        title = MyEscapeURL(title);
-        body = MyEscapeURL(body);
-        Application.OpenURL("mailto:" + email + "?subject=" + title + "&body=" + body);
+        string escapedTitle = MyEscapeURL(title);
+        string escapedBody = MyEscapeURL(body);
+        Application.OpenURL("mailto:" + email + "?subject=" + escapedTitle + "&body=" + escapedBody);
     }
 
     private string MyEscapeURL(string url)
