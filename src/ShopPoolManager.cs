@@ -29,7 +29,7 @@ public class ShopPoolManager : MonoBehaviour
     {
         if (m_instance == null)
         {
-            m_instance = new ShopPoolManager();
+            m_instance = FindObjectOfType<ShopPoolManager>();
         }
         return m_instance;
     }
