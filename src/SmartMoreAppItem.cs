@@ -22,7 +22,7 @@ public class SmartMoreAppItem : MonoBehaviour {
 
 	IEnumerator LoadIcon(string URL){
 
-		if(URL.LastIndexOf('.') != URL.Length-4)
+		if(string.IsNullOrEmpty(URL))
 		{
 			URL = null;
 		}
@@ -45,6 +45,7 @@ public class SmartMoreAppItem : MonoBehaviour {
 		else
 		{
 			Debug.Log(imgurl.error);
+			imgurl.Dispose();
 		}
 	}
 
