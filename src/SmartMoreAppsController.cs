@@ -27,7 +27,7 @@ public class SmartMoreAppsController : MonoBehaviour {
 
 	void LoadItemList(){
 		
-		for (int i = 0; i < PelneVia.pelneVia.smartMoreApps.Count; ++i) {
+		for (int i = 0; i < PelneVia.pelneVia.smartMoreApps.Count && i < itemList.Count; ++i) {
 			
 			itemList [i].appUrl = PelneVia.pelneVia.smartMoreApps [i].url;
 			itemList [i].imageUrl = PelneVia.pelneVia.smartMoreApps [i].image;
