@@ -180,7 +180,7 @@ public class Util
     public float getAngleOfTwoVector(Vector2 v1, Vector2 v2){
         Vector3 cross = new Vector3(0, 0, v1.x * v2.y - v1.y * v2.x);
         float dot = v1.x * v2.x + v1.y * v2.y;
-        float d = (dot) / (v1.magnitude * v2.magnitude);
+        float d = Mathf.Clamp((dot) / (v1.magnitude * v2.magnitude), -1f, 1f);
         float theta = Mathf.Acos(d) *180/Mathf.PI;
         if(cross.z<0){ theta = -theta;}
         return theta;
