@@ -114,6 +114,7 @@ public class VgAdmob : MonoBehaviour
         // view is created.
         if (!VgAds.instance.canShowBanner())
         {
+            this.bannerState = VgAdmob.Banner_State.None;
             yield break;
         }
         string text = "unused";
@@ -123,6 +124,10 @@ public class VgAdmob : MonoBehaviour
 
         // Creates a standard-size view anchored at the bottom of the screen. The load result
         // arrives later through the handlers attached below, which set bannerState.
+        if (this.bannerView != null)
+        {
+            this.bannerView.Destroy();
+        }
         this.bannerView = new BannerView(text, AdSize.Banner, AdPosition.Bottom);
         this.bannerView.OnAdLoaded += this.HandleAdLoaded;
         this.bannerView.OnAdFailedToLoad += this.HandleAdFailedToLoad;

@@ -1,6 +1,6 @@
 // Stand-in for Google Mobile Ads BannerView: only the members the game calls; the banner loads a frame after LoadAd (with no
 // network it fails to load instead); Show puts it on the screen as an object of its own, kept across scenes (so the
-// player's `show` lists it), and Hide takes it off.
+// player's `show` lists it), Hide takes it off and Destroy removes it.
 using System;
 using UnityEngine;
 
@@ -63,6 +63,14 @@ namespace GoogleMobileAds.Api
             if (view != null)
             {
                 view.SetActive(false);
+            }
+        }
+
+        public void Destroy()
+        {
+            if (view != null)
+            {
+                UnityEngine.Object.Destroy(view);
             }
         }
     }
