@@ -249,7 +249,7 @@ public class VgAds : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns early when the network that getBannerPriority names already has an interstitial
+    /// Returns early when the network that getInterstitialPriority names already has an interstitial
     /// loaded. Otherwise it asks each network without a loaded ad to load one.
     /// </summary>
     public void RequestInterstitial(bool resumgame = false)
@@ -264,11 +264,11 @@ public class VgAds : MonoBehaviour
             {
                 return;
             }
-            if (VgAdmob.instance.isInterstitialIsLoaded() && this.getBannerPriority() == 1)
+            if (VgAdmob.instance.isInterstitialIsLoaded() && this.getInterstitialPriority() == 1)
             {
                 return;
             }
-            if (VgFAN.instance.isInterstitialIsLoaded() && this.getBannerPriority() == 2)
+            if (VgFAN.instance.isInterstitialIsLoaded() && this.getInterstitialPriority() == 2)
             {
                 return;
             }
