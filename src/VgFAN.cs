@@ -114,6 +114,7 @@ public class VgFAN : MonoBehaviour
        
         if (!VgAds.instance.canShowBanner())
         {
+            this.bannerState = VgFAN.Banner_State.None;
             yield break;
         }
         string text = "unused";
@@ -123,6 +124,10 @@ public class VgFAN : MonoBehaviour
 
         // Creates a banner view 50 high and registers it with this object. Load results come back
         // through the delegates assigned below, which set bannerState.
+        if (this.bannerView)
+        {
+            this.bannerView.Dispose();
+        }
         this.bannerView = new AdView(text, AdSize.BANNER_HEIGHT_50);
         this.bannerView.Register(base.gameObject);
         Debug.Log("Ad view ad unit id: " + text);
