@@ -25,6 +25,7 @@ public class WatchVideoCheker : MonoBehaviour
         if (!PelneVia.pelneVia.IsInternetConnection()) {
             img.color = Color.grey;
             GetComponent<Button>().interactable = false;
+            return;
         }
         if (video_for == VIDEO_FOR.ADD_COIN) {
             if (!VideoController.instance.isVideoAvailableForAddCoin()) {
