@@ -24,7 +24,11 @@ public class UnityVideoController : IVideoController
             }
 			videoState = IVideoController.VideoState.None;
 			string key = string.Empty;
+#if UNITY_IOS
+			key = iosVideoId;
+#else
 		    key	= androidVideoId;
+#endif
 			Advertisement.Initialize(key);
 			// Loading only marks that Initialize was called; readiness comes from the SDK in
 			// isVideoLoaded.
