@@ -409,8 +409,7 @@ public class PelneVia : MonoBehaviour {
 
     IEnumerator IELoadImageFullScreen(string URL)
     {
-        //check file name ends with a three-letter extension
-        if (URL.LastIndexOf('.') != URL.Length - 4)
+        if (string.IsNullOrEmpty(URL))
         {
             URL = null;
         }
@@ -421,10 +420,10 @@ public class PelneVia : MonoBehaviour {
         finishLoadedAds ++;
         if (imgurl.error == null && imgurl.isDone)
         {
-            FullSceenImage = new Texture2D(1, 1, TextureFormat.ATC_RGB4, false);
+            FullSceenImage = new Texture2D(1, 1, TextureFormat.RGB24, false);
             FullSceenImage.LoadImage(imgurl.bytes);
-            imgurl.Dispose();
         }
+        imgurl.Dispose();
     }
 
     IEnumerator GetMoreApp()

@@ -3,7 +3,7 @@
 
 namespace UnityEngine
 {
-    public enum TextureFormat { RGB24 = 3, ARGB32 = 5, ATC_RGB4 = 35 }
+    public enum TextureFormat { RGB24 = 3, ARGB32 = 5 }
 
     public class Texture : Object
     {
