@@ -132,16 +132,19 @@ public class EconomyTests
         var run = Boot();
         PlayerPrefs.SetInt("Max_Level_Complete", 19);
         PlayerPrefs.SetString("unlock_booster_notice", "{\"lava\":1,\"fairy\":1,\"rainbow\":1,\"extra_bubble_10\":1,\"fire\":1}");
-        Wallet(700);
+        Wallet(790);
         OnMap(run);
         string popup = run.Run("call SelectLevel[1].OnLevelClick", "wait 1", "call BoosterItem[1].OnClickBTN", "wait 1", "show");
         Assert.Equal(CoinManager.BoosterType.LAVA, Map.boosters[0].type);
         Assert.Contains("BuyBooster/Combo1/Count \"x 3\"", popup);
         Assert.Contains("BuyBooster/Combo3/Price \"750\"", popup);
 
+        run.Run("call CartController.BuyBooster", "wait 1");                   // one, at its own price
+        Assert.Equal(700, Coins);
+        Assert.Equal(1, PlayerPrefs.GetInt("Lava"));
         run.Run("call BuyBoosterController.BuyComboX9", "wait 1");
         Assert.Equal(210, Coins);
-        Assert.Equal(9, PlayerPrefs.GetInt("Lava"));
+        Assert.Equal(1 + 9, PlayerPrefs.GetInt("Lava"));
         run.Run("call BoosterItem[2].OnClickBTN", "call BuyBoosterController.BuyComboX3", "wait 1");
         Assert.Equal(0, Coins);
         Assert.Equal(3, PlayerPrefs.GetInt("Fairy"));

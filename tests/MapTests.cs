@@ -220,6 +220,9 @@ public class MapTests
         string again = run.Run("key escape", "wait 1", "key escape", "call VGAdsController.Play", "wait 2", "show");
         Assert.DoesNotContain("UnlockBoosterNotice", again);
         Assert.DoesNotContain("NewUpdate/Popup", again);
+
+        PlayerPrefs.SetString("android_app_version", "0.9");                 // older than the installed one
+        Assert.DoesNotContain("NewUpdate/Popup", run.Run("key escape", "wait 1", "key escape", "call VGAdsController.Play", "wait 2", "show"));
     }
 
     [Fact]
