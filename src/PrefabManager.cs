@@ -62,7 +62,7 @@ public class PrefabManager : MonoBehaviour {
 	{
 		if(m_instance==null)
 		{  
-			m_instance = new PrefabManager();   
+			m_instance = FindObjectOfType<PrefabManager>();   
 			
 		}
 		
