@@ -317,6 +317,16 @@ public class EconomyTests
         run.Run("wait 6", "call QuestItem[1].OnConfirmBtnClick", "wait 1", "call DoubleCoinPopupController.WatchVideoForDoubleCoin", "wait 3");
         OpenBox(run, 1);
         Assert.Equal(15 + 40, Coins);
+
+        // Fewer quests than the popup's places: those there are show.
+        string config = Path.Combine(Directory.CreateTempSubdirectory("config").FullName, "remote-config.json");
+        File.WriteAllText(config, "{\"quest_data\": {\"notification\": {}, \"interval_quest\": 14400, \"quest\": [{\"level\": \"1\", \"bubble\": \"red\", \"message\": \"Burst 80 red bubbles\", \"number\": \"80\", \"reward\": \"coin\", \"reward-number\": \"15\"}]}}");
+        With("FIREBASE_REMOTE_CONFIG_FILE", config, () =>
+        {
+            var fresh = Boot();
+            OnMap(fresh);
+            Assert.Contains("Quest1/Target/Count", fresh.Run("call LevelSelectController.OpenQuestPopup", "wait 6", "show"));
+        });
     }
 
     [Fact]
