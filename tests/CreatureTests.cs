@@ -66,7 +66,8 @@ public class CreatureTests
     {
         // Row 1 black but for the special bubble at x 5 (world 0.33, 3.52); the ball lands below it.
         using (Play.Levels(Classic(Row0 + "," + Row1Around(15)), Classic(Row0 + "," + Row1Around(17)),
-                   Classic(Row0 + "," + Row1Around(18)), Classic(Row0 + "," + Row1Around(10))))
+                   Classic(Row0 + "," + Row1Around(18)), Classic(Row0 + "," + Row1Around(10)),
+                   Classic(Row0 + "," + Cells(6, 1, 0, 1, 2, 3, 6, 7, 8, 9) + "," + Cell(4, 1, 23, 0, ",\"modifiers\":[3]") + "," + Cell(5, 1, 17))))
         {
             var run = Play.Level(1);
             run.Run(Below, "wait 4");
@@ -91,6 +92,10 @@ public class CreatureTests
             run.Run(Below, "wait 4");
             Assert.False(spiral.getAlive());
             Assert.Equal(alive - 1, Play.Alive().Count);
+
+            run = Play.Level(5);                                     // a sleepy beside an iced dragon breaks the ice
+            run.Run(Below, "wait 4");
+            Assert.Empty(Play.Alive(b => b.isIce()));
         }
     }
 
