@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The board scene: a level loaded from its file, aiming and shooting, drops, the ceiling, the win (J5–J8), and the
+// The board scene: a level loaded from its file, aiming and shooting, drops, the ceiling, the win, and the
 // rules they rest on (matching, orphans, scoring and stars, the goal count).
 public class BoardTests
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules the modes and creatures rest on (J9–J11, J14), on small levels of the test's own: a top row of black
+// The rules the modes and creatures rest on, on small levels of the test's own: a top row of black
 // bubbles (no colour: they never pop) holds what the test needs; one colour, so every ball is of it. Grouped: what
 // counts toward a mode's goal, what a ball beside a special bubble does, what each turn does, and what the creatures
 // do when hit or cut off.

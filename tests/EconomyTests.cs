@@ -1,4 +1,4 @@
-// Coins, lives and the map's features (J16-J24, J35, J37) through the player's scenes: the coin shop, the store and
+// Coins, lives and the map's features through the player's scenes: the coin shop, the store and
 // restore, the free coins, booster combos, hearts, the daily gift, the lucky wheel, quests, potions, the sale-off
 // offer, gift boxes and level rewards, and the rating prompt; then the rules they rest on. Times move as the game stores them: the stamps in PlayerPrefs
 // are set back, as if the time had passed with the game closed, and the game is started again.
@@ -50,7 +50,7 @@ public class EconomyTests
         return shown;
     }
 
-    // ---- J16 coins ----
+    // ---- coins ----
 
     [Fact]
     public void TheBalanceShowsAndTheShopSellsThroughTheStoreWhichGrantsNothingUnpaid()
@@ -72,7 +72,7 @@ public class EconomyTests
         Assert.True(Map.shop.buyCoinController.gameObject.activeSelf);
     }
 
-    // J35: the free-coin button's popup, with the publisher's install offers (its server folder, and the config giving
+    // The free-coin button's popup, with the publisher's install offers (its server folder, and the config giving
     // their coins): Install pays once an app.
     [Fact]
     public void TheFreeCoinsPopupOffersAVideoAndTheAppsToInstallEachPayingOnce()
@@ -111,7 +111,7 @@ public class EconomyTests
         Assert.Equal(0, Coins);
     }
 
-    // J37: the screen hears back and redraws its items (a price label gone stale comes back).
+    // The screen hears back and redraws its items (a price label gone stale comes back).
     [Fact]
     public void RestoreOnTheCoinShopAsksTheStoreAndTheScreenHearsBack()
     {
@@ -173,7 +173,7 @@ public class EconomyTests
         Assert.True(CartController.cartcontroller.buyCoinController.gameObject.activeSelf);
     }
 
-    // ---- J17 lives ----
+    // ---- lives ----
 
     [Fact]
     public void LostLivesShowOnTheMapComeBackInTimeAndWithNoneLeftPlayIsRefusedTillRefilled()
@@ -204,7 +204,7 @@ public class EconomyTests
         Assert.DoesNotContain("MoreHearts", refilled);
     }
 
-    // ---- J18 daily gift ----
+    // ---- daily gift ----
 
     [Fact]
     public void TheDailyGiftCountsDownThenGivesOneGiftADayAndTheNextTheDayAfter()
@@ -237,7 +237,7 @@ public class EconomyTests
         Assert.Equal(20, Coins);
     }
 
-    // ---- J19 lucky wheel ----
+    // ---- lucky wheel ----
 
     [Fact]
     public void AFreeSpinGrantsTheSlotItLandsOnThenTheNextWaitsWhileVideoSpinsLastTheirCount()
@@ -287,7 +287,7 @@ public class EconomyTests
         }
     }
 
-    // ---- J20 quests ----
+    // ---- quests ----
 
     [Fact]
     public void AFinishedQuestIsClaimedThroughItsTutorialTheFirstTimeAndDoubledByVideoAfter()
@@ -381,7 +381,7 @@ public class EconomyTests
         Assert.Equal(0, PlayerPrefs.GetInt("in-progress-quest-2"));
     }
 
-    // ---- J21 potions ----
+    // ---- potions ----
 
     [Fact]
     public void APotionBrewsFromCollectedBubblesIsFinishedByVideoAndGivesItsReward()
@@ -448,7 +448,7 @@ public class EconomyTests
         Assert.DoesNotContain("PotionStep", Visit(run));
     }
 
-    // ---- J22 sale-off ----
+    // ---- sale-off ----
 
     [Fact]
     public void TheTimedOfferShowsItsCountdownSellsThroughTheStoreAndEndsAtItsTime()
@@ -509,7 +509,7 @@ public class EconomyTests
         }
     }
 
-    // ---- J23 gift box and level rewards ----
+    // ---- gift box and level rewards ----
 
     [Fact]
     public void ReachingARewardLevelGivesItsRewardOnceDoubledByVideo()
@@ -604,7 +604,7 @@ public class EconomyTests
         Assert.Contains("DailyGift/Countdown/Time \"23:29:", run.Run("call LevelSelectController.OpenDailyGiftPopup", "wait 1", "show"));
     }
 
-    // ---- J24 rating ----
+    // ---- rating ----
 
     [Fact]
     public void TheRatingPromptOpensAfterItsLevelUntilTheGameIsRated()

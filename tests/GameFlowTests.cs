@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Around the board: out of moves and the game over (J12), the in-game boosters (J13), pause, quit, the back key, the
-// help clip, the hint and the start offer (J15), and the checks of a won or lost last move.
+// Around the board: out of moves and the game over, the in-game boosters, pause, quit, the back key, the
+// help clip, the hint and the start offer, and the checks of a won or lost last move.
 public class GameFlowTests
 {
     [Fact]

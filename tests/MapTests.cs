@@ -1,4 +1,4 @@
-// The level map (J3, J4, J25, J26, J36) through the player's LevelSelect scene: the page of twenty levels, chapters,
+// The level map through the player's LevelSelect scene: the page of twenty levels, chapters,
 // the chapter gallery, the squirrel after a win, the confirm-play dialog and its boosters, Play, the booster unlock
 // notice, the new-version prompt and the popup the map opens by itself; then the rules they rest on.
 using System.Linq;

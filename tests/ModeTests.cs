@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The modes beside CLASSIC, each won from the player on a shipped level (J9 SAVE, J10 HIT, J11 WHEEL).
+// The modes beside CLASSIC, each won from the player on a shipped level (SAVE, HIT, WHEEL).
 public class ModeTests
 {
     [Fact]

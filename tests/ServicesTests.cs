@@ -1,4 +1,4 @@
-// The platform services joined to the running game (J27–J34): ads, rewarded video, remote config and analytics,
+// The platform services joined to the running game: ads, rewarded video, remote config and analytics,
 // reminders and pushes, cross-promotion, language, level tools and purchases; each seen in the scenes, the prefs
 // and the game's log.
 using System;
@@ -28,7 +28,6 @@ public class ServicesTests
         StubEngine.RunOnMain(() => IAPController.Instance.PurchaseItem(id));
     }
 
-    // J27
     [Fact]
     public void AdsLoadAtStartAndAnInterstitialShowsWhenFocusReturnsOnTheMap()
     {
@@ -133,7 +132,7 @@ public class ServicesTests
         Assert.DoesNotContain("NativeAd", run.Run("show"));
     }
 
-    // J28 (the reward of each type: VideoRewardTests)
+    // The reward of each type: VideoRewardTests.
     [Fact]
     public void AVideoForAHeartPlaysThroughTheFirstNetworkAndGivesALife()
     {
@@ -170,7 +169,6 @@ public class ServicesTests
         Assert.Equal(5, PlayerPrefs.GetInt(LivesManager.CURRENT_LIVES));
     }
 
-    // J29
     [Fact]
     public void StartCopiesRemoteConfigSignsInAndLogsEvents()
     {
@@ -225,7 +223,6 @@ public class ServicesTests
         });
     }
 
-    // J30
     [Fact]
     public void RemindersAreRecordedAndRemovedAndAPushNamesThePopup()
     {
@@ -248,7 +245,7 @@ public class ServicesTests
         Assert.Equal(GlobalData.Auto_Open_Popup.NONE, GlobalData.autoOpenPopup);
     }
 
-    // J31: the publisher's server (the folder shipped in stubs/web) fills the more-apps list, the level ad and the rate URL.
+    // The publisher's server (the folder shipped in stubs/web) fills the more-apps list, the level ad and the rate URL.
     [Fact]
     public void ThePublishersAnswersFillTheMoreAppsTheLevelAdAndTheRateUrl()
     {
@@ -293,7 +290,6 @@ public class ServicesTests
         Assert.Equal(4, second.bytes.Length);
     }
 
-    // J32
     [Fact]
     public void ALanguageButtonSwitchesTheTextsWhenTheLanguageExists()
     {
@@ -312,7 +308,6 @@ public class ServicesTests
         Assert.Equal("Vietnamese", I2.Loc.LocalizationManager.CurrentLanguage);
     }
 
-    // J33
     [Fact]
     public void LevelToolsReadTheShippedLevelFiles()
     {
@@ -327,7 +322,6 @@ public class ServicesTests
         Assert.DoesNotContain("Exception", log);
     }
 
-    // J34
     [Fact]
     public void TheStoreStartsWithTheProductsAndAPurchaseIsAnsweredUnpaid()
     {
