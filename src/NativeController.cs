@@ -6,7 +6,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using MiniJSONV;
+using MiniJSON;
 
 public class NativeController : MonoBehaviour   
 {
