@@ -38,21 +38,21 @@ public partial class BubbleBoard : MonoBehaviour {
     public List<GameObject> ExtralBubbleFX (int num, Bubble plus3 = null) {
         List<GameObject> list = new List<GameObject>();
         for (int i = 0; i < num; i++) {
-            GameObject ten = getAnimationByID(14);
-            ten.SetActive(true);
-            ten.transform.localScale = new Vector3(GameManager.BUBBLE_SCALE, GameManager.BUBBLE_SCALE, 1);
+            GameObject extraFx = getAnimationByID(14);
+            extraFx.SetActive(true);
+            extraFx.transform.localScale = new Vector3(GameManager.BUBBLE_SCALE, GameManager.BUBBLE_SCALE, 1);
 
-            MAnimation m_anim = ten.GetComponent<MAnimation>();
+            MAnimation m_anim = extraFx.GetComponent<MAnimation>();
             m_anim.setInUsed(true);
             m_anim.setRebind();
             Vector3 pos = transform.localPosition;
             if (plus3 == null) {
-				ten.transform.localPosition = new Vector3 (UnityEngine.Random.Range (pos.x - 0.8f, pos.x + 0.8f), UnityEngine.Random.Range (pos.y - 0.4f, pos.y + 0.4f), pos.z);
-                list.Add(ten);
+				extraFx.transform.localPosition = new Vector3 (UnityEngine.Random.Range (pos.x - 0.8f, pos.x + 0.8f), UnityEngine.Random.Range (pos.y - 0.4f, pos.y + 0.4f), pos.z);
+                list.Add(extraFx);
             } else {
-                ten.SetActive(false);
-                ten.transform.localPosition = plus3.transform.localPosition;
-                StartCoroutine(MoveExtralBubbleFX(ten, false));
+                extraFx.SetActive(false);
+                extraFx.transform.localPosition = plus3.transform.localPosition;
+                StartCoroutine(MoveExtralBubbleFX(extraFx, false));
                 waittime += 0.26f;
             }
         }
@@ -66,23 +66,23 @@ public partial class BubbleBoard : MonoBehaviour {
             yield return new WaitForSeconds(.1f);
         }
     }
-    IEnumerator MoveExtralBubbleFX(GameObject ten, bool runbypath = true) {
+    IEnumerator MoveExtralBubbleFX(GameObject extraFx, bool runbypath = true) {
 
-        Vector3 vev = ballNumber.transform.position;
+        Vector3 ballNumberPos = ballNumber.transform.position;
         if (runbypath) {
-            Vector3 pos = new Vector3(UnityEngine.Random.Range(1.4f, 1.8f), UnityEngine.Random.Range(-0.2f, -0.8f), ten.transform.localPosition.z);
-            Vector3 pos1 = new Vector3(UnityEngine.Random.Range(1.4f, 1.8f), UnityEngine.Random.Range(-1.2f, -1.9f), ten.transform.localPosition.z);
+            Vector3 pos = new Vector3(UnityEngine.Random.Range(1.4f, 1.8f), UnityEngine.Random.Range(-0.2f, -0.8f), extraFx.transform.localPosition.z);
+            Vector3 pos1 = new Vector3(UnityEngine.Random.Range(1.4f, 1.8f), UnityEngine.Random.Range(-1.2f, -1.9f), extraFx.transform.localPosition.z);
 
-            ten.transform.DOPath(new Vector3[] { pos, pos1, vev }, 1, PathType.Linear, PathMode.Full3D, MAXOFFSET);
+            extraFx.transform.DOPath(new Vector3[] { pos, pos1, ballNumberPos }, 1, PathType.Linear, PathMode.Full3D, MAXOFFSET);
         } else {
             yield return new WaitForSeconds(waittime);
-            ten.SetActive(true);
-            ten.transform.DOMove(vev, 1);
+            extraFx.SetActive(true);
+            extraFx.transform.DOMove(ballNumberPos, 1);
         }
 
         yield return new WaitForSeconds(1);
-        ten.GetComponent<SpriteRenderer>().enabled = false;
-        ten.transform.GetChild(0).transform.DOScale(1.5f, 0.4f);
+        extraFx.GetComponent<SpriteRenderer>().enabled = false;
+        extraFx.transform.GetChild(0).transform.DOScale(1.5f, 0.4f);
 
         int cur = int.Parse(ballNumber.text);
         int tmp = cur + 1;
@@ -91,11 +91,11 @@ public partial class BubbleBoard : MonoBehaviour {
         ballNumber.GetComponent<Animator>().Play("scaleBallNumber");
         yield return new WaitForSeconds(1.5f);
 
-        ten.SetActive(false);
-        ten.GetComponent<SpriteRenderer>().enabled = true;
-        ten.transform.GetChild(0).transform.localScale = Vector3.one;
+        extraFx.SetActive(false);
+        extraFx.GetComponent<SpriteRenderer>().enabled = true;
+        extraFx.transform.GetChild(0).transform.localScale = Vector3.one;
 
-        MAnimation m_anim = ten.GetComponent<MAnimation>();
+        MAnimation m_anim = extraFx.GetComponent<MAnimation>();
         m_anim.setInUsed(false);
         m_anim.setRebind();
     }
@@ -278,20 +278,20 @@ public partial class BubbleBoard : MonoBehaviour {
             }
         }
         bool z = true;
-        Bubble omega = null;
+        Bubble morganaBubble = null;
         for (int k = 0; k < electricDropList.Count; k++) {
             Bubble bub = electricDropList[k];
             if (bub != null && bub.getAlive()) {
                 Enemy enemyTmp = bub.getEnemy();
                 if (enemyTmp != null && enemyTmp.isMorgana()) {
                     z = false;
-                    omega = bub;
+                    morganaBubble = bub;
                     break;
                 }
             }
         }
-        if (omega != null && omega.isMorganaFilled) {
-            doFindSolidGroup(omega);
+        if (morganaBubble != null && morganaBubble.isMorganaFilled) {
+            doFindSolidGroup(morganaBubble);
         }
         foreach (Bubble bub in electricDropList) {
             if (!z && solidCheckList.Contains(bub)) {
@@ -456,36 +456,36 @@ public partial class BubbleBoard : MonoBehaviour {
         Vector3 vec4 = new Vector3(tmpX + localAsix3.x, tmpY + localAsix3.y, tmpZ);
         Vector3 vec5 = new Vector3(tmpX - localAsix2.x, tmpY - localAsix2.y, tmpZ);
         Vector3 vec6 = new Vector3(tmpX - localAsix3.x, tmpY - localAsix3.y, tmpZ);
-        Bubble abob = null;
+        Bubble neighbour = null;
         int z = bub.getRowIndex();
-        abob = bubbleMap.getABubbleAt(vec1, z);
-        if (abob != null && abob.getAlive() && abob.isMonster() && !abob.isIce() && !monsterList.Contains(abob)) {
-            monsterList.Add(abob);
+        neighbour = bubbleMap.getABubbleAt(vec1, z);
+        if (neighbour != null && neighbour.getAlive() && neighbour.isMonster() && !neighbour.isIce() && !monsterList.Contains(neighbour)) {
+            monsterList.Add(neighbour);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec2, z);
-        if (abob != null && abob.getAlive() && abob.isMonster() && !abob.isIce() && !monsterList.Contains(abob)) {
-            monsterList.Add(abob);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec2, z);
+        if (neighbour != null && neighbour.getAlive() && neighbour.isMonster() && !neighbour.isIce() && !monsterList.Contains(neighbour)) {
+            monsterList.Add(neighbour);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec3, z - 1);
-        if (abob != null && abob.getAlive() && abob.isMonster() && !abob.isIce() && !monsterList.Contains(abob)) {
-            monsterList.Add(abob);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec3, z - 1);
+        if (neighbour != null && neighbour.getAlive() && neighbour.isMonster() && !neighbour.isIce() && !monsterList.Contains(neighbour)) {
+            monsterList.Add(neighbour);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec4, z - 1);
-        if (abob != null && abob.getAlive() && abob.isMonster() && !abob.isIce() && !monsterList.Contains(abob)) {
-            monsterList.Add(abob);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec4, z - 1);
+        if (neighbour != null && neighbour.getAlive() && neighbour.isMonster() && !neighbour.isIce() && !monsterList.Contains(neighbour)) {
+            monsterList.Add(neighbour);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec5, z + 1);
-        if (abob != null && abob.getAlive() && abob.isMonster() && !abob.isIce() && !monsterList.Contains(abob)) {
-            monsterList.Add(abob);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec5, z + 1);
+        if (neighbour != null && neighbour.getAlive() && neighbour.isMonster() && !neighbour.isIce() && !monsterList.Contains(neighbour)) {
+            monsterList.Add(neighbour);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec6, z + 1);
-        if (abob != null && abob.getAlive() && abob.isMonster() && !abob.isIce() && !monsterList.Contains(abob)) {
-            monsterList.Add(abob);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec6, z + 1);
+        if (neighbour != null && neighbour.getAlive() && neighbour.isMonster() && !neighbour.isIce() && !monsterList.Contains(neighbour)) {
+            monsterList.Add(neighbour);
         }
     }
 
@@ -505,42 +505,42 @@ public partial class BubbleBoard : MonoBehaviour {
         Vector3 vec4 = new Vector3(tmpX + localAsix3.x, tmpY + localAsix3.y, tmpZ);
         Vector3 vec5 = new Vector3(tmpX - localAsix2.x, tmpY - localAsix2.y, tmpZ);
         Vector3 vec6 = new Vector3(tmpX - localAsix3.x, tmpY - localAsix3.y, tmpZ);
-        Bubble abob = null;
+        Bubble neighbour = null;
         int z = bub.getRowIndex();
-        abob = bubbleMap.getABubbleAt(vec1, z);
-        if (abob != null && abob.getAlive() && !bigHitedList.Contains(abob)) {
-            bigHitedList.Add(abob);
-            this.findNeighborBigHit(abob, cnt + 1);
+        neighbour = bubbleMap.getABubbleAt(vec1, z);
+        if (neighbour != null && neighbour.getAlive() && !bigHitedList.Contains(neighbour)) {
+            bigHitedList.Add(neighbour);
+            this.findNeighborBigHit(neighbour, cnt + 1);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec2, z);
-        if (abob != null && abob.getAlive() && !bigHitedList.Contains(abob)) {
-            bigHitedList.Add(abob);
-            this.findNeighborBigHit(abob, cnt + 1);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec2, z);
+        if (neighbour != null && neighbour.getAlive() && !bigHitedList.Contains(neighbour)) {
+            bigHitedList.Add(neighbour);
+            this.findNeighborBigHit(neighbour, cnt + 1);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec3, z - 1);
-        if (abob != null && abob.getAlive() && !bigHitedList.Contains(abob)) {
-            bigHitedList.Add(abob);
-            this.findNeighborBigHit(abob, cnt + 1);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec3, z - 1);
+        if (neighbour != null && neighbour.getAlive() && !bigHitedList.Contains(neighbour)) {
+            bigHitedList.Add(neighbour);
+            this.findNeighborBigHit(neighbour, cnt + 1);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec4, z - 1);
-        if (abob != null && abob.getAlive() && !bigHitedList.Contains(abob)) {
-            bigHitedList.Add(abob);
-            this.findNeighborBigHit(abob, cnt + 1);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec4, z - 1);
+        if (neighbour != null && neighbour.getAlive() && !bigHitedList.Contains(neighbour)) {
+            bigHitedList.Add(neighbour);
+            this.findNeighborBigHit(neighbour, cnt + 1);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec5, z + 1);
-        if (abob != null && abob.getAlive() && !bigHitedList.Contains(abob)) {
-            bigHitedList.Add(abob);
-            this.findNeighborBigHit(abob, cnt + 1);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec5, z + 1);
+        if (neighbour != null && neighbour.getAlive() && !bigHitedList.Contains(neighbour)) {
+            bigHitedList.Add(neighbour);
+            this.findNeighborBigHit(neighbour, cnt + 1);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec6, z + 1);
-        if (abob != null && abob.getAlive() && !bigHitedList.Contains(abob)) {
-            bigHitedList.Add(abob);
-            this.findNeighborBigHit(abob, cnt + 1);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec6, z + 1);
+        if (neighbour != null && neighbour.getAlive() && !bigHitedList.Contains(neighbour)) {
+            bigHitedList.Add(neighbour);
+            this.findNeighborBigHit(neighbour, cnt + 1);
         }
     }
 
@@ -609,15 +609,15 @@ public partial class BubbleBoard : MonoBehaviour {
     }
 
     private void AddToHitedList(Bubble bub, bool onout, Vector3 pos,int row) {
-        Bubble abob = bubbleMap.getABubbleAt(pos, row);
-        if (abob != null && abob.getAlive()) {
-            var ememyTmp = bub.getEnemy();
-            if (abob.isCloudy() && !abob.isIce()) {
-                if (ememyTmp == null || !ememyTmp.isIce())
-                    abob.clearCloudEffect();
+        Bubble neighbour = bubbleMap.getABubbleAt(pos, row);
+        if (neighbour != null && neighbour.getAlive()) {
+            var enemyTmp = bub.getEnemy();
+            if (neighbour.isCloudy() && !neighbour.isIce()) {
+                if (enemyTmp == null || !enemyTmp.isIce())
+                    neighbour.clearCloudEffect();
             }
-            bub.hit(abob, onout);
-            hitedList.Add(abob);
+            bub.hit(neighbour, onout);
+            hitedList.Add(neighbour);
         }
     }
 
@@ -636,36 +636,36 @@ public partial class BubbleBoard : MonoBehaviour {
         Vector3 vec6 = new Vector3(tmpX - localAsix3.x, tmpY - localAsix3.y, tmpZ);
 
         bool z = false;
-        Bubble abob = null;
+        Bubble neighbour = null;
         int xROW = bub.getRowIndex();
-        abob = bubbleMap.getABubbleAt(vec1, xROW);
-        if (abob != null && abob.getAlive() && !abob.isHited()) {
-            bub.hitAround(abob, onout);
+        neighbour = bubbleMap.getABubbleAt(vec1, xROW);
+        if (neighbour != null && neighbour.getAlive() && !neighbour.isHited()) {
+            bub.hitAround(neighbour, onout);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec2, xROW);
-        if (abob != null && abob.getAlive() && !abob.isHited()) {
-            bub.hitAround(abob, onout);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec2, xROW);
+        if (neighbour != null && neighbour.getAlive() && !neighbour.isHited()) {
+            bub.hitAround(neighbour, onout);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec3, xROW - 1);
-        if (abob != null && abob.getAlive() && !abob.isHited()) {
-            bub.hitAround(abob, onout);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec3, xROW - 1);
+        if (neighbour != null && neighbour.getAlive() && !neighbour.isHited()) {
+            bub.hitAround(neighbour, onout);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec4, xROW - 1);
-        if (abob != null && abob.getAlive() && !abob.isHited()) {
-            bub.hitAround(abob, onout);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec4, xROW - 1);
+        if (neighbour != null && neighbour.getAlive() && !neighbour.isHited()) {
+            bub.hitAround(neighbour, onout);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec5, xROW + 1);
-        if (abob != null && abob.getAlive() && !abob.isHited()) {
-            bub.hitAround(abob, onout);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec5, xROW + 1);
+        if (neighbour != null && neighbour.getAlive() && !neighbour.isHited()) {
+            bub.hitAround(neighbour, onout);
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec6, xROW + 1);
-        if (abob != null && abob.getAlive() && !abob.isHited()) {
-            bub.hitAround(abob, onout);
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec6, xROW + 1);
+        if (neighbour != null && neighbour.getAlive() && !neighbour.isHited()) {
+            bub.hitAround(neighbour, onout);
         }
         return z;
     }
@@ -684,41 +684,41 @@ public partial class BubbleBoard : MonoBehaviour {
         Vector3 vec5 = new Vector3(tmpX - localAsix2.x, tmpY - localAsix2.y, tmpZ);
         Vector3 vec6 = new Vector3(tmpX - localAsix3.x, tmpY - localAsix3.y, tmpZ);
         bool z = true;
-        Bubble abob = null;
+        Bubble neighbour = null;
         int xROW = bub.getRowIndex();
-        abob = bubbleMap.getABubbleAt(vec1, xROW);
+        neighbour = bubbleMap.getABubbleAt(vec1, xROW);
         int cc = 0;
-        if ((abob != null && abob.getAlive() && !abob.getKilled()) || Mathf.Abs(vec1.x) > 2.8f) {
+        if ((neighbour != null && neighbour.getAlive() && !neighbour.getKilled()) || Mathf.Abs(vec1.x) > 2.8f) {
             cc++;
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec2, xROW);
-        if ((abob != null && abob.getAlive() && !abob.getKilled()) || Mathf.Abs(vec2.x) > 2.8f) {
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec2, xROW);
+        if ((neighbour != null && neighbour.getAlive() && !neighbour.getKilled()) || Mathf.Abs(vec2.x) > 2.8f) {
             cc++;
         }
-        abob = null;
+        neighbour = null;
         if (xROW >= 1) {
-            abob = bubbleMap.getABubbleAt(vec3, xROW - 1);
-            if ((abob != null && abob.getAlive() && !abob.getKilled()) || Mathf.Abs(vec3.x) > 2.8f) {
+            neighbour = bubbleMap.getABubbleAt(vec3, xROW - 1);
+            if ((neighbour != null && neighbour.getAlive() && !neighbour.getKilled()) || Mathf.Abs(vec3.x) > 2.8f) {
                 cc++;
             }
-            abob = null;
-            abob = bubbleMap.getABubbleAt(vec4, xROW - 1);
-            if ((abob != null && abob.getAlive() && !abob.getKilled()) || Mathf.Abs(vec4.x) > 2.8f) {
+            neighbour = null;
+            neighbour = bubbleMap.getABubbleAt(vec4, xROW - 1);
+            if ((neighbour != null && neighbour.getAlive() && !neighbour.getKilled()) || Mathf.Abs(vec4.x) > 2.8f) {
                 cc++;
             }
         }
         else {
             cc += 2;
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec5, xROW + 1);
-        if ((abob != null && abob.getAlive() && !abob.getKilled()) || Mathf.Abs(vec5.x) > 2.8f) {
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec5, xROW + 1);
+        if ((neighbour != null && neighbour.getAlive() && !neighbour.getKilled()) || Mathf.Abs(vec5.x) > 2.8f) {
             cc++;
         }
-        abob = null;
-        abob = bubbleMap.getABubbleAt(vec6, xROW + 1);
-        if ((abob != null && abob.getAlive() && !abob.getKilled()) || Mathf.Abs(vec6.x) > 2.8f) {
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(vec6, xROW + 1);
+        if ((neighbour != null && neighbour.getAlive() && !neighbour.getKilled()) || Mathf.Abs(vec6.x) > 2.8f) {
             cc++;
         }
         if (cc >= 6) {
