@@ -85,8 +85,7 @@ public partial class BubbleBoard : MonoBehaviour {
         extraFx.transform.GetChild(0).transform.DOScale(1.5f, 0.4f);
 
         int cur = int.Parse(ballNumber.text);
-        int tmp = cur + 1;
-        updateBallNumber(tmp);
+        updateBallNumber(cur + 1);
         ballNumber.GetComponent<Animator>().enabled = true;
         ballNumber.GetComponent<Animator>().Play("scaleBallNumber");
         yield return new WaitForSeconds(1.5f);
@@ -328,7 +327,7 @@ public partial class BubbleBoard : MonoBehaviour {
                     }
                     bubbleList.Remove(bub);
                     bubbleMap.removeBubble(bub);
-                    ActiveDropRigidbody(bub.gameObject, new Vector2((float)UnityEngine.Random.Range(-200, 200), (float)UnityEngine.Random.Range(40, 200)));
+                    ActiveDropRigidbody(bub.gameObject, new Vector2(UnityEngine.Random.Range(-200, 200), UnityEngine.Random.Range(40, 200)));
                     bub.doSetAlive(false);
                     continue;
                 }
@@ -384,7 +383,7 @@ public partial class BubbleBoard : MonoBehaviour {
                     bub.doSetElectric(true);
                 }
                 else if (!bub.IsAnimalDummy()) {
-                    ActiveDropRigidbody(bub.gameObject, new Vector2((float)UnityEngine.Random.Range(-200, 200), (float)UnityEngine.Random.Range(40, 200)));
+                    ActiveDropRigidbody(bub.gameObject, new Vector2(UnityEngine.Random.Range(-200, 200), UnityEngine.Random.Range(40, 200)));
                     bub.doSetAlive(false);
                 }
             }
