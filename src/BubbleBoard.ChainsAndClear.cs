@@ -626,10 +626,10 @@ public partial class BubbleBoard: MonoBehaviour {
 			for(int i = size-1;i >= 0;i--) {
 				Bubble tmpBub = enemyList[i];								
 				if(m_morgana == null) {
-					GameObject mo = PrefabManager.getInstacne().getMorganaPrefab();
-					mo.transform.parent = transform;
-					mo.transform.localPosition = tmpBub.transform.localPosition;
-					m_morgana = mo.GetComponent<Morgana>();
+					GameObject morganaObject = PrefabManager.getInstacne().getMorganaPrefab();
+					morganaObject.transform.parent = transform;
+					morganaObject.transform.localPosition = tmpBub.transform.localPosition;
+					m_morgana = morganaObject.GetComponent<Morgana>();
 					m_morgana.setHook(tmpBub);
 					m_morgana.setOnInvisible();
 					m_morgana.setType(Enemy.ENEMYTYPE.MORGANA);
@@ -646,35 +646,35 @@ public partial class BubbleBoard: MonoBehaviour {
 			for(int i = size-1;i >= 0;i--) {
 				Bubble tmpBub = enemyList[i];				
 				if(tmpBub.getBehaviorID() == 0 && tmpBub.getTypeID() == 1) {
-					GameObject fg = PrefabManager.getInstacne().getFrogPrefab();
-					fg.transform.parent = transform;
+					GameObject frogObject = PrefabManager.getInstacne().getFrogPrefab();
+					frogObject.transform.parent = transform;
 					float tmpX = tmpBub.transform.localPosition.x;
 					float tmpY = tmpBub.transform.localPosition.y;	
-					fg.transform.localPosition = new Vector3(tmpX,tmpY,0);
-					Frog fEnemy = fg.GetComponent<Frog>();
+					frogObject.transform.localPosition = new Vector3(tmpX,tmpY,0);
+					Frog fEnemy = frogObject.GetComponent<Frog>();
 					fEnemy.setHook(tmpBub);
 					fEnemy.setType(Enemy.ENEMYTYPE.FROG);
 					tmpBub.setShieldHidden(false);
 					addDummyToEnemy(tmpBub,fEnemy);
 				}
 				else if(tmpBub.getBehaviorID() == 0 && tmpBub.getTypeID() == 0) {
-					GameObject ms = PrefabManager.getInstacne().getMicePrefab();
-					ms.transform.parent = transform;
+					GameObject miceObject = PrefabManager.getInstacne().getMicePrefab();
+					miceObject.transform.parent = transform;
 					float tmpX = tmpBub.transform.localPosition.x;
 					float tmpY = tmpBub.transform.localPosition.y;	
-					ms.transform.localPosition = new Vector3(tmpX,tmpY,0);
-					Mice msEnemy = ms.GetComponent<Mice>();
+					miceObject.transform.localPosition = new Vector3(tmpX,tmpY,0);
+					Mice msEnemy = miceObject.GetComponent<Mice>();
 					msEnemy.setHook(tmpBub);
 					msEnemy.setType(Enemy.ENEMYTYPE.MICE);
 					addDummyToEnemy(tmpBub,msEnemy);
 				}
 				else if(tmpBub.getBehaviorID() == 0 && tmpBub.getTypeID() == 2) {
-					GameObject ms = PrefabManager.getInstacne().getBirdPrefab();
-					ms.transform.parent = transform;
+					GameObject birdObject = PrefabManager.getInstacne().getBirdPrefab();
+					birdObject.transform.parent = transform;
 					float tmpX = tmpBub.transform.localPosition.x;
 					float tmpY = tmpBub.transform.localPosition.y;
-					ms.transform.localPosition = new Vector3(tmpX,tmpY,0);
-					Bird brdEnemy = ms.GetComponent<Bird>();
+					birdObject.transform.localPosition = new Vector3(tmpX,tmpY,0);
+					Bird brdEnemy = birdObject.GetComponent<Bird>();
 					brdEnemy.setHook(tmpBub);
 					brdEnemy.setType(Enemy.ENEMYTYPE.BIRD);
 					addDummyToEnemy(tmpBub,brdEnemy);
