@@ -19,15 +19,15 @@ public partial class BubbleBoard : MonoBehaviour
 
     public void clearCarnivousWithNoRoot()
     {
-        int temp = carnivousList.Count;
-        for (int i = 0; i < temp; i++)
+        int count = carnivousList.Count;
+        for (int i = 0; i < count; i++)
         {
-            Bubble car = carnivousList[i];
+            Bubble carnivous = carnivousList[i];
 
-            if (car != null && car.getAlive() && car.isCarnivousLeaf())
+            if (carnivous != null && carnivous.getAlive() && carnivous.isCarnivousLeaf())
             {
 
-                doClearCarnivous(car);
+                doClearCarnivous(carnivous);
             }
         }
     }
@@ -73,35 +73,35 @@ public partial class BubbleBoard : MonoBehaviour
         UnityEngine.Vector3 left1 = new UnityEngine.Vector3(x - a2.x, y - a2.y, z);
         UnityEngine.Vector3 right1 = new UnityEngine.Vector3(x - a3.x, y - a3.y, z);
         bool ret = false;
-        Bubble test = null;
+        Bubble neighbour = null;
         int index = bub.getRowIndex();
-        test = bubbleMap.getABubbleAt(up,index);
-        if(test!=null && test.getAlive() && test.isCarnivousLeaf())
+        neighbour = bubbleMap.getABubbleAt(up,index);
+        if(neighbour!=null && neighbour.getAlive() && neighbour.isCarnivousLeaf())
         {
-            test = null;
-            test = bubbleMap.getABubbleAt(up1, index);
-            if (test != null && test.getAlive() && test.isCarnivousLeaf())
+            neighbour = null;
+            neighbour = bubbleMap.getABubbleAt(up1, index);
+            if (neighbour != null && neighbour.getAlive() && neighbour.isCarnivousLeaf())
                 ret = true;
 
             return ret;
         }
-        test = null;
-        test = bubbleMap.getABubbleAt(left, index-1);
-        if (test != null && test.getAlive() && test.isCarnivousLeaf())
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(left, index-1);
+        if (neighbour != null && neighbour.getAlive() && neighbour.isCarnivousLeaf())
         {
-            test = null;
-            test = bubbleMap.getABubbleAt(left1, index+1);
-            if (test != null && test.getAlive() && test.isCarnivousLeaf())
+            neighbour = null;
+            neighbour = bubbleMap.getABubbleAt(left1, index+1);
+            if (neighbour != null && neighbour.getAlive() && neighbour.isCarnivousLeaf())
                 ret = true;
             return ret;
         }
-        test = null;
-        test = bubbleMap.getABubbleAt(right, index-1);
-        if (test != null && test.getAlive() && test.isCarnivousLeaf())
+        neighbour = null;
+        neighbour = bubbleMap.getABubbleAt(right, index-1);
+        if (neighbour != null && neighbour.getAlive() && neighbour.isCarnivousLeaf())
         {
-            test = null;
-            test = bubbleMap.getABubbleAt(right1, index+1);
-            if (test != null && test.getAlive() && test.isCarnivousLeaf())
+            neighbour = null;
+            neighbour = bubbleMap.getABubbleAt(right1, index+1);
+            if (neighbour != null && neighbour.getAlive() && neighbour.isCarnivousLeaf())
                 ret = true;
             return ret;
         }
@@ -136,53 +136,53 @@ public partial class BubbleBoard : MonoBehaviour
         UnityEngine.Vector3 left1 = new UnityEngine.Vector3(x - a2.x, y - a2.y, z);
         UnityEngine.Vector3 right1 = new UnityEngine.Vector3(x - a3.x, y - a3.y, z);
         bool ret = false;
-        Bubble test = null;
+        Bubble neighbour = null;
         int index = bub.getRowIndex();
 
         for (int i = 0; i < 6; i++)
         {
-            test = null;
+            neighbour = null;
             if (i == 0)
             {
-                test = bubbleMap.getABubbleAt(up, index);
+                neighbour = bubbleMap.getABubbleAt(up, index);
                 
             }
             else if (i == 1)
             {
-                test = bubbleMap.getABubbleAt(up1, index);
+                neighbour = bubbleMap.getABubbleAt(up1, index);
 
             }
             else if (i == 2)
             {
-                test = bubbleMap.getABubbleAt(left, index - 1);
+                neighbour = bubbleMap.getABubbleAt(left, index - 1);
 
             }
             else if (i == 3)
             {
-                test = bubbleMap.getABubbleAt(right, index - 1);
+                neighbour = bubbleMap.getABubbleAt(right, index - 1);
 
             }
             else if (i == 4)
             {
-                test = bubbleMap.getABubbleAt(left1, index + 1);
+                neighbour = bubbleMap.getABubbleAt(left1, index + 1);
 
             }
             else if (i == 5)
             {
-                test = bubbleMap.getABubbleAt(right1, index + 1);
+                neighbour = bubbleMap.getABubbleAt(right1, index + 1);
 
             }
-            if (test != null && test.getAlive())
+            if (neighbour != null && neighbour.getAlive())
             {
-               Enemy enemy = test.getEnemy();
-                if (test.isIce() || (enemy!=null && enemy.isIce()))
+               Enemy enemy = neighbour.getEnemy();
+                if (neighbour.isIce() || (enemy!=null && enemy.isIce()))
                 {
                     Ice ice = (Ice)enemy;
                     ice.setOnBreakIce();
                 }
-                else if (test.isCloudy())
+                else if (neighbour.isCloudy())
                 {
-                    test.clearCloudEffect();
+                    neighbour.clearCloudEffect();
 
                 }
             }
