@@ -13,16 +13,16 @@ public partial class BubbleBoard : MonoBehaviour
         float yy = bub.transform.localPosition.y;
         float zz = bub.transform.localPosition.z;
 
-        Vector2 asix1 = Util.getInstance().getLocalAsix1();
-        Vector2 asix2 = Util.getInstance().getLocalAsix2();
-        Vector2 asix3 = Util.getInstance().getLocalAsix3();
+        Vector2 axis1 = Util.getInstance().getLocalAsix1();
+        Vector2 axis2 = Util.getInstance().getLocalAsix2();
+        Vector2 axis3 = Util.getInstance().getLocalAsix3();
 
-        Vector3 uu = new Vector3(xx + asix1.x, yy + asix1.y, zz);
-        Vector3 dd = new Vector3(xx - asix1.x, yy - asix1.y, zz);
-        Vector3 lu = new Vector3(xx + asix2.x, yy + asix2.y, zz);
-        Vector3 ru = new Vector3(xx + asix3.x, yy + asix3.y, zz);
-        Vector3 ld = new Vector3(xx - asix2.x, yy - asix2.y, zz);
-        Vector3 rd = new Vector3(xx - asix3.x, yy - asix3.y, zz);
+        Vector3 uu = new Vector3(xx + axis1.x, yy + axis1.y, zz);
+        Vector3 dd = new Vector3(xx - axis1.x, yy - axis1.y, zz);
+        Vector3 lu = new Vector3(xx + axis2.x, yy + axis2.y, zz);
+        Vector3 ru = new Vector3(xx + axis3.x, yy + axis3.y, zz);
+        Vector3 ld = new Vector3(xx - axis2.x, yy - axis2.y, zz);
+        Vector3 rd = new Vector3(xx - axis3.x, yy - axis3.y, zz);
 
         Bubble check = null;
 
@@ -101,16 +101,16 @@ public partial class BubbleBoard : MonoBehaviour
         float yy = bub.transform.localPosition.y;
         float zz = bub.transform.localPosition.z;
 
-        Vector2 asix1 = Util.getInstance().getLocalAsix1();
-        Vector2 asix2 = Util.getInstance().getLocalAsix2();
-        Vector2 asix3 = Util.getInstance().getLocalAsix3();
+        Vector2 axis1 = Util.getInstance().getLocalAsix1();
+        Vector2 axis2 = Util.getInstance().getLocalAsix2();
+        Vector2 axis3 = Util.getInstance().getLocalAsix3();
 
-        Vector3 uu = new Vector3(xx + asix1.x, yy + asix1.y, zz);
-        Vector3 dd = new Vector3(xx - asix1.x, yy - asix1.y, zz);
-        Vector3 lu = new Vector3(xx + asix2.x, yy + asix2.y, zz);
-        Vector3 ru = new Vector3(xx + asix3.x, yy + asix3.y, zz);
-        Vector3 ld = new Vector3(xx - asix2.x, yy - asix2.y, zz);
-        Vector3 rd = new Vector3(xx - asix3.x, yy - asix3.y, zz);
+        Vector3 uu = new Vector3(xx + axis1.x, yy + axis1.y, zz);
+        Vector3 dd = new Vector3(xx - axis1.x, yy - axis1.y, zz);
+        Vector3 lu = new Vector3(xx + axis2.x, yy + axis2.y, zz);
+        Vector3 ru = new Vector3(xx + axis3.x, yy + axis3.y, zz);
+        Vector3 ld = new Vector3(xx - axis2.x, yy - axis2.y, zz);
+        Vector3 rd = new Vector3(xx - axis3.x, yy - axis3.y, zz);
 
         Bubble check = null;
 
@@ -174,16 +174,16 @@ public partial class BubbleBoard : MonoBehaviour
         float yy = bub.transform.localPosition.y;
         float zz = bub.transform.localPosition.z;
 
-        Vector2 asix1 = Util.getInstance().getLocalAsix1();
-        Vector2 asix2 = Util.getInstance().getLocalAsix2();
-        Vector2 asix3 = Util.getInstance().getLocalAsix3();
+        Vector2 axis1 = Util.getInstance().getLocalAsix1();
+        Vector2 axis2 = Util.getInstance().getLocalAsix2();
+        Vector2 axis3 = Util.getInstance().getLocalAsix3();
 
-        Vector3 uu = new Vector3(xx + asix1.x, yy + asix1.y, zz);
-        Vector3 dd = new Vector3(xx - asix1.x, yy - asix1.y, zz);
-        Vector3 lu = new Vector3(xx + asix2.x, yy + asix2.y, zz);
-        Vector3 ru = new Vector3(xx + asix3.x, yy + asix3.y, zz);
-        Vector3 ld = new Vector3(xx - asix2.x, yy - asix2.y, zz);
-        Vector3 rd = new Vector3(xx - asix3.x, yy - asix3.y, zz);
+        Vector3 uu = new Vector3(xx + axis1.x, yy + axis1.y, zz);
+        Vector3 dd = new Vector3(xx - axis1.x, yy - axis1.y, zz);
+        Vector3 lu = new Vector3(xx + axis2.x, yy + axis2.y, zz);
+        Vector3 ru = new Vector3(xx + axis3.x, yy + axis3.y, zz);
+        Vector3 ld = new Vector3(xx - axis2.x, yy - axis2.y, zz);
+        Vector3 rd = new Vector3(xx - axis3.x, yy - axis3.y, zz);
 
         Bubble check = null;
 
@@ -286,16 +286,16 @@ public partial class BubbleBoard : MonoBehaviour
         float yy = bub.transform.localPosition.y;
         float zz = bub.transform.localPosition.z;
 
-        Vector2 asix1 = Util.getInstance().getLocalAsix1();
-        Vector2 asix2 = Util.getInstance().getLocalAsix2();
-        Vector2 asix3 = Util.getInstance().getLocalAsix3();
+        Vector2 axis1 = Util.getInstance().getLocalAsix1();
+        Vector2 axis2 = Util.getInstance().getLocalAsix2();
+        Vector2 axis3 = Util.getInstance().getLocalAsix3();
 
-        Vector3 uu = new Vector3(xx + asix1.x, yy + asix1.y, zz);
-        Vector3 dd = new Vector3(xx - asix1.x, yy - asix1.y, zz);
-        Vector3 lu = new Vector3(xx + asix2.x, yy + asix2.y, zz);
-        Vector3 ru = new Vector3(xx + asix3.x, yy + asix3.y, zz);
-        Vector3 ld = new Vector3(xx - asix2.x, yy - asix2.y, zz);
-        Vector3 rd = new Vector3(xx - asix3.x, yy - asix3.y, zz);
+        Vector3 uu = new Vector3(xx + axis1.x, yy + axis1.y, zz);
+        Vector3 dd = new Vector3(xx - axis1.x, yy - axis1.y, zz);
+        Vector3 lu = new Vector3(xx + axis2.x, yy + axis2.y, zz);
+        Vector3 ru = new Vector3(xx + axis3.x, yy + axis3.y, zz);
+        Vector3 ld = new Vector3(xx - axis2.x, yy - axis2.y, zz);
+        Vector3 rd = new Vector3(xx - axis3.x, yy - axis3.y, zz);
 
         if (bub != null && bub.getAlive())
         {
@@ -427,16 +427,16 @@ public partial class BubbleBoard : MonoBehaviour
         float yy = bub.transform.localPosition.y;
         float zz = bub.transform.localPosition.z;
 
-        Vector2 asix1 = Util.getInstance().getLocalAsix1();
-        Vector2 asix2 = Util.getInstance().getLocalAsix2();
-        Vector2 asix3 = Util.getInstance().getLocalAsix3();
+        Vector2 axis1 = Util.getInstance().getLocalAsix1();
+        Vector2 axis2 = Util.getInstance().getLocalAsix2();
+        Vector2 axis3 = Util.getInstance().getLocalAsix3();
 
-        Vector3 uu = new Vector3(xx + asix1.x, yy + asix1.y, zz);
-        Vector3 dd = new Vector3(xx - asix1.x, yy - asix1.y, zz);
-        Vector3 lu = new Vector3(xx + asix2.x, yy + asix2.y, zz);
-        Vector3 ru = new Vector3(xx + asix3.x, yy + asix3.y, zz);
-        Vector3 ld = new Vector3(xx - asix2.x, yy - asix2.y, zz);
-        Vector3 rd = new Vector3(xx - asix3.x, yy - asix3.y, zz);
+        Vector3 uu = new Vector3(xx + axis1.x, yy + axis1.y, zz);
+        Vector3 dd = new Vector3(xx - axis1.x, yy - axis1.y, zz);
+        Vector3 lu = new Vector3(xx + axis2.x, yy + axis2.y, zz);
+        Vector3 ru = new Vector3(xx + axis3.x, yy + axis3.y, zz);
+        Vector3 ld = new Vector3(xx - axis2.x, yy - axis2.y, zz);
+        Vector3 rd = new Vector3(xx - axis3.x, yy - axis3.y, zz);
 
         Bubble check = null;
 
@@ -509,16 +509,16 @@ public partial class BubbleBoard : MonoBehaviour
         float yy = bub.transform.localPosition.y;
         float zz = bub.transform.localPosition.z;
 
-        Vector2 asix1 = Util.getInstance().getLocalAsix1();
-        Vector2 asix2 = Util.getInstance().getLocalAsix2();
-        Vector2 asix3 = Util.getInstance().getLocalAsix3();
+        Vector2 axis1 = Util.getInstance().getLocalAsix1();
+        Vector2 axis2 = Util.getInstance().getLocalAsix2();
+        Vector2 axis3 = Util.getInstance().getLocalAsix3();
 
-        Vector3 uu = new Vector3(xx + asix1.x, yy + asix1.y, zz);
-        Vector3 dd = new Vector3(xx - asix1.x, yy - asix1.y, zz);
-        Vector3 lu = new Vector3(xx + asix2.x, yy + asix2.y, zz);
-        Vector3 ru = new Vector3(xx + asix3.x, yy + asix3.y, zz);
-        Vector3 ld = new Vector3(xx - asix2.x, yy - asix2.y, zz);
-        Vector3 rd = new Vector3(xx - asix3.x, yy - asix3.y, zz);
+        Vector3 uu = new Vector3(xx + axis1.x, yy + axis1.y, zz);
+        Vector3 dd = new Vector3(xx - axis1.x, yy - axis1.y, zz);
+        Vector3 lu = new Vector3(xx + axis2.x, yy + axis2.y, zz);
+        Vector3 ru = new Vector3(xx + axis3.x, yy + axis3.y, zz);
+        Vector3 ld = new Vector3(xx - axis2.x, yy - axis2.y, zz);
+        Vector3 rd = new Vector3(xx - axis3.x, yy - axis3.y, zz);
 
         if (bub != null && bub.getAlive() && bub.isGear())
         {
