@@ -9,16 +9,16 @@ public partial class BubbleBoard : MonoBehaviour
         float x = bub.transform.localPosition.x;
         float y = bub.transform.localPosition.y;
         float z = bub.transform.localPosition.z;
-        Vector2 asix1 = Util.getInstance().getLocalAsix1();
-        Vector2 asix2 = Util.getInstance().getLocalAsix2();
-        Vector2 asix3 = Util.getInstance().getLocalAsix3();
-        Vector3 checkpos1 = new Vector3(x + asix1.x, y + asix1.y, z);
-        Vector3 checkpos2 = new Vector3(x - asix1.x, y - asix1.y, z);
+        Vector2 axis1 = Util.getInstance().getLocalAsix1();
+        Vector2 axis2 = Util.getInstance().getLocalAsix2();
+        Vector2 axis3 = Util.getInstance().getLocalAsix3();
+        Vector3 checkpos1 = new Vector3(x + axis1.x, y + axis1.y, z);
+        Vector3 checkpos2 = new Vector3(x - axis1.x, y - axis1.y, z);
 
-        Vector3 checkpos3 = new Vector3(x + asix2.x, y + asix2.y, z);
-        Vector3 checkpos4 = new Vector3(x + asix3.x, y + asix3.y, z);
-        Vector3 checkpos5 = new Vector3(x - asix2.x, y - asix2.y, z);
-        Vector3 checkpos6 = new Vector3(x - asix3.x, y - asix3.y, z);
+        Vector3 checkpos3 = new Vector3(x + axis2.x, y + axis2.y, z);
+        Vector3 checkpos4 = new Vector3(x + axis3.x, y + axis3.y, z);
+        Vector3 checkpos5 = new Vector3(x - axis2.x, y - axis2.y, z);
+        Vector3 checkpos6 = new Vector3(x - axis3.x, y - axis3.y, z);
         Bubble tempbub = null;
         int index = bub.getRowIndex();
 
@@ -89,17 +89,17 @@ public partial class BubbleBoard : MonoBehaviour
         float z = bub.transform.localPosition.z;
 
 
-        Vector2 asix1 = Util.getInstance().getLocalAsix1();
-        Vector2 asix2 = Util.getInstance().getLocalAsix2();
-        Vector2 asix3 = Util.getInstance().getLocalAsix3();
+        Vector2 axis1 = Util.getInstance().getLocalAsix1();
+        Vector2 axis2 = Util.getInstance().getLocalAsix2();
+        Vector2 axis3 = Util.getInstance().getLocalAsix3();
 
-        Vector3 checkpos1 = new Vector3(x + asix1.x, y + asix1.y, z);
-        Vector3 checkpos2 = new Vector3(x - asix1.x, y - asix1.y, z);
+        Vector3 checkpos1 = new Vector3(x + axis1.x, y + axis1.y, z);
+        Vector3 checkpos2 = new Vector3(x - axis1.x, y - axis1.y, z);
 
-        Vector3 checkpos3 = new Vector3(x + asix2.x, y + asix2.y, z);
-        Vector3 checkpos4 = new Vector3(x + asix3.x, y + asix3.y, z);
-        Vector3 checkpos5 = new Vector3(x - asix2.x, y - asix2.y, z);
-        Vector3 checkpos6 = new Vector3(x - asix3.x, y - asix3.y, z);
+        Vector3 checkpos3 = new Vector3(x + axis2.x, y + axis2.y, z);
+        Vector3 checkpos4 = new Vector3(x + axis3.x, y + axis3.y, z);
+        Vector3 checkpos5 = new Vector3(x - axis2.x, y - axis2.y, z);
+        Vector3 checkpos6 = new Vector3(x - axis3.x, y - axis3.y, z);
 
         Bubble tempbub = null;
         int rowindex = bub.getRowIndex();
@@ -145,17 +145,17 @@ public partial class BubbleBoard : MonoBehaviour
         float y = pos.getPosition().y;
         float z = pos.getPosition().z;
 
-        Vector2 asix1 = Util.getInstance().getLocalAsix1();
-        Vector2 asix2 = Util.getInstance().getLocalAsix2();
-        Vector2 asix3 = Util.getInstance().getLocalAsix3();
+        Vector2 axis1 = Util.getInstance().getLocalAsix1();
+        Vector2 axis2 = Util.getInstance().getLocalAsix2();
+        Vector2 axis3 = Util.getInstance().getLocalAsix3();
 
-        Vector3 checkpos1 = new Vector3(x + asix1.x, y + asix1.y, z);
-        Vector3 checkpos2 = new Vector3(x - asix1.x, y - asix1.y, z);
+        Vector3 checkpos1 = new Vector3(x + axis1.x, y + axis1.y, z);
+        Vector3 checkpos2 = new Vector3(x - axis1.x, y - axis1.y, z);
 
-        Vector3 checkpos3 = new Vector3(x + asix2.x, y + asix2.y, z);
-        Vector3 checkpos4 = new Vector3(x + asix3.x, y + asix3.y, z);
-        Vector3 checkpos5 = new Vector3(x - asix2.x, y - asix2.y, z);
-        Vector3 checkpos6 = new Vector3(x - asix3.x, y - asix3.y, z);
+        Vector3 checkpos3 = new Vector3(x + axis2.x, y + axis2.y, z);
+        Vector3 checkpos4 = new Vector3(x + axis3.x, y + axis3.y, z);
+        Vector3 checkpos5 = new Vector3(x - axis2.x, y - axis2.y, z);
+        Vector3 checkpos6 = new Vector3(x - axis3.x, y - axis3.y, z);
 
         Bubble tempbub = null;
         int index = pos.getRowIndex();
@@ -279,15 +279,15 @@ public partial class BubbleBoard : MonoBehaviour
         float x = bub.transform.localPosition.x;
         float y = bub.transform.localPosition.y;
         float z = bub.transform.localPosition.z;
-        Vector2 asix1 = Util.getInstance().getLocalAsix1();
-        Vector2 asix2 = Util.getInstance().getLocalAsix2();
-        Vector2 asix3 = Util.getInstance().getLocalAsix3();
-        Vector3 checkpos1 = new Vector3(x + asix1.x, y + asix1.y, z);
-        Vector3 checkpos2 = new Vector3(x - asix1.x, y - asix1.y, z);
-        Vector3 checkpos3 = new Vector3(x + asix2.x, y + asix2.y, z);
-        Vector3 checkpos4 = new Vector3(x + asix3.x, y + asix3.y, z);
-        Vector3 checkpos5 = new Vector3(x - asix2.x, y - asix2.y, z);
-        Vector3 checkpos6 = new Vector3(x - asix3.x, y - asix3.y, z);
+        Vector2 axis1 = Util.getInstance().getLocalAsix1();
+        Vector2 axis2 = Util.getInstance().getLocalAsix2();
+        Vector2 axis3 = Util.getInstance().getLocalAsix3();
+        Vector3 checkpos1 = new Vector3(x + axis1.x, y + axis1.y, z);
+        Vector3 checkpos2 = new Vector3(x - axis1.x, y - axis1.y, z);
+        Vector3 checkpos3 = new Vector3(x + axis2.x, y + axis2.y, z);
+        Vector3 checkpos4 = new Vector3(x + axis3.x, y + axis3.y, z);
+        Vector3 checkpos5 = new Vector3(x - axis2.x, y - axis2.y, z);
+        Vector3 checkpos6 = new Vector3(x - axis3.x, y - axis3.y, z);
         Vector3 bestpos = Vector3.zero;
         bool isPicked = false;
         int index = -1000;
@@ -374,15 +374,15 @@ public partial class BubbleBoard : MonoBehaviour
         float x = bub.transform.localPosition.x;
         float y = bub.transform.localPosition.y;
         float z = bub.transform.localPosition.z;
-        Vector2 asix1 = Util.getInstance().getLocalAsix1();
-        Vector2 asix2 = Util.getInstance().getLocalAsix2();
-        Vector2 asix3 = Util.getInstance().getLocalAsix3();
-        Vector3 checkpos1 = new Vector3(x + asix1.x, y + asix1.y, z);
-        Vector3 checkpos2 = new Vector3(x - asix1.x, y - asix1.y, z);
-        Vector3 checkpos3 = new Vector3(x + asix2.x, y + asix2.y, z);
-        Vector3 checkpos4 = new Vector3(x + asix3.x, y + asix3.y, z);
-        Vector3 checkpos5 = new Vector3(x - asix2.x, y - asix2.y, z);
-        Vector3 checkpos6 = new Vector3(x - asix3.x, y - asix3.y, z);
+        Vector2 axis1 = Util.getInstance().getLocalAsix1();
+        Vector2 axis2 = Util.getInstance().getLocalAsix2();
+        Vector2 axis3 = Util.getInstance().getLocalAsix3();
+        Vector3 checkpos1 = new Vector3(x + axis1.x, y + axis1.y, z);
+        Vector3 checkpos2 = new Vector3(x - axis1.x, y - axis1.y, z);
+        Vector3 checkpos3 = new Vector3(x + axis2.x, y + axis2.y, z);
+        Vector3 checkpos4 = new Vector3(x + axis3.x, y + axis3.y, z);
+        Vector3 checkpos5 = new Vector3(x - axis2.x, y - axis2.y, z);
+        Vector3 checkpos6 = new Vector3(x - axis3.x, y - axis3.y, z);
         Vector3 bestpos = Util.getInstance().dumyVector;
         bool isPicked = false;
         int index = bub.getRowIndex();
@@ -490,16 +490,16 @@ public partial class BubbleBoard : MonoBehaviour
     public float getDistance()
     {
         int dify = bubbleMap.getBottomRow() + centerOffsetY;
-        float intobject = 0;
+        float depth = 0;
         if (dify * (GameManager.BUBBLE_RADIUS + GameManager.REDUCEY) >= GameManager.TOPLIMIT)
         {
-            intobject = dify * (GameManager.BUBBLE_RADIUS + GameManager.REDUCEY);
+            depth = dify * (GameManager.BUBBLE_RADIUS + GameManager.REDUCEY);
         }
         else
         {
-            intobject = GameManager.TOPLIMIT;
+            depth = GameManager.TOPLIMIT;
         }
-        return topLine.transform.position.y - intobject - GameManager.BUBBLE_RADIUS / 2f - 0.05f;
+        return topLine.transform.position.y - depth - GameManager.BUBBLE_RADIUS / 2f - 0.05f;
 
     }
     public void checkPullDown()
