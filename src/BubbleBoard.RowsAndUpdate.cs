@@ -860,21 +860,21 @@ public partial class BubbleBoard : MonoBehaviour
                 {
                     touchFingerID = -1;
 
-                    Vector3 v3m = Camera.main.ScreenToWorldPoint((Vector3)touch.position);
+                    Vector3 v3m = Camera.main.ScreenToWorldPoint(touch.position);
                     TouchEnd(v3m);
                 }
                 else if (touch.phase == TouchPhase.Began)
                 {
                     if(touchFingerID == -1)
                     {
-                        Vector2 c = Camera.main.ScreenToWorldPoint((Vector3)touch.position);
+                        Vector2 c = Camera.main.ScreenToWorldPoint(touch.position);
                         RaycastHit2D hit = Physics2D.Raycast(c, new Vector2(0f, 0f), Mathf.Infinity);
                         if (hit == true && hit.collider != null && hit.transform.gameObject.name == "Dragon")
                         {
                             continue;
                         }
 
-                        Vector3 v3m = Camera.main.ScreenToWorldPoint((Vector3)touch.position);
+                        Vector3 v3m = Camera.main.ScreenToWorldPoint(touch.position);
                         touchFingerID = touch.fingerId;
                         MouseLastPosition = v3m;
                         TouchBegan(v3m);
@@ -883,7 +883,7 @@ public partial class BubbleBoard : MonoBehaviour
                 }
                 else if (touch.phase == TouchPhase.Moved)
                 {
-                    Vector3 v3m = Camera.main.ScreenToWorldPoint((Vector3)touch.position);
+                    Vector3 v3m = Camera.main.ScreenToWorldPoint(touch.position);
                     if (MouseLastPosition != v3m)
                     {
                         TouchMoved(v3m);
