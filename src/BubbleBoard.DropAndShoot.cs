@@ -451,18 +451,18 @@ public partial class BubbleBoard : MonoBehaviour
 
 	public int getPullUpDown()
 	{
-		bottomY = bubbleMap.getBottomY() - (float)centerOffsetY;
+		bottomY = bubbleMap.getBottomY() - centerOffsetY;
 		topY = bubbleMap.getTopY() - 4f;
 		int result = 0;
-		if ((double)topY > 0.0 && (double)bottomY > 0.0)
+		if (topY > 0f && bottomY > 0f)
 		{
 			result = -1;
 		}
-		else if ((double)bottomY < 0.0)
+		else if (bottomY < 0f)
 		{
 			result = 1;
 		}
-		else if ((double)bottomY > 0.0)
+		else if (bottomY > 0f)
 		{
 			result = 0;
 		}
