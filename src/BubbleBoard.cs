@@ -610,7 +610,7 @@ public partial class BubbleBoard : MonoBehaviour
                     bubbleObject.transform.localPosition = new Vector3((float)(x - 5) * GameManager.BUBBLE_RADIUS + offsetX, topPosY - (float)row * (GameManager.BUBBLE_RADIUS + GameManager.REDUCEY) - offsetY, 0f);
                     Bubble bubble = bubbleObject.GetComponent<Bubble>();
                     bubble.doInit(color);
-                    bubble.setTypeID((int)current.type);
+                    bubble.setTypeID(current.type);
                     bool isTopRow = row == 0 && this.m_mode != GlobalData.GameMode.WHEEL;
                     if (isTopRow)
                     {
@@ -780,8 +780,8 @@ public partial class BubbleBoard : MonoBehaviour
         {
             foreach (BubbleData groupData in this.dmap.groupsData)
             {
-                int behaviour = (int)groupData.behaviour;
-                int type = (int)groupData.type;
+                int behaviour = groupData.behaviour;
+                int type = groupData.type;
                 bool isNegative = behaviour < 0;
                 if (isNegative)
                 {
