@@ -797,7 +797,7 @@ public partial class BubbleBoard : MonoBehaviour
 
 	public BoosterItem getBeforeBoosterItem()
 	{
-		return beforItem;
+		return beforeItem;
 	}
 
 	public bool canUseBooster(CoinManager.BoosterType type)
@@ -851,9 +851,9 @@ public partial class BubbleBoard : MonoBehaviour
 			}
 			if (!result)
 			{
-				if (beforItem != null)
+				if (beforeItem != null)
 				{
-					beforItem.RecoverItem();
+					beforeItem.RecoverItem();
 				}
 				ball.clearEffect();
 				ball.clearRainbowCirleHook();
@@ -885,7 +885,7 @@ public partial class BubbleBoard : MonoBehaviour
 		case CoinManager.BoosterType.RAINBOW:
 			AudioClipManager.instance._spawnbosster();
 			ResetLoadedBubble(2);
-			beforItem = item;
+			beforeItem = item;
 			break;
 		case CoinManager.BoosterType.SUPERAIM:
 			isUsingSuperAim = true;
@@ -897,12 +897,12 @@ public partial class BubbleBoard : MonoBehaviour
 		case CoinManager.BoosterType.FIREBUBBLE:
 			AudioClipManager.instance._spawnbosster();
 			ResetLoadedBubble(3);
-			beforItem = item;
+			beforeItem = item;
 			break;
 		case CoinManager.BoosterType.LAVA:
 			effect = EFFECTITEM.LAVA;
 			ResetLoadedBubble(1);
-			beforItem = item;
+			beforeItem = item;
 			break;
 		case CoinManager.BoosterType.FAIRY:
 			isUsingFairyItem = true;
@@ -912,7 +912,7 @@ public partial class BubbleBoard : MonoBehaviour
 			Bubble bottomBubble = GetBottomBubble();
 			isUsingMorphingWand = true;
 			ActiveMorphingWand(bottomBubble);
-			beforItem = item;
+			beforeItem = item;
 			break;
 		}
 		case CoinManager.BoosterType._10EXTRAL:

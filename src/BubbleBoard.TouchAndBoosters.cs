@@ -598,9 +598,9 @@ public partial class BubbleBoard : MonoBehaviour
         }
         else
         {
-            int countItem = PlayerPrefs.GetInt(CoinManager.KEYITEM[(int)beforItem.type], 0);
-            PlayerPrefs.SetInt(CoinManager.KEYITEM[(int)beforItem.type], ++countItem);
-            beforItem.SetValues();
+            int countItem = PlayerPrefs.GetInt(CoinManager.KEYITEM[(int)beforeItem.type], 0);
+            PlayerPrefs.SetInt(CoinManager.KEYITEM[(int)beforeItem.type], ++countItem);
+            beforeItem.SetValues();
             ClearMorphingWandEffects();
             isUsingMorphingWand = false;
         }

@@ -160,7 +160,7 @@ public partial class BubbleBoard : MonoBehaviour
     private int count;
     public static BubbleBoard m_instatance;
 
-    private BoosterItem beforItem;
+    private BoosterItem beforeItem;
     public GameObject activeItem, bgItem;
     public Ball effball;
     private Ball flyingBall;
