@@ -932,7 +932,7 @@ public partial class BubbleBoard : MonoBehaviour
         ARow picRow = null;
         bool found = false;
         int count = MAXOFFSET;
-        Bubble nbb = null;
+        Bubble candidate = null;
         while (!found && count > 0)
         {
             count--;
@@ -941,18 +941,18 @@ public partial class BubbleBoard : MonoBehaviour
             ARow aRow = bubbleMap.getARow(rndRow);
             int rowCount = aRow.getCount();
             int rndCol = UnityEngine.Random.Range(0, rowCount);
-            nbb = aRow.getBubble(rndCol);
-            if(nbb != null && !nbb.isDragon()
-                && isGoodBubbleForDragonBullet(nbb) && !dragonBulletTargetList.Contains(nbb))
+            candidate = aRow.getBubble(rndCol);
+            if(candidate != null && !candidate.isDragon()
+                && isGoodBubbleForDragonBullet(candidate) && !dragonBulletTargetList.Contains(candidate))
             {
                 found = true;
             }
         }
 
-        if(found && nbb != null && !dragonBulletTargetList.Contains(nbb))
+        if(found && candidate != null && !dragonBulletTargetList.Contains(candidate))
         {
-            dragonBulletTargetList.Add(nbb);
-            b1 = nbb;
+            dragonBulletTargetList.Add(candidate);
+            b1 = candidate;
         }
 
         return b1;
