@@ -401,19 +401,19 @@ public partial class BubbleBoard : MonoBehaviour
 			FindNeighborNotNChecked(hot, groupCheckList);
 		}
 		int count = hotList.Count;
-		bool flag = true;
+		bool canClearCloud = true;
 		if (count > 0)
 		{
 			Bubble ball = hotList[0];
 			if (count == 1 && ball.isPlus3())
 			{
-				flag = false;
+				canClearCloud = false;
 			}
 		}
 		foreach (Bubble item in groupCheckList)
 		{
 			Enemy enemy = item.getEnemy();
-			if (item.isCloudy() && flag && !item.isIce() && (enemy == null || !enemy.isIce()))
+			if (item.isCloudy() && canClearCloud && !item.isIce() && (enemy == null || !enemy.isIce()))
 			{
 				item.clearCloudEffect();
 			}
