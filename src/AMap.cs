@@ -143,8 +143,7 @@ public class AMap : MonoBehaviour
     {
         for (int count = map.Count, i = 0; i < count; i++)
         {
-            ARow aRow = map[i];
-            aRow.doReset();
+            map[i].doReset();
         }
     }
 
