@@ -101,35 +101,35 @@ public class TutorialController : MonoBehaviour {
 		public void showtutorial(){
 
 			// Full-size target scale for the show tween, shared by every branch.
-			Vector3 sclae = new Vector3 (1, 1, 1);
+			Vector3 scale = new Vector3 (1, 1, 1);
 			if (GlobalData.GetCurrentLevel () == 1) {
 				StateController.state.popupBackEnd.SetActive (true);
 
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV1);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv1);
 
 			} else if (GlobalData.GetCurrentLevel () == 2) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV2);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv2);
 
 			} else if (GlobalData.GetCurrentLevel () == 3) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV3);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv3);
 
 			} else if (GlobalData.GetCurrentLevel () == 4) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV4);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv4);
 
 			} else if (GlobalData.GetCurrentLevel () == 5) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				// Level 5 is the only branch that hides Frametutorial, and nothing in this class
 				// turns it back on.
 				Frametutorial.SetActive (false);
@@ -137,29 +137,29 @@ public class TutorialController : MonoBehaviour {
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv5);
 			} else if (GlobalData.GetCurrentLevel () == 6) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV6);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv6);
 
 			} else	if (GlobalData.GetCurrentLevel () == 7) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV7);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv7);
 			} else	if (GlobalData.GetCurrentLevel () == 8) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV8);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv8);
 			} else	if (GlobalData.GetCurrentLevel () == 9) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV9);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv9);
 
 			} else	if (GlobalData.GetCurrentLevel () == 11) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV11);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv11);
 
@@ -174,64 +174,64 @@ public class TutorialController : MonoBehaviour {
 
 			} else	if (GlobalData.GetCurrentLevel () == 15) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV15);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv15);
 			} else	if (GlobalData.GetCurrentLevel () == 17) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV17);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv17);
 			} else	if (GlobalData.GetCurrentLevel () == 20) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV20);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv20);
 			} else	if (GlobalData.GetCurrentLevel () == 21) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV21);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv21);
 
 		}
 			else	if (GlobalData.GetCurrentLevel () == 26) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV26);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv26);
 			} else	if (GlobalData.GetCurrentLevel () == 41) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV41);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv41);
 			} else	if (GlobalData.GetCurrentLevel () == 56) {
 				StateController.state.popupBackEnd.SetActive (true);
-				scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+				scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 				text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV56);
 				Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv56);
 		} else	if (GlobalData.GetCurrentLevel () == 63) {
 			StateController.state.popupBackEnd.SetActive (true);
-			scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+			scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 			text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV63);
 			Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv63);
 		} else	if (GlobalData.GetCurrentLevel () == 70+1) {
 			StateController.state.popupBackEnd.SetActive (true);
-			scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+			scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 			text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV71);
 			Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv71);
 		} else	if (GlobalData.GetCurrentLevel () == 90+1) {
 			StateController.state.popupBackEnd.SetActive (true);
-			scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+			scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 			text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV91);
 			Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv91);
 		}else	if (GlobalData.GetCurrentLevel () == 110+1) {
 			StateController.state.popupBackEnd.SetActive (true);
-			scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+			scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 			text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV111);
 			Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv111);
 		} else	if (GlobalData.GetCurrentLevel () == 130+1) {
 			StateController.state.popupBackEnd.SetActive (true);
-			scaleShowTransform (PopupTutorial, Vector3.zero, sclae, Ease.OutBack);
+			scaleShowTransform (PopupTutorial, Vector3.zero, scale, Ease.OutBack);
 			text_tutorial.text = I2.Loc.ScriptLocalization.Get (HELP_LV131);
 			Image_tutorial.sprite = Resources.Load<Sprite> ("Tutorial/" + iHelp_lv131);
 		}else{
