@@ -78,9 +78,9 @@ public class GameOverPopupController : MonoBehaviour
         {
             VideoController.instance.WatchVideo(VideoController.VIDEO_TYPE.GAME_OVER_REPLAY_WITH_BOOSTER);
 
-            string[] eventparams1 = new string[2] { "level", "action" };
-            string[] evenParam2 = new string[2] { GlobalData.GetCurrentLevel2(), "video"};
-            PelneVia.pelneVia.SendEventWithMoreParam("game_over_replay",eventparams1,evenParam2);
+            string[] paramNames = new string[2] { "level", "action" };
+            string[] paramValues = new string[2] { GlobalData.GetCurrentLevel2(), "video"};
+            PelneVia.pelneVia.SendEventWithMoreParam("game_over_replay",paramNames,paramValues);
         }
     }
 }
