@@ -27,10 +27,10 @@ public class NewUpdateController : MonoBehaviour {
 
     public void showNewUpdatePopup()
     {        
-        string s_newVersion_android = Application.platform == RuntimePlatform.Android ? PlayerPrefUtils.getAndroidVersionNumber() : PlayerPrefUtils.getIosVersionNumber();
-        if (!string.IsNullOrEmpty(s_newVersion_android))
+        string newVersion = Application.platform == RuntimePlatform.Android ? PlayerPrefUtils.getAndroidVersionNumber() : PlayerPrefUtils.getIosVersionNumber();
+        if (!string.IsNullOrEmpty(newVersion))
         {
-            if (isNewerVersion(s_newVersion_android, Application.version))
+            if (isNewerVersion(newVersion, Application.version))
             {
                 background.SetActive(true);
                 NewUpdatePopup.SetActive(true);
