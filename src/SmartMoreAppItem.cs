@@ -27,25 +27,25 @@ public class SmartMoreAppItem : MonoBehaviour {
 			URL = null;
 		}
 
-		var imgurl = new WWW(URL);
+		var request = new WWW(URL);
 
-		yield return imgurl;
+		yield return request;
 
-		if(imgurl.error == null)
+		if(request.error == null)
 		{
-			Texture2D tempImage = new Texture2D(1, 1, TextureFormat.RGB24, false);
+			Texture2D texture = new Texture2D(1, 1, TextureFormat.RGB24, false);
 
-			tempImage.LoadImage(imgurl.bytes);
-			icon = Sprite.Create(tempImage, new Rect(0,0, tempImage.width, tempImage.height), new Vector2(.5f, .5f));
+			texture.LoadImage(request.bytes);
+			icon = Sprite.Create(texture, new Rect(0,0, texture.width, texture.height), new Vector2(.5f, .5f));
 
 			SetSprite(icon);
 
-			imgurl.Dispose();
+			request.Dispose();
 		}
 		else
 		{
-			Debug.Log(imgurl.error);
-			imgurl.Dispose();
+			Debug.Log(request.error);
+			request.Dispose();
 		}
 	}
 
