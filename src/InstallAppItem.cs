@@ -58,10 +58,10 @@ public class InstallAppItem : MonoBehaviour {
         yield return www;
         if (www.error == null)
         {
-            Texture2D text2d = new Texture2D(1, 1, TextureFormat.ARGB32, false);
-            text2d.LoadImage(www.bytes);
+            Texture2D texture = new Texture2D(1, 1, TextureFormat.ARGB32, false);
+            texture.LoadImage(www.bytes);
             yield return new WaitForSeconds(0.5f);
-            icon.sprite = Sprite.Create(text2d, new Rect(0, 0, text2d.width, text2d.height), new Vector2(0.5f, 0.5f));
+            icon.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 
             PelneVia.pelneVia.IconInstallAppList[iteminfo.id] = icon.sprite;
             Destroy(Loading);
