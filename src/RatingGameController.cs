@@ -121,9 +121,9 @@ public class RatingGameController : MonoBehaviour
 
             if (arrLevel != null && arrLevel.Length > 0)
             {
-                foreach (var a in arrLevel)
+                foreach (var ratedLevel in arrLevel)
                 {
-                    if (level.Trim().Equals(a.Trim())) //current level is rated
+                    if (level.Trim().Equals(ratedLevel.Trim())) //current level is rated
                     {
                         return false;
                     }
@@ -132,9 +132,9 @@ public class RatingGameController : MonoBehaviour
 
             if (levels != null)
             {
-                foreach (var l in levels)
+                foreach (var promptLevel in levels)
                 {
-                    if (level.Trim().Equals(l.Trim()))
+                    if (level.Trim().Equals(promptLevel.Trim()))
                     {
                         return true;
                     }
