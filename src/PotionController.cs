@@ -299,8 +299,8 @@ public class PotionController : MonoBehaviour {
                 LeanTween.delayedCall(checkingTime, () =>
                     {
 		       		waitingPopup.SetActive (false);
-		        	bool isEnoughResoureces = isEnoughCollected (index) == 0;
-                    if(isEnoughResoureces || MapTutorialController.instance.onTutorialProcess) {
+		        	bool isEnoughResources = isEnoughCollected (index) == 0;
+                    if(isEnoughResources || MapTutorialController.instance.onTutorialProcess) {
 		            	ActiveCurrentPotion (index);
                         if(!MapTutorialController.instance.onTutorialProcess)
                         {
@@ -365,56 +365,56 @@ public class PotionController : MonoBehaviour {
 
     int isEnoughCollected(int index){
         int required = potionItems[index].data.required_num;
-        int potentialAmout = 0;
+        int collectedAmount = 0;
         int lackNumber = 0;
         switch (index)
         {
             case 0:
-            potentialAmout = red;
+            collectedAmount = red;
             break;
             case 1:
-            potentialAmout = yellow;
+            collectedAmount = yellow;
             break;
             case 2:
-            potentialAmout = blue;
+            collectedAmount = blue;
             break;
             case 3:
-            potentialAmout = star;
+            collectedAmount = star;
             break;
             default:
             return -1;
         }
-        lackNumber = required - potentialAmout;
+        lackNumber = required - collectedAmount;
         lackAmount.text = lackNumber.ToString();
         lackItem.sprite = potionItems[index].collectItem.sprite;
-        if(potentialAmout >= required){
+        if(collectedAmount >= required){
             return 0;
         }
-        return(required - potentialAmout);
+        return(required - collectedAmount);
     }
 
     int GetLackAmount(int index){
         int required = potionItems[index].data.required_num;
-        int potentialAmout = 0;
+        int collectedAmount = 0;
         int lackNumber = 0;
         switch (index)
         {
             case 0:
-            potentialAmout = red;
+            collectedAmount = red;
             break;
             case 1:
-            potentialAmout = yellow;
+            collectedAmount = yellow;
             break;
             case 2:
-            potentialAmout = blue;
+            collectedAmount = blue;
             break;
             case 3:
-            potentialAmout = star;
+            collectedAmount = star;
             break;
             default:
             return -1;
         }
-        lackNumber = required - potentialAmout;
+        lackNumber = required - collectedAmount;
         if(lackNumber < 0){
             return 0;
         }
