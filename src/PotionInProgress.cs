@@ -44,9 +44,9 @@ public class PotionInProgress : MonoBehaviour
     public void SetTimeDisplay()
     {
         currentTime = DateTime.Now.Ticks;
-        long elapseTime = currentTime - start_time;
-        progressBar.fillAmount = (float)elapseTime / (float)(potionTime * TICKS_IN_SECONDS);
-        timeRemaining = (potionTime * TICKS_IN_SECONDS) - elapseTime;
+        long elapsedTime = currentTime - start_time;
+        progressBar.fillAmount = (float)elapsedTime / (float)(potionTime * TICKS_IN_SECONDS);
+        timeRemaining = (potionTime * TICKS_IN_SECONDS) - elapsedTime;
 
         if (currentTime > (start_time + potionTime * TICKS_IN_SECONDS))
         {
@@ -87,27 +87,27 @@ public class PotionInProgress : MonoBehaviour
         {
             SetButtonState(potionIndex);
 
-            long endTime = DateTime.Now.Ticks;
-            start_time = endTime;
+            long now = DateTime.Now.Ticks;
+            start_time = now;
             string startTimeString = PlayerPrefs.GetString(START_GET_POTION, string.Empty);
             if (string.IsNullOrEmpty(startTimeString))
             {
-                PlayerPrefs.SetString(START_GET_POTION, endTime.ToString());
+                PlayerPrefs.SetString(START_GET_POTION, now.ToString());
             }
             else
             {
                 start_time = long.Parse(startTimeString);
             }
             potionTime = PlayerPrefs.GetInt("PotionTime", 0);
-            long elapseTime = endTime - start_time;
+            long elapsedTime = now - start_time;
 
             if (finishCountDown || finishQuickly)
                 progressBar.fillAmount = 1;
             else
-                progressBar.fillAmount = (float)elapseTime / (float)(potionTime * TICKS_IN_SECONDS);
-            timeRemaining = (potionTime * TICKS_IN_SECONDS) - (elapseTime);
+                progressBar.fillAmount = (float)elapsedTime / (float)(potionTime * TICKS_IN_SECONDS);
+            timeRemaining = (potionTime * TICKS_IN_SECONDS) - (elapsedTime);
 
-            if (endTime >= (start_time + potionTime * TICKS_IN_SECONDS) || finishCountDown || finishQuickly)
+            if (now >= (start_time + potionTime * TICKS_IN_SECONDS) || finishCountDown || finishQuickly)
             {
                 finishCountDown = true;
                 btnWatchVideo.SetActive(false);
