@@ -68,7 +68,7 @@ public class PotionInProgress : MonoBehaviour
         else
         {
             deltaTime = currentTime - lastTime;
-            if (Mathf.Abs(deltaTime) > 10000000)
+            if (Mathf.Abs(deltaTime) > TICKS_IN_SECONDS)
             {
                 lastTime = currentTime;
                 TimeSpan timeSpan = new TimeSpan(timeRemaining);
