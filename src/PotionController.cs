@@ -116,8 +116,7 @@ public class PotionController : MonoBehaviour {
         {
             for (int i = 0; i < potionInfo.lstPotionDatas.Count; i++)
             {
-                PotionData data = potionInfo.lstPotionDatas[i];
-                potionItems[i].data = data;
+                potionItems[i].data = potionInfo.lstPotionDatas[i];
             }
         }
 
