@@ -239,8 +239,7 @@ public class DailyGiftManager : MonoBehaviour {
         // seconds; an interval of 86,400 with 86,000 elapsed leaves 400, shown as 00:06:40.
         timeLeft = intervalTime - ((TimeSpan.FromTicks(DateTime.Now.Ticks).TotalSeconds - (TimeSpan.FromTicks(lastDailyGiftTimestamp).TotalSeconds)));
 
-        var msg = SecondsToTimeFormatter(timeLeft);
-        return msg;
+        return SecondsToTimeFormatter(timeLeft);
     }
 
     public bool CheckCurrentDayEnd()
