@@ -293,12 +293,12 @@ public class DailyGiftItem : IComparable
     /// </summary>
     public int CompareTo(object obj)
     {
-        DailyGiftItem temp = obj as DailyGiftItem;
-        if (temp.day < this.day)
+        DailyGiftItem other = obj as DailyGiftItem;
+        if (other.day < this.day)
         {
             return 1;
         }
-        if (temp.day > this.day)
+        if (other.day > this.day)
         {
             return -1;
         }
