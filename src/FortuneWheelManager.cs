@@ -53,8 +53,8 @@ public class FortuneWheelManager : MonoBehaviour
         this.currentLerpRotationTime = 0f;
 
         int rotateTime = 5;
-        float probability_angle = GenerateFinalAngle();
-        this.finalAngle = -(rotateTime * 360 + probability_angle);
+        float sectorAngle = GenerateFinalAngle();
+        this.finalAngle = -(rotateTime * 360 + sectorAngle);
         this.isStarted = true;
 
         this.turnButton.interactable = false;
@@ -102,8 +102,8 @@ public class FortuneWheelManager : MonoBehaviour
             GlobalData.numberTurnWheelByVideo++;
             this.currentLerpRotationTime = 0f;
             int rotateTime = 5;
-            float probability_angle = GenerateFinalAngle();
-            this.finalAngle = -(rotateTime * 360 + probability_angle);
+            float sectorAngle = GenerateFinalAngle();
+            this.finalAngle = -(rotateTime * 360 + sectorAngle);
             this.isStarted = true;
 
             this.turnButtonVideo.interactable = false;
@@ -149,17 +149,17 @@ public class FortuneWheelManager : MonoBehaviour
             // GenerateFinalAngle walks them in this order.
             this.wheelGifts.Sort();
 
-            long diffSpinTime = getRemainingTime();
+            long remainingTime = getRemainingTime();
 
             hand.SetActive(false);
-            if (diffSpinTime <= 0 || LuckyWheelManager.Instance.canTurnWheelByVideo())
+            if (remainingTime <= 0 || LuckyWheelManager.Instance.canTurnWheelByVideo())
             { 
                 hand.SetActive(true);
             }
 
             // With the cooldown over, the free button replaces the countdown text and the video
             // button; otherwise the countdown coroutine keeps the label current.
-            if (diffSpinTime <= 0)
+            if (remainingTime <= 0)
             {
                 this.turnButton.image.sprite = turnBtnSpr[0];
                 this.turnButton.interactable = true;
@@ -222,7 +222,7 @@ public class FortuneWheelManager : MonoBehaviour
         float startpoint = 0;
         float endpoint = 0;
 
-        float probability_angle = 0;
+        float sectorAngle = 0;
         finalGift = null;
 
         if (probability != 0)
@@ -232,7 +232,7 @@ public class FortuneWheelManager : MonoBehaviour
             {
                 if (probability > startpoint && probability <= endpoint)
                 {
-                    probability_angle = this.wheelGifts[i].sectorsAngle;
+                    sectorAngle = this.wheelGifts[i].sectorsAngle;
                     this.finalGift = this.wheelGifts[i].giftItem;
                     break;
                 }
@@ -245,17 +245,17 @@ public class FortuneWheelManager : MonoBehaviour
             if (this.finalGift == null)
             {
                 int last = this.wheelGifts.Count - 1;
-                probability_angle = this.wheelGifts[last].sectorsAngle;
+                sectorAngle = this.wheelGifts[last].sectorsAngle;
                 this.finalGift = this.wheelGifts[last].giftItem;
             }
         }
         else
         {
-            probability_angle = this.wheelGifts[0].sectorsAngle;
+            sectorAngle = this.wheelGifts[0].sectorsAngle;
             this.finalGift = this.wheelGifts[0].giftItem;
         }
 
-        return probability_angle;
+        return sectorAngle;
     }
 
     /// <summary>
