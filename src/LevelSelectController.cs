@@ -310,12 +310,12 @@ public class LevelSelectController : VGMonoBehaviour
         PelneVia.pelneVia.SaveRewardedLevel(levelReward.level);
 
         List<GiftData> giftDatas = new List<GiftData>();
-        GiftData tempGitData = new GiftData("", levelReward.rewardType, levelReward.rewardNumber);
-        giftDatas.Add(tempGitData);
+        GiftData giftData = new GiftData("", levelReward.rewardType, levelReward.rewardNumber);
+        giftDatas.Add(giftData);
         //tracking
-        string[] pName = { "level", "item", "number" };
-        string[] systemInfo = { GlobalData.GetCurrentLevel().ToString(), levelReward.rewardType, levelReward.rewardNumber.ToString() };
-        PelneVia.pelneVia.SendEventWithMoreParam("unlock_level_get_reward", pName, systemInfo);
+        string[] paramNames = { "level", "item", "number" };
+        string[] paramValues = { GlobalData.GetCurrentLevel().ToString(), levelReward.rewardType, levelReward.rewardNumber.ToString() };
+        PelneVia.pelneVia.SendEventWithMoreParam("unlock_level_get_reward", paramNames, paramValues);
         StartCoroutine(StartOpenLevelRewardBox(giftDatas, levelReward.doubleReward));
     }
 
@@ -754,9 +754,9 @@ public class LevelSelectController : VGMonoBehaviour
         }
         else
         {
-            string[] pName = { "screen", "level" };
-            string[] systemInfo = { "select_level", GlobalData.GetCurrentLevel2() };
-            PelneVia.pelneVia.SendEventWithMoreParam("back", pName, systemInfo);
+            string[] paramNames = { "screen", "level" };
+            string[] paramValues = { "select_level", GlobalData.GetCurrentLevel2() };
+            PelneVia.pelneVia.SendEventWithMoreParam("back", paramNames, paramValues);
             SceneManager.LoadScene("HomeScene");
         }
     }
@@ -961,10 +961,10 @@ public class LevelSelectController : VGMonoBehaviour
     }
 
     public IEnumerator CheckPotionNotify() {
-        int tempIndexPotionGTE = PlayerPrefs.GetInt("Potion", -1);
+        int potionIndex = PlayerPrefs.GetInt("Potion", -1);
 
         potionNotifyObj.SetActive(false);
-        if (tempIndexPotionGTE == -1) {
+        if (potionIndex == -1) {
             yield break;
         }
 
