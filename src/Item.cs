@@ -19,7 +19,7 @@ public class Item : MonoBehaviour {
     public Image image;
     public GameObject Star;
     private Sprite sprite;
-    private Texture2D text2d;
+    private Texture2D texture;
     private WWW www;
     public void SetItem(MoreVo _item)
     {
@@ -42,20 +42,20 @@ public class Item : MonoBehaviour {
         {
             for (int i = 1; i < stars; i++)
             {
-                GameObject gameObject = (GameObject)Instantiate(this.Star);
-                gameObject.transform.SetParent(base.transform, false);
-                RectTransform component = gameObject.GetComponent<RectTransform>();
-                component.anchoredPosition = new Vector2(component.anchoredPosition.x, component.anchoredPosition.y + (float)(15 * i));
+                GameObject starCopy = Instantiate(this.Star);
+                starCopy.transform.SetParent(base.transform, false);
+                RectTransform starRect = starCopy.GetComponent<RectTransform>();
+                starRect.anchoredPosition = new Vector2(starRect.anchoredPosition.x, starRect.anchoredPosition.y + 15 * i);
             }
         }
         else
         {
             for (int j = 1; j < stars; j++)
             {
-                GameObject gameObject2 = (GameObject)Instantiate(this.Star);
-                gameObject2.transform.SetParent(base.transform, false);
-                RectTransform component2 = gameObject2.GetComponent<RectTransform>();
-                component2.anchoredPosition = new Vector2(component2.anchoredPosition.x + (float)(15 * j), component2.anchoredPosition.y);
+                GameObject starCopy = Instantiate(this.Star);
+                starCopy.transform.SetParent(base.transform, false);
+                RectTransform starRect = starCopy.GetComponent<RectTransform>();
+                starRect.anchoredPosition = new Vector2(starRect.anchoredPosition.x + 15 * j, starRect.anchoredPosition.y);
             }
         }
     }
@@ -77,10 +77,10 @@ public class Item : MonoBehaviour {
         yield return this.www;
         if (this.www.error == null)
         {
-            this.text2d = new Texture2D(1, 1, TextureFormat.RGB24, false);
-            this.text2d.LoadImage(this.www.bytes);
+            this.texture = new Texture2D(1, 1, TextureFormat.RGB24, false);
+            this.texture.LoadImage(this.www.bytes);
             yield return new WaitForSeconds(0.5f);
-            this.sprite = Sprite.Create(this.text2d, new Rect(0f, 0f, (float)this.text2d.width, (float)this.text2d.height), new Vector2(0.5f, 0.5f));
+            this.sprite = Sprite.Create(this.texture, new Rect(0f, 0f, (float)this.texture.width, (float)this.texture.height), new Vector2(0.5f, 0.5f));
             this.sprite.name = this.item.title;
             this.image.sprite = this.sprite;
             Destroy(base.transform.GetChild(1).gameObject);
@@ -97,8 +97,7 @@ public class Item : MonoBehaviour {
         string result;
         if (input.Length >= limit)
         {
-            int count = limit;
-            result = input.Substring(0, count) + "...";
+            result = input.Substring(0, limit) + "...";
         }
         else
         {
@@ -114,7 +113,7 @@ public class Item : MonoBehaviour {
     public void DestroyItem()
     {
         Destroy(this.sprite);
-        Destroy(this.text2d);
+        Destroy(this.texture);
         Destroy(base.gameObject);
     }
 
