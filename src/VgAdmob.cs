@@ -117,9 +117,9 @@ public class VgAdmob : MonoBehaviour
             this.bannerState = VgAdmob.Banner_State.None;
             yield break;
         }
-        string text = "unused";
+        string adUnitId = "unused";
         
-            text = "YOUR_ADMOB_BANNER_UNIT_ID";
+            adUnitId = "YOUR_ADMOB_BANNER_UNIT_ID";
         
 
         // Creates a standard-size view anchored at the bottom of the screen. The load result
@@ -128,7 +128,7 @@ public class VgAdmob : MonoBehaviour
         {
             this.bannerView.Destroy();
         }
-        this.bannerView = new BannerView(text, AdSize.Banner, AdPosition.Bottom);
+        this.bannerView = new BannerView(adUnitId, AdSize.Banner, AdPosition.Bottom);
         this.bannerView.OnAdLoaded += this.HandleAdLoaded;
         this.bannerView.OnAdFailedToLoad += this.HandleAdFailedToLoad;
         this.bannerView.OnAdOpening += this.HandleAdOpened;
@@ -145,8 +145,7 @@ public class VgAdmob : MonoBehaviour
     {
         try
         {
-            bool flag = this.bannerLoaded();
-            if (flag)
+            if (this.bannerLoaded())
             {
 
                 BubbleBoard.getInstance().LoadedBanner();
@@ -276,9 +275,9 @@ public class VgAdmob : MonoBehaviour
             };
             PelneVia.pelneVia.SendEventWithMoreParam("banner_clicked", parameters, values);
         }
-        catch (Exception message)
+        catch (Exception ex)
         {
-            Debug.Log(message);
+            Debug.Log(ex);
         }
     }
 
@@ -290,8 +289,7 @@ public class VgAdmob : MonoBehaviour
         bool result;
         if (this.interstitial != null)
         {
-            bool flag = this.interstitial.IsLoaded();
-            if (flag)
+            if (this.interstitial.IsLoaded())
             {
                 result = true;
                 return result;
