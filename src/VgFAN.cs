@@ -117,9 +117,9 @@ public class VgFAN : MonoBehaviour
             this.bannerState = VgFAN.Banner_State.None;
             yield break;
         }
-        string text = "unused";
+        string placementId = "unused";
 
-        text = "YOUR_FAN_BANNER_PLACEMENT_ID";
+        placementId = "YOUR_FAN_BANNER_PLACEMENT_ID";
 
 
         // Creates a banner view 50 high and registers it with this object. Load results come back
@@ -128,9 +128,9 @@ public class VgFAN : MonoBehaviour
         {
             this.bannerView.Dispose();
         }
-        this.bannerView = new AdView(text, AdSize.BANNER_HEIGHT_50);
+        this.bannerView = new AdView(placementId, AdSize.BANNER_HEIGHT_50);
         this.bannerView.Register(base.gameObject);
-        Debug.Log("Ad view ad unit id: " + text);
+        Debug.Log("Ad view ad unit id: " + placementId);
         this.bannerView.AdViewDidLoad = delegate
         {
             this.bannerState = VgFAN.Banner_State.Loaded;
@@ -184,8 +184,7 @@ public class VgFAN : MonoBehaviour
     {
         try
         {
-            bool flag = this.bannerLoaded();
-            if (flag)
+            if (this.bannerLoaded())
             {
                 BubbleBoard.getInstance().LoadedBanner();
                 LeanTween.delayedCall(0.5f, () =>
@@ -307,8 +306,7 @@ public class VgFAN : MonoBehaviour
                 this.interstitialAd.Dispose();
             }
             this.interstitialState = VgFAN.Interstitial_State.Loading;
-            InterstitialAd interstitialAd = new InterstitialAd(text);
-            this.interstitialAd = interstitialAd;
+            this.interstitialAd = new InterstitialAd(text);
             this.interstitialAd.Register(base.gameObject);
             this.interstitialAd.InterstitialAdDidLoad = delegate
             {
