@@ -140,8 +140,8 @@ public class VgAds : MonoBehaviour
             {
                 return;
             }
-            int num = this.getBannerPriority();
-            if (num == 1)
+            int bannerPriority = this.getBannerPriority();
+            if (bannerPriority == 1)
             {
                 if (VgAdmob.instance.bannerLoaded())
                 {
@@ -196,8 +196,7 @@ public class VgAds : MonoBehaviour
     /// </summary>
     public int getBannerPriority()
     {
-        string adPriority = this.getAdPriority("banner");
-        return int.Parse(adPriority);
+        return int.Parse(this.getAdPriority("banner"));
     }
 
     /// <summary>
@@ -228,8 +227,7 @@ public class VgAds : MonoBehaviour
 
     public int getInterstitialPriority()
     {
-        string adPriority = this.getAdPriority("fullscreen");
-        return int.Parse(adPriority);
+        return int.Parse(this.getAdPriority("fullscreen"));
     }
 
     /// <summary>
@@ -302,8 +300,8 @@ public class VgAds : MonoBehaviour
                 return;
         }
         this.count++;
-        int num = this.getInterstitialPriority();
-        if (num == 1)
+        int interstitialPriority = this.getInterstitialPriority();
+        if (interstitialPriority == 1)
         {
             if (VgAdmob.instance.isInterstitialIsLoaded())
             {
