@@ -260,7 +260,6 @@ public class QuestController : MonoBehaviour
 
     long GetRemainingTime(long currentTime,string levelQuest)
     {
-        long remainingTime = (QuestManager.instance.interval_quest * TimeSpan.TicksPerSecond)- (currentTime - GetQuestStartWaitingTime(levelQuest));
-        return remainingTime;
+        return (QuestManager.instance.interval_quest * TimeSpan.TicksPerSecond)- (currentTime - GetQuestStartWaitingTime(levelQuest));
     }
 }
