@@ -81,10 +81,10 @@ public class Ice : Enemy   {
 
 			GameObject anim = BubbleBoard.getInstance().getAnimationByID(2);
 			anim.SetActive(true); //bubble exploded
-			MAnimation man = anim.GetComponent<MAnimation>();
-			man.setInUsed (true);
-			man.setRebind ();
-			man.setLifeTime(50);
+			MAnimation animComp = anim.GetComponent<MAnimation>();
+			animComp.setInUsed (true);
+			animComp.setRebind ();
+			animComp.setLifeTime(50);
 			anim.transform.parent = transform.parent;
 			anim.transform.localPosition = transform.localPosition;
 
@@ -96,9 +96,9 @@ public class Ice : Enemy   {
 			BubbleBoard.getInstance().RemoveIceBubble(hook);
 			
 			gameObject.SetActive(false);
-			MSprite man1 = gameObject.GetComponent<MSprite> ();
-			if (man1 != null) {
-				man1.setInUsed (false);
+			MSprite sprite = gameObject.GetComponent<MSprite> ();
+			if (sprite != null) {
+				sprite.setInUsed (false);
 			}
 		}
 	}
@@ -108,9 +108,9 @@ public class Ice : Enemy   {
 		switch(state) {
 			case ICESTATE.STATIC:
 			if (hook != null) {
-				float xangle = hook.transform.localPosition.x;
-				float yangle = hook.transform.localPosition.y;
-				m_position.Set(xangle, yangle, 0);
+				float hookX = hook.transform.localPosition.x;
+				float hookY = hook.transform.localPosition.y;
+				m_position.Set(hookX, hookY, 0);
 				transform.localPosition = m_position;
 			}
 
