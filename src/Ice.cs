@@ -40,8 +40,7 @@ public class Ice : Enemy   {
 	}
 	public void setEnemyUnder()
 	{
-		Enemy aen = hook.getEnemy();
-		aen.setEnemy(this);
+		hook.getEnemy().setEnemy(this);
 	}     
 	
 	public void setHook(Bubble abubble) {
