@@ -156,13 +156,13 @@ public class Frog : Enemy
     {
         state = FROGSTATE.MOVETO;
         Debug.Log("x = " + pos.x);
-        float m_detx = pos.x - transform.localPosition.x;
-        float m_dety = pos.y - transform.localPosition.y;
-        float m_distance = Mathf.Sqrt(m_detx * m_detx + m_dety * m_dety) * 40f;
-        stepx = 6f * (m_detx / m_distance);
-        stepy = 6f * (m_dety / m_distance);
+        float dx = pos.x - transform.localPosition.x;
+        float dy = pos.y - transform.localPosition.y;
+        float distance = Mathf.Sqrt(dx * dx + dy * dy) * 40f;
+        stepx = 6f * (dx / distance);
+        stepy = 6f * (dy / distance);
         float length = Mathf.Sqrt(stepx * stepx + stepy * stepy);
-        moveTime = (int)Mathf.Round(m_distance / 40f / length);
+        moveTime = (int)Mathf.Round(distance / 40f / length);
 
         STEP = 1f;
 
@@ -184,10 +184,10 @@ public class Frog : Enemy
                     transform.localPosition = m_position;
                     if (hook.isOnHit())
                     {
-                        GameObject m_hook = hook.getBall()  ;
-                        m_avatarPos.Set(m_hook.transform.localPosition.x, m_hook.transform.localPosition.y - 0.48f, 0f);
-                        m_lightPos.Set(m_hook.transform.localPosition.x, m_hook.transform.localPosition.y - 0.08f, 0f);
-                        m_shieldPos.Set(m_hook.transform.localPosition.x, m_hook.transform.localPosition.y - 0.08f, 0f);
+                        GameObject ball = hook.getBall()  ;
+                        m_avatarPos.Set(ball.transform.localPosition.x, ball.transform.localPosition.y - 0.48f, 0f);
+                        m_lightPos.Set(ball.transform.localPosition.x, ball.transform.localPosition.y - 0.08f, 0f);
+                        m_shieldPos.Set(ball.transform.localPosition.x, ball.transform.localPosition.y - 0.08f, 0f);
                         avatar.transform.localPosition = m_avatarPos;
                         _light.transform.localPosition = m_lightPos;
                         shield.transform.localPosition = m_shieldPos;
