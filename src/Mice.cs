@@ -77,28 +77,28 @@ public class Mice : Enemy {
     {
         var board = BubbleBoard.getInstance();
         yield return new WaitForSeconds(0.2f);
-        var anim1 = board.getAnimationByID(13);
-        anim1.transform.parent = this.transform;
-        anim1.transform.position = this.transform.position;
-        anim1.transform.localScale = Vector3.one;
-        anim1.SetActive(true);
-        MAnimation m_anim1 = anim1.GetComponent<MAnimation>();
-        m_anim1.setInUsed(true);
-        m_anim1.setRebind();
+        var explosion = board.getAnimationByID(13);
+        explosion.transform.parent = this.transform;
+        explosion.transform.position = this.transform.position;
+        explosion.transform.localScale = Vector3.one;
+        explosion.SetActive(true);
+        MAnimation explosionAnim = explosion.GetComponent<MAnimation>();
+        explosionAnim.setInUsed(true);
+        explosionAnim.setRebind();
         yield return new WaitForSeconds(0.4f);
         if (_light != null) {
             _light.SetActive(false);
         }
         avatar.SetActive(false);
         icon.enabled = true;
-        Bubble bb = dummylist[0];
-        bb.gameObject.SetActive(true);
-        bb.setAlive(true);
-        bb.setDummy(true);
-        dummylist.Remove(bb);
-        board.removeABubble(bb);
-        BubbleBoard.getInstance().ActiveDropRigidbody(bb.gameObject, new Vector2(Random.Range(-200, 200), Random.Range(40, 200)));
-        bb.doSetAlive(false);
+        Bubble dummy = dummylist[0];
+        dummy.gameObject.SetActive(true);
+        dummy.setAlive(true);
+        dummy.setDummy(true);
+        dummylist.Remove(dummy);
+        board.removeABubble(dummy);
+        BubbleBoard.getInstance().ActiveDropRigidbody(dummy.gameObject, new Vector2(Random.Range(-200, 200), Random.Range(40, 200)));
+        dummy.doSetAlive(false);
         yield return new WaitForSeconds(0.4f);
         icon.sortingOrder = 112;
         transform.DOMove(GameManager.getInstance().LightOnTarget.transform.position, 0.4f);
@@ -115,19 +115,19 @@ public class Mice : Enemy {
             yield return null;
         }
         this.gameObject.SetActive(false);
-        anim1.transform.parent = null;
-        anim1.SetActive(false);
-        m_anim1.setInUsed(false);
-        m_anim1.setRebind();
+        explosion.transform.parent = null;
+        explosion.SetActive(false);
+        explosionAnim.setInUsed(false);
+        explosionAnim.setRebind();
     }
 
     IEnumerator DoTransparent()
     {
-        float i = icon.color.a;
+        float alpha = icon.color.a;
         while (icon.color.a > 0)
         {
-            i -= 0.1f;
-            icon.color = new Color(1, 1, 1, i);
+            alpha -= 0.1f;
+            icon.color = new Color(1, 1, 1, alpha);
             yield return null;
         }
     }
@@ -140,8 +140,8 @@ public class Mice : Enemy {
         float dist = 40f * Mathf.Sqrt(w * w + h * h);
         stepx = 6f * (w / dist);
         stepy = 6f * (h / dist);
-        float temp = Mathf.Sqrt(stepx * stepx + stepy * stepy);
-        moveTime = (int)Mathf.Round((dist / 40f)/temp);
+        float stepLength = Mathf.Sqrt(stepx * stepx + stepy * stepy);
+        moveTime = (int)Mathf.Round((dist / 40f)/stepLength);
         STEP = 1f;
         x = this.transform.localPosition.x;
         y = this.transform.localPosition.y;
