@@ -24,13 +24,13 @@ public class Bird : Enemy
     {
         this.state = Bird.BIRDSTATE.MOVETO;
         UnityEngine.Debug.Log("x = " + pos.x);
-        float num = pos.x - base.transform.localPosition.x;
-        float num2 = pos.y - base.transform.localPosition.y;
-        float num3 = 40f * Mathf.Sqrt(num * num + num2 * num2);
-        this.stepx = 6f * (num / num3);
-        this.stepy = 6f * (num2 / num3);
-        float num4 = Mathf.Sqrt(this.stepx * this.stepx + this.stepy * this.stepy);
-        this.moveTime = (int)Mathf.Round(num3 / 40f / num4);
+        float dx = pos.x - base.transform.localPosition.x;
+        float dy = pos.y - base.transform.localPosition.y;
+        float distance = 40f * Mathf.Sqrt(dx * dx + dy * dy);
+        this.stepx = 6f * (dx / distance);
+        this.stepy = 6f * (dy / distance);
+        float stepLength = Mathf.Sqrt(this.stepx * this.stepx + this.stepy * this.stepy);
+        this.moveTime = (int)Mathf.Round(distance / 40f / stepLength);
         this.STEP = 1f;
         this.x = base.transform.localPosition.x;
         this.y = base.transform.localPosition.y;
@@ -122,14 +122,14 @@ public class Bird : Enemy
 
         yield return new WaitForSeconds(0.2f);
 
-        GameObject anim1 = board.getAnimationByID(13);
-        anim1.transform.parent = transform;
-        anim1.transform.position = transform.position;
-        anim1.transform.localScale = Vector3.one;
-        anim1.SetActive(true);
-        MAnimation m_anim1 = anim1.GetComponent<MAnimation>();
-        m_anim1.setInUsed(true);
-        m_anim1.setRebind();
+        GameObject explosion = board.getAnimationByID(13);
+        explosion.transform.parent = transform;
+        explosion.transform.position = transform.position;
+        explosion.transform.localScale = Vector3.one;
+        explosion.SetActive(true);
+        MAnimation explosionAnim = explosion.GetComponent<MAnimation>();
+        explosionAnim.setInUsed(true);
+        explosionAnim.setRebind();
 
 
         yield return new WaitForSeconds(0.4f);
@@ -166,20 +166,20 @@ public class Bird : Enemy
 
         yield return new WaitForSeconds(0.5f);
 
-        float num = icon.color.a;
+        float alpha = icon.color.a;
         while (icon.color.a > 0)
         {
-            num -= 0.1f;
-            icon.color = new Color(1f, 1f, 1f, num);
+            alpha -= 0.1f;
+            icon.color = new Color(1f, 1f, 1f, alpha);
             yield return null;
         }
 
         gameObject.SetActive(false);
 
-        anim1.transform.parent = null;
-        anim1.SetActive(false);
-        m_anim1.setInUsed(false);
-        m_anim1.setRebind();
+        explosion.transform.parent = null;
+        explosion.SetActive(false);
+        explosionAnim.setInUsed(false);
+        explosionAnim.setRebind();
     }
 
     private void Update()
@@ -202,9 +202,9 @@ public class Bird : Enemy
                 {
                     if (this.hook != null)
                     {
-                        float x = this.hook.transform.localPosition.x;
-                        float y = this.hook.transform.localPosition.y;
-                        this.m_position.Set(x, y, this.z);
+                        float hookX = this.hook.transform.localPosition.x;
+                        float hookY = this.hook.transform.localPosition.y;
+                        this.m_position.Set(hookX, hookY, this.z);
                         base.transform.localPosition = this.m_position;
                     }
                     break;
