@@ -34,13 +34,13 @@ public class Bat : Enemy
     public void moveTo(Vector3 pos)
     {
         this.state = Bat.BATSTATE.MOVETO;
-        float num = pos.x - base.transform.localPosition.x;
-        float num2 = pos.y - base.transform.localPosition.y;
-        float num3 = 200f * Mathf.Sqrt(num * num + num2 * num2);
-        this.stepx = 6f * (num / num3);
-        this.stepy = 6f * (num2 / num3);
-        float num4 = Mathf.Sqrt(this.stepx * this.stepx + this.stepy * this.stepy);
-        this.moveTime = (int)Mathf.Round(num3 / 200f / num4);
+        float dx = pos.x - base.transform.localPosition.x;
+        float dy = pos.y - base.transform.localPosition.y;
+        float distance = 200f * Mathf.Sqrt(dx * dx + dy * dy);
+        this.stepx = 6f * (dx / distance);
+        this.stepy = 6f * (dy / distance);
+        float stepLength = Mathf.Sqrt(this.stepx * this.stepx + this.stepy * this.stepy);
+        this.moveTime = (int)Mathf.Round(distance / 200f / stepLength);
         this.STEP = 1f;
         this.x = base.transform.localPosition.x;
         this.y = base.transform.localPosition.y;
@@ -105,15 +105,15 @@ public class Bat : Enemy
     {
         if (this.hook != null && this.transform.localPosition != this.hook.transform.localPosition)
         {
-            float num = 5f;
-            float num2 = UnityEngine.Random.Range(3f, 4f);
-            float num3 = Vector3.Distance(this.transform.localPosition, this.hook.transform.localPosition) / num;
-            float num4 = num3 * num2;
-            if (num4 < 0.5f)
+            float speed = 5f;
+            float timeFactor = UnityEngine.Random.Range(3f, 4f);
+            float travelTime = Vector3.Distance(this.transform.localPosition, this.hook.transform.localPosition) / speed;
+            float duration = travelTime * timeFactor;
+            if (duration < 0.5f)
             {
-                num4 = 0.5f;
+                duration = 0.5f;
             }
-            this.transform.DOLocalMove(this.hook.transform.localPosition, num4, false).SetEase(Ease.InOutQuad).OnComplete(delegate
+            this.transform.DOLocalMove(this.hook.transform.localPosition, duration, false).SetEase(Ease.InOutQuad).OnComplete(delegate
             {
                 this.OnFlyCompleted();
             });
@@ -257,17 +257,17 @@ public class Bat : Enemy
         this.nextpos = apos;
         this.state = Bat.BATSTATE.FLY;
         this.time = 0;
-        float num = this.nextpos.x - base.transform.localPosition.x;
-        float num2 = this.nextpos.y - base.transform.localPosition.y;
-        float num3 = Mathf.Sqrt(num * num + num2 * num2);
-        if (num3 > 0.3f)
+        float dx = this.nextpos.x - base.transform.localPosition.x;
+        float dy = this.nextpos.y - base.transform.localPosition.y;
+        float distance = Mathf.Sqrt(dx * dx + dy * dy);
+        if (distance > 0.3f)
         {
-            this.stepx = num / (num3 * 30f);
-            this.stepy = num2 / (num3 * 30f);
-            float num4 = Mathf.Sqrt(this.stepx * this.stepx + this.stepy * this.stepy);
-            if (num4 > 0.01f)
+            this.stepx = dx / (distance * 30f);
+            this.stepy = dy / (distance * 30f);
+            float stepLength = Mathf.Sqrt(this.stepx * this.stepx + this.stepy * this.stepy);
+            if (stepLength > 0.01f)
             {
-                this.moveTime = (int)Mathf.Round(num3 / num4);
+                this.moveTime = (int)Mathf.Round(distance / stepLength);
                 this.STEP = 1f;
                 this.x = base.transform.localPosition.x;
                 this.y = base.transform.localPosition.y;
@@ -326,13 +326,13 @@ public class Bat : Enemy
                     {
                         Debug.LogException(new Exception("bat-update - hook is null"));
                     }
-                    float y = this.hook.transform.localPosition.y;
+                    float hookY = this.hook.transform.localPosition.y;
                     float oldY = base.transform.localPosition.y;
                     base.transform.localPosition = this.hook.transform.localPosition;
-                    if (y != oldY)
+                    if (hookY != oldY)
                     {
                         base.transform.localPosition = this.hook.transform.localPosition;
-                        if (y < 6f && y > -2f)
+                        if (hookY < 6f && hookY > -2f)
                         {
                             this.setVisible(true);
                         }
