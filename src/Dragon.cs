@@ -21,7 +21,7 @@ public class Dragon : Enemy {
     public int ID;
     private int health = 3;
     private bool onFlying;
-	private float scl = 0.8f;
+	private float flyScale = 0.8f;
 
 	void Awake()
 	{
@@ -55,8 +55,8 @@ public class Dragon : Enemy {
 	{
 		Enemy enemy = getEnemy ();
 		if (enemy != null && enemy.isTopStar) {
-			TopStar ts = (TopStar)enemy;
-            ts.setOnDead();
+			TopStar topStar = (TopStar)enemy;
+            topStar.setOnDead();
 		}
 		m_enemy = null;
 	}
@@ -70,9 +70,9 @@ public class Dragon : Enemy {
 		skeleton = avatar.transform.GetComponent <SkeletonAnimation> ();
 		state = DRAGONSTATE.STATIC;
 		m_position = hookPos;
-		Enemy aen = hook.getEnemy ();
-		if (aen != null && hook.isTopstar()) {
-			m_enemy = aen;
+		Enemy hookEnemy = hook.getEnemy ();
+		if (hookEnemy != null && hook.isTopstar()) {
+			m_enemy = hookEnemy;
 		}
 	}
 
@@ -128,7 +128,7 @@ public class Dragon : Enemy {
 			hook.setOnBatFly(false);
 			hook = null;
 		}
-		flyanim.transform.localScale = new Vector3 (-scl, scl, 1);
+		flyanim.transform.localScale = new Vector3 (-flyScale, flyScale, 1);
 		moveTo (new Vector3 (10, 0, 0)); //to right
 	}    
 
@@ -148,9 +148,9 @@ public class Dragon : Enemy {
 		float dl = Mathf.Sqrt (dx * dx + dy * dy);
 
 		if (dx > 0) {
-			flyanim.transform.localScale = new Vector3 (-scl, scl, 1);
+			flyanim.transform.localScale = new Vector3 (-flyScale, flyScale, 1);
 		} else {
-			flyanim.transform.localScale = new Vector3 (scl, scl, 1);
+			flyanim.transform.localScale = new Vector3 (flyScale, flyScale, 1);
 		}
 
 		if (dl> 0.3) {
@@ -389,7 +389,7 @@ public class Dragon : Enemy {
                 if (health <= 0) {
                     active = 0;
                     transitionPosition = gameObject.transform.position + new Vector3 (10,-2,0);
-                    flyanim.transform.localScale = new Vector3 (-scl, scl, 1);
+                    flyanim.transform.localScale = new Vector3 (-flyScale, flyScale, 1);
                     LeanTween.moveLocal(gameObject, transitionPosition, 1.0f).setOnComplete(()=>{
 
                         BubbleBoard.getInstance ().RemoveFlyingDragonBubble (hook);
@@ -440,8 +440,8 @@ public class Dragon : Enemy {
         {
             float speed = 5.0f;
             float timeToUse = UnityEngine.Random.Range(3.0f, 4.0f);
-            float time = Vector3.Distance(transform.localPosition, hook.transform.localPosition) / speed;
-            float resultTime = time * timeToUse;
+            float travelTime = Vector3.Distance(transform.localPosition, hook.transform.localPosition) / speed;
+            float resultTime = travelTime * timeToUse;
 
             if (resultTime < 0.5f)
                 resultTime = 0.5f; // 0.5 seconds minimum
