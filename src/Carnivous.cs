@@ -133,7 +133,7 @@ public class Carnivous : Enemy
 
     public void setCarnivousType(int modifier)
     {
-        if (modifier == 4)//root
+        if (modifier == Const.BUBBLE_MODIFYER_CARNIVOUS_ROOT)//root
         {
             mtype = CARNIVOUSTYPE.ROOT;
             leaf2.SetActive(false);
@@ -141,7 +141,7 @@ public class Carnivous : Enemy
             root.SetActive(true);
 
         }
-        else if (modifier == 5)//leaf
+        else if (modifier == Const.BUBBLE_MODIFYER_CARNIVOUS_LEAF)//leaf
         {
             mtype = CARNIVOUSTYPE.LEAF;
             leaf2.SetActive(false);
