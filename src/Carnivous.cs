@@ -16,7 +16,7 @@ public class Carnivous : Enemy
     public Enemy m_enemy;
     public GameObject leaf;
     public GameObject leaf2;
-    private GameObject lf;
+    private GameObject chosenLeaf;
     public GameObject branch1;
     public GameObject branch2;
     private GameObject[] branches;
@@ -87,11 +87,11 @@ public class Carnivous : Enemy
         int rand = Random.Range(1, 3);
         if (rand == 1)
         {
-            lf = leaf;
+            chosenLeaf = leaf;
         }
         else
         {
-            lf = leaf2;
+            chosenLeaf = leaf2;
         }
     }
 
@@ -189,7 +189,7 @@ public class Carnivous : Enemy
         mtype = CARNIVOUSTYPE.LEAF;
         leaf2.SetActive(false);
         leaf.SetActive(false);
-        lf.SetActive(true);
+        chosenLeaf.SetActive(true);
         root.SetActive(false);
     }
 
