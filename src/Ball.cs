@@ -48,7 +48,7 @@ public class Ball : MonoBehaviour
     float stepy = 0.06f;
     float PULLSTEPY = 0.02f;
 
-    int OFFSETTACTOR = 1;
+    int OFFSETFACTOR = 1;
 
     float m_scale = 1;
     float m_scaleStep = 0.016f;
@@ -294,15 +294,15 @@ public class Ball : MonoBehaviour
             return;
         }
         int fps = (int)(1 / Time.smoothDeltaTime);
-        int asteptemp = 8;
+        int stepFactor = 8;
 
         if (fps < 50)
         {
-            asteptemp = 10;
+            stepFactor = 10;
         }
         else if (fps < 55)
         {
-            asteptemp = 9;
+            stepFactor = 9;
         }
         isstatic = false;
         time = 0;
@@ -310,10 +310,10 @@ public class Ball : MonoBehaviour
         float lengthx = pos.x - transform.position.x;
         float lengthy = pos.y - transform.position.y;
         float allDistance = 30 * Mathf.Sqrt(lengthx * lengthx + lengthy * lengthy);
-        stepx = asteptemp * (lengthx / allDistance);
-        stepy = asteptemp * (lengthy / allDistance);
+        stepx = stepFactor * (lengthx / allDistance);
+        stepy = stepFactor * (lengthy / allDistance);
 
-        _collider.offset = new Vector2(stepx / OFFSETTACTOR, stepy / OFFSETTACTOR);
+        _collider.offset = new Vector2(stepx / OFFSETFACTOR, stepy / OFFSETFACTOR);
         Vector2 temp = new Vector2(-stepx, -stepy);
         float angle = Util.getInstance().getAngleOfTwoVector(Util.getInstance().getUp(), temp);
         if (effect != null && isFire())
@@ -336,7 +336,7 @@ public class Ball : MonoBehaviour
         bounceCnt++;
         AudioClipManager.instance._BallBounceWall(0);
         stepy = -stepy;
-        _collider.offset = new Vector2(stepx / OFFSETTACTOR, stepy / OFFSETTACTOR);
+        _collider.offset = new Vector2(stepx / OFFSETFACTOR, stepy / OFFSETFACTOR);
         Vector2 temp = new Vector2(-stepx, -stepy);
         float angle2 = Util.getInstance().getAngleOfTwoVector(Util.getInstance().getUp(), temp);
 
@@ -364,61 +364,61 @@ public class Ball : MonoBehaviour
         float smallest = 1000;
         Vector3 bestpos = pos1;
         Ball tempball = ball.GetComponent<Ball>();
-        float tempd = tempball.getDistanceTo(pos1);
+        float distance = tempball.getDistanceTo(pos1);
         int rowIndex = bub.getRowIndex();
 
-        if (smallest > tempd && !map.isContains(pos1, rowIndex)
+        if (smallest > distance && !map.isContains(pos1, rowIndex)
             && IsValidPos(pos1))
         {
             isFound = true;
-            smallest = tempd;
+            smallest = distance;
             bestpos = pos1;
         }
 
-        tempd = tempball.getDistanceTo(pos2);
+        distance = tempball.getDistanceTo(pos2);
 
-        if (smallest > tempd && !map.isContains(pos2, rowIndex)
+        if (smallest > distance && !map.isContains(pos2, rowIndex)
             && IsValidPos(pos2))
         {
             isFound = true;
-            smallest = tempd;
+            smallest = distance;
             bestpos = pos2;
         }
-        tempd = tempball.getDistanceTo(pos3);
+        distance = tempball.getDistanceTo(pos3);
 
-        if (smallest > tempd && !map.isContains(pos3, rowIndex - 1)
+        if (smallest > distance && !map.isContains(pos3, rowIndex - 1)
             && IsValidPos(pos3))
         {
             isFound = true;
-            smallest = tempd;
+            smallest = distance;
             bestpos = pos3;
         }
-        tempd = tempball.getDistanceTo(pos4);
+        distance = tempball.getDistanceTo(pos4);
 
-        if (smallest > tempd && !map.isContains(pos4, rowIndex - 1)
+        if (smallest > distance && !map.isContains(pos4, rowIndex - 1)
             && IsValidPos(pos4))
         {
             isFound = true;
-            smallest = tempd;
+            smallest = distance;
             bestpos = pos4;
         }
-        tempd = tempball.getDistanceTo(pos5);
+        distance = tempball.getDistanceTo(pos5);
 
-        if (smallest > tempd
+        if (smallest > distance
             && !map.isContains(pos5, rowIndex + 1)
             && IsValidPos(pos5))
         {
             isFound = true;
-            smallest = tempd;
+            smallest = distance;
             bestpos = pos5;
         }
-        tempd = tempball.getDistanceTo(pos6);
+        distance = tempball.getDistanceTo(pos6);
 
-        if (smallest > tempd && !map.isContains(pos6, rowIndex + 1)
+        if (smallest > distance && !map.isContains(pos6, rowIndex + 1)
             && IsValidPos(pos6))
         {
             isFound = true;
-            smallest = tempd;
+            smallest = distance;
             bestpos = pos6;
         }
         if (!isFound)
@@ -564,11 +564,11 @@ public class Ball : MonoBehaviour
         bool flag = false;
         if (bub.getAlive() && !bub.getKilled())
         {
-            float temcy = bub.transform.localPosition.y - transform.localPosition.y;
-            if (Mathf.Abs(temcy) < 0.6f)
+            float dy = bub.transform.localPosition.y - transform.localPosition.y;
+            if (Mathf.Abs(dy) < 0.6f)
             {
-                float m_dDistBetweenCentersOfCircles = Vector3.Distance(transform.localPosition, bub.transform.localPosition);
-                if (m_dDistBetweenCentersOfCircles < 0.6)
+                float distance = Vector3.Distance(transform.localPosition, bub.transform.localPosition);
+                if (distance < 0.6)
                 {
                     flag = true;
                 }
@@ -641,10 +641,10 @@ public class Ball : MonoBehaviour
                     if (hit.isDragon())
                     {
                         BubbleBoard.getInstance().findDragonHitByLava(hit);
-                        Dragon e2 = hit.getEnemy() as Dragon;
-                        if (e2 != null)
+                        Dragon dragon = hit.getEnemy() as Dragon;
+                        if (dragon != null)
                         {
-                            e2.setFlyIdle();
+                            dragon.setFlyIdle();
                         }
                     }
                     doAddBubbleAsNormal(hit);
@@ -1007,8 +1007,8 @@ public class Ball : MonoBehaviour
                         break;
                     }
                     stepx = -stepx;
-                    _collider.offset = new Vector2(stepx / OFFSETTACTOR, stepy
-                            / OFFSETTACTOR);
+                    _collider.offset = new Vector2(stepx / OFFSETFACTOR, stepy
+                            / OFFSETFACTOR);
                     Vector2 temp2 = new Vector2(-stepx, -stepy);
                     float angle = Util.getInstance().getAngleOfTwoVector(Util.getInstance().getUp(), temp2);
                     if (effect != null && isFire())
@@ -1021,8 +1021,8 @@ public class Ball : MonoBehaviour
                 {
                     y = 4.8f;
                     stepy = -stepy;
-                    _collider.offset = new Vector2(stepx / OFFSETTACTOR, stepy
-                            / OFFSETTACTOR);
+                    _collider.offset = new Vector2(stepx / OFFSETFACTOR, stepy
+                            / OFFSETFACTOR);
                     Vector2 temp2 = new Vector2(-stepx, -stepy);
                     float angle = Util.getInstance().getAngleOfTwoVector(Util.getInstance().getUp(), temp2);
                     if (effect != null && isFire())
