@@ -232,8 +232,7 @@ public class Ball : MonoBehaviour
     {
         float lengthx = position.x - transform.position.x;
         float lengthy = position.y - transform.position.y;
-        float pullDistance = Mathf.Sqrt(lengthx * lengthx + lengthy * lengthy);
-        return pullDistance;
+        return Mathf.Sqrt(lengthx * lengthx + lengthy * lengthy);
     }
 
     public void changColorTo(int acolor)
