@@ -274,18 +274,18 @@ public class Bubble : MonoBehaviour
 	{
 		if (m_enemy != null && aenemy.isFrobble())
 		{
-			Frobble3eyes	frog = (Frobble3eyes)aenemy;
-			frog.setEnemy(m_enemy);
+			Frobble3eyes	frobble = (Frobble3eyes)aenemy;
+			frobble.setEnemy(m_enemy);
 		}
 		else if (m_enemy != null && aenemy.isChameleon())
 		{
-			Chameleon	frog = (Chameleon)aenemy;
-			frog.setEnemy(m_enemy);
+			Chameleon	chameleon = (Chameleon)aenemy;
+			chameleon.setEnemy(m_enemy);
 		}
 		else if (m_enemy != null && aenemy.isBat())
 		{
-			Bat	frog = (Bat)aenemy;
-			frog.setEnemy(m_enemy);
+			Bat	bat = (Bat)aenemy;
+			bat.setEnemy(m_enemy);
 		}
 		m_enemy = aenemy;
 		m_enemy.addDummy(this);
@@ -312,11 +312,11 @@ public class Bubble : MonoBehaviour
 	}
 	public void	setLavaEffect(int aTime)
 	{
-		Enemy	frog = getEnemy();
-		if (frog != null && frog.getType() == Enemy.ENEMYTYPE.ICE)
+		Enemy	enemy = getEnemy();
+		if (enemy != null && enemy.getType() == Enemy.ENEMYTYPE.ICE)
 		{
-			Ice	aice = (Ice)frog;
-			aice.setOnBreakIce();
+			Ice	ice = (Ice)enemy;
+			ice.setOnBreakIce();
 		}
 		lavaTime = aTime;
 		time = 0;
@@ -1059,33 +1059,33 @@ public class Bubble : MonoBehaviour
                 Enemy enemy = getEnemy();
                 if (enemy != null && enemy.isMice())
                 {
-                    Mice arat = (Mice)enemy;
-                    if (!arat.isOnDead())
-                        arat.setOnDead();
+                    Mice mice = (Mice)enemy;
+                    if (!mice.isOnDead())
+                        mice.setOnDead();
                 }
                 else if (enemy != null && enemy.isFrog())
                 {
-                    Frog afrog = (Frog)enemy;
-                    if (!afrog.isOnDead())
-                        afrog.setOnDead();
+                    Frog frog = (Frog)enemy;
+                    if (!frog.isOnDead())
+                        frog.setOnDead();
                 }
                 else if (enemy != null &&enemy.isBat())
                 {
-                    Bat afrog = (Bat)enemy;
-                    if (!afrog.isOnDead())
-                        afrog.setOnDead();
+                    Bat bat = (Bat)enemy;
+                    if (!bat.isOnDead())
+                        bat.setOnDead();
                 }
                 else if (enemy != null && enemy.isBird())
                 {
-                    Bird afrog = (Bird)enemy;
-                    if (!afrog.isOnDead())
-                        afrog.setOnDead();
+                    Bird bird = (Bird)enemy;
+                    if (!bird.isOnDead())
+                        bird.setOnDead();
                 }
                 else if (enemy != null && enemy.isFrobble())
                 {
-                    Frobble3eyes afrog = (Frobble3eyes)enemy;
-                    if (!afrog.isOnDead())
-                        afrog.setOnDead();
+                    Frobble3eyes frobble = (Frobble3eyes)enemy;
+                    if (!frobble.isOnDead())
+                        frobble.setOnDead();
                 }
             }
             if ((isNormal() && InGameQuestCounter.instance != null))
@@ -1114,9 +1114,9 @@ public class Bubble : MonoBehaviour
             Enemy enemy = getEnemy();
             if (enemy != null && enemy.isBat())
             {
-                Bat afrog = (Bat)enemy;
-                if (!afrog.isOnDead())
-                    afrog.setOnDead();
+                Bat bat = (Bat)enemy;
+                if (!bat.isOnDead())
+                    bat.setOnDead();
             }
         }
     }
@@ -1786,13 +1786,13 @@ public class Bubble : MonoBehaviour
                         {
                             if (aenemy.isChameleon())
                             {
-                                Chameleon acha = (Chameleon)aenemy;
-                                acha.state = Chameleon.CHAMELEONSTATE.HITED;
+                                Chameleon chameleon = (Chameleon)aenemy;
+                                chameleon.state = Chameleon.CHAMELEONSTATE.HITED;
                             }
                             else if (aenemy.isIce())
                             {
-                                Ice acha = (Ice)aenemy;
-                                acha.state = Ice.ICESTATE.HITED;
+                                Ice ice = (Ice)aenemy;
+                                ice.state = Ice.ICESTATE.HITED;
                             }
                             aenemy.transform.localPosition = transform.localPosition + vec;
                         }
@@ -1812,13 +1812,13 @@ public class Bubble : MonoBehaviour
                         {
                             if (aenemy.isChameleon())
                             {
-                                Chameleon acha = (Chameleon)aenemy;
-                                acha.state = Chameleon.CHAMELEONSTATE.STATIC;
+                                Chameleon chameleon = (Chameleon)aenemy;
+                                chameleon.state = Chameleon.CHAMELEONSTATE.STATIC;
                             }
                             else if (aenemy.isIce())
                             {
-                                Ice acha = (Ice)aenemy;
-                                acha.state = Ice.ICESTATE.STATIC;
+                                Ice ice = (Ice)aenemy;
+                                ice.state = Ice.ICESTATE.STATIC;
                             }
                             aenemy.transform.localPosition = transform.localPosition;
                         }
@@ -2419,18 +2419,18 @@ public class Bubble : MonoBehaviour
     public void clearCarnivous()
     {
 		Debug.Log("hhhhhhh");
-        Enemy frog = getEnemy();
-        Carnivous aroo = null;
-        if (frog != null && frog.isIce())
+        Enemy enemy = getEnemy();
+        Carnivous carnivous = null;
+        if (enemy != null && enemy.isIce())
         {
-            Ice acivi = (Ice)frog;
-            acivi.setOnBreakIce();
+            Ice ice = (Ice)enemy;
+            ice.setOnBreakIce();
         }
-        aroo = (Carnivous)getEnemy();
+        carnivous = (Carnivous)getEnemy();
         m_enemy = null;
-        if (aroo != null)
+        if (carnivous != null)
         {
-            aroo.setDead();
+            carnivous.setDead();
         }	
         modifier = -1;
         AudioClipManager.instance._destroycloud();
@@ -2451,18 +2451,18 @@ public class Bubble : MonoBehaviour
     {
         if (modifier == 5)
         {
-            Enemy frog = getEnemy();
-            Carnivous aroo = null;
-            if (frog != null && frog.isIce())
+            Enemy enemy = getEnemy();
+            Carnivous carnivous = null;
+            if (enemy != null && enemy.isIce())
             {
-                Ice acivi = (Ice)frog;
-                aroo = (Carnivous)acivi.m_enemy;
+                Ice ice = (Ice)enemy;
+                carnivous = (Carnivous)ice.m_enemy;
             }
             else
             {
-                aroo = (Carnivous)getEnemy();
+                carnivous = (Carnivous)getEnemy();
             }
-            if (aroo != null && aroo.isRoot())
+            if (carnivous != null && carnivous.isRoot())
             {
                 return true;
             }
