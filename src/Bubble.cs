@@ -909,7 +909,7 @@ public class Bubble : MonoBehaviour
 		Enemy	aenemy = getEnemy();
 		if (aenemy != null && aenemy.isIce())
 			return true;
-		return (modifier == 3);
+		return (modifier == Const.BUBBLE_MODIFYER_ICE);
 	}
 	public	bool	isFrobble()
 	{
@@ -917,15 +917,15 @@ public class Bubble : MonoBehaviour
 	}
 	public	bool	isBat()
 	{
-		return (modifier == 1);
+		return (modifier == Const.BUBBLE_MODIFYER_BAT);
 	}
 	public	bool	isCarnivousRoot()
 	{
-		return (modifier == 4);
+		return (modifier == Const.BUBBLE_MODIFYER_CARNIVOUS_ROOT);
 	}
 	public	bool	isCarnivousLeaf()
 	{
-		return (modifier == 5);
+		return (modifier == Const.BUBBLE_MODIFYER_CARNIVOUS_LEAF);
 	}
 	public	bool	isBird()
 	{
