@@ -77,9 +77,7 @@ public class EconomyTests
     [Fact]
     public void TheFreeCoinsPopupOffersAVideoAndTheAppsToInstallEachPayingOnce()
     {
-        string config = Path.Combine(Directory.CreateTempSubdirectory("config").FullName, "remote-config.json");
-        File.WriteAllText(config, "{\"number_coin_install_app\": 50}");
-        With("FIREBASE_REMOTE_CONFIG_FILE", config, () => With("WEB_SERVERS_FOLDER", Path.Combine("stubs", "web"), () =>
+        WithRemoteConfig("{\"number_coin_install_app\": 50}", () => With("WEB_SERVERS_FOLDER", Path.Combine("stubs", "web"), () =>
         {
             var run = Boot();
             Assert.Contains("Canvas/FreeCoinButton", OnMap(run));
@@ -319,9 +317,7 @@ public class EconomyTests
         Assert.Equal(15 + 40, Coins);
 
         // Fewer quests than the popup's places: those there are show.
-        string config = Path.Combine(Directory.CreateTempSubdirectory("config").FullName, "remote-config.json");
-        File.WriteAllText(config, "{\"quest_data\": {\"notification\": {}, \"interval_quest\": 14400, \"quest\": [{\"level\": \"1\", \"bubble\": \"red\", \"message\": \"Burst 80 red bubbles\", \"number\": \"80\", \"reward\": \"coin\", \"reward-number\": \"15\"}]}}");
-        With("FIREBASE_REMOTE_CONFIG_FILE", config, () =>
+        WithRemoteConfig("{\"quest_data\": {\"notification\": {}, \"interval_quest\": 14400, \"quest\": [{\"level\": \"1\", \"bubble\": \"red\", \"message\": \"Burst 80 red bubbles\", \"number\": \"80\", \"reward\": \"coin\", \"reward-number\": \"15\"}]}}", () =>
         {
             var fresh = Boot();
             OnMap(fresh);

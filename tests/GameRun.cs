@@ -140,6 +140,14 @@ public sealed class GameRun
         try { body(); }
         finally { Environment.SetEnvironmentVariable(setting, null); }
     }
+
+    // Runs the body with the remote-config console holding these values (a JSON object, key → value).
+    public static void WithRemoteConfig(string json, Action body)
+    {
+        string config = Path.Combine(Directory.CreateTempSubdirectory("config").FullName, "remote-config.json");
+        File.WriteAllText(config, json);
+        With("FIREBASE_REMOTE_CONFIG_FILE", config, body);
+    }
 }
 
 // Test helper: a level of the board scene reached as Play on the map reaches it, and what the board holds.

@@ -213,9 +213,7 @@ public class ServicesTests
     [Fact]
     public void TheConsolesHeartFunctionOpensTheHeartsPopupForAPlayerWithoutLives()
     {
-        string config = Path.Combine(Directory.CreateTempSubdirectory("config").FullName, "remote-config.json");
-        File.WriteAllText(config, "{\"heart_function\": 1}");
-        With("FIREBASE_REMOTE_CONFIG_FILE", config, () =>
+        WithRemoteConfig("{\"heart_function\": 1}", () =>
         {
             var run = StartWith(() => PlayerPrefs.SetInt(LivesManager.CURRENT_LIVES, 0), "wait 5", "call VGAdsController.Play", "wait 1",
                 "call LevelSelectController.CloseLuckyWheelPage", "wait 1");
