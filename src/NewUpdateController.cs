@@ -64,7 +64,7 @@ public class NewUpdateController : MonoBehaviour {
 
     public void doUpdateNewVersion()
     {
-        Application.OpenURL(PlayerPrefUtils.getAndroidAppUrl());
+        Application.OpenURL(Application.platform == RuntimePlatform.Android ? PlayerPrefUtils.getAndroidAppUrl() : PlayerPrefUtils.getIosAppUrl());
     }
 
 }
